@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+
+namespace telvenia.collections.concurrent
+{
+    /// <summary>
+    /// Dictionary wrapper behind a single lock. Add refuses an existing key, while Update inserts
+    /// or overwrites.
+    /// </summary>
+    public class AsyncKeyValue<TKey, TValue>
+    {
+        private Dictionary<TKey, TValue> m_keys;
+        private object LockObj1 = new object();
+        public AsyncKeyValue()
+        {
+            m_keys = new Dictionary<TKey, TValue>();
+        }
+        public void Dispose()
+        {
+            RemoveAll();
+        }
+
+        public int Count
+        {
+            get
+            {
+                lock (LockObj1)
+                {
+                    return m_keys.Count;
+                }
+            }
+        }
+        public void Clear()
+        {
+            RemoveAll();
+        }
+
+        public bool Add(TKey _key, TValue _value)
+        {
+            lock (LockObj1)
+            {
+                if (!m_keys.ContainsKey(_key))
+                {
+                    m_keys.Add(_key, _value);
+                    return true;
+                }
+                return false;
+            }
+        }
+        public void Update(TKey _key, TValue _value)
+        {
+            lock (LockObj1)
+            {
+                if (m_keys.ContainsKey(_key))
+                {
+                    m_keys[_key] = _value;
+                }
+                else
+                {
+                    m_keys.Add(_key, _value);
+                }
+            }
+        }
+        public bool GetByKey(TKey _key, out TValue _item)
+        {
+            lock (LockObj1)
+            {
+                if (m_keys.ContainsKey(_key))
+                {
+                    _item = m_keys[_key];
+                    return true;
+                }
+                _item = default(TValue);
+                return false;
+            }
+        }
+        public TValue[] GetItems()
+        {
+            lock (LockObj1)
+            {
+                if (m_keys.Count == 0)
+                {
+                    return new TValue[0];
+                }
+                TValue[] ret = new TValue[m_keys.Count];
+                int i = 0;
+                // The order of the returned values follows the dictionary's enumeration order,
+                // which is not guaranteed.
+                foreach (var item in m_keys)
+                {
+                    ret[i] = item.Value;
+                    i++;
+                }
+                return ret;
+            }
+        }
+        public void RemoveByKey(TKey _key)
+        {
+            lock (LockObj1)
+            {
+                if (m_keys.ContainsKey(_key))
+                {
+                    m_keys.Remove(_key);
+                }
+            }
+        }
+        public void RemoveAll()
+        {
+            lock (LockObj1)
+            {
+                m_keys.Clear();
+            }
+        }
+        public bool ContainsKey(TKey _key)
+        {
+            lock (LockObj1)
+            {
+                return m_keys.ContainsKey(_key);
+            }
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+
+namespace telvenia.collections.concurrent
+{
+    /// <summary>
+    /// Wraps a value of T behind a private lock; Read/Get and Set/Write are synonyms.
+    /// </summary>
+    public class AsyncValue<T>
+    {
+        private T m_value;
+        private Object obj1 = new Object();
+        public AsyncValue(T _value)
+        {
+            m_value = _value;
+        }
+        
+        public T Read()
+        {
+            lock(obj1)
+            {
+                return m_value;
+            }
+        }
+        public T Get()
+        {
+            lock (obj1)
+            {
+                return m_value;
+            }
+        }
+        public void Set(T _value)
+        {
+            Write(_value);
+        }
+        public void Write(T _value)
+        {
+            lock (obj1)
+            {
+                m_value = _value;
+            }
+        }
+
+        /// <summary>
+        /// Comparison uses the stored value's Equals, so a null stored value throws here, as in the
+        /// other comparing methods.
+        /// </summary>
+        public void SetWithEqual(T _value, T _condition)
+        {
+            lock(obj1)
+            {
+                if (m_value.Equals(_condition))
+                {
+                    m_value = _value;
+                }
+            }
+        }
+        public void SetWithNotEqual(T _value, T _condition)
+        {
+            lock(obj1)
+            {
+                if (!m_value.Equals(_condition))
+                {
+                    m_value = _value;
+                }
+            }
+        }
+        public bool Check(T _value)
+        {
+            lock (obj1)
+            {
+                return (m_value.Equals(_value));
+            }
+        }
+        /// <summary>
+        /// The loop and comparisons run under the lock, so the result reflects a single snapshot;
+        /// an empty list gives false.
+        /// </summary>
+        public bool CheckOr(params T[] _values)
+        {
+            lock (obj1)
+            {
+                bool isok = false;
+                foreach (var val in _values)
+                {
+                    if (m_value.Equals(val))
+                    {
+                        isok = true;
+                        break;
+                    }
+                }
+                return isok;
+            }
+        }
+    }
+}

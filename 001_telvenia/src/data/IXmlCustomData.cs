@@ -1,0 +1,1413 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Drawing;
+using System.Net;
+using System.Windows.Forms;
+using telvenia.io;
+using telvenia.security;
+
+
+namespace telvenia.data
+{
+	/// <summary>
+	/// 自用的数据处理器类。
+	/// </summary>
+	public class IXmlCustomData
+	{
+		private Dictionary<string, object> m_items;
+        private string m_file;
+        private int m_fileExt;
+
+		/// <summary>
+		/// 构造函数。
+		/// </summary>
+		public IXmlCustomData() : this( string.Empty, true )
+		{
+		}
+
+		public IXmlCustomData( string _file, bool _useXml )
+		{
+			m_items = new Dictionary<string, object>();
+            if (_useXml)
+            {
+                LoadXml(_file);
+                m_fileExt = 0;
+            }
+            else
+            {
+                // Binary mode leaves the dictionary empty, so a later Save writes an empty set
+                // unless values are added first.
+                LoadFile(_file);
+                m_fileExt = 1;
+            }
+		}
+
+		/// <summary>
+		/// Dispose sets m_items to null, so any later call on this instance throws
+		/// NullReferenceException.
+		/// </summary>
+		public void Dispose()
+		{
+			if( m_items != null )
+			{
+				m_items.Clear();
+				m_items = null; 
+			}
+		}
+
+		public void RemoveAll()
+		{
+			m_items.Clear();
+		}
+
+		/// <summary>
+		/// Duplicate keys are ignored rather than replaced, so the first value stays. With a
+		/// repeated key in the XML, the first node read is the one that is kept.
+		/// </summary>
+		public void Add( string _key, object _value )
+		{
+			// Null or empty keys are dropped without any error.
+			if( string.IsNullOrEmpty( _key ) )
+			{
+			}
+			else if( m_items.ContainsKey( _key ) == false )
+			{
+				m_items.Add( _key, _value );
+			}
+		}
+
+		public bool ContainsKey( string _key )
+		{
+			if( string.IsNullOrEmpty( _key ) )
+			{
+				return false;
+			}
+
+			return m_items.ContainsKey( _key );
+		}
+
+		/// <summary>
+		/// The indexer is read-only; values go in only through Add, and an existing value cannot be
+		/// overwritten without RemoveAll.
+		/// </summary>
+		public object this[ string _key ]
+		{
+			get
+			{
+				if( ContainsKey( _key ) )
+				{
+					return m_items[ _key ];
+				}
+				else
+				{
+					return null;
+				}
+			}
+		}
+
+		public object GetValue( string _key )
+		{
+			if( string.IsNullOrEmpty( _key ) )
+			{
+				return null;
+			}
+			else if( m_items.ContainsKey( _key ) )
+			{
+				return m_items[ _key ];
+			}
+			else
+			{
+				return null;
+			}
+		}
+        #region get/set
+        //get/set类型读取------------------------------
+        public string GetString( string _key )
+		{
+			object obj = GetValue( _key );
+            // Unlike the other getters, this one converts any stored type to text, e.g. an Int32 5
+            // becomes "5". A missing key gives an empty string, not null.
+            return obj?.ToString() ?? "";
+            }
+
+		public bool GetBoolean( string _key )
+		{
+			object obj = GetValue( _key );
+			// Every typed getter needs an exact runtime type match and does no conversion. An
+			// Int32 stored under a key makes GetInt64 return 0, and a missing key looks the same
+			// as a stored zero.
+			if( obj != null && obj is bool )
+			{
+				return (bool)obj;
+			}
+			else
+			{
+				return false;
+			}
+		}
+
+		public byte GetByte( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is byte )
+			{
+				return (byte)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public short GetInt16( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is short )
+			{
+				return (short)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public ushort GetUInt16( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is ushort )
+			{
+				return (ushort)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public int GetInt32( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is Int32 )
+			{
+				return (Int32)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public uint GetUInt32( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is UInt32 )
+			{
+				return (UInt32)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public long GetInt64( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is Int64 )
+			{
+				return (Int64)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public ulong GetUInt64( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is ulong )
+			{
+				return (ulong)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public DateTime GetDateTime( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is DateTime )
+			{
+				return (DateTime)obj;
+			}
+			else
+			{
+				return DateTime.MinValue;
+			}
+		}
+
+		public byte[] GetBytes( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is byte[] )
+			{
+				return (byte[])obj;
+			}
+			else
+			{
+				return null;
+			}
+		}
+
+		public float GetSingle( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is float )
+			{
+				return (float)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public double GetDouble( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is double )
+			{
+				return (double)obj;
+			}
+			else
+			{
+				return 0;
+			}
+		}
+
+		public decimal GetDecimal( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is decimal )
+			{
+				return (decimal)obj;
+			}
+			else
+			{
+				return decimal.Zero;
+			}
+		}
+
+		public System.Drawing.Point GetPoint( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is System.Drawing.Point )
+			{
+				return (System.Drawing.Point)obj;
+			}
+			else
+			{
+				return Point.Empty;
+			}
+		}
+
+		public System.Drawing.PointF GetPointF( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is System.Drawing.PointF )
+			{
+				return (System.Drawing.PointF)obj;
+			}
+			else
+			{
+				return PointF.Empty;
+			}
+		}
+
+		public System.Drawing.Size GetSize( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is Size )
+			{
+				return (Size)obj;
+			}
+			else
+			{
+				return Size.Empty;
+			}
+		}
+
+		public System.Drawing.SizeF GetSizeF( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is SizeF )
+			{
+				return (SizeF)obj;
+			}
+			else
+			{
+				return SizeF.Empty;
+			}
+		}
+
+		public System.Drawing.Rectangle GetRect( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is Rectangle )
+			{
+				return (Rectangle)obj;
+			}
+			else
+			{
+				return Rectangle.Empty;
+			}
+		}
+
+		public System.Drawing.RectangleF GetRectF( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is RectangleF )
+			{
+				return (RectangleF)obj;
+			}
+			else
+			{
+				return RectangleF.Empty;
+			}
+		}
+
+		public System.Drawing.Color GetColor( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is Color )
+			{
+				return (Color)obj;
+			}
+			else
+			{
+				return Color.Empty;
+			}
+		}
+
+		/// <summary>
+		/// Pen, Font and SolidBrush are returned as the stored instances, so disposing one that a
+		/// caller got here breaks later reads and saves of that key.
+		/// </summary>
+		public System.Drawing.Pen GetPen( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is Pen )
+			{
+				return (Pen)obj;
+			}
+			else
+			{
+				return null;
+			}
+		}
+
+		public System.Drawing.Font GetFont( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is Font )
+			{
+				return (Font)obj;
+			}
+			else
+			{
+				return null;
+			}
+		}
+        
+		public System.Drawing.SolidBrush GetSolidBrush( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is SolidBrush )
+			{
+				return (SolidBrush)obj;
+			}
+			else
+			{
+				return null;
+			}
+		}
+        
+		public IPAddress GetIP( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is IPAddress )
+			{
+				return (IPAddress)obj;
+			}
+			else
+			{
+				return null;
+			}
+		}
+
+		public IPEndPoint GetIPEnd( string _key )
+		{
+			object obj = GetValue( _key );
+			if( obj != null && obj is IPEndPoint )
+			{
+				return (IPEndPoint)obj;
+			}
+			else
+			{
+				return null;
+			}
+		}
+        #endregion
+
+        //读取XML文件
+        protected void LoadXml( string _file )
+		{
+			LoadXmlCore( _file, this );
+		}
+
+		private void LoadXmlCore( string _file, object _obj1 )
+		{
+			// An empty path returns before anything is cleared, which leaves m_file unset; Save
+			// then returns without writing anything.
+			if( string.IsNullOrEmpty( _file ) )
+			{
+				return;
+			}
+
+			// The dictionary is cleared before checking that the file exists, so loading a missing
+			// path leaves an empty store that will save to that path.
+			m_items.Clear();
+			m_file = _file;
+            m_fileExt = 0;
+			if( System.IO.File.Exists( _file ) == false )
+			{
+				return;
+			}
+
+			IXmlData data = new IXmlData();
+			data.Load( m_file );
+			for( int i = 0; i < data.Items.Count; i ++ )
+			{
+				ReadXmlNode( data.Items[ i ] );
+			}
+			data.Dispose();
+			data = null;
+		}
+
+		private void ReadXmlNode( IXmlNode _node )
+		{
+			string type = _node.Attributes["type"]?.Text ?? "";
+
+			ReadValueCore( _node.Key, _node.Text, type );
+		}
+
+		private void ReadValueCore( string _key, string _value, string _type1 )
+		{
+			// Type names are compared with the FullName strings that GetValueCore writes, so the
+			// two lists have to stay in step. An unknown or missing type attribute stores the raw
+			// text as a string.
+			if( _type1 == typeof( DateTime ).FullName )
+			{
+				PutDateCore( _key, _value );
+			}
+			else if( _type1 == typeof( byte ).FullName )
+			{
+				PutByteCore( _key, _value );
+			}
+			else if( _type1 == typeof( bool ).FullName )
+			{
+				PutBooleanCore( _key, _value );
+			}
+			else if( _type1 == typeof( byte[] ).FullName )
+			{
+				PutBytesCore( _key, _value );
+			}
+			else if( _type1 == typeof( short ).FullName )
+			{
+				PutInt16Core( _key, _value );
+			}
+			else if( _type1 == typeof( ushort ).FullName )
+			{
+				PutUInt16Core( _key, _value );
+			}
+			else if( _type1 == typeof( int ).FullName )
+			{
+				PutInt32Core( _key, _value );
+			}
+			else if( _type1 == typeof( uint ).FullName )
+			{
+				PutUInt32Core( _key, _value );
+			}
+			else if( _type1 == typeof( long ).FullName )
+			{
+				PutInt64Core( _key, _value );
+			}
+			else if( _type1 == typeof( ulong ).FullName )
+			{
+				PutUInt64Core( _key, _value );
+			}
+			else if( _type1 == typeof( float ).FullName )
+			{
+				PutSingleCore( _key, _value );
+			}
+			else if( _type1 == typeof( double ).FullName )
+			{
+				PutDoubleCore( _key, _value );
+			}
+			else if( _type1 == typeof( decimal ).FullName )
+			{
+				PutDecimalCore( _key, _value );
+			}
+			else if( _type1 == typeof( Point ).FullName )
+			{
+				PutPointCore( _key, _value );
+			}
+			else if( _type1 == typeof( PointF ).FullName )
+			{
+				PutPointFCore( _key, _value );
+			}
+			else if( _type1 == typeof( Size ).FullName )
+			{
+				PutSizeCore( _key, _value );
+			}
+			else if( _type1 == typeof( SizeF ).FullName )
+			{
+				PutSizeFCore( _key, _value );
+			}
+			else if( _type1 == typeof( Rectangle ).FullName )
+			{
+				PutRectCore( _key, _value );
+			}
+			else if( _type1 == typeof( RectangleF ).FullName )
+			{
+				PutRectFCore( _key, _value );
+			}
+			else if( _type1 == typeof( Font ).FullName )
+			{
+				PutFontCore( _key, _value );
+			}
+			else if( _type1 == typeof( Color ).FullName )
+			{
+				PutColorCore( _key, _value );
+			}
+			else if( _type1 == typeof( SolidBrush ).FullName )
+			{
+				PutSolidBrushCore( _key, _value );
+			}
+			else if( _type1 == typeof( Pen ).FullName )
+			{
+				PutPenCore( _key, _value );
+			}
+			else if( _type1 == typeof( IPAddress ).FullName )
+			{
+				PutIPCore( _key, _value );
+			}
+			else if( _type1 == typeof( IPEndPoint ).FullName )
+			{
+				PutIPEndCore( _key, _value );
+			}
+			else
+			{
+				//默认加入字符串类型
+				Add( _key, _value );
+			}
+		}
+
+		private void PutDateCore( string _key, string _value )
+		{
+			// Each Put*Core swallows parse errors, so a bad value just leaves its key missing and
+			// its getter returns the default.
+			try
+			{
+				DateTime zw_Date = Convert.ToDateTime( _value );
+				Add( _key, zw_Date );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutBooleanCore( string _key, string _value )
+		{
+			try
+			{
+				bool zw_Value = Convert.ToBoolean( _value );
+				Add( _key, zw_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutByteCore( string _key, string _value )
+		{
+			try
+			{
+				byte zb_Value = Convert.ToByte( _value );
+				Add( _key, zb_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutBytesCore( string _key, string _value )
+		{
+			try
+			{
+				byte[] zb_Value = util.Bits.GetHex( _value );
+				Add( _key, zb_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutInt16Core( string _key, string _value )
+		{
+			try
+			{
+				short zs_Value = Convert.ToInt16( _value );
+				Add( _key, zs_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutUInt16Core( string _key, string _value )
+		{
+			try
+			{
+				ushort zs_Value = Convert.ToUInt16( _value );
+				Add( _key, zs_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutInt32Core( string _key, string _value )
+		{
+			try
+			{
+				Int32 zi_Value = Convert.ToInt32( _value );
+				Add( _key, zi_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutUInt32Core( string _key, string _value )
+		{
+			try
+			{
+				UInt32 zi_Value = Convert.ToUInt32( _value );
+				Add( _key, zi_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutInt64Core( string _key, string _value )
+		{
+			try
+			{
+				Int64 zl_Value = Convert.ToInt64( _value );
+				Add( _key, zl_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutUInt64Core( string _key, string _value )
+		{
+			try
+			{
+				UInt64 zl_Value = Convert.ToUInt64( _value );
+				Add( _key, zl_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutSingleCore( string _key, string _value )
+		{
+			try
+			{
+				float zf_Value = Convert.ToSingle( _value );
+				Add( _key, zf_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutDoubleCore( string _key, string _value )
+		{
+			try
+			{
+				double zf_Value = Convert.ToDouble( _value );
+				Add( _key, zf_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutDecimalCore( string _key, string _value )
+		{
+			try
+			{
+				decimal zd_Value = Convert.ToDecimal( _value );
+				Add( _key, zd_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutDateTimeCore( string _key, string _value )
+		{
+			try
+			{
+				DateTime zd_Value = Convert.ToDateTime( _value );
+				Add( _key, zd_Value );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutColorCore( string _key, string _value )
+		{
+			try
+			{
+				Int32 zi_ARGB;
+				// A colour is either "#" followed by hex or a decimal ARGB value. "#ff0000ff"
+				// parses through Int32 as an overflowing negative value that still keeps all four
+				// bytes, giving opaque blue.
+				if( _value.StartsWith( "#" ) )
+				{
+					zi_ARGB = Convert.ToInt32( _value.Substring( 1 ), 16 );
+				}
+				else
+				{
+					zi_ARGB = Convert.ToInt32( _value );
+				}
+
+				Add( _key, Color.FromArgb( zi_ARGB ) );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutSolidBrushCore( string _key, string _value )
+		{
+			try
+			{
+				Int32 zi_ARGB;
+				if( _value.StartsWith( "#" ) )
+				{
+					zi_ARGB = Convert.ToInt32( _value.Substring( 1 ), 16 );
+				}
+				else
+				{
+					zi_ARGB = Convert.ToInt32( _value );
+				}
+
+				Add( _key, new SolidBrush( Color.FromArgb( zi_ARGB ) ) );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutPenCore( string _key, string _value )
+		{
+			try
+			{
+				// Exactly two comma-separated parts are needed, "#aarrggbb,width". A decimal comma
+				// in the width makes three parts, and the pen is dropped.
+				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				if( zsa_Item == null || zsa_Item.Length != 2 )
+				{
+					return;
+				}
+
+				Color zc_Color;
+				float zf_W;
+
+				Int32 zi_ARGB;
+				if( zsa_Item[ 0 ].StartsWith( "#" ) )
+				{
+					zsa_Item[ 0 ] = zsa_Item[ 0 ].Substring( 1 );
+					zi_ARGB = Convert.ToInt32( zsa_Item[ 0 ], 16 );
+				}
+				else
+				{
+					zi_ARGB = Convert.ToInt32( zsa_Item[ 0 ] );
+				}
+				zc_Color = Color.FromArgb( zi_ARGB );
+
+				zf_W = Convert.ToSingle( zsa_Item[ 1 ] );
+
+				Add( _key, new Pen( new SolidBrush( zc_Color ), zf_W ) );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutFontCore( string _key, string _value )
+		{
+			try
+			{
+				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				// Font text is "name,size,style,unit". A font name that contains a comma moves the
+				// later fields and the parse fails.
+				if( zsa_Item == null || zsa_Item.Length < 4 )
+				{
+					return;
+				}
+
+				string zs_Name;
+				float zf_Size;
+				int zi_Style;
+				int zi_Unit;
+
+				zs_Name = zsa_Item[ 0 ];
+				zf_Size = Convert.ToSingle( zsa_Item[ 1 ] );
+				zi_Style = Convert.ToInt32( zsa_Item[ 2 ] );
+				zi_Unit = Convert.ToInt32( zsa_Item[ 3 ] );
+
+				Font zf_Font = new Font( zs_Name, zf_Size, (FontStyle)zi_Style, (GraphicsUnit)zi_Unit );
+
+				Add( _key, zf_Font );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutPointCore( string _key, string _value )
+		{
+			try
+			{
+				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				if( zsa_Item == null || zsa_Item.Length < 2 )
+				{
+					return;
+				}
+
+				int zi_X;
+				int zi_Y;
+
+				zi_X = Convert.ToInt32( zsa_Item[ 0 ] );
+				zi_Y = Convert.ToInt32( zsa_Item[ 1 ] );
+
+				Point zp_Point = new Point( zi_X, zi_Y );
+
+				Add( _key, zp_Point );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutPointFCore( string _key, string _value )
+		{
+			try
+			{
+				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				if( zsa_Item == null || zsa_Item.Length < 2 )
+				{
+					return;
+				}
+
+				float zf_X;
+				float zf_Y;
+
+				zf_X = Convert.ToSingle( zsa_Item[ 0 ] );
+				zf_Y = Convert.ToSingle( zsa_Item[ 1 ] );
+
+				PointF zp_Point = new PointF( zf_X, zf_Y );
+
+				Add( _key, zp_Point );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutSizeFCore( string _key, string _value )
+		{
+			try
+			{
+				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				if( zsa_Item == null || zsa_Item.Length < 2 )
+				{
+					return;
+				}
+
+				float zf_W;
+				float zf_H;
+
+				zf_W = Convert.ToSingle( zsa_Item[ 0 ] );
+				zf_H = Convert.ToSingle( zsa_Item[ 1 ] );
+
+				SizeF zp_Sz = new SizeF( zf_W, zf_H );
+
+				Add( _key, zp_Sz );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutSizeCore( string _key, string _value )
+		{
+			try
+			{
+				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				if( zsa_Item == null || zsa_Item.Length < 2 )
+				{
+					return;
+				}
+
+				int zi_W;
+				int zi_H;
+
+				zi_W = Convert.ToInt32( zsa_Item[ 0 ] );
+				zi_H = Convert.ToInt32( zsa_Item[ 1 ] );
+
+				Size zp_Sz = new Size( zi_W, zi_H );
+
+				Add( _key, zp_Sz );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutRectCore( string _key, string _value )
+		{
+			try
+			{
+				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				if( zsa_Item == null || zsa_Item.Length < 4 )
+				{
+					return;
+				}
+
+				int zi_X;
+				int zi_Y;
+				int zi_W;
+				int zi_H;
+
+				zi_X = Convert.ToInt32( zsa_Item[ 0 ] );
+				zi_Y = Convert.ToInt32( zsa_Item[ 1 ] );
+				zi_W = Convert.ToInt32( zsa_Item[ 2 ] );
+				zi_H = Convert.ToInt32( zsa_Item[ 3 ] );
+
+				Rectangle zp_R = new Rectangle( zi_X, zi_Y, zi_W, zi_H );
+
+				Add( _key, zp_R );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutRectFCore( string _key, string _value )
+		{
+			try
+			{
+				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				if( zsa_Item == null || zsa_Item.Length < 4 )
+				{
+					return;
+				}
+
+				float zf_X;
+				float zf_Y;
+				float zf_W;
+				float zf_H;
+
+				zf_X = Convert.ToSingle( zsa_Item[ 0 ] );
+				zf_Y = Convert.ToSingle( zsa_Item[ 1 ] );
+				zf_W = Convert.ToSingle( zsa_Item[ 2 ] );
+				zf_H = Convert.ToSingle( zsa_Item[ 3 ] );
+
+				RectangleF zp_RF = new RectangleF( zf_X, zf_Y, zf_W, zf_H );
+
+				Add( _key, zp_RF );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutIPCore( string _key, string _value )
+		{
+			try
+			{
+				IPAddress zi_IP = IPAddress.Parse( _value );
+				Add( _key, zi_IP );
+			}
+			catch
+			{
+			}
+		}
+
+		private void PutIPEndCore( string _key, string _value )
+		{
+			try
+			{
+				string[] zsa_Item = _value.Split( new char[] { ':' } );
+				if( zsa_Item == null || zsa_Item.Length < 2 )
+				{
+					return;
+				}
+
+				IPAddress zi_IP = IPAddress.Parse( zsa_Item[ 0 ] );
+				int zi_Port = Convert.ToInt32( zsa_Item[ 1 ] );
+
+				Add( _key, new IPEndPoint( zi_IP, zi_Port ) );
+			}
+			catch
+			{
+			}
+		}
+
+
+		/// <summary>
+		/// 保存文件。
+		/// </summary>
+		public void Save()
+		{
+			if( m_fileExt == 0 )
+			{
+				SaveXmlCore( m_file );
+			}
+			else
+			{
+				SaveFileCore( m_file );
+			}
+		}
+
+		/// <summary>
+		/// 保存XML文件。
+		/// </summary>
+		public void SaveXml( string _file )
+		{
+			SaveXmlCore( _file );
+		}
+
+		private void SaveXmlCore( string _file )
+		{
+			if (string.IsNullOrEmpty(_file))
+			{
+				return;
+			}
+
+			m_file = _file;
+            m_fileExt = 0;
+			// The old file is deleted before the new one is written, so if writing fails part way
+			// the earlier contents are already gone.
+			if (System.IO.File.Exists(_file))
+			{
+				System.IO.File.Delete(_file);
+			}
+
+			IXmlData data = new IXmlData();
+			data.Text = "Data";
+			foreach( KeyValuePair<string, object> item in m_items )
+			{
+				WriteXml( item.Key, item.Value, data );
+			}
+			data.SaveToFile( m_file );
+			data.Dispose();
+			data = null;
+		}
+
+		private void WriteXml( string _key, object _value, IXmlNode _node )
+		{
+			IXmlVal val = GetValueCore( _value );
+
+			IXmlNode nd = _node.Items.Add( _key, val.Value );
+			nd.AddAttrib( "type", val.ValueType );
+		}
+
+		private IXmlVal GetValueCore( object _value )
+		{
+			// A null value gives an empty IXmlVal, and its null fields reach AddAttrib and the
+			// stream writer as they are.
+			if( _value == null )
+			{
+				return new IXmlVal();
+			}
+
+			Type type1;
+			string value;
+
+			if( _value is DateTime )
+			{
+				type1 = typeof( DateTime );
+				value = GetDateCore( _value );
+			}
+			else if( _value is Point )
+			{
+				type1 = typeof( Point );
+				value = GetPointCore( _value );
+			}
+			else if( _value is PointF )
+			{
+				type1 = typeof( PointF );
+				value = GetPointFCore( _value );
+			}
+			else if( _value is Size )
+			{
+				type1 = typeof( Size );
+				value = GetSizeCore( _value );
+			}
+			else if( _value is SizeF )
+			{
+				type1 = typeof( SizeF );
+				value = GetSizeFCore( _value );
+			}
+			else if( _value is Rectangle )
+			{
+				type1 = typeof( Rectangle );
+				value = GetRectCore( _value );
+			}
+			else if( _value is RectangleF )
+			{
+				type1 = typeof( RectangleF );
+				value = GetRectFCore( _value );
+			}
+			else if( _value is Font )
+			{
+				type1 = typeof( Font );
+				value = GetFontCore( _value );
+			}
+			else if( _value is Color )
+			{
+				type1 = typeof( Color );
+				value = GetColorCore( _value );
+			}
+			else if( _value is Pen )
+			{
+				type1 = typeof( Pen );
+				value = GetPenCore( _value );
+			}
+			else if( _value is SolidBrush )
+			{
+				type1 = typeof( SolidBrush );
+				value = GetSolidBrushCore( _value );
+			}
+			else if( _value is IPAddress )
+			{
+				type1 = typeof( IPAddress );
+				value = GetIPCore( _value );
+			}
+			else if( _value is IPEndPoint )
+			{
+				type1 = typeof( IPEndPoint );
+				value = GetIPEndCore( _value );
+			}
+			else if( _value is byte[] )
+			{
+				type1 = typeof( byte[] );
+				value = GetByteArrayCore( _value );
+			}
+			else
+			{
+				// Any other type falls back to ToString with its own FullName. Only the primitive
+				// types listed in ReadValueCore load back as typed values; anything else comes
+				// back as a string.
+				type1 = _value.GetType();
+				value = _value.ToString();
+			}
+			return new IXmlVal() { ValueType = type1.FullName, Value = value };
+		}
+
+
+		private string GetDateCore( object _obj )
+		{
+			// Seconds precision is used here, so milliseconds and DateTimeKind are lost on a round
+			// trip.
+			return ((DateTime)_obj).ToString( "yyyy-MM-dd HH:mm:ss" );
+		}
+        
+		private string GetByteArrayCore( object _obj )
+		{
+			string zsh = util.Bits.GetHexString( (byte[])_obj );
+			return zsh;
+		}
+
+		private string GetPointCore( object _obj )
+		{
+			Point zp_Point = (Point)_obj;
+			// Numbers are formatted with the current culture. Where the decimal separator is a
+			// comma, float output such as "1,5,2" reads back as the wrong values or fails on load.
+			return String.Format( "{0},{1}", zp_Point.X, zp_Point.Y );
+		}
+
+		private string GetPointFCore( object _obj )
+		{
+			PointF zp_Point = (PointF)_obj;
+			return String.Format( "{0},{1}", zp_Point.X, zp_Point.Y );
+		}
+
+		private string GetSizeCore( object _obj )
+		{
+			Size zps_Sz = (Size)_obj;
+			return String.Format( "{0},{1}", zps_Sz.Width, zps_Sz.Height );
+		}
+
+		private string GetSizeFCore( object _obj )
+		{
+			SizeF zps_Sz = (SizeF)_obj;
+			return String.Format( "{0},{1}", zps_Sz.Width, zps_Sz.Height );
+		}
+
+		private string GetRectCore( object _obj )
+		{
+			Rectangle zp_Rt = (Rectangle)_obj;
+			return String.Format( "{0},{1},{2},{3}", zp_Rt.X, zp_Rt.Y,
+				zp_Rt.Width, zp_Rt.Height );
+		}
+
+		private string GetRectFCore( object _obj )
+		{
+			RectangleF zp_Rt = (RectangleF)_obj;
+			return String.Format( "{0},{1},{2},{3}", zp_Rt.X, zp_Rt.Y,
+				zp_Rt.Width, zp_Rt.Height );
+		}
+
+		private string GetColorCore( object _obj )
+		{
+			Color zc_Sz = (Color)_obj;
+			// "x8" writes all four ARGB bytes with padding, e.g. opaque red becomes "#ffff0000",
+			// which PutColorCore reads back.
+			return "#" + zc_Sz.ToArgb().ToString( "x8" );
+		}
+
+		private string GetPenCore( object _obj )
+		{
+			Pen zc_P = (Pen)_obj;
+			// With the "#.##" format, a width of 0 gives an empty string, and that later fails in
+			// Convert.ToSingle. Widths are also rounded to two decimals.
+			return "#" + zc_P.Color.ToArgb().ToString( "x8" )
+				+ "," + zc_P.Width.ToString( "#.##" );
+		}
+
+		private string GetSolidBrushCore( object _obj )
+		{
+			SolidBrush zc_B = (SolidBrush)_obj;
+			return "#" + zc_B.Color.ToArgb().ToString( "x8" );
+		}
+
+		private string GetFontCore( object _obj )
+		{
+			Font zf_F = (Font)_obj;
+			return String.Format( "{0},{1},{2},{3}", zf_F.Name, zf_F.Size,
+				(int)zf_F.Style, (int)zf_F.Unit );
+		}
+
+		private string GetIPCore( object _obj )
+		{
+			IPAddress zi_IP = (IPAddress)_obj;
+			return zi_IP.ToString();
+		}
+
+		private string GetIPEndCore( object _obj )
+		{
+			IPEndPoint zi_IPEnd = (IPEndPoint)_obj;
+			return zi_IPEnd.ToString();
+		}
+
+
+		protected void LoadFile( string _file )
+		{
+			LoadFileCore( _file, this );
+		}
+		
+		protected void LoadFileCore( string _file, object _obj1 )
+		{
+			if( _obj1 == null || string.IsNullOrEmpty( _file ) )
+			{
+				return;
+			}
+
+			// This only records the path and switches Save to the binary format; no entries are
+			// read from the file here.
+			m_file = _file;
+            m_fileExt = 1;
+		}
+
+		/// <summary>
+		/// 保存文件。
+		/// </summary>
+		public void SaveFile()
+		{
+			SaveFileCore( m_file );
+		}
+
+		private void SaveFileCore( string _file )
+		{
+			if (string.IsNullOrEmpty(_file))
+			{
+				return;
+			}
+
+			m_file = _file;
+            m_fileExt = 1;
+			if (System.IO.File.Exists(_file))
+			{
+				System.IO.File.Delete(_file);
+			}
+
+			FileStream zts_File = new FileStream();
+			zts_File.Open( _file, true );
+			zts_File.WriteFileVersion( FileCode.OPTIONSTRESM, 1 );
+			// Entries start at a fixed offset of 512, after the version header written just
+			// before; a reader has to seek to the same offset before reading the count.
+			zts_File.Position = 512;
+			// The entry count is written before the entries, so m_items must not change during the
+			// loop or the count and the entries will not match.
+			zts_File.Write( m_items.Count );
+			foreach( KeyValuePair<string, object> item in m_items )
+			{
+				WriteStream( item.Key, item.Value, zts_File );
+			}
+			zts_File.Close();
+			zts_File.Dispose();
+			zts_File = null;
+		}
+
+		private void WriteStream( string _key, object _value, FileStream _stream )
+		{
+			IXmlVal val = GetValueCore( _value );
+
+			// Only the value text is passed through EncipherV2; the key and the type name are
+			// written unencrypted, so a reader can list keys and types without decrypting.
+			val.Value = EncipherV2.EncryptStr( val.Value, 4, 8, true );
+
+			_stream.Write( _key );
+			_stream.Write( val.ValueType );
+			_stream.Write( val.Value );
+		}
+	}
+}

@@ -1,0 +1,600 @@
+using System;
+using telvenia.win32;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
+namespace telvenia.drawing
+{
+    ///<summary>
+    ///基于Gdi+ 的绘制服务接口
+    ///</summary>
+    public static class gdiRendererApi
+    {
+        ///<summary>
+        ///使用指定的参数绘制Image对象
+        ///</summary>
+        ///<param name="_g">图形所关联的_g</param>
+        ///<param name="_image">要绘制的_image对象</param>
+        ///<param name="_dstRect">要参与绘制的区域</param>
+        ///<param name="_align">显示对齐方式</param>
+        ///<param name="_clip">是否剪裁到指定的区域大小</param>
+        public static void DrawImage(Graphics _g, Image _image, Rectangle _dstRect, glAlignment _align, bool _clip)
+        {
+            if (_g == null || _image == null)
+            {
+            }
+            else
+            {
+                // An empty or negative target draws nothing.
+                if (_dstRect.Width <= 0 || _dstRect.Height <= 0)
+                {
+                    return;
+                }
+                Rectangle srcRect = new Rectangle(0, 0, _image.Width, _image.Height);
+                Rectangle dstRect = new Rectangle(0, 0, _dstRect.Width, _dstRect.Height);
+
+                // hAlign
+                if ((_align & glAlignment.Center) != 0)
+                {
+                    dstRect.X = (_dstRect.Width - _image.Width) / 2;
+                }
+                else if ((_align & glAlignment.Right) != 0)
+                {
+                    dstRect.X = _dstRect.Width - _image.Width;
+                }
+
+                // vAlign
+                if ((_align & glAlignment.Middle) != 0)
+                {
+                    dstRect.Y = (_dstRect.Height - _image.Height) / 2;
+                }
+                else if ((_align & glAlignment.Bottom) != 0)
+                {
+                    dstRect.Y = _dstRect.Height - _image.Height;
+                }
+
+                // Clipping trims both rectangles to the visible overlap. For example, a 140-wide
+                // image centered in 100: X is -20, so the source starts at 20 and is cut to 100
+                // wide.
+                if (_clip)
+                {
+                    if (dstRect.X < 0)
+                    {
+                        srcRect.X = System.Math.Abs(dstRect.X);
+                        dstRect.X = 0;
+                        srcRect.Width -= srcRect.X;
+                    }
+                    else if (dstRect.X > 0)
+                    {
+                        dstRect.Width -= dstRect.X;
+                    }
+
+                    if (dstRect.Y < 0)
+                    {
+                        srcRect.Y = System.Math.Abs(dstRect.Y);
+                        dstRect.Y = 0;
+                        srcRect.Height -= srcRect.Y;
+                    }
+                    else if (dstRect.Y > 0)
+                    {
+                        dstRect.Height -= dstRect.Y;
+                    }
+
+                    if (dstRect.Width > srcRect.Width)
+                    {
+                        dstRect.Width = srcRect.Width;
+                    }
+                    else if (dstRect.Width < srcRect.Width)
+                    {
+                        srcRect.Width = dstRect.Width;
+                    }
+
+                    if (dstRect.Height > srcRect.Height)
+                    {
+                        dstRect.Height = srcRect.Height;
+                    }
+                    else if (dstRect.Height < srcRect.Height)
+                    {
+                        srcRect.Height = dstRect.Height;
+                    }
+                }
+                else
+                {
+                    dstRect.Width = _image.Width;
+                    dstRect.Height = _image.Height;
+                }
+                dstRect.X += _dstRect.X;
+                dstRect.Y += _dstRect.Y;
+                // BitBlt copies pixels at a 1:1 size; both rectangles must already match in size.
+                Win32Api.BitBltImage(_g, dstRect, _image, srcRect, Win32Api.BitBltRop.SRCCOPY);
+            }
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_x">绘制的坐标，从图像的原始尺寸中绘制</param>
+        ///<param name="_y">绘制的坐标，从图像的原始尺寸中绘制</param>
+        public static void DrawImage(Graphics _g, Image _image, int _x, int _y)
+        {
+            if (_g == null || _image == null) { }
+            else baseDrawImage(_g, _image
+                    , new Rectangle(_x, _y, _image.Width, _image.Height)
+                    , new Rectangle(0, 0, _image.Width, _image.Height));
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_x">要绘制的区域的坐标，从图像的原始尺寸中绘制</param>
+        ///<param name="_y">要绘制的区域的坐标，从图像的原始尺寸中绘制</param>
+        ///<param name="_width">要绘制的区域的大小，从图像的原始尺寸中绘制</param>
+        ///<param name="_height">要绘制的区域的大小，从图像的原始尺寸中绘制</param>
+        public static void DrawImage(Graphics _g, Image _image, int _x, int _y, int _width, int _height)
+        {
+            if (_g == null || _image == null) { }
+            else 
+            {
+                glImageContent op = new glImageContent();
+                op.Destination = new RectangleF(_x, _y, _width, _height);
+                op.Source = new RectangleF(0, 0, _image.Width, _image.Height);
+                baseDrawImage(_g, _image, op);
+            } 
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">图形所关联的_g</param>
+        ///<param name="_image">要绘制的_image对象</param>
+        ///<param name="_x">要绘制的区域的坐标</param>
+        ///<param name="_y">要绘制的区域的坐标</param>
+        ///<param name="_width">要绘制的区域的大小</param>
+        ///<param name="_height">要绘制的区域的大小</param>
+        public static void DrawImage(Graphics _g, Image _image, float _x, float _y, float _width, float _height)
+        {
+            if (_g == null || _image == null) { }
+            else
+            {
+                glImageContent op = new glImageContent();
+                op.Destination = new RectangleF(_x, _y, _width, _height);
+                op.Source = new RectangleF(0, 0, _image.Width, _image.Height);
+                baseDrawImage(_g, _image, op);
+            } 
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_dstRect">要参与绘制的目标区域</param>
+        ///<param name="_srcRect">要参与绘制的来源区域</param>
+        public static void DrawImage(Graphics _g, Image _image, Rectangle _dstRect, Rectangle _srcRect)
+        {
+            if (_g == null || _image == null) { }
+            else
+            {
+                glImageContent op = new glImageContent();
+                op.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
+                op.Source = new RectangleF(_srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height);
+                baseDrawImage(_g, _image, op);
+            }
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_dstRect">要参与绘制的目标区域</param>
+        ///<param name="_srcRect">要参与绘制的来源区域</param>
+        public static void DrawImage(Graphics _g, Image _image, RectangleF _dstRect, RectangleF _srcRect)
+        {
+            if (_g == null || _image == null) { }
+            else 
+            {
+                glImageContent op = new glImageContent();
+                op.Destination = _dstRect;
+                op.Source = _srcRect;
+                baseDrawImage(_g, _image, op);
+            }  
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_dstRect">要参与绘制的目标区域</param>
+        ///<param name="_srcRect">要参与绘制的来源区域</param>
+        ///<param name="_layout">布局选项</param>
+        public static void DrawImage(Graphics _g, Image _image, Rectangle _dstRect, Rectangle _srcRect, glLayout _layout)
+        {
+            if (_g == null || _image == null) { }
+            else 
+            {
+                glImageContent op = new glImageContent();
+                op.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
+                op.Source = new RectangleF(_srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height);
+                op.Layout = _layout;
+                baseDrawImage(_g, _image, op);
+            } 
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_dstRect">要参与绘制的目标区域</param>
+        ///<param name="_layout">布局选项</param>
+        public static void DrawImage(Graphics _g, Image _image, RectangleF _dstRect, glLayout _layout)
+        {
+            if (_g == null || _image == null) { }
+            else
+            {
+                glImageContent op = new glImageContent();
+                op.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
+                op.Source = new RectangleF(0, 0, _image.Width, _image.Height);
+                op.Layout = _layout;
+                baseDrawImage(_g, _image, op);
+            }
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_dstRect">要参与绘制的目标区域</param>
+        ///<param name="_layout">布局选项</param>
+        public static void DrawImage(Graphics _g, Image _image, Rectangle _dstRect, glLayout _layout)
+        {
+            if (_g == null || _image == null) { }
+            else
+            {
+                glImageContent op = new glImageContent();
+                op.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
+                op.Source = new RectangleF(0, 0, _image.Width, _image.Height);
+                op.Layout = _layout;
+                baseDrawImage(_g, _image, op);
+            }
+        }
+
+        ///<summary>
+        ///绘制Image 对象
+        ///</summary>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_dstRect">要参与绘制的目标区域</param>
+        ///<param name="_srcRect">要参与绘制的来源区域</param>
+        ///<param name="_layout">布局选项</param>
+        public static void DrawImage(Graphics _g, Image _image, RectangleF _dstRect, RectangleF _srcRect, glLayout _layout)
+        {
+            if (_g == null || _image == null) { }
+            else
+            {
+                glImageContent op = new glImageContent();
+                op.Destination = _dstRect;
+                op.Source = _srcRect;
+                op.Layout = _layout;
+                baseDrawImage(_g, _image, op);
+            } 
+        }
+
+        internal static void baseDrawImage(Graphics _g, Image _image, glImageContent _option)
+        {
+            if (!(_g != null && _image != null) || _option == null) { }
+            else 
+            {
+                Rectangle srcRect;
+                // A source of zero width or height means the whole image.
+                if (_option.Source.Width == 0 || _option.Source.Height == 0)
+                {
+                    srcRect = new Rectangle(0, 0, _image.Width, _image.Height);
+                }
+                else
+                {
+                    srcRect = new Rectangle((int)_option.Source.X, (int)_option.Source.Y, (int)_option.Source.Width, (int)_option.Source.Height);
+                }
+
+                Rectangle dstRect = new Rectangle((int)_option.Destination.X, (int)_option.Destination.Y, (int)_option.Destination.Width, (int)_option.Destination.Height);
+
+                // 根据目标图像的宽度设置
+                if (_option.DestinationUsePerent)
+                {
+                    dstRect.Width = (int)(_option.Destination.Width * _option.Source.Width);
+                    dstRect.Height = (int)(_option.Destination.Height * _option.Source.Height);
+                }
+                
+                gdiRenderer.baseCalc(_option.Layout, ref dstRect, ref srcRect);
+     
+                // Only positive angles take the rotation path; zero and negative values skip it.
+                // The rotation is about the centre of the destination and is then reset.
+                if (_option.Rotate > 0)
+                {
+
+                    PointF pt = new PointF(0, 0);
+                    pt.X = dstRect.X + dstRect.Width / 2;
+                    pt.Y = dstRect.Y + dstRect.Height / 2;
+                    gdiRenderer.baseTransForm(_g, pt, _option.Rotate);
+                    gdiRenderer.baseTransForm(_g);
+                }
+
+            }
+        }
+
+        internal static void baseCalc(glLayout _layout, ref Rectangle _dstRect, ref Rectangle _srcRect)
+        {
+            // Layouts other than None, Center and Scale leave both rectangles unchanged.
+            if (_layout == glLayout.None )
+            {
+                baseCalcNone(ref _dstRect, ref _srcRect);
+            }
+            else if (_layout == glLayout.Center)
+            {
+                baseCalcCenter(ref _dstRect, ref _srcRect);
+            }
+            else if(_layout == glLayout.Scale)
+            {
+                baseCalcScale(ref _dstRect, ref _srcRect);
+            }
+        }
+        
+        internal static void baseCalc(glLayout _layout, ref RectangleF _dstRect, ref RectangleF _srcRect)
+        {
+            if (_layout == glLayout.None)
+            {
+                baseCalcNone(ref _dstRect, ref _srcRect);
+            }
+            else if (_layout == glLayout.Center)
+            {
+                baseCalcCenter(ref _dstRect, ref _srcRect);
+            }
+            else if (_layout == glLayout.Scale)
+            {
+                baseCalcScale(ref _dstRect, ref _srcRect);
+            }
+        }
+
+        /// <summary>
+        /// Both rectangles are cut to the smaller size on each axis. For example, a source 300 wide
+        /// and a target 200 wide both become 200.
+        /// </summary>
+        internal static void baseCalcNone(ref Rectangle _dstRect, ref Rectangle _srcRect)
+        {
+            Rectangle src = _srcRect;
+            Rectangle dst = _dstRect;
+
+            if (src.Width > dst.Width)
+            {
+                src.Width = dst.Width;
+            }
+            else if (dst.Width > src.Width)
+            {
+                dst.Width = src.Width;
+            }
+
+            if (src.Height > dst.Height)
+            {
+                src.Height = dst.Height;
+            }
+            else if (dst.Height > src.Height)
+            {
+                dst.Height = src.Height;
+            }
+            _dstRect = dst;
+            _srcRect = src;
+        }
+
+        /// <summary>
+        /// Unlike the integer version, only the source is shrunk here; the destination keeps its
+        /// size.
+        /// </summary>
+        internal static void baseCalcNone(ref RectangleF _dstRect, ref RectangleF _srcRect)
+        {
+            RectangleF src = _srcRect;
+            RectangleF dst = _dstRect;
+
+            if (src.Width > dst.Width)
+            {
+                src.Width = dst.Width;
+            }
+
+            if (src.Height > dst.Height)
+            {
+                src.Height = dst.Height;
+            }
+
+            _dstRect = dst;
+            _srcRect = src;
+        }
+
+        internal static void baseCalcCenter(ref Rectangle _dstRect, ref Rectangle _srcRect)
+        {
+            Rectangle src;
+            Rectangle dst = _dstRect;
+            src = _srcRect;
+
+            // Integer division truncates toward zero, so a 3-pixel difference gives an offset of 1
+            // and an odd pixel is lost.
+            int offx = (_dstRect.Width - src.Width) / 2;
+            int offy = (_dstRect.Height - src.Height) / 2;
+
+            // When the image is larger, the source window moves inward. For example, with a target
+            // of 100 and a source of 140, the offset is -20, giving source X +20 and width 100.
+            if (offx < 0)
+            {
+                src.X -= offx;
+                src.Width = dst.Width;
+            }
+            else if (offx > 0)
+            {
+                dst.X += offx;
+                dst.Width = src.Width;
+            }
+
+            if (offy < 0)
+            {
+                src.Y -= offy;
+                src.Height = dst.Height;
+            }
+            else if (offy > 0)
+            {
+                dst.Y += offy;
+                dst.Height = src.Height;
+            }
+
+            _srcRect = src;
+            _dstRect = dst;
+        }
+
+        internal static void baseCalcCenter(ref RectangleF _dstRect, ref RectangleF _srcRect)
+        {
+            RectangleF src;
+            RectangleF dst = _dstRect;
+            src = _srcRect;
+
+            float offx = (_dstRect.Width - src.Width) / 2;
+            float offy = (_dstRect.Height - src.Height) / 2;
+
+            if (offx < 0)
+            {
+                src.X -= offx;
+                src.Width = dst.Width;
+            }
+            else if (offx > 0)
+            {
+                dst.X += offx;
+                dst.Width = src.Width;
+            }
+
+            if (offy < 0)
+            {
+                src.Y -= offy;
+                src.Height = dst.Height;
+            }
+            else if (offy > 0)
+            {
+                dst.Y += offy;
+                dst.Height = src.Height;
+            }
+
+            _srcRect = src;
+            _dstRect = dst;
+        }
+
+        internal static void baseCalcScale(ref Rectangle _dstRect, ref Rectangle _srcRect)
+        {
+            Rectangle src;
+            Rectangle dst = _dstRect;
+            src = _srcRect;
+
+            // The larger shrink ratio is kept, so the image fits on both axes and keeps its
+            // aspect. For example, 400x200 into 200x200 gives ratios 2 and 1, so 2 is used. The
+            // result is 200x100, moved down by 50.
+            float bx = (float)src.Width / (float)dst.Width;
+            float by = (float)src.Height / (float)dst.Height;
+            if (bx < by)
+            {
+                bx = by;
+            }
+            dst.Width = (int)((float)src.Width / bx);
+            dst.Height = (int)((float)src.Height / bx);
+
+            dst.X += (_dstRect.Width - dst.Width) / 2;
+            dst.Y += (_dstRect.Height - dst.Height) / 2;
+            // Only the destination changes; the source rectangle is left as passed in.
+            _dstRect = dst;
+        }
+
+        internal static void baseCalcScale(ref RectangleF _dstRect, ref RectangleF _srcRect)
+        {
+            RectangleF src;
+            RectangleF dst = _dstRect;
+            src = _srcRect;
+
+            float bx =  src.Width /  dst.Width;
+            float by =  src.Height /  dst.Height;
+            if (bx < by)
+            {
+                bx = by;
+            }
+            dst.Width = (float)src.Width / bx;
+            dst.Height = (float)src.Height / bx;
+
+            dst.X += (_dstRect.Width - dst.Width) / 2;
+            dst.Y += (_dstRect.Height - dst.Height) / 2;
+            _dstRect = dst;
+        }
+
+        internal static void baseDrawImage(Graphics _g, Image _image, Rectangle _dstRect, Rectangle _srcRect)
+        {
+            Rectangle s = _srcRect;
+            Rectangle d = _dstRect;
+
+            // No stretching takes place: each axis is cut to the smaller of the two sizes before
+            // StretchBlt.
+            if (s.Width != d.Width)
+            {
+                if (s.Width > d.Width)
+                {
+                    s.Width = d.Width;
+                }
+                else
+                {
+                    d.Width = s.Width;
+                }
+            }
+
+            if (s.Height != d.Height)
+            {
+                if (s.Height > d.Height)
+                {
+                    s.Height = d.Height;
+                }
+                else
+                {
+                    d.Height = s.Height;
+                }
+            }
+
+            Win32Api.StretchBltImage(_g, d, _image, s, Win32Api.BitBltRop.SRCCOPY);
+        }
+
+        internal static void baseTransForm(Graphics _g, PointF _center, float _rotate)
+        {
+            // The rotation is appended to the current transform, so earlier transforms still
+            // apply.
+            Matrix mx = _g.Transform;
+            mx.RotateAt(_rotate, _center);
+            _g.Transform = mx;
+        }
+
+        internal static void baseTransForm(Graphics _g)
+        {
+            // This clears every transform on the Graphics, not only the rotation added above.
+            _g.ResetTransform();
+        }
+
+        ///<summary>
+        ///黏贴Image 对象
+        ///</summary>
+        ///<remarks>
+        ///该方法具备旋转效果
+        ///</remarks>
+        ///<param name="_g">要绘制的目标_g</param>
+        ///<param name="_image">要绘制的图像</param>
+        ///<param name="_option">绘制时的选项</param>
+        public static void DrawImage(Graphics _g, Image _image, glImageContent _option)
+        {
+            if(!(_g != null && _image != null) || _option == null) {}
+            else baseDrawImage(_g, _image, _option);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace telvenia.io
+{
+    /// <summary>
+    /// Fixed numeric codes kept in one place.
+    /// </summary>
+    internal static class FileCode
+    {
+        public static int GZIP
+        {
+            get { return 0; }
+        }
+        public static int OPTIONSTRESM
+        {
+            get { return 0x0000F932; }
+        }
+    }
+}

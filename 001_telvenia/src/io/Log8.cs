@@ -1,0 +1,117 @@
+using System.Text;
+
+namespace telvenia.io
+{
+    /// <summary>
+    /// 全局性质的log类。简化应用程序写日志。
+    /// </summary>
+    public static class Log8
+    {
+        /// <summary>
+        /// 错误代码。
+        /// </summary>
+        public static int ErrorCode
+        {
+            get
+            {
+                // All members forward to one shared LogStream instance, so settings and errors are
+                // process-wide.
+                return log1.ErrorCode;
+            }
+        }
+        /// <summary>
+        /// 错误消息。
+        /// </summary>
+        public static string ErrorMessage
+        {
+            get
+            {
+                return log1.ErrorMessage;
+            }
+        }
+        /// <summary>
+        /// 记录时间的时间格式。
+        /// </summary>
+        public static string TimeFormat
+        {
+            get
+            {
+                return log1.TimeFormat;
+            }
+            set
+            {
+                // Changes the format of timestamps for every caller in the process.
+                log1.TimeFormat = value;
+            }
+        }
+        /// <summary>
+        /// 编码。
+        /// </summary>
+        public static Encoding Encoding
+        {
+            get
+            {
+                return log1.Encoding;
+            }
+            set
+            {
+                // Changes the encoding for every caller in the process.
+                log1.Encoding = value;
+            }
+        }
+        /// <summary>
+        ///日志日志名。注：当写入数据时没有打开日志文件
+        ///则根据此文件名打开日志文件，文件存在则在文件尾
+        ///追加，不存在则创建。
+        /// </summary>
+        public static string LogFileName
+        {
+            get
+            {
+                return log1.LogFileName;
+            }
+            set
+            {
+                // Per its documentation, the file is opened on the next write when no log is open:
+                // appended to if it exists, created otherwise.
+                log1.LogFileName = value;
+            }
+        }
+        /// <summary>
+        /// 启用日志。日志文件必须存在，或设置了LogFileName属性。
+        /// </summary>
+        public static bool Enable
+        {
+            get
+            {
+                return log1.Enable;
+            }
+            set
+            {
+                // Per its documentation, logging needs an existing log file or a LogFileName set
+                // beforehand.
+                log1.Enable = value;
+            }
+        }
+        /// <summary>
+        /// 写入一行日志。如果没有打开日志文件，且设置了日志名称，则打开日志文件。
+        /// </summary>
+        /// <param name="_message"></param>
+        public static void WriteLog(string _message)
+        {
+            log1.WriteLog(_message);
+        }
+        public static void WriteLog(string[] _lines)
+        {
+            log1.WriteLog(_lines);
+        }
+
+        #region private field
+
+        /// <summary>
+        /// log流。
+        /// </summary>
+        static LogStream log1 = new LogStream();
+        #endregion
+    }
+}

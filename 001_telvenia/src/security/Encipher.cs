@@ -1,0 +1,105 @@
+using System;
+
+namespace telvenia.security {
+    /// <summary>
+    /// 表示用于加密字符串的类；无法被继承；
+    /// </summary>
+    public static class Encipher {
+
+        /// <summary>
+        /// 加密字符串；
+        /// </summary>
+        public static string EncryptString(string _value) {
+
+            if (string.IsNullOrEmpty(_value)) {
+                return string.Empty;
+            }
+
+            System.Random rs = new System.Random(Environment.TickCount);
+            int factor = rs.Next(1, 8);
+
+            var charArray = _value.ToCharArray();
+            for (int i = 0; i < charArray.Length; i++) {
+                charArray[i] = (char)EncryptCharCore(charArray[i], factor);
+            }
+
+            string str = new string(charArray);
+
+            long lcode = charArray.Length;
+            lcode %= 16;
+            lcode = (lcode * 4) + factor + 32;
+
+            str += ((char)lcode);
+
+            return str;
+        }
+
+        /// <summary>
+        /// 解密字符串；
+        /// </summary>
+        public static string DecryptString(string _value) {
+            if (string.IsNullOrEmpty(_value) || _value.Length <= 1) {
+                return _value;
+            }
+
+            long lcode;
+            var charArray = _value.ToCharArray();
+
+            int len = charArray.Length - 1;
+            lcode = charArray[len];
+            len %= 16;
+            lcode -= (32 + (len * 4));
+
+            len = charArray.Length - 1;
+            for (int i = 0; i < len; i++) {
+                charArray[i] = (char)DecryptCharCore(charArray[i], (int)lcode);
+            }
+
+            string str = new string(charArray, 0, len);
+            return str;
+        }
+
+        private static byte DecryptCharCore(char _value, int _factor) {
+
+            if (_factor > 8) {
+                _factor %= 8;
+                if (_factor == 0) _factor = 3;
+            }
+
+            _factor *= _factor;
+            int lcode = (int)_value;
+
+            if (_factor % 2 == 0) {
+                lcode -= _factor;
+                if (lcode < 32) lcode += (126 - 32);
+            } else {
+                lcode += _factor;
+                if (lcode >= 126) lcode -= (126 - 32);
+            }
+
+            return (byte)lcode;
+        }
+
+        private static byte EncryptCharCore(char _value, int _factor) {
+
+            if (_factor > 8) {
+                _factor %= 8;
+                if (_factor == 0) _factor = 3;
+            }
+
+            _factor *= _factor;
+            int lcode = (int)_value;
+
+            if (_factor % 2 == 0) {
+                lcode += _factor;
+                if (lcode >= 126) lcode -= (126 - 32);
+            } else {
+                lcode -= _factor;
+                if (lcode < 32) lcode += (126 - 32);
+            }
+
+            return (byte)lcode;
+        }
+
+    }
+}

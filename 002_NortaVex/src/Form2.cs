@@ -1,0 +1,591 @@
+using System;
+
+
+using System.Data;
+
+using System.Data.SQLite;
+
+using System.IO;
+
+using System.Threading.Tasks;
+
+using Modbus;
+
+using Modbus.Device;
+
+using NPOI.HSSF.UserModel;
+
+using NPOI.HSSF.Util;
+
+using NPOI.SS.UserModel;
+
+using NPOI.SS.Util;
+
+using Sunny.UI;
+
+using SerialPortclass;
+
+using System.Windows.Forms;
+
+
+namespace NortaVex
+{
+    public partial class Form2 : UIForm
+    {
+        private static string SqlText(string value)
+        {
+            // Doubling each single quote keeps user text inside one SQL string literal. Null
+            // becomes an empty literal.
+            return value == null ? "" : value.Replace("'", "''");
+        }
+
+        /// <summary>
+        /// Returns null when the read fails for any reason, so callers must check for null before
+        /// using the result.
+        /// </summary>
+        private static async Task<short[]> AcquireStatus(byte slaveID, ushort address, ushort len)
+        {
+            short[] coils = null;
+            // Read timeout is 2000 ms.
+            form2.master.Transport.ReadTimeout = 2000;//设置读取超时
+            try
+            {
+                //如果遇到状态更新不上时,异步刷新，同步读取
+                coils = await form2.master.ReadHoldingRegistersAsync(slaveID, address, len);
+            }
+            catch (Exception)
+            {
+
+            }
+            return coils;
+        }
+
+        /// <summary>
+        /// 按组进行测试
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void uiButton21_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                if (AGrid_TScheme.Rows.Count > 0)
+                {
+                    uiButton21.Enabled = false;
+                    uiButton13.Enabled = false;
+                    uiButton12.Enabled = false;
+                    timer2.Enabled = false;
+                    timer2.Stop();
+
+                    // Only the exact text "50" maps to 1. Any other frequency text, including an
+                    // empty box, maps to 2. E and T follow the same two-way rule.
+                    short F = (short)(AFFrequency.Text == "50" ? 1 : 2);
+                    short E = (short)(AFFailType.Text == "继续" ? 1 : 2);
+                    short T = (short)(AFTestType.Text == "单相" ? 1 : 2);
+
+                    // Convert.ToInt16 throws on non-numeric text or a value outside -32768..32767.
+                    // The catch below then leaves only uiButton21 enabled.
+                    short C = Convert.ToInt16(AFCycle.Text);
+
+                    // A true result from WriteData ends the handler here. In that case the three
+                    // buttons stay disabled and timer2 stays stopped.
+                    if (WriteData(0, 6)) return;
+
+                    // The 27 registers are written from address 120, so dx[2] lands at 122,
+                    // dx[21]..dx[24] at 141..144 and dx[26] at 146. Every slot not set here is
+                    // written as zero.
+                    short[] dx = new short[27];
+
+                    dx[2] = 1;//主机性质
+                    dx[21] = F;
+                    dx[22] = E;
+                    dx[23] = T;
+                    dx[24] = C;
+                    dx[26] = 1;//写入语言 中文/英文
+                    if (ModbusWriteData(120, dx)) return;
+
+                    uiLabel23.Text = "数据已经写入";
+                    // timer2 polls only while Auto_Test is true. RradType false selects the short
+                    // 5-register status read.
+                    Auto_Test = true;
+                    RradType = false;
+                    timer2.Interval = 500;
+                    timer2.Enabled = true;
+                    timer2.Start();
+
+                    uiButton13.Enabled = true;//数据写入时强制执行此步骤
+                }
+                else
+                {
+                    uiLabel23.Text = "请先选择测试方案";
+                }
+            }
+            catch (Exception)
+            {
+                timer2.Enabled = false;
+                uiLabel23.Text = "写入数据时异常,请检查";
+                uiButton21.Enabled = true;
+                uiButton12.Enabled = false;
+                uiButton13.Enabled = false;
+            }
+        }
+
+        private void timer3_Tick(object sender, EventArgs e)
+        {
+
+        }
+
+        /// <summary>
+        /// 连续测试
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void uiButton13_Click(object sender, EventArgs e)
+        {
+            // The plan runs in groups of six rows. GroupCount is an integer division, so 14 rows
+            // give 2 groups and the last two rows fall outside any group.
+            if (AGrid_TScheme.Rows.Count >= 6)//测试方案至少要有六行
+            {
+                for (int i = 0; i < AGrid_TScheme.Rows.Count; i++)
+                {
+                    // The minutes and seconds are fixed at zero, so 14:37 is stored as 14:00:00.
+                    AGrid_TScheme.Rows[i].Cells["AFTestTimer"].Value = System.DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
+                    AGrid_TScheme.Rows[i].Cells["AFRResult"].Value = "";
+                    AGrid_TScheme.Rows[i].Cells["AFCResult"].Value = "";
+                    AGrid_TScheme.Rows[i].Cells["AFPResult"].Value = "";
+                    AGrid_TScheme.Rows[i].Cells["AFFResult"].Value = "";
+                    AGrid_TScheme.Rows[i].Cells["AFResult"].Value = "";
+                }
+                FResult = "";
+                Auto_Test = true;
+                GroupNum = 1;//刚点击时将组数赋为1
+                // Integer division, e.g. 12 rows / 6 = 2 groups.
+                GroupCount = AGrid_TScheme.Rows.Count / 6;
+                RradType = false;
+                // Moves the bound current row back to the first plan row.
+                this.AGrid_TScheme.BindingContext[AGrid_TScheme.DataSource].Position = 0;
+                AGrid_TScheme.Refresh();
+                // TS keeps at most six entries. Once a seventh is added, the oldest is dropped, so
+                // BQ1..BQ6 always show the newest six.
+                TS.Add("");
+                int x = 0;
+                if (TS.Count > 6)
+                {
+                    TS.RemoveAt(0);
+                    x = 6;
+                }
+                else
+                    x = TS.Count;
+
+                for (int i = 0; i < x; i++)
+                {
+                    // Looks up the fields BQ1..BQ6 by name, case-insensitive and non-public.
+                    // Renaming any of them makes GetField return null and this line throw.
+                    var BQ = this.GetType().GetField("BQ" + (i + 1).ToString(), System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                   .GetValue(this) as UITextBox;
+                    BQ.Text = TS[i].ToString();
+                }
+
+                // The highest stored FSerial becomes the base. SaveRecord increments it before
+                // each insert.
+                FSerial_num = dba.ReadVaue("select FSerial from TDataRecord order by FSerial desc limit 0,1");
+
+                timer2.Enabled = false;//向单片机写入数据时强制关闭定时器,因为写数据过程中全程需要读取数据
+                timer2.Stop();
+                // Here the WriteData result is not checked, so the test start continues even if
+                // that write reports failure.
+                WriteData(0, 6);//写入源数据
+                timer2.Enabled = true;//写入完成后开定时器
+                timer2.Start();
+
+                uiLabel23.Text = "正在测试第:" + GroupNum.ToString() + "组";
+                // Register 121 is cleared first, then 1 is written to register 147 to start.
+                // uiButton12 writes 2 to the same register to stop.
+                if (ModbusWriteData(121, new short[1] { (short)0 })) return;
+                if (ModbusWriteData(147, new short[1] { (short)1 })) return;
+                uiLabel23.Text = "正在测试第" + GroupNum.ToString() + "组:";
+                uiButton13.Enabled = false;
+                uiButton12.Enabled = true;
+                timer2.Interval = 500;
+                timer2.Enabled = true;
+
+                this.AFFName.Enabled = false;
+            }
+            else
+            {
+                uiLabel23.Text = "测试方案里必须要有6行记录才能测试:";
+            }
+        }
+        /// <summary>
+        /// 停止测试
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void uiButton12_Click(object sender, EventArgs e)
+        {
+            // Removes the entry added when the test started. RemoveAt throws if TS is empty.
+            TS.RemoveAt(TS.Count - 1);
+            RradType = false;
+            uiButton13.Enabled = true;
+            uiButton12.Enabled = false;
+            AFFName.Enabled = true;
+            // The stop command's result is ignored, so the UI returns to idle even if the write
+            // fails.
+            ModbusWriteData(147, new short[1] { (short)2 });
+            if (!uiLabel23.Text.Contains("测试完成"))
+                uiLabel23.Text = "已经停止测试";
+            UIWaitFormService.HideWaitForm();//只有完成了测试需要将正在测试的窗口关闭
+        }
+
+        private void timer2_Tick(object sender, EventArgs e)
+        {
+            try
+            {
+                if (Auto_Test)//只有点击开始测试时才可以进行
+                {
+                    if (SPClass.serialPort.IsOpen)
+                    {
+                        short[] data = null;
+                        if (!RradType)
+                        {
+                            // In the status phase, 5 registers are read from 120. In the result
+                            // phase (RradType true), 120 registers are read from 150.
+                            data = master.ReadHoldingRegisters(slaveId, (ushort)120, (ushort)5);
+                        }
+                        else
+                        {
+                            data = master.ReadHoldingRegisters(slaveId, (ushort)150, (ushort)120);
+                        }
+                        
+                        if (data != null)
+                        {
+                            Com_UpdateUI(data);
+                        }
+                    }
+                    else
+                    {
+                        //串口关闭
+                    }
+                }
+                else
+                {
+                    this.timer2.Stop();
+                    this.timer2.Enabled = false;
+                }
+
+            }
+            catch (Exception)
+            {
+                // After any polling failure, the interval drops to 2500 ms. It only returns to 500
+                // ms when a test is started again.
+                timer2.Interval = 2500;
+            }
+        }
+
+        private void uiButton10_Click(object sender, EventArgs e)
+        {
+            SaveRecord();
+        }
+
+        private void SaveRecord()
+        {
+            try
+            {
+                // The incremented serial is both the master row's FSerial and each detail row's
+                // FID, which links the two tables.
+                FSerial_num++;
+                dba.InsertTable(@"INSERT INTO TDataRecord (FSerial,FTimer,FInfo,FCompany,FOrder,FProductName,FProductNorm,FProductBar,FUser,FSchemeName,FFrequency,FFailType,FTestType,FCycle,FResult)VALUES (
+                              '" + FSerial_num.ToString() + "','" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + @"',
+                              '" + SqlText(AFInfo.Text) + "','" + SqlText(AFCompany.Text) + "','" + SqlText(AFOrder.Text) + "','" + SqlText(AFProductName.Text) + "','" + SqlText(AFProductNorm.Text) + "','" + SqlText(AFProductBar.Text) + "','" + SqlText(AFUser.Text) + @"',
+                              '" + SqlText(AFFName.Text) + "','" + SqlText(AFFrequency.Text) + "','" + SqlText(AFFailType.Text) + "','" + SqlText(AFTestType.Text) + "','" + SqlText(AFCycle.Text) + "','" + SqlText(FResult) + "')");//测试方案主信息
+                // One command object is reused for every detail row. The rows are executed inside
+                // the transaction opened below and committed only after all rows succeed.
+                dba.command.CommandText = @"INSERT INTO TDataRecordList (FID,FNumber,FGroup,FProject,FTestTimer,FParameter,FRLower,FRUpper,FRResult,FRUnit,FTimer,FModel,
+            FCLower,FCUpper,FCResult,FPLower,FPUpper,FPResult,FFLower,FFUpper,FFResult,FResult)VALUES (@FID,@FNumber,@FGroup,@FProject,@FTestTimer,@FParameter,
+            @FRLower,@FRUpper,@FRResult,@FRUnit,@FTimer,@FModel,
+            @FCLower,@FCUpper,@FCResult,@FPLower,@FPUpper,@FPResult,@FFLower,@FFUpper,@FFResult,@FResult)";//方案明细信息
+
+                SQLiteTransaction trans = dba.con.BeginTransaction();
+
+                foreach (DataRow item in this.ATSchemeList.Rows)
+                {
+                    dba.command.Parameters.AddWithValue("@FID", FSerial_num.ToString());
+                    dba.command.Parameters.AddWithValue("@FNumber", item["FNumber"].ToString());
+                    dba.command.Parameters.AddWithValue("@FGroup", item["FGroup"].ToString());
+                    dba.command.Parameters.AddWithValue("@FProject", item["FProject"].ToString());
+                    // An empty test time is replaced by the current time. Otherwise the value must
+                    // be a DateTime, or the cast throws and the commit is never reached.
+                    dba.command.Parameters.AddWithValue("@FTestTimer", item["FTestTimer"].ToString() == "" ? System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") : ((DateTime)item["FTestTimer"]).ToString("yyyy-MM-dd HH:mm:ss"));
+                    dba.command.Parameters.AddWithValue("@FParameter", item["FParameter"].ToString());
+                    dba.command.Parameters.AddWithValue("@FRLower", item["FRLower"].ToString());
+                    dba.command.Parameters.AddWithValue("@FRUpper", item["FRUpper"].ToString());
+                    dba.command.Parameters.AddWithValue("@FRResult", item["FRResult"].ToString());
+                    dba.command.Parameters.AddWithValue("@FRUnit", item["FRUnit"].ToString());
+                    dba.command.Parameters.AddWithValue("@FTimer", item["FTimer"].ToString());
+                    dba.command.Parameters.AddWithValue("@FModel", item["FModel"].ToString());
+                    dba.command.Parameters.AddWithValue("@FCLower", item["FCLower"].ToString());
+                    dba.command.Parameters.AddWithValue("@FCUpper", item["FCUpper"].ToString());
+                    dba.command.Parameters.AddWithValue("@FCResult", item["FCResult"].ToString());
+                    dba.command.Parameters.AddWithValue("@FPLower", item["FPLower"].ToString());
+                    dba.command.Parameters.AddWithValue("@FPUpper", item["FPUpper"].ToString());
+                    dba.command.Parameters.AddWithValue("@FPResult", item["FPResult"].ToString());
+                    dba.command.Parameters.AddWithValue("@FFLower", item["FFLower"].ToString());
+                    dba.command.Parameters.AddWithValue("@FFUpper", item["FFUpper"].ToString());
+                    dba.command.Parameters.AddWithValue("@FFResult", item["FFResult"].ToString());
+                    dba.command.Parameters.AddWithValue("@FResult", item["FResult"].ToString());
+
+                    dba.command.ExecuteNonQuery();
+                }
+                trans.Commit();
+                trans.Dispose();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void SelectRecord()
+        {
+            float FTestNum, FResultNum;
+            float I;
+
+            if (string.IsNullOrEmpty(uiTextBox3.Text))
+            {
+                // The range covers whole days, from 00:00:00 on the first date to 23:59:59 on the
+                // last. Text comparison works only because FTimer is stored as yyyy-MM-dd
+                // HH:mm:ss.
+                string sql = "SELECT * FROM TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "' order by FSerial";
+                TDataRecord = dba.ReadTable("TDataRecord", sql);
+                rowMergeView2.DataSource = TDataRecord;
+                dba.ReadTable("TDataRecord", sql);
+            }
+            else
+            {
+                string sql = "SELECT * FROM TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "' and FProductBar='" + SqlText(uiTextBox3.Text) + "' order by FSerial";
+                TDataRecord = dba.ReadTable("TDataRecord", sql);
+                rowMergeView2.DataSource = TDataRecord;
+            }
+
+            FTestNum = TDataRecord.Rows.Count;
+            // Counts only rows whose result is exactly "不合格".
+            FResultNum = (int)TDataRecord.Compute("Count(FResult)", "FResult='不合格'");
+
+            uiLabel25.Text = FTestNum.ToString();
+            uiLabel26.Text = FResultNum.ToString();
+            I = 0;
+            // Failure rate in percent, e.g. 3 failed out of 40 gives 7.50. The guard also avoids
+            // 0/0 when no records match.
+            if (FResultNum > 0)
+                I = (FResultNum / FTestNum) * 100;
+            else
+                I = 0;
+
+            uiLabel28.Text = I.ToString("n2");
+        }
+
+        private void uiButton22_Click(object sender, EventArgs e)
+        {
+            SelectRecord();
+        }
+
+        private void uiButton23_Click(object sender, EventArgs e)
+        {
+            if (UIMessageDialog.ShowMessageDialog("请确认是否删除: [" + uiDatetimePicker1.Value.ToString("yyyy-MM-dd") + "]至[" +
+                uiDatetimePicker2.Value.ToString("yyyy-MM-dd") + "]" + "的记录,删除后无法恢复!",
+                UILocalize.AskTitle, true, UIStyle.Blue, true, true))
+            {
+                if (string.IsNullOrEmpty(uiTextBox3.Text))
+                {
+                    // Detail rows are deleted first, because the subquery needs the master rows to
+                    // still exist. Reversing the two deletes would leave the details in place.
+                    dba.DeleteTable("delete from TDataRecordList where (FID) in (select FSerial from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "')");
+                    dba.DeleteTable("delete from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "'");
+                    // Runs after both deletes, then the view is reloaded so the counts reflect the
+                    // removal.
+                    dba.ExecuteZip();//执行压缩操作
+                    SelectRecord();
+                }
+                else
+                {
+                    // Same order as above, with the barcode filter repeated in both statements so
+                    // that only the matching masters and their details are removed.
+                    dba.DeleteTable("delete from TDataRecordList where (FID) in (select FSerial from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "' and  FProductBar='" + SqlText(uiTextBox3.Text) + "' )");
+                    dba.DeleteTable("delete from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "' and  FProductBar='" + SqlText(uiTextBox3.Text) + "' ");
+                    dba.ExecuteZip();//执行压缩操作
+                    SelectRecord();
+                }
+            }
+        }
+
+        private void rowMergeView2_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (rowMergeView2.CurrentRow != null)
+            {
+                int Row_Index = rowMergeView2.CurrentRow.Index;
+                if (Row_Index >= 0)
+                {
+                    if (rowMergeView2.Rows.Count > 0)
+                    {
+                        // The grid row index is used directly on TDataRecord, so the grid must
+                        // show the rows in table order.
+                        string FID = TDataRecord.Rows[Row_Index]["FSerial"].ToString();
+                        if (!string.IsNullOrEmpty(FID))
+                        {
+                            string sql = "SELECT * FROM TDataRecordList where FID='" + FID + "' order by FGroup";
+                            TDataRecordList = dba.ReadTable("TDataRecordList", sql);
+                            rowMergeView1.DataSource = TDataRecordList;
+                        }
+                    }
+                }
+            }
+
+        }
+
+        /// <summary>
+        /// 创建excel文件模板，以便存储记录
+        /// </summary>
+        /// <param name="SavePath"></param>
+        public void DataTabletoExcel(string SavePath)
+        {
+            // If the chosen file already exists, nothing is written to it.
+            if (File.Exists(SavePath))
+            {
+            }
+            else
+            {
+                IWorkbook workbook = new HSSFWorkbook();
+                ICellStyle cellStyle = workbook.CreateCellStyle();
+                cellStyle.FillForegroundColor = (short)HSSFColor.PaleBlue.Index;
+                cellStyle.FillPattern = FillPattern.SolidForeground;
+                //创建工作簿
+                int T = 0; ISheet sheet; IRow rowtitle;
+                // T is the next free sheet row. Each record uses one info row, an optional header
+                // row plus detail rows, and two spacer rows.
+                sheet = workbook.CreateSheet("sheet1");
+                foreach (DataRow dr in TDataRecord.Rows)
+                {
+                    rowtitle = sheet.CreateRow(T);
+                    
+                    string info = "";
+                    string FID = dr["FSerial"].ToString();
+                    info = info + "序号:" + FID + "  测试时间:" + ((DateTime)dr["FTimer"]).ToString("yyyy-MM-dd HH:mm:ss");
+                    info = info + "  公司名称:" + dr["FCompany"].ToString() + "  订单号:" + dr["FOrder"].ToString() + "  产品名称:" + dr["FProductName"].ToString();
+                    info = info + "  产品规格:" + dr["FProductNorm"].ToString() + "  产品条码:" + dr["FProductBar"].ToString() + "  测试员:" + dr["FUser"].ToString();
+                    info = info + "  测试方案:" + dr["FSchemeName"].ToString() + "  测试频率:" + dr["FFrequency"].ToString() + "  遇到失败:" + dr["FFailType"].ToString();
+                    info = info + "  器具类型:" + dr["FTestType"].ToString() + "  循环:" + dr["FCycle"].ToString() + "  测试结果:" + dr["FResult"].ToString();
+
+                    // The info line is merged across columns 0..21, matching the 22 header columns
+                    // below.
+                    sheet.AddMergedRegion(new CellRangeAddress(T, T, 0, 21));
+                    rowtitle.CreateCell(0).CellStyle = cellStyle;
+                    rowtitle.Cells[0].SetCellValue(info);
+
+                    if (!string.IsNullOrEmpty(FID))
+                    {
+                        string sql = "SELECT * FROM TDataRecordList where FID='" + FID + "' order by FGroup";
+                        DataTable TList = dba.ReadTable("TDataRecordList", sql);
+                        if (TList.Rows.Count > 0)
+                        {
+                            T++;
+                            rowtitle = sheet.CreateRow(T);
+                            rowtitle.CreateCell(0).SetCellValue("序号");
+                            rowtitle.CreateCell(1).SetCellValue("组号");
+                            rowtitle.CreateCell(2).SetCellValue("测试项目");
+                            rowtitle.CreateCell(3).SetCellValue("测试时间");
+                            rowtitle.CreateCell(4).SetCellValue("测试参数");
+                            rowtitle.CreateCell(5).SetCellValue("结果下限");
+                            rowtitle.CreateCell(6).SetCellValue("结果上限");
+                            rowtitle.CreateCell(7).SetCellValue("参数结果");
+                            rowtitle.CreateCell(8).SetCellValue("参数单位");
+                            rowtitle.CreateCell(9).SetCellValue("运行时间");
+                            rowtitle.CreateCell(10).SetCellValue("运行模式");
+                            rowtitle.CreateCell(11).SetCellValue("电流下限");
+                            rowtitle.CreateCell(12).SetCellValue("电流上限");
+                            rowtitle.CreateCell(13).SetCellValue("电流结果");
+                            rowtitle.CreateCell(14).SetCellValue("功率下限");
+                            rowtitle.CreateCell(15).SetCellValue("功率上限");
+                            rowtitle.CreateCell(16).SetCellValue("功率结果");
+                            rowtitle.CreateCell(17).SetCellValue("因数下限");
+                            rowtitle.CreateCell(18).SetCellValue("因数上限");
+                            rowtitle.CreateCell(19).SetCellValue("因数结果");
+                            rowtitle.CreateCell(20).SetCellValue("测试结果");
+                            rowtitle.CreateCell(21).SetCellValue("备注");
+
+                            foreach (DataRow item in TList.Rows)
+                            {
+                                T++;
+                                rowtitle = sheet.CreateRow(T);
+                                // Table columns 2..22 go to sheet columns 0..20, so the detail
+                                // table's column order must match the headers. The remark column
+                                // 21 stays empty. Sheet column 3 (test time) gets width 5000, the
+                                // others 2500.
+                                for (int I = 2; I < 23; I++)
+                                {
+                                    rowtitle.CreateCell(I - 2).SetCellValue(item[I].ToString());
+                                    if (I == 5)
+                                        sheet.SetColumnWidth(I-2, 5000);
+                                    else
+                                        sheet.SetColumnWidth(I - 2, 2500);
+                                }
+                            }
+                        }
+                    }
+                    // A merged blank row separates records. T then steps past it to the next
+                    // record's info row.
+                    T++;
+                    sheet.AddMergedRegion(new CellRangeAddress(T, T, 0, 21));
+                    T++;
+                }
+                //写入到excel
+                FileStream fs = new FileStream(SavePath, FileMode.Create);
+                workbook.Write(fs);
+                fs.Close();
+            }
+        }
+
+        private void uiButton14_Click(object sender, EventArgs e)
+        {
+            //存储
+            SaveFileDialog save1 = new SaveFileDialog();
+            save1.Filter = "EXCEL文件|*.xls";
+            save1.FilterIndex = 0;
+            save1.RestoreDirectory = true;
+            save1.CheckPathExists = true; //验证路径有效性
+            // The default name carries a second-resolution timestamp, e.g. 测试记录20240101120000.xls.
+            save1.FileName = "测试记录" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".xls";
+            if (save1.ShowDialog() == DialogResult.OK)
+            {
+                // The wait form wraps a synchronous export, so it stays up until the file is
+                // written.
+                UIWaitFormService.ShowWaitForm("文件正在导出");
+                DataTabletoExcel(save1.FileName);
+                UIWaitFormService.HideWaitForm();
+            }
+        }
+
+        private void uiButton3_Click(object sender, EventArgs e)
+        {
+           
+        }
+
+        private void button1_Click(object sender, EventArgs e)
+        {
+            Pass_num = 2;
+            NG_num = 34;
+
+            double aasss = (Pass_num / (NG_num + Pass_num))*100;
+            Pass_Rate = (int)aasss;
+            Console.WriteLine(Pass_Rate);
+
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
