@@ -24,3 +24,19 @@ namespace telvenia.collections {
         }
     }
 }
+
+namespace telvenia.collections {
+    public delegate void NodeAddedEventHandler( object sender, NodeEventArgs e );
+
+    public delegate void NodeUpdatedEventHandler( object sender, NodeEventArgs e );
+
+    public delegate void NodeRemovingEventHandler( object sender, NodeEventArgs e );
+
+    /// <summary>
+    /// 排序方向
+    /// </summary>
+    public enum SortMode {
+        Ascending = 0,
+        Descending,
+    }
+}

@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using telvenia.collections;
 using telvenia.io;
-using telvenia.text;
 using telvenia.util;
 using System.Windows.Forms;
 

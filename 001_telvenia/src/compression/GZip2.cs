@@ -14,33 +14,6 @@ namespace telvenia.compression
         Packaging,
         Extract 
     }
-    internal class Tran1 
-    {
-        internal Action1 Action { get; set; }
-    }
-    internal class Tran1AddFiles : Tran1
-    {
-        internal string[] Files { get; set; }
-        internal bool SaveFolderName { get; set; }
-        internal bool ContainsChildFolders { get; set; }
-        internal Tran1AddFiles(string[] _files, bool _saveFolderName, bool _containsChildFolders)
-            { Action = Action1.AddFileList; this.Files = _files; this.SaveFolderName = _saveFolderName; this.ContainsChildFolders = _containsChildFolders; }
-        internal Tran1AddFiles(string[] _files) 
-            { Action = Action1.AddFileList; this.Files = _files; this.SaveFolderName = true; this.ContainsChildFolders = true; }
-    }
-    internal class Tran1Packaging : Tran1
-    {
-        internal Tran1Packaging(string[] _files) { Action = Action1.Packaging; }
-    }
-    internal class Tran1Extract : Tran1
-    {
-        internal string Path { get; set; }
-        internal bool Replace { get; set; }
-        internal string [] Files { get; set; }
-        internal Tran1Extract(string _path, bool _replace, string [] _files) 
-            { Action = Action1.Extract; this.Path = _path; this.Replace = _replace; this.Files = _files; }
-    }
-
     /// <summary>
     /// 实现 XGZIP 压缩算法
     /// 封装了 GZIP 的压缩/解压缩过程

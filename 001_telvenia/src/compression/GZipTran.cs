@@ -122,3 +122,37 @@ namespace telvenia.compression
 	}
 
 }
+
+namespace telvenia.compression
+{
+    /// <summary>
+    /// GZip 的压缩状态
+    /// </summary>
+    public enum CompressState
+    {
+        None = 0,
+        Running,
+        Paused,
+        Completed,
+        Abort,
+    }
+
+    /// <summary>
+    /// 解压文件失败时的处理：Default 重试 3 次后跳过，Skip 立即跳过，Pause 暂停，Abort 中止
+    /// </summary>
+    public enum Operate
+    {
+        Default = 0,
+        Skip,
+        Pause,
+        Abort,
+    }
+
+    public delegate void AddFileListEventHandler(object sender, AddFileEventArgs e);
+
+    public delegate void CompressFileListEventHandler(object sender, CompressFileEventArgs e);
+
+    public delegate void ExtractErrorEventHandler(object sender, ProcessFileErrorEventArgs e);
+
+    public delegate void ExtractFileListEventHandler(object sender, ExtractFileEventArgs e);
+}

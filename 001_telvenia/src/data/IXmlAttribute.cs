@@ -69,3 +69,30 @@ namespace telvenia.data
 
 
 }
+
+namespace telvenia.data
+{
+    /// <summary>
+    /// 忽略的操作（标志位）；Default 表示所有操作都忽略
+    /// </summary>
+    [Flags]
+    public enum IXmlIgnoreAction
+    {
+        Default = 0,
+        Read = 1,
+        Write = 2,
+        ReadFile = 4,
+        WriteFile = 8,
+    }
+
+    /// <summary>
+    /// 字符串属性的保存方式
+    /// </summary>
+    public enum IXmlEncryptMode
+    {
+        NONE = 0,
+        BASE64,
+        RSA,
+        ENCRYPT,
+    }
+}

@@ -20,3 +20,21 @@ namespace telvenia.data
         }
     }
 }
+
+namespace telvenia.data
+{
+    /// <summary>
+    /// 数据库访问客户端，由调用者实现并通过 StaticSql.SetSqlAccessObject 设置
+    /// </summary>
+    public interface ISqlAccess
+    {
+        /// <summary>
+        /// 执行查询，没有记录时返回 null 或空表
+        /// </summary>
+        System.Data.DataTable QueryDataTable(string _sql);
+
+        bool InsertOrUpdateObj(string _tableName, object _entity);
+
+        bool DeleteObj(string _tableName, object _entity);
+    }
+}

@@ -427,7 +427,7 @@ namespace telvenia.drawing
             m_drawingOpt.Rotate = m_imageOption.RotationDegrees;
             m_drawingOpt.Layout = _layout;
 
-            gdiRenderer.DrawImage(_g, m_usingImage, m_drawingOpt);
+            gdiRendererApi.DrawImage(_g, m_usingImage, m_drawingOpt);
         }
 
         gdiAnimationOption m_imageOption;

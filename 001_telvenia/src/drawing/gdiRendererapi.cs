@@ -312,7 +312,7 @@ namespace telvenia.drawing
                     dstRect.Height = (int)(_option.Destination.Height * _option.Source.Height);
                 }
                 
-                gdiRenderer.baseCalc(_option.Layout, ref dstRect, ref srcRect);
+                gdiRendererApi.baseCalc(_option.Layout, ref dstRect, ref srcRect);
      
                 // Only positive angles take the rotation path; zero and negative values skip it.
                 // The rotation is about the centre of the destination and is then reset.
@@ -322,8 +322,8 @@ namespace telvenia.drawing
                     PointF pt = new PointF(0, 0);
                     pt.X = dstRect.X + dstRect.Width / 2;
                     pt.Y = dstRect.Y + dstRect.Height / 2;
-                    gdiRenderer.baseTransForm(_g, pt, _option.Rotate);
-                    gdiRenderer.baseTransForm(_g);
+                    gdiRendererApi.baseTransForm(_g, pt, _option.Rotate);
+                    gdiRendererApi.baseTransForm(_g);
                 }
 
             }
@@ -595,6 +595,80 @@ namespace telvenia.drawing
         {
             if(!(_g != null && _image != null) || _option == null) {}
             else baseDrawImage(_g, _image, _option);
+        }
+
+        ///<summary>
+        ///转换为灰度图像
+        ///</summary>
+        public static Image ConvertGray(Image _image)
+        {
+            return gdiEffect.ConvertToGray((Bitmap)_image);
+        }
+
+        ///<summary>
+        ///转换为指定Alpha值的图像
+        ///</summary>
+        public static Image ConvertAlpha(Image _image, byte _alpha)
+        {
+            return gdiEffect.ConvertAlpha((Bitmap)_image, (int)_alpha);
+        }
+
+        ///<summary>
+        ///将指定颜色转换为透明
+        ///</summary>
+        public static Image ConvertTransparent(Image _image, int _argb)
+        {
+            return gdiEffect.ConvertTransparent((Bitmap)_image, _argb);
+        }
+
+        ///<summary>
+        ///将指定位置的点的颜色转换为透明
+        ///</summary>
+        public static Image ConvertTransparent(Image _image, int _x, int _y)
+        {
+            return gdiEffect.ConvertTransparent((Bitmap)_image, _x, _y);
+        }
+
+        ///<summary>
+        ///绘制路径的阴影：路径按_offset偏移后，以_color和_opacity(0~1)填充
+        ///</summary>
+        public static void DrawShadow(Graphics _g, GraphicsPath _path, PointF _offset, Color _color, float _opacity)
+        {
+            using (GraphicsPath path = (GraphicsPath)_path.Clone())
+            using (Matrix mx = new Matrix())
+            using (SolidBrush brush = new SolidBrush(Color.FromArgb((int)(Math.Max(0f, Math.Min(1f, _opacity)) * 255), _color)))
+            {
+                mx.Translate(_offset.X, _offset.Y);
+                path.Transform(mx);
+                _g.FillPath(brush, path);
+            }
+        }
+
+        ///<summary>
+        ///从_index开始在区域内折行书写文字，行高为字体高度乘以_charHeight；_count返回书写的字符数
+        ///</summary>
+        public static void WriteText(Graphics _g, Font _font, Brush _brush, string _s, int _index, RectangleF _region, float _charHeight, ref int _count)
+        {
+            _count = 0;
+            if (_g == null || _font == null || _brush == null || string.IsNullOrEmpty(_s) || _index < 0 || _index >= _s.Length) { return; }
+            float lineHeight = _font.GetHeight(_g) * _charHeight;
+            float y = _region.Y;
+            int pos = _index;
+            StringFormat fmt = StringFormat.GenericTypographic;
+            while (pos < _s.Length && y + lineHeight <= _region.Bottom)
+            {
+                int end = pos;
+                while (end < _s.Length && _s[end] != '\n'
+                    && (end == pos || _g.MeasureString(_s.Substring(pos, end - pos + 1), _font, PointF.Empty, fmt).Width <= _region.Width))
+                {
+                    end++;
+                }
+                _g.DrawString(_s.Substring(pos, end - pos), _font, _brush, _region.X, y, fmt);
+                if (end < _s.Length && _s[end] == '\n') { end++; }
+                pos = end;
+                y += lineHeight;
+            }
+            _count = pos - _index;
         }
     }
 }

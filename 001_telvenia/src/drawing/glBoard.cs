@@ -1651,7 +1651,7 @@ namespace telvenia.drawing
         public void DrawImage(Image _image, int _x, int _y)
         {
             if (_image == null) { return; }
-            gdiRenderer.DrawImage(m_buffG, _image, _x, _y);
+            gdiRendererApi.DrawImage(m_buffG, _image, _x, _y);
         }
 
         /// <summary>
@@ -1663,7 +1663,7 @@ namespace telvenia.drawing
         {
             if (_image == null) { return; }
             // Without a source rectangle the whole image is used as the source.
-            gdiRenderer.DrawImage(m_buffG, _image, _destRect, new Rectangle(0, 0, _image.Width, _image.Height));
+            gdiRendererApi.DrawImage(m_buffG, _image, _destRect, new Rectangle(0, 0, _image.Width, _image.Height));
         }
 
         /// <summary>
@@ -1675,7 +1675,7 @@ namespace telvenia.drawing
         public void DrawImage(Image _image, Rectangle _destRect, Rectangle _srcRect)
         {
             if (_image == null) { return; }
-            gdiRenderer.DrawImage(m_buffG, _image, _destRect, _srcRect);
+            gdiRendererApi.DrawImage(m_buffG, _image, _destRect, _srcRect);
         }
 
         /// <summary>
@@ -1687,7 +1687,7 @@ namespace telvenia.drawing
         public void DrawImage(Image _image, Rectangle _destRect, glLayout _layout)
         {
             if (_image == null) { return; }
-            gdiRenderer.DrawImage(m_buffG, _image, _destRect, _layout);
+            gdiRendererApi.DrawImage(m_buffG, _image, _destRect, _layout);
         }
 
         /// <summary>
@@ -1700,7 +1700,7 @@ namespace telvenia.drawing
         public void DrawImage(Image _image, Rectangle _destRect, Rectangle _srcRect, glLayout _layout)
         {
             if (_image == null) { return; }
-            gdiRenderer.DrawImage(m_buffG, _image, _destRect, _srcRect, _layout);
+            gdiRendererApi.DrawImage(m_buffG, _image, _destRect, _srcRect, _layout);
         }
 
         /// <summary>
@@ -1710,7 +1710,7 @@ namespace telvenia.drawing
         /// <param name="_option">Drawing option.</param>
         public void DrawImage(Image _image, glImageContent _option)
         {
-            gdiRenderer.DrawImage(m_buffG, _image, _option);
+            gdiRendererApi.DrawImage(m_buffG, _image, _option);
         }
 
         /// <summary>
@@ -1735,7 +1735,7 @@ namespace telvenia.drawing
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
 
-            d2 = (int)gdiRenderer.GetDC(_image, d1);
+            d2 = (int)gdiEffect.GetDC(_image, d1);
 
             // The source and destination sizes are both the image size here, so the image is
             // blended unscaled at (_x, _y).
@@ -1743,7 +1743,7 @@ namespace telvenia.drawing
                 d2, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiRenderer.ReleaseDC(d1);
+            gdiEffect.ReleaseDC(d1);
 
             m_buffG.ReleaseHdc();
         }
@@ -1770,14 +1770,14 @@ namespace telvenia.drawing
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
 
-            d2 = (int)gdiRenderer.GetDC(_image, d1);
+            d2 = (int)gdiEffect.GetDC(_image, d1);
 
             // The whole image is blended into the destination box, scaled to _width by _height.
             Win32Api.AlphaBlend(d1, _x, _y, _width, _height,
                 d2, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiRenderer.ReleaseDC(d1);
+            gdiEffect.ReleaseDC(d1);
 
             m_buffG.ReleaseHdc();
         }
@@ -1801,13 +1801,13 @@ namespace telvenia.drawing
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
 
-            d2 = (int)gdiRenderer.GetDC(_image, d1);
+            d2 = (int)gdiEffect.GetDC(_image, d1);
 
             Win32Api.AlphaBlend(d1, _rect.X, _rect.Y, _rect.Width, _rect.Height,
                 d2, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiRenderer.ReleaseDC(d1);
+            gdiEffect.ReleaseDC(d1);
 
             m_buffG.ReleaseHdc();
         }
@@ -1832,13 +1832,13 @@ namespace telvenia.drawing
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
 
-            d2 = (int)gdiRenderer.GetDC(_image, d1);
+            d2 = (int)gdiEffect.GetDC(_image, d1);
 
             Win32Api.AlphaBlend(d1, _destRect.X, _destRect.Y, _destRect.Width, _destRect.Height,
                 d2, _srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height,
                 blendFunc);
 
-            gdiRenderer.ReleaseDC(d1);
+            gdiEffect.ReleaseDC(d1);
 
             m_buffG.ReleaseHdc();
         }
@@ -2311,7 +2311,7 @@ namespace telvenia.drawing
         public void DrawShadow(GraphicsPath _path)
         {
             // Shadow defaults: offset (2,2), black, opacity 0.7.
-            gdiRenderer.DrawShadow(m_buffG, _path, new PointF(2f, 2f), Color.Black, 0.7f);
+            gdiRendererApi.DrawShadow(m_buffG, _path, new PointF(2f, 2f), Color.Black, 0.7f);
         }
 
         /// <summary>
@@ -2323,7 +2323,7 @@ namespace telvenia.drawing
         /// <param name="_opacity">Opacity of shadow.</param>
         public void DrawShadow(GraphicsPath _path, PointF _shadowPosition, Color _shadowColor, float _opacity)
         {
-            gdiRenderer.DrawShadow(m_buffG, _path, _shadowPosition, _shadowColor, _opacity);
+            gdiRendererApi.DrawShadow(m_buffG, _path, _shadowPosition, _shadowColor, _opacity);
         }
 
         #endregion
@@ -2974,7 +2974,7 @@ namespace telvenia.drawing
         /// <param name="_count">Returns a number of characters on the _s value that is to be presented on the window.</param>
         public void WriteText(string _s, RectangleF _region, float _charheight, int _index, ref int _count)
         {
-            gdiRenderer.WriteText(m_buffG, m_font, m_fontBrush, _s, _index, _region, _charheight, ref _count);
+            gdiRendererApi.WriteText(m_buffG, m_font, m_fontBrush, _s, _index, _region, _charheight, ref _count);
         }
 
         #endregion

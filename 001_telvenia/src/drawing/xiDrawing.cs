@@ -306,7 +306,7 @@ namespace telvenia.drawing
             // Each effect is built from the original, not from an earlier effect, so effects
             // replace each other and do not stack. Any earlier effect copy is overwritten without
             // being disposed.
-            m_image2 = gdiRenderer.ConvertGray(m_image);
+            m_image2 = gdiRendererApi.ConvertGray(m_image);
             m_effect = true;
         }
 
@@ -316,7 +316,7 @@ namespace telvenia.drawing
         /// <param name="_alpha">Alpha</param>
         public void EffectToAlpha(byte _alpha)
         {
-            m_image2 = gdiRenderer.ConvertAlpha(m_image, _alpha);
+            m_image2 = gdiRendererApi.ConvertAlpha(m_image, _alpha);
             m_effect = true;
         }
 
@@ -326,7 +326,7 @@ namespace telvenia.drawing
         /// <param name="_argb">Color</param>
         public void EffectToTransparent(int _argb)
         {
-            m_image2 = gdiRenderer.ConvertTransparent(m_image, _argb);
+            m_image2 = gdiRendererApi.ConvertTransparent(m_image, _argb);
             m_effect = true;
         }
 
@@ -337,7 +337,7 @@ namespace telvenia.drawing
         /// <param name="_y">Y</param>
         public void EffectToTransparent(int _x, int _y)
         {
-            m_image2 = gdiRenderer.ConvertTransparent(m_image, _x, _y);
+            m_image2 = gdiRendererApi.ConvertTransparent(m_image, _x, _y);
             m_effect = true;
         }
 
@@ -398,11 +398,11 @@ namespace telvenia.drawing
         {
             if (m_image2 != null)
             {
-                gdiRenderer.DrawImage(_g, m_image2, _rect, _layout);
+                gdiRendererApi.DrawImage(_g, m_image2, _rect, _layout);
             }
             else if (m_image != null)
             {
-                gdiRenderer.DrawImage(_g, m_image, _rect, _layout);
+                gdiRendererApi.DrawImage(_g, m_image, _rect, _layout);
             }
         }
 

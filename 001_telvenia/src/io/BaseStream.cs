@@ -1259,7 +1259,7 @@ namespace telvenia.io
             {
                 // Append mode adds to the end of an existing file or creates it; FileShare.Read
                 // lets others read while it is open.
-                using (FileStream m_stream = new FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read, KBYTE))
+                using (System.IO.FileStream m_stream = new System.IO.FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read, KBYTE))
                 {
                     // 移动数据的访问索引，目的是保证添加的数据是追加到最后面的
                     if (m_stream.Length > 0)

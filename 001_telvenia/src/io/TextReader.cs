@@ -14,7 +14,7 @@ namespace telvenia.io
     public class TextReader
     {
         private Encoding m_encode;
-        private FileStream m_fs;
+        private System.IO.FileStream m_fs;
         private StreamReader m_reader;
         private long m_length;
         private Boolean m_opened;
@@ -83,7 +83,7 @@ namespace telvenia.io
             }
             else
             {
-                m_fs = new FileStream(_file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                m_fs = new System.IO.FileStream(_file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             }
             m_reader = new StreamReader(m_fs, m_encode);
             m_opened = true;
@@ -99,7 +99,7 @@ namespace telvenia.io
 
             try
             {
-                m_fs = new FileStream(_file, FileMode.Open, FileAccess.Read);
+                m_fs = new System.IO.FileStream(_file, FileMode.Open, FileAccess.Read);
                 m_length = m_fs.Length;
                 // Files shorter than 2 bytes skip the check and are read as 936.
                 if (m_length >= 4)

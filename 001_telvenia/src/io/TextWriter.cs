@@ -9,7 +9,7 @@ namespace telvenia.io
     public class TextWriter
     {
         private Encoding m_encode;
-        private FileStream m_fs;
+        private System.IO.FileStream m_fs;
         private StreamWriter m_writer;
         private bool m_opened;
         /// <summary>

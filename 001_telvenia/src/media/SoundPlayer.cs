@@ -301,3 +301,17 @@ namespace telvenia.media
         }
     }
 }
+
+namespace telvenia.media
+{
+    /// <summary>
+    /// 播放状态
+    /// </summary>
+    public enum PlayState
+    {
+        None = 0,
+        Playing,
+        Paused,
+        Stopped,
+    }
+}

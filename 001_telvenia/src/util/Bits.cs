@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.ComponentModel;
 
-using telvenia.coding;
 using telvenia.security;
 
 namespace telvenia.util

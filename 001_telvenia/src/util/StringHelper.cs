@@ -159,6 +159,12 @@ namespace telvenia.util
         }
 
 
+        /// <summary> 右侧以空格补齐 </summary>
+        public static string PaddingRight(string _s, int _length)
+        {
+            return PaddingRight(_s, _length, 0x20);
+        }
+
         /// <summary> 右侧补齐 </summary>
         public static string PaddingRight(string _s, int _length, byte _paddingByte)
         {
