@@ -23,7 +23,7 @@ namespace NortaVex
 
                 if (this.UserName == "admin" && this.Password == DesEncrypt.DesEncrypt.Decrypt(pass1))
                 {
-                    Form1 main_form = new Form1();
+                    Form2 main_form = new Form2();
                     main_form.Show();
                     main_form.uiLabel22.Text = "登录用户:管理员";
                     main_form.tableLayoutPanel2.Enabled = true;
@@ -31,7 +31,7 @@ namespace NortaVex
                 }
                 else if (this.UserName == "guest" && this.Password == DesEncrypt.DesEncrypt.Decrypt(pass2))
                 {
-                    Form1 main_form = new Form1();
+                    Form2 main_form = new Form2();
                     main_form.Show();
                     main_form.uiLabel22.Text = "登录用户:操作员";
                     main_form.tableLayoutPanel2.Enabled = false;

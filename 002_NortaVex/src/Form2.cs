@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 
 using System.Data;
@@ -577,6 +578,225 @@ namespace NortaVex
             Pass_Rate = (int)aasss;
             Console.WriteLine(Pass_Rate);
 
+        }
+
+        private static Form2 form2;
+        private ModbusSerialMaster master;
+        private byte slaveId = 1;
+        private dba dba;
+        /// <summary>
+        /// 最近的测试结果，最多六个，显示在 BQ1..BQ6
+        /// </summary>
+        private List<string> TS = new List<string>();
+        private bool Auto_Test;
+        /// <summary>
+        /// false: 读取状态; true: 读取结果
+        /// </summary>
+        private bool RradType;
+        private int GroupNum;
+        private int GroupCount;
+        private int FSerial_num;
+        private string FResult = "";
+        private int Pass_num;
+        private int NG_num;
+        private int Pass_Rate;
+        private DataTable TDataRecord = new DataTable("TDataRecord");
+        private DataTable TDataRecordList;
+        private DataTable ATSchemeList;
+
+        /// <summary>
+        /// 写入测试仪的方案字段，依次放在每行的 0..11 寄存器
+        /// </summary>
+        private static readonly string[] PlanFields = { "FNumber", "FParameter", "FRLower", "FRUpper", "FTimer", "FModel",
+            "FCLower", "FCUpper", "FPLower", "FPUpper", "FFLower", "FFUpper" };
+
+        public Form2()
+        {
+            InitializeComponent();
+        }
+
+        private void Form2_Load(object sender, EventArgs e)
+        {
+            form2 = this;
+            IniFile.IniFile config = new IniFile.IniFile(System.Environment.CurrentDirectory + @"\Config.ini");
+            slaveId = Convert.ToByte(config.ReadString("Comm", "SlaveId", "1"));
+            dba = new dba(Path.Combine(System.Environment.CurrentDirectory, "NortaVex.db"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NortaVex.sql"));
+            ATSchemeList = dba.ReadTable("TSchemeList", "SELECT * FROM TSchemeList where 1=0");
+            AGrid_TScheme.DataSource = ATSchemeList;
+            FSerial_num = dba.ReadVaue("select FSerial from TDataRecord order by FSerial desc limit 0,1");
+            foreach (DataRow row in dba.ReadTable("TScheme", "SELECT FName FROM TScheme order by FName").Rows)
+            {
+                AFFName.Items.Add(row["FName"].ToString());
+            }
+            try
+            {
+                SPClass.serialPort.PortName = config.ReadString("Comm", "PortName", "COM1");
+                SPClass.serialPort.BaudRate = Convert.ToInt32(config.ReadString("Comm", "BaudRate", "9600"));
+                SPClass.serialPort.Open();
+            }
+            catch (Exception)
+            {
+                uiLabel23.Text = "串口打开失败,请检查Config.ini";
+            }
+            master = ModbusSerialMaster.CreateRtu(SPClass.serialPort);
+            master.Transport.ReadTimeout = 2000;
+        }
+
+        private void Form2_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            SPClass.serialPort.Close();
+            dba.Dispose();
+            Application.Exit();
+        }
+
+        /// <summary>
+        /// 选择测试方案：显示方案设置并载入方案明细
+        /// </summary>
+        private void AFFName_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            using (SQLiteCommand cmd = new SQLiteCommand("SELECT * FROM TScheme where FName=@FName", dba.con))
+            using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(cmd))
+            {
+                cmd.Parameters.AddWithValue("@FName", AFFName.Text);
+                DataTable scheme = new DataTable();
+                adapter.Fill(scheme);
+                if (scheme.Rows.Count > 0)
+                {
+                    AFFrequency.Text = scheme.Rows[0]["FFrequency"].ToString();
+                    AFFailType.Text = scheme.Rows[0]["FFailType"].ToString();
+                    AFTestType.Text = scheme.Rows[0]["FTestType"].ToString();
+                    AFCycle.Text = scheme.Rows[0]["FCycle"].ToString();
+                }
+                cmd.CommandText = "SELECT * FROM TSchemeList where FName=@FName order by ID";
+                ATSchemeList.Clear();
+                adapter.Fill(ATSchemeList);
+            }
+        }
+
+        /// <summary>
+        /// 写入一组方案明细（第 _firstRow 行起 _rowCount 行）到测试仪，失败时返回 true。
+        /// 测试仪寄存器（数值乘以 10 后取整）：
+        ///   0..119   本组方案，第 r 行在 r*20：+0 FNumber, +1 FParameter, +2 FRLower, +3 FRUpper, +4 FTimer, +5 FModel,
+        ///            +6 FCLower, +7 FCUpper, +8 FPLower, +9 FPUpper, +10 FFLower, +11 FFUpper
+        ///   120..146 设置：121 本组完成（1）, 122 主机性质, 141 频率, 142 遇到失败, 143 器具类型, 144 循环, 146 语言
+        ///   147      命令：1 开始, 2 停止
+        ///   150..269 结果，第 r 行在 150+r*20：+0 参数, +1 电流, +2 功率, +3 因数, +4 1 合格 / 2 不合格
+        /// </summary>
+        private bool WriteData(int _firstRow, int _rowCount)
+        {
+            short[] data = new short[120];
+            for (int i = 0; i < _rowCount && _firstRow + i < AGrid_TScheme.Rows.Count; i++)
+            {
+                for (int k = 0; k < PlanFields.Length; k++)
+                {
+                    double value;
+                    if (double.TryParse(Convert.ToString(AGrid_TScheme.Rows[_firstRow + i].Cells["A" + PlanFields[k]].Value), out value))
+                    {
+                        data[i * 20 + k] = (short)Math.Round(value * 10);
+                    }
+                }
+            }
+            return ModbusWriteData(0, data);
+        }
+
+        /// <summary>
+        /// 写入寄存器，失败时返回 true
+        /// </summary>
+        private bool ModbusWriteData(ushort _address, short[] _data)
+        {
+            try
+            {
+                master.WriteMultipleRegisters(slaveId, _address, _data);
+                return false;
+            }
+            catch (Exception)
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// 状态阶段：本组完成时转为读取结果；结果阶段：填写本组结果，再测试下一组或结束测试
+        /// </summary>
+        private void Com_UpdateUI(short[] data)
+        {
+            if (!RradType)
+            {
+                if (data.Length > 1 && data[1] == 1)
+                {
+                    RradType = true;
+                }
+                return;
+            }
+            int first = (GroupNum - 1) * 6;
+            for (int i = 0; i < 6 && first + i < AGrid_TScheme.Rows.Count; i++)
+            {
+                DataGridViewRow row = AGrid_TScheme.Rows[first + i];
+                row.Cells["AFTestTimer"].Value = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                row.Cells["AFRResult"].Value = (data[i * 20] / 10.0).ToString();
+                row.Cells["AFCResult"].Value = (data[i * 20 + 1] / 10.0).ToString();
+                row.Cells["AFPResult"].Value = (data[i * 20 + 2] / 10.0).ToString();
+                row.Cells["AFFResult"].Value = (data[i * 20 + 3] / 10.0).ToString();
+                row.Cells["AFResult"].Value = data[i * 20 + 4] == 1 ? "合格" : "不合格";
+            }
+            if (GroupNum < GroupCount)
+            {
+                GroupNum++;
+                RradType = false;
+                if (WriteData((GroupNum - 1) * 6, 6)) return;
+                if (ModbusWriteData(121, new short[1] { (short)0 })) return;
+                if (ModbusWriteData(147, new short[1] { (short)1 })) return;
+                uiLabel23.Text = "正在测试第" + GroupNum.ToString() + "组:";
+                return;
+            }
+            FResult = "合格";
+            for (int i = 0; i < GroupCount * 6; i++)
+            {
+                if (Convert.ToString(AGrid_TScheme.Rows[i].Cells["AFResult"].Value) != "合格")
+                    FResult = "不合格";
+            }
+            TS[TS.Count - 1] = FResult;
+            UITextBox[] BQ = { BQ1, BQ2, BQ3, BQ4, BQ5, BQ6 };
+            for (int i = 0; i < TS.Count; i++)
+            {
+                BQ[i].Text = TS[i];
+            }
+            SaveRecord();
+            uiLabel23.Text = "测试完成";
+            Auto_Test = false;
+            timer2.Stop();
+            uiButton21.Enabled = true;
+            uiButton13.Enabled = true;
+            uiButton12.Enabled = false;
+            AFFName.Enabled = true;
+        }
+
+        private void uiButton1_Click(object sender, EventArgs e)
+        {
+            ShowEdit("修改管理员密码");
+        }
+
+        private void uiButton2_Click(object sender, EventArgs e)
+        {
+            ShowEdit("修改操作员密码");
+        }
+
+        private void uiButton4_Click(object sender, EventArgs e)
+        {
+            if (ShowEdit("管理员授权"))
+                tableLayoutPanel2.Enabled = true;
+        }
+
+        /// <summary>
+        /// 以指定模式打开密码窗口，确定时返回 true
+        /// </summary>
+        private bool ShowEdit(string _text)
+        {
+            using (FEdit edit = new FEdit())
+            {
+                edit.Text = _text;
+                return edit.ShowDialog(this) == DialogResult.OK;
+            }
         }
 
         protected override void Dispose(bool disposing)
