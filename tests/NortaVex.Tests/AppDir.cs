@@ -80,9 +80,9 @@ namespace NortaVex.Tests
             return _target.GetType().GetField(_name, Any)?.GetValue(_target);
         }
 
-        public static void Call(object _target, string _method)
+        public static void Call(object _target, string _method, EventArgs _e = null)
         {
-            _target.GetType().GetMethod(_method, Any).Invoke(_target, new object[] { null, EventArgs.Empty });
+            _target.GetType().GetMethod(_method, Any).Invoke(_target, new object[] { null, _e ?? EventArgs.Empty });
         }
 
         /// <summary>
