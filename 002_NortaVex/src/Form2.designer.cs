@@ -709,15 +709,15 @@ namespace NortaVex
             this.tableLayoutPanel2.Controls.Add(this.uiButton1, 1, 0);
             this.tableLayoutPanel2.Controls.Add(this.uiButton2, 2, 0);
             this.tableLayoutPanel2.Enabled = false;
-            this.tableLayoutPanel2.Location = new System.Drawing.Point(800, 5);
-            this.tableLayoutPanel2.Size = new System.Drawing.Size(370, 40);
+            this.tableLayoutPanel2.Location = new System.Drawing.Point(560, 48);
+            this.tableLayoutPanel2.Size = new System.Drawing.Size(400, 40);
             this.tableLayoutPanel2.Name = "tableLayoutPanel2";
             this.tableLayoutPanel2.RowCount = 1;
             // 
             // uiButton4
             // 
             this.uiButton4.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton4.Location = new System.Drawing.Point(800, 50);
+            this.uiButton4.Location = new System.Drawing.Point(970, 50);
             this.uiButton4.Size = new System.Drawing.Size(120, 35);
             this.uiButton4.Name = "uiButton4";
             this.uiButton4.Text = "管理员授权";
