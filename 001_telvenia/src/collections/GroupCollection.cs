@@ -161,7 +161,7 @@ namespace telvenia.collections {
                 }
                 else {
                     for (int i = _startIndex; i < m_items.Count; i++) {
-                        if (string.Compare( m_items[i].Text, _text, true ) == 0) {
+                        if (string.Compare( m_items[i].Text, _text, _ignoreCase ) == 0) {
                             return m_items[i];
                         }
                     }

@@ -58,6 +58,7 @@ namespace telvenia.collections {
                     item.ID = this.ID;
                     item.Key = this.Key;
                     item.Text = this.Text;
+                    item.Value = this.Value;
                     item.Tag = this.Tag;
                 }
             }

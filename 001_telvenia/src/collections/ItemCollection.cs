@@ -140,7 +140,7 @@ namespace telvenia.collections {
             }
 
             public Item FindByText( string _text, bool _ignoreCase ) {
-                return m_items.Find( value => string.Compare( value.Text, _text, true ) == 0 );
+                return m_items.Find( value => string.Compare( value.Text, _text, _ignoreCase ) == 0 );
             }
 
             public Item FindByText( string _text, bool _ignoreCase, int _startIndex ) {
@@ -150,7 +150,7 @@ namespace telvenia.collections {
                 }
                 else {
                     for (int i = _startIndex; i < m_items.Count; i++) {
-                        if (string.Compare( m_items[i].Text, _text, true ) == 0) {
+                        if (string.Compare( m_items[i].Text, _text, _ignoreCase ) == 0) {
                             return m_items[i];
                         }
                     }
@@ -296,7 +296,7 @@ namespace telvenia.collections {
                     _arrayIndex = 0;
                 }
 
-                _count = _array.Length - _arrayIndex;
+                if (_count > _array.Length - _arrayIndex) _count = _array.Length - _arrayIndex;
                 if (_count > this.Count - _index) {
                     _count = this.Count - _index;
                 }

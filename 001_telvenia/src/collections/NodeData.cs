@@ -116,8 +116,8 @@ namespace telvenia.collections
                 }
                 else if (pathNodes[i] != ".")
                 {
-                    // Each segment searches the whole subtree case-insensitively, not only direct
-                    // children, so "a\b" can match a b nested anywhere under a.
+                    // Each segment is matched case-insensitively against direct children only, so
+                    // "a\b" does not find a b nested deeper under a.
                     root = root.FindNodeByName(pathNodes[i],false);
                 }
                 i++;
