@@ -65,7 +65,7 @@ namespace telvenia.compiler {
             return _bs;
         }
 
-        private byte[] GetBytes1(string _expression, int _bufferSize) {
+        internal byte[] GetBytes1(string _expression, int _bufferSize) {
             if(string.IsNullOrEmpty(_expression))
                 return null;
 

@@ -10,7 +10,8 @@ namespace telvenia.compiler
     public class HexConst : HexBase
     {
         /// <summary>
-        /// A constant block; its bytes are built once and reused until Add changes the block.
+        /// A constant block; its bytes are built once and reused until Add changes the block or the
+        /// owner's Endian changes.
         /// </summary>
         List<string> m_items;
         byte[] m_data;
@@ -35,8 +36,9 @@ namespace telvenia.compiler
 
         protected override byte[] CompileExpression()
         {
-            if (m_data == null)
+            if (m_data == null || m_compiler.Endian != Endian)
             {
+                m_compiler.Endian = Endian;
                 m_data = m_compiler.GetBytes(Expression);
             }
             return m_data;

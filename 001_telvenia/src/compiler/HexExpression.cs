@@ -242,7 +242,7 @@ namespace telvenia.compiler
 
             m_items.ForEach(value =>
             {
-                tmp = value.GetBytes();
+                tmp = value is HexQuote ? GetQuoteBytes(value) : value.GetBytes();
                 // A block that failed to parse returns null and adds nothing to the output.
                 if (tmp != null)
                 {
@@ -253,6 +253,20 @@ namespace telvenia.compiler
             return m_stream.ReadAll();
         }
 
+        /// <summary>
+        /// A placeholder such as %xor% or %yy% is compiled behind the bytes built so far, so a
+        /// checksum covers them; only its own bytes are returned, or null when it yields none.
+        /// </summary>
+        private byte[] GetQuoteBytes(HexBase _quote)
+        {
+            int count = m_stream.Length;
+            byte[] all = m_compiler.GetBytes1(m_stream.ToHexString() + " " + _quote.Expression, count + 512);
+            if (all == null || all.Length <= count) { return null; }
+            byte[] tmp = new byte[all.Length - count];
+            Array.Copy(all, count, tmp, 0, tmp.Length);
+            return tmp;
+        }
+
         public string GetHexString()
         {
             byte[] tmp;
@@ -261,7 +275,7 @@ namespace telvenia.compiler
 
             m_items.ForEach(value =>
             {
-                tmp = value.GetBytes();
+                tmp = value is HexQuote ? GetQuoteBytes(value) : value.GetBytes();
 
                 if (tmp != null)
                 {
