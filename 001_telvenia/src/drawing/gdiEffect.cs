@@ -72,10 +72,10 @@ namespace telvenia.drawing
         [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
         public static Color GetGrayColor(Color _baseColor)
         {
-            // The weights go to B, G and R in that order and add up to 0.99, so pure white (255,
+            // The weights go to R, G and B in that order and add up to 0.99, so pure white (255,
             // 255, 255) truncates to 252, not 255. GetGrayValue and ConvertToGray use the same
             // weights.
-            int gray = (int)(_baseColor.B * 0.29F + _baseColor.G * 0.59F + _baseColor.R * 0.11F);
+            int gray = (int)(_baseColor.R * 0.29F + _baseColor.G * 0.59F + _baseColor.B * 0.11F);
             return Color.FromArgb(255, gray, gray, gray);
         }
 
@@ -87,7 +87,7 @@ namespace telvenia.drawing
         [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
         public static int GetGrayValue(Color _baseColor)
         {
-            int gray = (int)(_baseColor.B * 0.29F + _baseColor.G * 0.59F + _baseColor.R * 0.11F);
+            int gray = (int)(_baseColor.R * 0.29F + _baseColor.G * 0.59F + _baseColor.B * 0.11F);
             return gray;
         }
 
@@ -228,7 +228,7 @@ namespace telvenia.drawing
                 byte[] rgbValues = new byte[bytes];
                 Marshal.Copy(bmpData.Scan0, rgbValues, 0, bytes);
                 int x = 0, t = 0;
-                int pos = _region.Y * bmpData.Stride + _region.X * 4 + 3;
+                int pos = 3;
                 ///直接操作像素，4 字节的是 BGRA 格式，所以要操作第 4 字节
                 int counter = pos;
                 while (counter < bytes)
@@ -242,8 +242,8 @@ namespace telvenia.drawing
                     if (x >= _region.Width)
                     {
                         pos += bmpData.Stride;
-                        counter = pos + bmpData.Stride;
-                        x = _region.X;
+                        counter = pos;
+                        x = 0;
                         t++;
 
                         if (t >= _region.Height) break;
@@ -426,9 +426,9 @@ namespace telvenia.drawing
 
                 for (int counter = 0; counter < bytes; counter += pixelSize)
                 {
-                    // This uses the same weighting as GetGrayValue: byte 0 (blue) at 0.29, green
-                    // at 0.59 and red at 0.11.
-                    int value = (int)(rgbValues[counter] * 0.29F + rgbValues[counter + 1] * 0.59 + rgbValues[counter + 2] * 0.11);
+                    // This uses the same weighting as GetGrayValue: byte 2 (red) at 0.29, green
+                    // at 0.59 and byte 0 (blue) at 0.11.
+                    int value = (int)(rgbValues[counter + 2] * 0.29F + rgbValues[counter + 1] * 0.59 + rgbValues[counter] * 0.11);
 
                     // Brightness scales the gray value and is then capped at 255. For example,
                     // gray 200 with a light value of 1.5 gives 300, which becomes 255.
@@ -726,7 +726,7 @@ namespace telvenia.drawing
             telvenia.win32.Win32Api.SelectObject(srcDC, dstDC);
             telvenia.win32.Win32Api.BitBlt(srcDC, 0, 0, _width, _height, hTarget, _x, _y, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
 
-            telvenia.win32.Win32Api.DeleteObject(hTarget);
+            telvenia.win32.Win32Api.ReleaseDC(_handle.ToInt32(), hTarget);
 
             try
             {
@@ -763,7 +763,7 @@ namespace telvenia.drawing
             telvenia.win32.Win32Api.SelectObject(srcDC, dstDC);
             telvenia.win32.Win32Api.BitBlt(srcDC, 0, 0, rect.Right - rect.X, rect.Bottom - rect.Y, hTarget, 0, 0, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
 
-            telvenia.win32.Win32Api.DeleteObject(hTarget);
+            telvenia.win32.Win32Api.ReleaseDC(_handle.ToInt32(), hTarget);
 
             try
             {
@@ -806,7 +806,7 @@ namespace telvenia.drawing
         }
         internal static void ReleaseDC(int _dc)
         {
-            telvenia.win32.Win32Api.DeleteObject(_dc);
+            telvenia.win32.Win32Api.DeleteDC(_dc);
         }
         #endregion
 
@@ -1257,11 +1257,11 @@ namespace telvenia.drawing
                     {
                         int value = rgbValues[counter + 3];
                         value <<= 8;
-                        value = rgbValues[counter + 2];
+                        value |= rgbValues[counter + 2];
                         value <<= 8;
-                        value = rgbValues[counter + 1];
+                        value |= rgbValues[counter + 1];
                         value <<= 8;
-                        value = rgbValues[counter];
+                        value |= rgbValues[counter];
 
                         if (value == invalid)
                         {
@@ -1269,7 +1269,7 @@ namespace telvenia.drawing
                         }
                     }
 
-                    if (isInvalid)
+                    if (!isInvalid)
                     {
 
                         if (left > 0xFFFFF0)

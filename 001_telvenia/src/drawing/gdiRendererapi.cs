@@ -315,7 +315,7 @@ namespace telvenia.drawing
                 gdiRendererApi.baseCalc(_option.Layout, ref dstRect, ref srcRect);
      
                 // Only positive angles take the rotation path; zero and negative values skip it.
-                // The rotation is about the centre of the destination and is then reset.
+                // The rotation is about the centre of the destination and is reset after drawing.
                 if (_option.Rotate > 0)
                 {
 
@@ -323,8 +323,9 @@ namespace telvenia.drawing
                     pt.X = dstRect.X + dstRect.Width / 2;
                     pt.Y = dstRect.Y + dstRect.Height / 2;
                     gdiRendererApi.baseTransForm(_g, pt, _option.Rotate);
-                    gdiRendererApi.baseTransForm(_g);
                 }
+                _g.DrawImage(_image, dstRect, srcRect, GraphicsUnit.Pixel);
+                if (_option.Rotate > 0) gdiRendererApi.baseTransForm(_g);
 
             }
         }

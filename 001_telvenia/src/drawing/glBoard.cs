@@ -297,6 +297,11 @@ namespace telvenia.drawing
         public glFontCollection Fonts { get { return m_fonts; } }
 
         /// <summary>
+        /// Gets glTileCollection instance.
+        /// </summary>
+        public glTileCollection Tiles { get { return m_tiles; } }
+
+        /// <summary>
         /// Select writing font with font style and family.
         /// </summary>
         /// <param name="_name">Name of font family.</param>
@@ -1302,7 +1307,7 @@ namespace telvenia.drawing
             gp.AddLine(_x + _radius, _y, x2 - _radius, _y);
             gp.AddArc(x2 - radius2, _y, radius2, radius2, 270f, 90f);
             gp.AddLine(x2, _y + _radius, x2, y2 - _radius);
-            gp.AddArc(x2 - radius2, y2 - radius2, radius2, radius2, 1f, 90f);
+            gp.AddArc(x2 - radius2, y2 - radius2, radius2, radius2, 0f, 90f);
             gp.AddLine(x2 - _radius, y2, _x + _radius, y2);
             gp.AddArc(_x, y2 - radius2, radius2, radius2, 90f, 90f);
             gp.AddLine(_x, y2 - _radius, _x, _y + _radius);
@@ -1728,7 +1733,8 @@ namespace telvenia.drawing
             IntPtr ptrDestDC;
 
             BlendFunction blendFunc = new BlendFunction();
-            blendFunc.BlendOP = 1;
+            blendFunc.SourceConstantAlpha = 255;
+            blendFunc.AlphaFormat = 1;
 
             // GetHdc locks the Graphics for GDI use. It must be matched by ReleaseHdc below, and
             // no GDI+ drawing may be done on m_buffG in between.
@@ -1743,7 +1749,7 @@ namespace telvenia.drawing
                 d2, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiEffect.ReleaseDC(d1);
+            gdiEffect.ReleaseDC(d2);
 
             m_buffG.ReleaseHdc();
         }
@@ -1765,7 +1771,8 @@ namespace telvenia.drawing
             IntPtr ptrDestDC;
 
             BlendFunction blendFunc = new BlendFunction();
-            blendFunc.BlendOP = 1;
+            blendFunc.SourceConstantAlpha = 255;
+            blendFunc.AlphaFormat = 1;
 
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
@@ -1777,7 +1784,7 @@ namespace telvenia.drawing
                 d2, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiEffect.ReleaseDC(d1);
+            gdiEffect.ReleaseDC(d2);
 
             m_buffG.ReleaseHdc();
         }
@@ -1796,7 +1803,8 @@ namespace telvenia.drawing
             IntPtr ptrDestDC;
 
             BlendFunction blendFunc = new BlendFunction();
-            blendFunc.BlendOP = 1;
+            blendFunc.SourceConstantAlpha = 255;
+            blendFunc.AlphaFormat = 1;
 
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
@@ -1807,7 +1815,7 @@ namespace telvenia.drawing
                 d2, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiEffect.ReleaseDC(d1);
+            gdiEffect.ReleaseDC(d2);
 
             m_buffG.ReleaseHdc();
         }
@@ -1827,7 +1835,8 @@ namespace telvenia.drawing
             IntPtr ptrDestDC;
 
             BlendFunction blendFunc = new BlendFunction();
-            blendFunc.BlendOP = 1;
+            blendFunc.SourceConstantAlpha = 255;
+            blendFunc.AlphaFormat = 1;
 
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
@@ -1838,7 +1847,7 @@ namespace telvenia.drawing
                 d2, _srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height,
                 blendFunc);
 
-            gdiEffect.ReleaseDC(d1);
+            gdiEffect.ReleaseDC(d2);
 
             m_buffG.ReleaseHdc();
         }
@@ -1888,9 +1897,7 @@ namespace telvenia.drawing
         public void DrawGTile(int _index, Rectangle _region, glLayout _layout)
         {
             if (_index < 0 || _index >= m_tiles.Count) { return; }
-            // This overload uses the tile's own image and rectangle. The _region argument is not
-            // passed on.
-            this.DrawImage(m_tiles[_index].Image, m_tiles[_index].Rectangle, _layout);
+            this.DrawImage(m_tiles[_index].Image, _region, m_tiles[_index].Rectangle, _layout);
         }
 
         /// <summary>

@@ -77,6 +77,9 @@ namespace telvenia.win32
         public static extern int GetDC(int hWnd);
 
         [DllImport("user32.dll")]
+        public static extern int ReleaseDC(int hWnd, int hDC);
+
+        [DllImport("user32.dll")]
         public static extern bool GetClientRect(int hWnd, ref RECTAPI lpRect);
 
         [DllImport("gdi32.dll")]
