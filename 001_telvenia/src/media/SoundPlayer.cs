@@ -177,6 +177,8 @@ namespace telvenia.media
             {
                 return false;
             }
+            m_file = _filename;
+            m_loop = _loop;
 
             String cmd= String.Format("play mymedia");
             if (_loop)

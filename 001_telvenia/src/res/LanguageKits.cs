@@ -153,6 +153,7 @@ namespace telvenia.res
         {
             if (string.IsNullOrEmpty(_key))
                 return string.Empty;
+            _key = _key.ToUpper();
             if (m_items.ContainsKey(_key))
             {
                 string _value = m_items[_key];
@@ -308,7 +309,7 @@ namespace telvenia.res
             try
             {
                 // A caption of the form "=%KEY%" names its key directly. For "=%abc%",
-                // Substring(2, 6 - 3) gives "abc", which is looked up as is, without upper-casing.
+                // Substring(2, 6 - 3) gives "abc", which is looked up upper-cased like every key.
                 if (Regex.IsMatch(_text, @"=%[a-z0-9]{1,32}%", RegexOptions.IgnoreCase))
                 {
                     _text = _text.Substring(2, _text.Length - 3);

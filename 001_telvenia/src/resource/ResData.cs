@@ -92,11 +92,13 @@ namespace telvenia.resource
         #endregion
 
         /// <summary>
-        /// This removes every group, including the default one, and restarts the id counter.
+        /// This removes every item and group, puts a new default group at index 0, and restarts
+        /// the id counter.
         /// </summary>
         public void Clear()
         {
             m_groups.Clear();
+            m_groups.Add(new collections.Group(NextGuid(), "默认"));
             m_guid = 0;
         }
     }
