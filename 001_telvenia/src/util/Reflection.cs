@@ -123,7 +123,7 @@ namespace telvenia.util {
             if (atts.Length == 0) { return false; }
 
             // Only the first matching value is compared; later attribute usages are ignored.
-            return atts[0].Equals(_attValue);
+            return object.Equals(atts[0], _attValue);
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace telvenia.util {
             // No value found counts as "not equal" here, the opposite of CheckPropAttribEqual.
             if (atts.Length == 0) { return true; }
 
-            return !atts[0].Equals(_attValue);
+            return !object.Equals(atts[0], _attValue);
         }
 
         /// <summary>
@@ -168,10 +168,11 @@ namespace telvenia.util {
         /// <returns></returns>
         public static bool CheckPropIgnoreAttribute(PropertyInfo _item, IXmlIgnoreAction _value) {
             object[] attribs = GetPorpAttribInternal(_item, typeof(IXmlIgnoreAttribute));
-            if (attribs == null) { return false; }
+            if (attribs == null || attribs.Length == 0) { return false; }
             //_value为Default时，视为已忽略
             if (_value == IXmlIgnoreAction.Default) { return true; }
-            if (attribs.Length == 0) { return false; }
+            //不带参数的[IXmlIgnore]忽略所有操作
+            if (attribs[0] == null) { return true; }
             // The first constructor argument is treated as flags, e.g. stored Read|Write with
             // _value Write gives true.
             IXmlIgnoreAction val = (IXmlIgnoreAction)attribs[0];
@@ -208,11 +209,9 @@ namespace telvenia.util {
                 if (!att.AttributeType.Equals(_targetAttrib)) { continue; }
                 //指定名称
                 if (string.IsNullOrEmpty(_argName)) {
-                    if (att.ConstructorArguments.Count > 0) {
-                        // Without a name, the first constructor argument is collected; attribute
-                        // usages with no arguments add nothing.
-                        args.Add(att.ConstructorArguments[0].Value);
-                    }
+                    // Without a name, the first constructor argument is collected; attribute usages
+                    // with no arguments add null, so they still count as present.
+                    args.Add(att.ConstructorArguments.Count > 0 ? att.ConstructorArguments[0].Value : null);
                 } else {
                     if (att.NamedArguments.Count == 0) { continue; }
                     //读取成员变量
@@ -242,7 +241,7 @@ namespace telvenia.util {
                 foreach (object name in attribs) {
                     // The property name always comes first, so the result is never empty for a
                     // valid name.
-                    names = names + "|" + name.ToString();
+                    names = names + "|" + name;
                 }
             }
             //分割字段名
@@ -259,7 +258,7 @@ namespace telvenia.util {
             string fieldname = _item.Name;
             //配置属性字段值
             object[] attribs = GetPorpAttribInternal(_item, typeof(IXmlWriteFieldAttribute), null);
-            if (attribs != null && attribs.Length != 0) {
+            if (attribs != null && attribs.Length != 0 && attribs[0] != null) {
                 // Only the first write-field attribute value is used; without one the property
                 // name is the field name.
                 fieldname = attribs[0].ToString();
