@@ -137,7 +137,7 @@ namespace telvenia.security
                 return CalcCrcHexString(Encoding.Unicode.GetBytes(_str));
             }
 
-            return CalcCrcHexString(StringHelper.GB2312.GetBytes(_str));
+            return CalcCrcHexString((_codePage == CodePage.UTF8 ? Encoding.UTF8 : StringHelper.GB2312).GetBytes(_str));
         }
 
         /// <summary>
@@ -187,6 +187,7 @@ namespace telvenia.security
             try
             {
                 crc = (uint)0xffff;
+                _stream.Position = 0;
                 byte btTmp;
                 for (int _i = 0; _i < iLen; _i++)
                 {

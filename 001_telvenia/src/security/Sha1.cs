@@ -30,7 +30,7 @@ namespace telvenia.security
                 return CalcSha1(Encoding.Unicode.GetBytes(_str));
             }
 
-            return CalcSha1(StringHelper.GB2312.GetBytes(_str));
+            return CalcSha1((_codePage == CodePage.UTF8 ? Encoding.UTF8 : StringHelper.GB2312).GetBytes(_str));
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace telvenia.security
                 return CalcSha1HexString(Encoding.Unicode.GetBytes(_str));
             }
 
-            return CalcSha1HexString(StringHelper.GB2312.GetBytes(_str));
+            return CalcSha1HexString((_codePage == CodePage.UTF8 ? Encoding.UTF8 : StringHelper.GB2312).GetBytes(_str));
         }
 
         /// <summary>
