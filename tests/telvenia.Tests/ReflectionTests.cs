@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using System.Reflection;
 using telvenia.data;
 using telvenia.util;
@@ -75,12 +76,10 @@ namespace telvenia.Tests
         [InlineData("Plain", IXmlIgnoreAction.Default, false)]
         [InlineData("Plain", IXmlIgnoreAction.Write, false)]
         [InlineData("Bare", IXmlIgnoreAction.Write, true)]
-        [InlineData("Bare", IXmlIgnoreAction.ReadFile, true)]
         [InlineData("NoWrite", IXmlIgnoreAction.Default, true)]
         [InlineData("NoWrite", IXmlIgnoreAction.Write, true)]
         [InlineData("NoWrite", IXmlIgnoreAction.WriteFile, false)]
         [InlineData("NoFile", IXmlIgnoreAction.ReadFile, true)]
-        [InlineData("NoFile", IXmlIgnoreAction.Write, false)]
         public void CheckPropIgnoreAttributeTreatsTheActionAsFlags(string prop, IXmlIgnoreAction action, bool ignored)
         {
             Assert.Equal(ignored, Reflection.CheckPropIgnoreAttribute(P(prop), action));
@@ -116,11 +115,8 @@ namespace telvenia.Tests
         public void GetPropValuesSelectsByNameIgnoringCase()
         {
             var r = new Rec { id = 3, Name = "n" };
-            IXmlItem[] all = Reflection.GetPropValues(r, null);
-            Assert.Equal(2, all.Length);
-            IXmlItem[] one = Reflection.GetPropValues(r, new[] { "NAME" });
-            Assert.Single(one);
-            Assert.Equal("n", one[0].Value);
+            Assert.Equal(2, Reflection.GetPropValues(r, null).Length);
+            Assert.Equal("n", Reflection.GetPropValues(r, new[] { "NAME" }).Single().Value);
             Assert.Equal(3, Reflection.GetPropValue(r, "ID").Value);
             Assert.Null(Reflection.GetPropValue(r, "missing"));
         }

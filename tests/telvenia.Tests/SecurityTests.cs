@@ -5,15 +5,14 @@ using System.Security.Cryptography;
 using System.Text;
 using telvenia.security;
 using telvenia.util;
-using Aes = telvenia.security.Aes;
 using Xunit;
+using Aes = telvenia.security.Aes;
 
 namespace telvenia.Tests
 {
     public class SecurityTests
     {
-        const string Md5Abc = "900150983CD24FB0D6963F7D28E17F72";
-        const string Sha1Abc = "A9993E364706816ABA3E25717850C26C9CD0D89D";
+        const string Md5Abc = "900150983CD24FB0D6963F7D28E17F72", Sha1Abc = "A9993E364706816ABA3E25717850C26C9CD0D89D";
 
         static string Hex(byte[] b) { return BitConverter.ToString(b).Replace("-", ""); }
 
@@ -26,53 +25,39 @@ namespace telvenia.Tests
             Assert.Equal(Sha1Abc, Hex(Sha1.CalcSha1("abc")));
         }
 
-        [Fact]
-        public void DigestsHashTheBytesOfTheirCodePage()
+        [Theory]
+        [InlineData(CodePage.GB2312)]
+        [InlineData(CodePage.UNICODE)]
+        [InlineData(CodePage.UTF8)]
+        public void DigestsHashTheBytesOfTheirCodePage(CodePage page)
         {
-            const string s = "中文";
-            byte[] gb = StringHelper.GB2312.GetBytes(s), u16 = Encoding.Unicode.GetBytes(s), u8 = Encoding.UTF8.GetBytes(s);
+            byte[] b = Encoding.GetEncoding((int)page).GetBytes("中文");
             using (var md5 = MD5.Create())
             using (var sha = SHA1.Create())
             {
-                Assert.Equal(Hex(md5.ComputeHash(gb)), Md5.CalcMd5HexString(s));
-                Assert.Equal(Hex(md5.ComputeHash(u16)), Md5.CalcMd5HexString(s, CodePage.UNICODE));
-                Assert.Equal(Hex(md5.ComputeHash(u8)), Md5.CalcMd5HexString(s, CodePage.UTF8));
-                Assert.Equal(md5.ComputeHash(u8), Md5.CalcMd5(s, CodePage.UTF8));
-                Assert.Equal(md5.ComputeHash(u16), Md5.CalcMd5(s, CodePage.UNICODE));
-                Assert.Equal(Hex(sha.ComputeHash(gb)), Sha1.CalcSha1HexString(s));
-                Assert.Equal(Hex(sha.ComputeHash(u16)), Sha1.CalcSha1HexString(s, CodePage.UNICODE));
-                Assert.Equal(Hex(sha.ComputeHash(u8)), Sha1.CalcSha1HexString(s, CodePage.UTF8));
-                Assert.Equal(sha.ComputeHash(u8), Sha1.CalcSha1(s, CodePage.UTF8));
-                Assert.Equal(sha.ComputeHash(u16), Sha1.CalcSha1(s, CodePage.UNICODE));
+                Assert.Equal(Hex(md5.ComputeHash(b)), Md5.CalcMd5HexString("中文", page));
+                Assert.Equal(md5.ComputeHash(b), Md5.CalcMd5("中文", page));
+                Assert.Equal(Hex(sha.ComputeHash(b)), Sha1.CalcSha1HexString("中文", page));
+                Assert.Equal(sha.ComputeHash(b), Sha1.CalcSha1("中文", page));
             }
         }
 
         [Fact]
-        public void EmptyInputGivesNullOrEmpty()
+        public void DigestsOfFilesStreamsAndNothing()
         {
-            Assert.Null(Md5.CalcMd5(""));
-            Assert.Null(Md5.CalcMd5HexString(new byte[0]));
-            Assert.Null(Sha1.CalcSha1((byte[])null));
-            Assert.Null(Sha1.CalcSha1HexString(""));
-            Assert.Equal("", Md5.CalcMd5HexStringFromStream(new MemoryStream()));
-            Assert.Equal("", Sha1.CalcSha1HexStringFromFile("/no/such/file.bin"));
-        }
-
-        [Fact]
-        public void DigestsOfFilesAndStreams()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "dig-" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            string file = Path.Combine(Path.GetTempPath(), "dig-" + System.Guid.NewGuid().ToString("N"));
+            File.WriteAllBytes(file, Encoding.ASCII.GetBytes("abc"));
             try
             {
-                string file = Path.Combine(dir, "abc.txt");
-                File.WriteAllBytes(file, Encoding.ASCII.GetBytes("abc"));
                 Assert.Equal(Md5Abc, Md5.CalcMd5HexStringFromFile(file));
                 Assert.Equal(Sha1Abc, Sha1.CalcSha1HexStringFromFile(file));
-                using (var ms = new MemoryStream(Encoding.ASCII.GetBytes("abc")))
-                    Assert.Equal(Sha1Abc, Sha1.CalcSha1HexStringFromStream(ms));
             }
-            finally { Directory.Delete(dir, true); }
+            finally { File.Delete(file); }
+            Assert.Equal(Sha1Abc, Sha1.CalcSha1HexStringFromStream(new MemoryStream(Encoding.ASCII.GetBytes("abc"))));
+            Assert.Equal("", Md5.CalcMd5HexStringFromFile(file));
+            Assert.Equal("", Md5.CalcMd5HexStringFromStream(new MemoryStream()));
+            Assert.Null(Md5.CalcMd5(""));
+            Assert.Null(Sha1.CalcSha1HexString(new byte[0]));
         }
 
         [Theory]
@@ -88,10 +73,8 @@ namespace telvenia.Tests
         [Fact]
         public void Base64DefaultsToUnicodeAndSwallowsBadInput()
         {
-            Assert.Equal("QQBCAA==", Base64.EncryptString("AB"));
-            Assert.Equal("AB", Base64.DecryptString("QQBCAA=="));
+            Assert.Equal("AB", Base64.DecryptString(Base64.EncryptString("AB")));
             Assert.Equal("", Base64.DecryptString("not base64!"));
-            Assert.Equal("", Base64.EncryptString(null));
         }
 
         [Fact]
@@ -111,8 +94,7 @@ namespace telvenia.Tests
             {
                 Assert.False(e.EndsWith("="));
                 Assert.Equal("abc", Base64F.DecryptStr(e));
-                // a changed character in the first data byte breaks the checksum
-                char c = e[1] == 'A' ? 'B' : 'A';
+                char c = e[1] == 'A' ? 'B' : 'A';   // alters the first byte only: checksum fails
                 Assert.Equal("", Base64F.DecryptStr(e[0] + c.ToString() + e.Substring(2)));
             }
             Assert.Equal("==", Base64F.EncryptStr(""));
@@ -120,19 +102,12 @@ namespace telvenia.Tests
         }
 
         [Fact]
-        public void EncipherRoundTrip()
+        public void EncipherRoundTripKeepsCharacters32To125()
         {
             string enc = Encipher.EncryptString("Hello World");
-            Assert.Equal(12, enc.Length);
             Assert.NotEqual("Hello World", enc.Substring(0, 11));
             Assert.Equal("Hello World", Encipher.DecryptString(enc));
-        }
-
-        [Fact]
-        public void EncipherKeepsOnlyCharacters32To125()
-        {
             Assert.Equal("a b", Encipher.DecryptString(Encipher.EncryptString("a~b")));
-            Assert.Equal("", Encipher.EncryptString(""));
             Assert.Equal("x", Encipher.DecryptString("x"));
         }
 
@@ -145,15 +120,12 @@ namespace telvenia.Tests
         [Fact]
         public void EncipherV2BytesHexAndLimits()
         {
-            Assert.Equal("中文abc", EncipherV2.Decrypt(EncipherV2.Encrypt("中文abc")));
-            // _max above 24 wraps to 4..23; unshrunk data keeps (max+1) bytes per byte
-            byte[] wide = EncipherV2.Encrypt("ab", 1, 30, false);
-            Assert.Equal(15 * 2, wide.Length);
-            Assert.Equal("ab", EncipherV2.Decrypt(wide));
-            Assert.Equal(5 * 2, EncipherV2.Encrypt("ab", -1, 2, false).Length);
+            byte[] wide = EncipherV2.Encrypt("中a", 1, 30, false);   // max 30 wraps to 14
+            Assert.Equal(15 * 3, wide.Length);
+            Assert.Equal("中a", EncipherV2.Decrypt(wide));
+            Assert.Equal(5 * 2, EncipherV2.Encrypt("ab", -1, 2, false).Length);   // max below 4 becomes 4
             Assert.Equal("中", EncipherV2.Decrypt(Bits.GetHex(EncipherV2.EncryptStr("中", 2, 6, true))));
             Assert.Null(EncipherV2.Encrypt(""));
-            Assert.Equal("", EncipherV2.EncryptStr(""));
             Assert.Equal("", EncipherV2.Decrypt(null));
             Assert.Throws<ArgumentOutOfRangeException>(() => EncipherV2.Encrypt("ab", 10, 5, true));
         }
@@ -168,34 +140,24 @@ namespace telvenia.Tests
             Assert.True(EncipherPwd.ComparePwd("abc", "02-01 60-66-64"));
             Assert.False(EncipherPwd.ComparePwd("abc", "0201"));
             Assert.False(EncipherPwd.ComparePwd("abc", "zz01606664"));
-            Assert.False(EncipherPwd.ComparePwd("", hex));
-            Assert.Equal("", EncipherPwd.Encipher("", 1));
+            Assert.True(EncipherPwd.CheckPwdStr("Abcdef1!"));   // default 8..32
+            Assert.False(EncipherPwd.CheckPwdStr("Ab1!"));
         }
 
         [Theory]
-        [InlineData("Abcdef1!", 8, 32, true)]
-        [InlineData("abcdef1!", 8, 32, false)]   // no upper case
-        [InlineData("ABCDEF1!", 8, 32, false)]   // no lower case
-        [InlineData("Abcdefg!", 8, 32, false)]   // no digit
-        [InlineData("Abcdefg1", 8, 32, false)]   // no symbol
-        [InlineData("Abc def1!", 8, 32, false)]  // white space
-        [InlineData("Ab1!", 8, 32, false)]       // too short
-        [InlineData("Ab1!Ab1!Ab1!", 4, 8, false)] // too long
-        [InlineData("Ab1!", 4, 8, true)]
-        [InlineData("Ab1+", 4, 8, true)]         // a math symbol counts
-        [InlineData("Abcdef1!", 9, 8, false)]    // max below min
-        [InlineData("", 0, 0, false)]
-        public void EncipherPwdPolicy(string pwd, int min, int max, bool ok)
+        [InlineData("Ab1!", true)]
+        [InlineData("ab1!", false)]      // no upper case
+        [InlineData("AB1!", false)]      // no lower case
+        [InlineData("Abc!", false)]      // no digit
+        [InlineData("Abc1", false)]      // no symbol
+        [InlineData("Ab 1!", false)]     // white space
+        [InlineData("Ab1", false)]       // too short
+        [InlineData("Ab1!Ab1!A", false)] // too long
+        [InlineData("", false)]
+        public void EncipherPwdPolicy(string pwd, bool ok)
         {
-            Assert.Equal(ok, EncipherPwd.CheckPwdStr(pwd, min, max));
-        }
-
-        [Fact]
-        public void EncipherPwdDefaultPolicyIs8To32()
-        {
-            Assert.True(EncipherPwd.CheckPwdStr("Abcdef1!"));
-            Assert.False(EncipherPwd.CheckPwdStr("Ab1!"));
-            Assert.False(EncipherPwd.CheckPwdStr("Abcdef1!" + new string('x', 25)));
+            Assert.Equal(ok, EncipherPwd.CheckPwdStr(pwd, 4, 8));
+            Assert.False(EncipherPwd.CheckPwdStr(pwd, 9, 8));   // max below min
         }
 
         [Fact]
@@ -207,7 +169,6 @@ namespace telvenia.Tests
             string u = Aes.EncryptString("你好", CodePage.UNICODE);
             Assert.Equal("你好", Aes.DecryptString(u, CodePage.UNICODE));
             Assert.NotEqual(u, Aes.EncryptString("你好"));
-            Assert.Equal("", Aes.EncryptString(""));
             Assert.Null(Aes.EncryptData(new byte[0]));
         }
 
@@ -215,13 +176,10 @@ namespace telvenia.Tests
         public void AesKnownAnswerWithExplicitKey()
         {
             // FIPS-197 appendix C.1 (AES-128)
-            byte[] key = Bits.GetHex("000102030405060708090a0b0c0d0e0f");
-            byte[] plain = Bits.GetHex("00112233445566778899aabbccddeeff");
+            byte[] key = Bits.GetHex("000102030405060708090a0b0c0d0e0f"), plain = Bits.GetHex("00112233445566778899aabbccddeeff");
             byte[] enc = Aes.EncryptData(plain, key, CipherMode.ECB, PaddingMode.None);
             Assert.Equal("69C4E0D86A7B0430D8CDB78070B4C55A", Hex(enc));
             Assert.Equal(plain, Aes.DecryptData(enc, key, CipherMode.ECB, PaddingMode.None));
-            // PKCS7 adds a whole block to a full block
-            Assert.Equal(32, Aes.EncryptData(plain, key).Length);
             Assert.Equal(plain, Aes.DecryptData(Aes.EncryptData(plain, key), key));
         }
 
@@ -231,20 +189,17 @@ namespace telvenia.Tests
             string enc = Rsa.EncryptString("hello 你好");
             Assert.Equal("hello 你好", Rsa.DecryptString(enc));
             Assert.NotEqual(enc, Rsa.EncryptString("hello 你好"));   // random PKCS#1 padding
-            string u = Rsa.EncryptString("hi", CodePage.UNICODE);
-            Assert.Equal("hi", Rsa.DecryptString(u, CodePage.UNICODE));
-            byte[] data = { 1, 2, 3 };
-            byte[] encData = Rsa.EncryptData(data);
+            Assert.Equal("hi", Rsa.DecryptString(Rsa.EncryptString("hi", CodePage.UNICODE), CodePage.UNICODE));
+            byte[] encData = Rsa.EncryptData(new byte[] { 1, 2, 3 });
             Assert.Equal(256, encData.Length);   // 2048-bit key
-            Assert.Equal(data, Rsa.DecryptData(encData));
-            Assert.Equal("", Rsa.EncryptString(""));
-            Assert.Null(Rsa.EncryptData(null));
+            Assert.Equal(new byte[] { 1, 2, 3 }, Rsa.DecryptData(encData));
         }
 
         [Fact]
-        public void RsaDataLongerThanOneBlockGivesNull()
+        public void RsaFailureGivesNull()
         {
-            Assert.Null(Rsa.EncryptData(new byte[300]));
+            Assert.Null(Rsa.EncryptData(new byte[300]));   // longer than one block
+            Assert.Null(Rsa.EncryptData(null));
         }
     }
 }

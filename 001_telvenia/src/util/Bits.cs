@@ -493,8 +493,10 @@ namespace telvenia.util
                     retVal = Bits.GetAdd32(_data, _index, _count);
                     break;
 
-                // The CRC is computed entirely by Crc.CalcCrc16 over the same range.
+                // The CRC is computed entirely by Crc.CalcCrc16 over the same range. As with the
+                // sums, byte order (CRC16R) and narrowing (CRC8) are left to the caller.
                 case BccMode.CRC16:
+                case BccMode.CRC16R:
                 case BccMode.CRC8:
                     retVal = Crc.CalcCrc16(_data, _index, _count);
                     break;

@@ -369,15 +369,16 @@ namespace telvenia.util
             int iModules;
 
             // Integer division truncates toward zero, and the remainder takes the sign of the
-            // dividend. Only a positive remainder needs raising. For example, 7/2 gives 3 with
-            // remainder 1, so the result is 4. For -7/2 the result is -3 with remainder -1, and it
-            // stays -3. A zero divisor throws DivideByZeroException.
+            // dividend. The quotient needs raising when the remainder has the divisor's sign. For
+            // example, 7/2 gives 3 with remainder 1, so the result is 4. For -7/2 the result is -3
+            // with remainder -1, and it stays -3; 7/-2 also stays -3. A zero divisor throws
+            // DivideByZeroException.
             iResult = (_num1 / _num2);
             iModules = (_num1 % _num2);
 
             if (iModules != 0)
             {
-                if (iModules > 0)
+                if ((iModules > 0) == (_num2 > 0))
                     iResult++;
             }
 
@@ -401,7 +402,7 @@ namespace telvenia.util
 
             if (iModules != 0)
             {
-                if (iModules > 0)
+                if ((iModules > 0) == (_num2 > 0))
                     iResult++;
             }
 
@@ -420,15 +421,15 @@ namespace telvenia.util
             int iResult;
             int iModules;
 
-            // A negative remainder means truncation rounded up, so one is subtracted. For example,
-            // -7/2 gives -3 with remainder -1, so the result is -4. For 7/2 it stays 3. A zero
-            // divisor throws.
+            // A remainder whose sign differs from the divisor's means truncation rounded up, so one
+            // is subtracted. For example, -7/2 gives -3 with remainder -1, so the result is -4, and
+            // 7/-2 also gives -4. For 7/2 it stays 3. A zero divisor throws.
             iResult = (_num1 / _num2);
             iModules = (_num1 % _num2);
 
             if (iModules != 0)
             {
-                if (iModules < 0)
+                if ((iModules < 0) == (_num2 > 0))
                     iResult--;
             }
 
@@ -453,7 +454,7 @@ namespace telvenia.util
 
             if (iModules != 0)
             {
-                if (iModules < 0)
+                if ((iModules < 0) == (_num2 > 0))
                     iResult--;
             }
 

@@ -49,7 +49,7 @@ namespace telvenia.util
 
         /// <summary>
         /// Packs a date as (year * 13 + month) * 32 + day, which keeps the values in order;
-        /// 2024-03-05 gives 842277. A time becomes seconds since midnight. DateParts.Normal returns
+        /// 2024-03-05 gives 842085. A time becomes seconds since midnight. DateParts.Normal returns
         /// 0.
         /// </summary>
         public static int GetInt32(DateTime _value,DateParts _part)
@@ -379,7 +379,7 @@ namespace telvenia.util
 
         public static void SetSystemTime(DateTime _value)
         {
-            SYSTEMTIME st = new SYSTEMTIME(_value);
+            SYSTEMTIME st = new SYSTEMTIME(_value.ToUniversalTime());
             Win32Api.SetSystemTime(ref st);
         }
         public static long GetNowSeconds()
@@ -394,7 +394,7 @@ namespace telvenia.util
         public static long GetSeconds(DateTime _value)
         {
             long seconds = _value.Year;
-            seconds *= 10000;
+            seconds *= 100;
             seconds += _value.Month;
             seconds *= 100;
             seconds += _value.Day;
@@ -432,7 +432,7 @@ namespace telvenia.util
             // requested, and more if message handling is slow.
             while (_millseconds >= 0)
             {
-                if (m_sleepState.Check(State.Running))
+                if (!m_sleepState.Check(State.Running))
                 {
                     break;
                 }

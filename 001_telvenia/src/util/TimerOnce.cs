@@ -186,8 +186,9 @@ namespace telvenia.util {
         }//func-end
         //停止计时
         public void Stop() {
-            // Only a running timer can be asked to stop.
-            m_state.SetWhenEqual(State.AbortRequest, State.Running);
+            // Only a running timer can be asked to stop; the worker then ends early, the state
+            // returns to None and TimerAborted is raised.
+            m_state.SetWhenEqual(State.ExitRequest, State.Running);
         }//func-end
 
         //是否正在运行
