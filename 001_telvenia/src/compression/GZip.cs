@@ -295,7 +295,7 @@ namespace telvenia.compression
             {
                 m_param.RootFolder = _sourceFolder;
             }
-            m_param.Files = Directory.GetFiles(_sourceFolder, "*", SearchOption.AllDirectories);
+            m_param.Files = Directory.GetFiles(_sourceFolder, "*", _containsChildFolders ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
             m_state = CompressState.Running;
             System.Threading.Thread th = new System.Threading.Thread(AddFileTH);
             th.IsBackground = true;
@@ -358,6 +358,7 @@ namespace telvenia.compression
             if(m_zipStream.IsOpen) {
                 m_files.Clear();
                 m_zipStream.Close();
+                m_zipFileCount = 0;
                 m_filesZipLength = 0;
                 m_filesOriLength = 0;
                 m_zipFile = null;
@@ -604,7 +605,7 @@ namespace telvenia.compression
         {
             try {
                 string root = System.IO.Path.GetFullPath(_folder);
-                if(!root.EndsWith("\\")) root += "\\";
+                if(!root.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) root += System.IO.Path.DirectorySeparatorChar;
                 string full = System.IO.Path.GetFullPath(_file);
                 return full.StartsWith(root, StringComparison.OrdinalIgnoreCase) && full.Length > root.Length;
             }
@@ -658,6 +659,8 @@ namespace telvenia.compression
             // 文件信息.
             m_zipStream.Position = m_zipStream.Length;
             info.Length = fileStream.Length;
+            info.CreateTime = File.GetCreationTime(_file);
+            info.ModifyTime = File.GetLastWriteTime(_file);
             info.Position = m_zipStream.Position;
 			m_zipStream.Write(info.Name);
             m_zipStream.Write(info.CreateTime);
@@ -714,7 +717,7 @@ namespace telvenia.compression
             // 恢复文件.
 			m_zipStream.Position = _info.DataPosition;
             // 如果目标目录不存在则创建他.
-            string destFolder = FileHelper.GetFilePath(_destFile);
+            string destFolder = System.IO.Path.GetDirectoryName(_destFile);
             if(!Directory.Exists(destFolder)) {
                 try {
                     Directory.CreateDirectory(destFolder);

@@ -214,15 +214,16 @@ namespace telvenia.compression
             if (m_srcFiles == null || m_srcFiles.Count == 0) return;
             if (this.IsBusy) return;
             m_err.Add();
-            IsBusy = true;
             if (!string.IsNullOrEmpty(_file))
             {
                 CloseCore(false);
+                List<GZipFile> src = new List<GZipFile>(m_srcFiles);
                 if (!_append)
                 {
                     if (System.IO.File.Exists(_file)) System.IO.File.Delete(_file);
                 }
                 Open(_file);
+                m_srcFiles.AddRange(src);
             }
             Compress();
         }
@@ -381,6 +382,7 @@ namespace telvenia.compression
                 arg.ListIndex = k+1;
                 ThrowEventCore(arg);
                 r = WriteFileCore(file, arg);
+                if (r != null) m_files.Add(r);
                 k++;
             }
             if (m_st1 == telvenia.util.State.Running) m_st1 = telvenia.util.State.Completed; 
@@ -460,13 +462,18 @@ namespace telvenia.compression
                 full = System.IO.Path.GetFullPath(_file);
             }
             catch (Exception) { return false; }
-            if (!root.EndsWith("\\")) root += "\\";
+            if (!root.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) root += System.IO.Path.DirectorySeparatorChar;
             return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
         private List<GZipFile> GetExtractFileList(Tran1Extract _tran)
         {
             if (_tran.Files == null || _tran.Files.Length == 0) return m_files;
             List<GZipFile> lst = new List<GZipFile>();
+            foreach (string f in _tran.Files)
+            {
+                int k = FindFile(f);
+                if (k >= 0) lst.Add(m_files[k]);
+            }
             return lst;
         }
         #endregion
@@ -697,7 +704,7 @@ namespace telvenia.compression
         private bool ReadFileCore(GZipFile _info, string _destFile, bool _replace, ExtractFileEventArgs _arg)
         {
             m_zipStream.Position = _info.DataPosition;
-            string path = telvenia.io.FileHelper.GetFilePath(_destFile);
+            string path = System.IO.Path.GetDirectoryName(_destFile);
             if (!System.IO.Directory.Exists(path))
             {
                 try { System.IO.Directory.CreateDirectory(path); }

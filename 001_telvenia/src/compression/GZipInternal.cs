@@ -63,7 +63,7 @@ namespace telvenia.compression
 			int c = 1;
 			while(c > 0) {
 				try {
-					c = compressedzipStream.Read(_outData, decompressedCount, blockSize);
+					c = compressedzipStream.Read(_outData, decompressedCount, Math.Min(blockSize, _outData.Length - decompressedCount));
 					decompressedCount += c;
 					if(decompressedCount >= _outData.Length) break;
 				}
