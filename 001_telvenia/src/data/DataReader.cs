@@ -343,7 +343,7 @@ namespace telvenia.data
 		{
 			get
 			{
-                if (m_rowIndex >= 0 && m_rowIndex < m_data.Rows.Count)
+                if (m_data != null && m_rowIndex >= 0 && m_rowIndex < m_data.Rows.Count)
                     return false;
                 return true;
 			}
@@ -888,10 +888,12 @@ namespace telvenia.data
         {
             if (_item == null)
                 return false;
-            if (m_data == null || IsEnd)
+            if (m_data == null)
                 return false;
             if (this.Position < 0)
                 Read();
+            if (IsEnd)
+                return false;
             if (_item is DataRow)
                 return ReadToRow((DataRow)_item);
             else

@@ -251,7 +251,7 @@ namespace telvenia.data
 				}
 				cn = telvenia.util.Reflection.GetPropWriteFieldName(item);
 				if (Columns.Contains(cn))
-					_row[cn] = item.GetValue(_item, null);
+					_row[cn] = item.GetValue(_item, null) ?? DBNull.Value;
 			}
 		}
 
@@ -275,7 +275,7 @@ namespace telvenia.data
 					continue;
 				cn = telvenia.util.Reflection.GetPropWriteFieldName(item);
 				if (!Columns.Contains(cn))
-					Columns.Add(cn, item.PropertyType);
+					Columns.Add(cn, Nullable.GetUnderlyingType(item.PropertyType) ?? item.PropertyType);
 			}
 			foreach (var item in chts)
 			{

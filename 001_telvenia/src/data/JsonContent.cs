@@ -166,6 +166,7 @@ namespace telvenia.data
             string key = _key;
             string text = _value != null ? _value.ToString() : null;
             if (text == null) text = "";
+            text = text.Replace("\\", "\\\\").Replace("\"", "\\\"");
             AddItemCore(key, text, _value);
         }
 
@@ -189,7 +190,6 @@ namespace telvenia.data
             {
                 // A null _value throws here.
                 _value = _value.Replace("\\", "\\\\");
-                _value = _value.Replace("'", "\\'");
                 _value = _value.Replace("\"", "\\\"");
             }
             AddItemCore(_key, _value, _value);
@@ -197,7 +197,7 @@ namespace telvenia.data
 
         public void AddItem(string _key, bool _value)
         {
-            AddItemCore(_key, _value.ToString(), _value);
+            AddItemCore(_key, _value ? "true" : "false", _value);
         }
 
         public void AddItem(string _key, int _value)
@@ -382,7 +382,7 @@ namespace telvenia.data
                 if (!string.IsNullOrEmpty(fieldJson))
                 {
                     sb.Append(",");
-                    if (!NewLineAfterRow && !NewLineAfterRow)
+                    if (!NewLineAfterField && !NewLineAfterRow)
                     {
                         sb.Append(" ");
                     }

@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using telvenia.data;
+using Xunit;
+
+namespace telvenia.Tests
+{
+    public class DataTests
+    {
+        public enum Level { Low, High }
+
+        public class Rec
+        {
+            public int Id { get; set; }
+            [IXmlReadField("nm")] public string Name { get; set; }
+        }
+
+        public class Full : Rec
+        {
+            public Level ByNumber { get; set; }
+            public Level ByName { get; set; }
+            public DateTime At { get; set; }
+            [IXmlIgnore(IXmlIgnoreAction.Write)] public string Kept { get; set; } = "kept";
+        }
+
+        static DataTable Table(string name, params object[][] rows)
+        {
+            var t = new DataTable(name);
+            t.Columns.Add("id", typeof(int));
+            t.Columns.Add("nm", typeof(string));
+            t.Columns.Add("ByNumber", typeof(int));
+            t.Columns.Add("ByName", typeof(string));
+            t.Columns.Add("At", typeof(DateTime));
+            t.Columns.Add("Kept", typeof(string));
+            foreach (var r in rows) t.Rows.Add(r[0], r[1], 1, "High", DBNull.Value, "row");
+            return t;
+        }
+
+        [Fact]
+        public void DataReader_ReadAllMapsEachRowToAnObject()
+        {
+            var all = new DataReader(Table("t", new object[] { 1, "a" }, new object[] { 2, "b" })).ReadAll<Rec>();
+            Assert.Equal(2, all.Length);
+            Assert.Equal(2, all[1].Id);
+            Assert.Equal("b", all[1].Name);
+        }
+
+        [Fact]
+        public void DataReader_CursorMovesThroughRowsAndGettersDefaultOnNullOrMissing()
+        {
+            var r = new DataReader(Table("t", new object[] { 1, "a" }, new object[] { 2, DBNull.Value }));
+            Assert.True(r.IsEnd);
+            Assert.True(r.Read());
+            Assert.Equal("a", r.GetString("nm"));
+            Assert.True(r.Read());
+            Assert.Equal(2, r["id"]);
+            Assert.True(r.IsDbNull("nm"));
+            Assert.Equal("", r.GetString("nm"));
+            Assert.Equal(new DateTime(1, 1, 1), r.GetDateTime("At"));
+            Assert.Equal(0, r.GetInt32("missing"));
+            Assert.False(r.Read());
+            Assert.True(r.IsEnd);
+            Assert.True(r.Read(0));
+            Assert.Equal(1, r.GetInt32(0));
+            Assert.Equal(new object[] { 1, 2 }, r.ReadValues("id"));
+        }
+
+        [Fact]
+        public void DataReader_ReadToFillsEnumsByNumberOrNameAndSkipsIgnoredProperties()
+        {
+            var r = new DataReader(Table("t", new object[] { 7, "x" }));
+            var f = new Full();
+            Assert.True(r.ReadTo(f));
+            Assert.Equal(7, f.Id);
+            Assert.Equal("x", f.Name);
+            Assert.Equal(Level.High, f.ByNumber);
+            Assert.Equal(Level.High, f.ByName);
+            Assert.Equal("kept", f.Kept);
+        }
+
+        [Fact]
+        public void DataReader_SelectsTablesOfADataSetAndIsEmptyAfterRemoveAll()
+        {
+            var ds = new DataSet();
+            ds.Tables.Add(Table("one", new object[] { 1, "a" }));
+            ds.Tables.Add(Table("two", new object[] { 2, "b" }, new object[] { 3, "c" }));
+            var r = new DataReader(ds);
+            Assert.Equal(1, r.RecordCount);
+            r.SelectTable("two");
+            Assert.Equal(2, r.RecordCount);
+            Assert.True(r.Read());
+            Assert.Equal("b", r.GetString("nm"));
+            Assert.False(r.SelectTable(5));
+            Assert.Equal(0, r.RecordCount);
+            Assert.True(r.SelectTable(0));
+            Assert.True(r.Read());
+            r.RemoveAll(false);
+            Assert.True(r.IsEnd);
+            Assert.Equal("", r.GetString("nm"));
+        }
+
+        public class Item2
+        {
+            public int Id { get; set; }
+            [IXmlWriteField("title")] public string Name { get; set; }
+            public int? Score { get; set; }
+        }
+
+        [Fact]
+        public void DataTable2_ImportsObjectsWithNullsAsRowsAndReadsThemBack()
+        {
+            var t = new DataTable2();
+            t.ImportData(new List<Item2> { new Item2 { Id = 1, Name = "a" }, new Item2 { Id = 2, Score = 5 } });
+            Assert.Equal(2, t.Rows.Count);
+            Assert.Equal(typeof(int), t.Columns["Score"].DataType);
+            Assert.Equal("a", t[0, "title"]);
+            Assert.Equal(DBNull.Value, t[0, "Score"]);
+            Assert.Equal(DBNull.Value, t[1, "title"]);
+            Assert.Equal(5, t[1, "Score"]);
+            Assert.Equal(2, t.ReadAt<Item2>(1).Id);
+            Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(t.ReaedAll<Item2>(), i => i.Id));
+        }
+
+        [Fact]
+        public void DataTable2_AddsColumnsOnceAndRowsCutToTheColumns()
+        {
+            var t = new DataTable2();
+            t.AddColumn("a", typeof(int));
+            Assert.Equal(typeof(int), t.AddColumn("a", typeof(string)).DataType);
+            t.AddColumn("b", typeof(int), "", 7);
+            t.AddRow(3);
+            t.AddRow(1, 2, "extra");
+            t[0, "a"] = 4;
+            Assert.Equal(new object[] { 4, 7, 1, 2 }, new[] { t[0, 0], t[0, "b"], t.GetValue(1, 0), t.GetValue(1, "b") });
+            Assert.Null(t.GetValue(2, "a"));
+        }
+
+        public class Person : BaseRecord
+        {
+            public int Id { get; set; }
+            public string Name { get; set; }
+        }
+
+        class FakeSql : ISqlAccess
+        {
+            public readonly List<string> Log = new List<string>();
+            public DataTable Result;
+            public DataTable QueryDataTable(string sql) { Log.Add(sql); return Result; }
+            public bool InsertOrUpdateObj(string table, object e) { Log.Add("save " + table + " " + ((Person)e).Name); return true; }
+            public bool DeleteObj(string table, object e) { Log.Add("delete " + table + " " + ((Person)e).Id); return true; }
+        }
+
+        [Fact]
+        public void BaseRecord_ReadsSavesAndDeletesThroughTheCallersAdapter()
+        {
+            var t = new DataTable();
+            t.Columns.Add("id", typeof(int));
+            t.Columns.Add("name", typeof(string));
+            t.Rows.Add(1, "Tom");
+            var sql = new FakeSql { Result = t };
+            StaticSql.SetSqlAccessObject(sql);
+            try
+            {
+                var p = new Person();
+                Assert.True(p.ReadSqlWhen("id=1"));
+                Assert.Equal(1, p.Id);
+                Assert.Equal("Tom", p.Name);
+                Assert.True(p.SaveSql());
+                Assert.True(p.DeleteSql("People"));
+                Assert.Equal(new[] { "select * from Person where id=1", "save Person Tom", "delete People 1" }, sql.Log);
+            }
+            finally { StaticSql.SetSqlAccessObject(null); }
+        }
+
+        [Fact]
+        public void BaseRecord_ReportsFalseWithoutAdapterConditionOrRow()
+        {
+            var p = new Person { Name = "x" };
+            Assert.False(p.ReadSqlWhen("id=1"));
+            Assert.False(p.SaveSql());
+            var sql = new FakeSql { Result = new DataTable() };
+            StaticSql.SetSqlAccessObject(sql);
+            try
+            {
+                Assert.False(p.ReadSqlWhen(""));
+                Assert.False(p.SaveSql(" "));
+                Assert.False(p.ReadSqlWhen("id=2"));
+                Assert.Equal(new[] { "select * from Person where id=2" }, sql.Log);
+                Assert.Equal("x", p.Name);
+            }
+            finally { StaticSql.SetSqlAccessObject(null); }
+        }
+
+        [Fact]
+        public void BaseRecord_ToDataTableGivesOneRowOfItsProperties()
+        {
+            DataTable t = new Person { Id = 3, Name = "Ann" }.ToDataTable();
+            Assert.Equal(1, t.Rows.Count);
+            Assert.Equal(3, t.Rows[0]["Id"]);
+            Assert.Equal("Ann", t.Rows[0]["Name"]);
+            Assert.Equal(DBNull.Value, t.Rows[0]["Tag"]);
+        }
+    }
+}
