@@ -208,11 +208,9 @@ namespace telvenia.util {
                 if (!att.AttributeType.Equals(_targetAttrib)) { continue; }
                 //指定名称
                 if (string.IsNullOrEmpty(_argName)) {
-                    if (att.ConstructorArguments.Count > 0) {
-                        // Without a name, the first constructor argument is collected; attribute
-                        // usages with no arguments add nothing.
-                        args.Add(att.ConstructorArguments[0].Value);
-                    }
+                    // Without a name, the first constructor argument is collected; a usage with no
+                    // arguments adds 0 (as IXmlIgnoreAction.Default), so that it is still seen.
+                    args.Add(att.ConstructorArguments.Count > 0 ? att.ConstructorArguments[0].Value : 0);
                 } else {
                     if (att.NamedArguments.Count == 0) { continue; }
                     //读取成员变量
