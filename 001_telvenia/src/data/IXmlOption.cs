@@ -645,7 +645,7 @@ namespace telvenia.data
         private string GetPropItemValueOfString(PropertyInfo _propItem, object _obj)
         {
             // Only the fall-through branch applies IXmlEncryptAttribute. Properties of the
-            // drawing, date and IP types are always written in plain text.
+            // drawing, date, IP and byte[] types are always written in plain text.
             string aimValue;
             if (_propItem.PropertyType.Equals(typeof(DateTime))) { aimValue = GetDate(_propItem, _obj); }
             else if (_propItem.PropertyType.Equals(typeof(Point))) { aimValue = GetPoint(_propItem, _obj); }
@@ -660,6 +660,7 @@ namespace telvenia.data
             else if (_propItem.PropertyType.Equals(typeof(SolidBrush))) { aimValue = GetSolidBrush(_propItem, _obj); }
             else if (_propItem.PropertyType.Equals(typeof(IPAddress))) { aimValue = GetIP(_propItem, _obj); }
             else if (_propItem.PropertyType.Equals(typeof(IPEndPoint))) { aimValue = GetIPEnd(_propItem, _obj); }
+            else if (_propItem.PropertyType.Equals(typeof(Byte[]))) { aimValue = Bits.GetHexString((byte[])_propItem.GetValue(_obj)); }
             else
             {
                 // Uses ToString, so numbers and dates outside the listed types follow the current
@@ -919,6 +920,10 @@ namespace telvenia.data
         private void WriteStream(PropertyInfo _prop, object _obj, string _path, FileStream _stream)
         {
             if (util.Reflection.CheckPropIgnoreAttribute(_prop, IXmlIgnoreAction.WriteFile))
+            {
+                return;
+            }
+            if (util.Reflection.CheckPropAttribEqual(_prop, typeof(IXmlChildsAttribute)))
             {
                 object otherObj = _prop.GetValue(_obj);
 

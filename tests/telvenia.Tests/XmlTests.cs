@@ -1,0 +1,163 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using telvenia.data;
+using telvenia.security;
+using telvenia.util;
+using Xunit;
+
+namespace telvenia.Tests
+{
+    public class XmlTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "tv8x_" + System.Guid.NewGuid().ToString("N"));
+        public XmlTests() { Directory.CreateDirectory(dir); }
+        public void Dispose() { Directory.Delete(dir, true); }
+        string F(string name) { return Path.Combine(dir, name); }
+        static string Flat(string file) { return Regex.Replace(File.ReadAllText(file), @">\s+<", "><"); }
+
+        [Fact]
+        public void IXmlData_SavesPathsAsElementsAndLoadsThemBack()
+        {
+            var x = new IXmlData("Cfg");
+            x.Write("db/host", "localhost");
+            x.Write("db/port", 5432);
+            x.Write("ui/color", Color.Red);
+            x.SaveToFile(F("c.xml"));
+            Assert.Equal("<Cfg><db><host>localhost</host><port>5432</port></db><ui><color>FFFF0000</color></ui></Cfg>", Flat(F("c.xml")));
+            var y = new IXmlData("Cfg");
+            Assert.True(y.Load(F("c.xml")));
+            Assert.Equal("localhost", y.ReadString("db\\host"));
+            Assert.Equal(5432, y.ReadInt32("db/port"));
+            Assert.Equal(Color.Red.ToArgb(), y.ReadColor("ui/color").ToArgb());
+        }
+
+        [Fact]
+        public void IXmlData_RoundTripsTypedValuesAndFallsBackOnMissingOrBadText()
+        {
+            var x = new IXmlData();
+            x.Write("a/t", new DateTime(2024, 1, 2, 3, 4, 5));
+            x.Write("a/b", new byte[] { 1, 2 });
+            x.Write("a/r", new RectangleF(1.5f, 2, 3, 4));
+            x.Write("a/p", Point.Empty);
+            x.WriteIPv4("a/ip", "10.0.0.1", 80);
+            x.Write("a/bad", "1,x,3");
+            x.SaveToFile(F("d.xml"));
+            var y = new IXmlData();
+            Assert.True(y.Load(F("d.xml")));
+            Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), y.ReadDateTime("a/t"));
+            Assert.Equal(new byte[] { 1, 2 }, y.ReadBytes("a/b"));
+            Assert.Equal(new RectangleF(1.5f, 2, 3, 4), y.ReadRectangleF("a/r"));
+            Assert.Equal(Point.Empty, y.ReadPoint("a/p"));
+            Assert.Equal(new IPEndPoint(IPAddress.Parse("10.0.0.1"), 80), y.ReadIPv4("a/ip"));
+            Assert.Equal(new[] { 1, 3 }, y.ReadIntArray("a/bad"));
+            Assert.Equal(7, y.ReadInt32("a/bad", 7));
+            Assert.Equal(9, y.ReadInt32("a/none", 9));
+            Assert.False(y.Load(F("none.xml")));
+            File.WriteAllText(F("bad.xml"), "not xml");
+            Assert.False(y.Load(F("bad.xml")));
+        }
+
+        public class Opt : IXmlOption
+        {
+            public Opt() { }
+            public Opt(string file) : base(file, true) { }
+            public int Port { get; set; }
+            public string Host { get; set; }
+            [IXmlIgnore(IXmlIgnoreAction.WriteFile)] public string Skip { get; set; } = "s";
+        }
+
+        [Fact]
+        public void IXmlOption_SavesPropertiesAsXmlAndLoadsThemBack()
+        {
+            new Opt { Port = 80, Host = "h" }.SaveXml(F("o.xml"));
+            Assert.Equal("<Option><Port>80</Port><Host>h</Host></Option>", Flat(F("o.xml")));
+            var o = new Opt(F("o.xml"));
+            Assert.Equal(80, o.Port);
+            Assert.Equal("h", o.Host);
+            o.Port = 81;
+            o.Save();
+            Assert.Equal(81, new Opt(F("o.xml")).Port);
+        }
+
+        public class Inner { public int X { get; set; } }
+
+        public class Many
+        {
+            public DataTests.Level L { get; set; }
+            public DateTime At { get; set; }
+            public Rectangle R { get; set; }
+            public Color C { get; set; }
+            public Pen P { get; set; }
+            public IPEndPoint E { get; set; }
+            public byte[] Bytes { get; set; }
+            [IXmlEncrypt(Mode = IXmlEncryptMode.BASE64)] public string Secret { get; set; }
+            [IXmlChilds] public Inner Child { get; } = new Inner();
+            [IXmlIgnore(IXmlIgnoreAction.WriteFile)] public int NotSaved { get; set; }
+            [IXmlIgnore(IXmlIgnoreAction.ReadFile)] public int NotLoaded { get; set; }
+        }
+
+        [Fact]
+        public void IXmlOption_RoundTripsEachTypeAndHonoursEncryptChildAndIgnore()
+        {
+            var m = new Many
+            {
+                L = DataTests.Level.High, At = new DateTime(2024, 1, 2, 3, 4, 5), R = new Rectangle(1, 2, 3, 4),
+                C = Color.FromArgb(1, 2, 3, 4), P = new Pen(Color.Blue, 2.5f), E = new IPEndPoint(IPAddress.Loopback, 8080),
+                Bytes = new byte[] { 1, 0xFF }, Secret = "hi", NotSaved = 1, NotLoaded = 2,
+            };
+            m.Child.X = 5;
+            IXmlOption.SaveXmlObj(F("m.xml"), m);
+            string xml = Flat(F("m.xml"));
+            Assert.Contains("<Bytes>01FF</Bytes>", xml);
+            Assert.Contains("<Secret>" + Base64.EncryptString("hi", CodePage.UNICODE) + "</Secret>", xml);
+            Assert.Contains("<Child><X>5</X></Child>", xml);
+            Assert.DoesNotContain("NotSaved", xml);
+            var n = new Many();
+            IXmlOption.LoadXmlObj(F("m.xml"), n);
+            Assert.Equal(new object[] { m.L, m.At, m.R, m.C.ToArgb(), m.E, "hi", 5, 0, 0 },
+                new object[] { n.L, n.At, n.R, n.C.ToArgb(), n.E, n.Secret, n.Child.X, n.NotSaved, n.NotLoaded });
+            Assert.Equal(m.Bytes, n.Bytes);
+            Assert.Equal(new object[] { Color.Blue.ToArgb(), 2.5f }, new object[] { n.P.Color.ToArgb(), n.P.Width });
+        }
+
+        [Fact]
+        public void IXmlOption_SaveFileWritesEachValueButNotIgnoredOnes()
+        {
+            new Opt { Port = 80, Host = "h" }.SaveFile(F("o.bin"));
+            Assert.Equal(1, telvenia.io.FileHelper.ReadFileVersion(F("o.bin"), 0xF932));
+            var fs = new telvenia.io.FileStream();
+            fs.Open(F("o.bin"), false);
+            fs.Position = 512;
+            Assert.Equal("80", EncipherV2.Decrypt(Bits.GetHex(fs.ReadString())));
+            Assert.Equal("h", EncipherV2.Decrypt(Bits.GetHex(fs.ReadString())));
+            Assert.Equal(fs.Length, fs.Position);
+            fs.Close();
+        }
+
+        [Fact]
+        public void IXmlCustomData_KeepsTypedValuesThroughXml()
+        {
+            var c = new IXmlCustomData();
+            c.Add("i", 5);
+            c.Add("i", 6);
+            c.Add("s", "x y");
+            c.Add("b", new byte[] { 0x0A, 0x0B });
+            c.Add("d", new DateTime(2024, 1, 2, 3, 4, 5));
+            c.Add("p", new Point(1, -2));
+            c.Add("e", DataTests.Level.High);
+            c.SaveXml(F("c.xml"));
+            Assert.Contains("<i type=\"System.Int32\">5</i>", Flat(F("c.xml")));
+            var r = new IXmlCustomData(F("c.xml"), true);
+            Assert.Equal(5, r.GetInt32("i"));
+            Assert.Equal(0, r.GetInt64("i"));
+            Assert.Equal("x y", r.GetString("s"));
+            Assert.Equal(new byte[] { 0x0A, 0x0B }, r.GetBytes("b"));
+            Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), r.GetDateTime("d"));
+            Assert.Equal(new Point(1, -2), r.GetPoint("p"));
+            Assert.Equal("High", r["e"]);
+        }
+    }
+}
