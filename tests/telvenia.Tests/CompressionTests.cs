@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -10,68 +11,65 @@ using Xunit;
 namespace telvenia.Tests
 {
     // The archives build paths with "\\", as on Windows; on Mono they need MONO_IOMAP=all (set by CI).
-    public class CompressionTests
+    public class CompressionTests : IDisposable
     {
-        sealed class Dir : IDisposable
-        {
-            public readonly string Root = Path.GetTempPath() + "tv8z_" + System.Guid.NewGuid().ToString("N");
-            public Dir()
-            {
-                Assert.True(Path.DirectorySeparatorChar == '\\' || Environment.GetEnvironmentVariable("MONO_IOMAP") == "all",
-                    "the archive tests need MONO_IOMAP=all on Mono");
-                Directory.CreateDirectory(Root);
-            }
-            public string this[string rel] { get { return Root + "\\" + rel.Replace('/', '\\'); } }
-            public string Put(string rel, byte[] data)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(this[rel]));
-                File.WriteAllBytes(this[rel], data);
-                return this[rel];
-            }
-            public void Dispose() { Directory.Delete(Root, true); }
-        }
+        readonly string root = Path.GetTempPath() + "tv8z_" + System.Guid.NewGuid().ToString("N");
+        readonly string a, b; // src/a.txt, and src/b.bin (noise, so it is stored, not deflated)
 
+        public CompressionTests()
+        {
+            Assert.True(Path.DirectorySeparatorChar == '\\' || Environment.GetEnvironmentVariable("MONO_IOMAP") == "all",
+                "the archive tests need MONO_IOMAP=all on Mono");
+            Put("src/f/c.txt", Text("c", 10));
+            Put("src/f/sub/e.txt", Text("e", 20));
+            var noise = new byte[3000];
+            new Random(1).NextBytes(noise);
+            a = Put("src/a.txt", Text("hello", 1000));
+            b = Put("src/b.bin", noise);
+        }
+        public void Dispose() { Directory.Delete(root, true); }
+
+        string P(string rel) { return root + "\\" + rel.Replace('/', '\\'); }
+        string Put(string rel, byte[] data)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(P(rel)));
+            File.WriteAllBytes(P(rel), data);
+            return P(rel);
+        }
         static byte[] Text(string s, int times) { return Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat(s, times))); }
-        static byte[] Noise(int n) { var b = new byte[n]; new Random(n).NextBytes(b); return b; }
         static void Same(string expected, string actual) { Assert.Equal(File.ReadAllBytes(expected), File.ReadAllBytes(actual)); }
 
-        // a.txt and b.bin (noise, so it is stored, not deflated), plus src/f/c.txt and src/f/sub/e.txt.
-        static string[] MakeSources(Dir d)
+        GZip Pack(string zip, params string[] files)
         {
-            d.Put("src/f/c.txt", Text("c", 10));
-            d.Put("src/f/sub/e.txt", Text("e", 20));
-            return new[] { d.Put("src/a.txt", Text("hello", 1000)), d.Put("src/b.bin", Noise(3000)) };
+            var z = new GZip();
+            z.Open(P(zip));
+            z.AddFiles(files);
+            z.WaitForCompleted();
+            return z;
         }
 
         [Fact]
         public void GZip_PacksFilesAndFolderAndExtractsThemUnchanged()
         {
-            using (var d = new Dir())
-            {
-                string[] ab = MakeSources(d);
-                var when = new DateTime(2021, 5, 6, 7, 8, 9);
-                File.SetLastWriteTime(ab[0], when);
-                var z = new GZip();
-                z.Open(d["z.gz"]);
-                z.AddFiles(ab);
-                z.WaitForCompleted();
-                z.AddFolder(d["src/f"]);
-                z.WaitForCompleted();
-                Assert.Equal(4, z.FileCount);
-                Assert.True(z.GetFileCompressLength(0) < 5000);
-                z.Close();
+            var when = new DateTime(2021, 5, 6, 7, 8, 9);
+            File.SetLastWriteTime(a, when);
+            GZip z = Pack("z.gz", a, b);
+            z.AddFolder(P("src/f"));
+            z.WaitForCompleted();
+            Assert.Equal(4, z.FileCount);
+            Assert.True(z.GetFileCompressLength(0) < 5000);
+            z.Close();
 
-                z.Open(d["z.gz"]);
-                Assert.Equal(4, z.FileCount);
-                Assert.Equal(when, z.GetFileInfo(0).ModifyTime);
-                z.ExtractAll(d["out"]);
-                z.WaitForCompleted();
-                z.Dispose();
-                Same(ab[0], d["out/a.txt"]);
-                Same(ab[1], d["out/b.bin"]);
-                Same(d["src/f/c.txt"], d["out/f/c.txt"]);
-                Same(d["src/f/sub/e.txt"], d["out/f/sub/e.txt"]);
-            }
+            z.Open(P("z.gz"));
+            Assert.Equal(4, z.FileCount);
+            Assert.Equal(when, z.GetFileInfo(0).ModifyTime);
+            z.ExtractAll(P("out"));
+            z.WaitForCompleted();
+            z.Dispose();
+            Same(a, P("out/a.txt"));
+            Same(b, P("out/b.bin"));
+            Same(P("src/f/c.txt"), P("out/f/c.txt"));
+            Same(P("src/f/sub/e.txt"), P("out/f/sub/e.txt"));
         }
 
         [Theory]
@@ -81,73 +79,39 @@ namespace telvenia.Tests
         [InlineData(false, false, "c.txt")]
         public void GZip_AddFolderNamesEntriesByFolderNameAndDepth(bool keepName, bool recursive, string names)
         {
-            using (var d = new Dir())
-            {
-                MakeSources(d);
-                var z = new GZip();
-                z.Open(d["z.gz"]);
-                z.AddFolder(d["src/f"], keepName, recursive);
-                z.WaitForCompleted();
-                var got = Enumerable.Range(0, z.FileCount).Select(i => z.GetFileName(i).Replace('/', '\\')).OrderBy(s => s);
-                Assert.Equal(names, string.Join("|", got));
-                z.Dispose();
-            }
+            GZip z = Pack("z.gz");
+            z.AddFolder(P("src/f"), keepName, recursive);
+            z.WaitForCompleted();
+            var got = Enumerable.Range(0, z.FileCount).Select(i => z.GetFileName(i).Replace('/', '\\')).OrderBy(s => s);
+            Assert.Equal(names, string.Join("|", got));
+            z.Dispose();
         }
 
         [Fact]
         public void GZip_ExtractFileRestoresAPacketJustUnder8MiB()
         {
-            using (var d = new Dir())
-            {
-                string big = d.Put("big.bin", Text("0123456789abcdef", 512 * 1024).Take((8 << 20) - 100).ToArray());
-                var z = new GZip();
-                z.Open(d["z.gz"]);
-                z.AddFiles(big);
-                z.WaitForCompleted();
-                z.ExtractFile("big.bin", d["out"]);
-                z.WaitForCompleted();
-                z.Dispose();
-                Same(big, d["out/big.bin"]);
-            }
+            string big = Put("big.bin", Text("0123456789abcdef", 512 * 1024).Take((8 << 20) - 100).ToArray());
+            GZip z = Pack("z.gz", big);
+            z.ExtractFile("big.bin", P("out"));
+            z.WaitForCompleted();
+            z.Dispose();
+            Same(big, P("out/big.bin"));
         }
 
         [Fact]
-        public void GZip_NewArchiveAfterCloseCountsOnlyItsOwnFiles()
+        public void GZip_NewArchiveAfterCloseCountsItsOwnFilesAndSkipsMissingOnes()
         {
-            using (var d = new Dir())
-            {
-                string[] ab = MakeSources(d);
-                var z = new GZip();
-                z.Open(d["one.gz"]);
-                z.AddFiles(ab[0]);
-                z.WaitForCompleted();
-                z.Close();
-                z.Open(d["two.gz"]);
-                z.AddFiles(ab[1]);
-                z.WaitForCompleted();
-                z.Close();
-                z.Open(d["two.gz"]);
-                Assert.Equal(1, z.FileCount);
-                Assert.Equal("b.bin", z.GetFileName(0));
-                z.Dispose();
-            }
-        }
-
-        [Fact]
-        public void GZip_MissingSourceIsCountedFailedAndTheRestIsAdded()
-        {
-            using (var d = new Dir())
-            {
-                string[] ab = MakeSources(d);
-                var z = new GZip();
-                z.Open(d["z.gz"]);
-                z.AddFiles(new[] { d["nope.txt"], ab[0] });
-                z.WaitForCompleted();
-                Assert.Equal(1, z.CompressResult.FailedCount);
-                Assert.Equal(1, z.CompressResult.SuccessCount);
-                Assert.Equal(1, z.FileCount);
-                z.Dispose();
-            }
+            GZip z = Pack("one.gz", a);
+            z.Close();
+            z.Open(P("two.gz"));
+            z.AddFiles(new[] { P("nope.txt"), b });
+            z.WaitForCompleted();
+            Assert.Equal(new[] { 1, 1 }, new[] { z.CompressResult.FailedCount, z.CompressResult.SuccessCount });
+            z.Close();
+            z.Open(P("two.gz"));
+            Assert.Equal(1, z.FileCount);
+            Assert.Equal("b.bin", z.GetFileName(0));
+            z.Dispose();
         }
 
         [Theory]
@@ -155,19 +119,12 @@ namespace telvenia.Tests
         [InlineData(true, "c")]
         public void GZip_ExtractReplacesExistingFileOnlyWhenAsked(bool replace, string expected)
         {
-            using (var d = new Dir())
-            {
-                MakeSources(d);
-                string old = d.Put("out/c.txt", Encoding.ASCII.GetBytes("old"));
-                var z = new GZip();
-                z.Open(d["z.gz"]);
-                z.AddFiles(d["src/f/c.txt"]);
-                z.WaitForCompleted();
-                z.ExtractAll(d["out"], replace);
-                z.WaitForCompleted();
-                z.Dispose();
-                Assert.StartsWith(expected, File.ReadAllText(old));
-            }
+            string old = Put("out/c.txt", Encoding.ASCII.GetBytes("old"));
+            GZip z = Pack("z.gz", P("src/f/c.txt"));
+            z.ExtractAll(P("out"), replace);
+            z.WaitForCompleted();
+            z.Dispose();
+            Assert.StartsWith(expected, File.ReadAllText(old));
         }
 
         // Posts run inline, so the events arrive in order on the worker and the last one ends the operation.
@@ -179,90 +136,75 @@ namespace telvenia.Tests
         static ProcessFileEventArgs Run(GZip2 z, Action start)
         {
             ProcessFileEventArgs last = null;
-            var done = new ManualResetEventSlim();
-            Action<ProcessFileEventArgs> fin = e => { if (e.State == State.Completed || e.State == State.Aborted) { last = e; done.Set(); } };
-            AddFileListEventHandler h1 = (s, e) => fin(e);
-            CompressFileListEventHandler h2 = (s, e) => fin(e);
-            ExtractFileListEventHandler h3 = (s, e) => fin(e);
-            z.ReportingAddFileProgress += h1;
-            z.ReportingCompressFileProgress += h2;
-            z.ReportingExtractFileProgress += h3;
+            Action<ProcessFileEventArgs> fin = e => { if (e.State == State.Completed || e.State == State.Aborted) last = e; };
+            z.ReportingAddFileProgress += (s, e) => fin(e);
+            z.ReportingCompressFileProgress += (s, e) => fin(e);
+            z.ReportingExtractFileProgress += (s, e) => fin(e);
             var old = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new Inline());
             try { start(); } finally { SynchronizationContext.SetSynchronizationContext(old); }
-            Assert.True(done.Wait(20000), "the operation did not finish");
-            z.ReportingAddFileProgress -= h1;
-            z.ReportingCompressFileProgress -= h2;
-            z.ReportingExtractFileProgress -= h3;
+            Assert.True(SpinWait.SpinUntil(() => last != null, 20000), "the operation did not finish");
             return last;
+        }
+
+        GZip2 Pack2(GZip2 z)
+        {
+            z.Open(P("z.gz"));
+            Run(z, () => z.AddFiles(new[] { a, b }));
+            Run(z, () => z.Compress());
+            return z;
         }
 
         [Fact]
         public void GZip2_PacksAFolderWithProgressAndExtractsFilesAndTimes()
         {
-            using (var d = new Dir())
-            {
-                MakeSources(d);
-                string[] rel = { "f/c.txt", "f/sub/e.txt" };
-                var when = new DateTime(2020, 1, 2, 3, 4, 5);
-                File.SetLastWriteTime(d["src/f/c.txt"], when);
-                var z = new GZip2 { ReportingProgressInternal = 0 };
-                int added = 0, packed = 0;
-                z.ReportingAddFileProgress += (s, e) => added = Math.Max(added, e.FileCount);
-                z.ReportingCompressFileProgress += (s, e) => { if (e.State == State.Running) packed++; };
-                z.Open(d["z.gz"]);
-                Run(z, () => z.AddFolder(d["src/f"], true, true));
-                Run(z, () => z.Compress());
-                Assert.Equal(2, added);
-                Assert.Equal(2, packed);
-                z.Close();
+            var when = new DateTime(2020, 1, 2, 3, 4, 5);
+            File.SetLastWriteTime(P("src/f/c.txt"), when);
+            var z = new GZip2 { ReportingProgressInternal = 0 };
+            int added = 0, packed = 0;
+            z.ReportingAddFileProgress += (s, e) => added = Math.Max(added, e.FileCount);
+            z.ReportingCompressFileProgress += (s, e) => { if (e.State == State.Running) packed++; };
+            z.Open(P("z.gz"));
+            Run(z, () => z.AddFolder(P("src/f"), true, true));
+            Run(z, () => z.Compress());
+            Assert.Equal(new[] { 2, 2 }, new[] { added, packed });
+            z.Close();
 
-                z.Open(d["z.gz"]);
-                Assert.Equal(2, z.FileCount);
-                var names = Enumerable.Range(0, 2).Select(i => z.GetFileInfo(i).FullName.Replace('/', '\\').TrimStart('\\')).OrderBy(s => s);
-                Assert.Equal(new[] { "f\\c.txt", "f\\sub\\e.txt" }, names);
-                Assert.Equal(State.Completed, Run(z, () => z.ExtractAll(d["out"])).State);
-                z.Dispose();
-                foreach (string r in rel) Same(d["src/" + r], d["out/" + r]);
-                Assert.Equal(when, File.GetLastWriteTime(d["out/f/c.txt"]));
-            }
+            z.Open(P("z.gz"));
+            Assert.Equal(2, z.FileCount);
+            var names = Enumerable.Range(0, 2).Select(i => z.GetFileInfo(i).FullName.Replace('/', '\\').TrimStart('\\')).OrderBy(s => s);
+            Assert.Equal(new[] { "f\\c.txt", "f\\sub\\e.txt" }, names);
+            Assert.Equal(State.Completed, Run(z, () => z.ExtractAll(P("out"))).State);
+            z.Dispose();
+            Same(P("src/f/c.txt"), P("out/f/c.txt"));
+            Same(P("src/f/sub/e.txt"), P("out/f/sub/e.txt"));
+            Assert.Equal(when, File.GetLastWriteTime(P("out/f/c.txt")));
         }
 
         [Fact]
         public void GZip2_CompressToWritesTheAddedFilesToTheTargetArchive()
         {
-            using (var d = new Dir())
-            {
-                string[] ab = MakeSources(d);
-                var z = new GZip2();
-                z.Open(d["first.gz"]);
-                Run(z, () => z.AddFiles(ab));
-                Run(z, () => z.CompressTo(d["second.gz"]));
-                Assert.False(z.IsBusy);
-                Assert.Equal(2, z.FileCount);
-                Assert.Equal("b.bin", z.GetFileName(1));
-                z.Close();
-                z.Open(d["second.gz"]);
-                Assert.Equal(2, z.FileCount);
-                z.Dispose();
-            }
+            var z = new GZip2();
+            z.Open(P("first.gz"));
+            Run(z, () => z.AddFiles(new[] { a, b }));
+            Run(z, () => z.CompressTo(P("second.gz")));
+            Assert.False(z.IsBusy);
+            Assert.Equal(2, z.FileCount);
+            Assert.Equal("b.bin", z.GetFileName(1));
+            z.Close();
+            z.Open(P("second.gz"));
+            Assert.Equal(2, z.FileCount);
+            z.Dispose();
         }
 
         [Fact]
         public void GZip2_ExtractFilesTakesOnlyTheNamedEntries()
         {
-            using (var d = new Dir())
-            {
-                string[] ab = MakeSources(d);
-                var z = new GZip2();
-                z.Open(d["z.gz"]);
-                Run(z, () => z.AddFiles(ab));
-                Run(z, () => z.Compress());
-                Run(z, () => z.ExtractFiles(new[] { "B.BIN", "none" }, d["out"]));
-                z.Dispose();
-                Same(ab[1], d["out/b.bin"]);
-                Assert.False(File.Exists(d["out/a.txt"]));
-            }
+            GZip2 z = Pack2(new GZip2());
+            Run(z, () => z.ExtractFiles(new[] { "B.BIN", "none" }, P("out")));
+            z.Dispose();
+            Same(b, P("out/b.bin"));
+            Assert.False(File.Exists(P("out/a.txt")));
         }
 
         // out/a.txt is a folder, so writing a.txt fails; b.bin comes after it.
@@ -272,23 +214,16 @@ namespace telvenia.Tests
         [InlineData(Operate.Abort, 0, State.Aborted, false)]
         public void GZip2_ExtractErrorFollowsOperateOnError(Operate op, int errors, State final, bool restExtracted)
         {
-            using (var d = new Dir())
-            {
-                string[] ab = MakeSources(d);
-                Directory.CreateDirectory(d["out/a.txt"]);
-                var z = new GZip2 { OperateOnError = op };
-                z.Open(d["z.gz"]);
-                Run(z, () => z.AddFiles(ab));
-                Run(z, () => z.Compress());
-                var seen = new System.Collections.Generic.List<ProcessFileErrorEventArgs>();
-                z.ExtractError += (s, e) => seen.Add(e);
-                Assert.Equal(final, Run(z, () => z.ExtractAll(d["out"])).State);
-                Assert.Equal(errors, seen.Count);
-                Assert.All(seen, e => Assert.EndsWith("a.txt", e.File));
-                Assert.NotEqual(0, z.ErrorCode);
-                Assert.Equal(restExtracted, File.Exists(d["out/b.bin"]));
-                z.Dispose();
-            }
+            Directory.CreateDirectory(P("out/a.txt"));
+            GZip2 z = Pack2(new GZip2 { OperateOnError = op });
+            var seen = new List<ProcessFileErrorEventArgs>();
+            z.ExtractError += (s, e) => seen.Add(e);
+            Assert.Equal(final, Run(z, () => z.ExtractAll(P("out"))).State);
+            Assert.Equal(errors, seen.Count);
+            Assert.All(seen, e => Assert.EndsWith("a.txt", e.File));
+            Assert.NotEqual(0, z.ErrorCode);
+            Assert.Equal(restExtracted, File.Exists(P("out/b.bin")));
+            z.Dispose();
         }
     }
 }

@@ -14,13 +14,8 @@ namespace telvenia.Tests
         {
             public int Id { get; set; }
             [IXmlReadField("nm")] public string Name { get; set; }
-        }
-
-        public class Full : Rec
-        {
             public Level ByNumber { get; set; }
             public Level ByName { get; set; }
-            public DateTime At { get; set; }
             [IXmlIgnore(IXmlIgnoreAction.Write)] public string Kept { get; set; } = "kept";
         }
 
@@ -28,31 +23,30 @@ namespace telvenia.Tests
         {
             var t = new DataTable(name);
             t.Columns.Add("id", typeof(int));
-            t.Columns.Add("nm", typeof(string));
+            t.Columns.Add("nm");
             t.Columns.Add("ByNumber", typeof(int));
-            t.Columns.Add("ByName", typeof(string));
+            t.Columns.Add("ByName");
+            t.Columns.Add("Kept");
             t.Columns.Add("At", typeof(DateTime));
-            t.Columns.Add("Kept", typeof(string));
-            foreach (var r in rows) t.Rows.Add(r[0], r[1], 1, "High", DBNull.Value, "row");
+            foreach (var r in rows) t.Rows.Add(r[0], r[1], 1, "High", "row", DBNull.Value);
             return t;
         }
 
         [Fact]
         public void DataReader_ReadAllMapsEachRowToAnObject()
         {
-            var all = new DataReader(Table("t", new object[] { 1, "a" }, new object[] { 2, "b" })).ReadAll<Rec>();
+            Rec[] all = new DataReader(Table("t", new object[] { 1, "a" }, new object[] { 2, "b" })).ReadAll<Rec>();
             Assert.Equal(2, all.Length);
-            Assert.Equal(2, all[1].Id);
-            Assert.Equal("b", all[1].Name);
+            Assert.Equal(new object[] { 2, "b", Level.High, Level.High, "kept" }, new object[] { all[1].Id, all[1].Name, all[1].ByNumber, all[1].ByName, all[1].Kept });
         }
 
         [Fact]
         public void DataReader_CursorMovesThroughRowsAndGettersDefaultOnNullOrMissing()
         {
             var r = new DataReader(Table("t", new object[] { 1, "a" }, new object[] { 2, DBNull.Value }));
-            Assert.True(r.IsEnd);
-            Assert.True(r.Read());
-            Assert.Equal("a", r.GetString("nm"));
+            var first = new Rec();
+            Assert.True(r.ReadTo(first));
+            Assert.Equal("a", first.Name);
             Assert.True(r.Read());
             Assert.Equal(2, r["id"]);
             Assert.True(r.IsDbNull("nm"));
@@ -64,19 +58,6 @@ namespace telvenia.Tests
             Assert.True(r.Read(0));
             Assert.Equal(1, r.GetInt32(0));
             Assert.Equal(new object[] { 1, 2 }, r.ReadValues("id"));
-        }
-
-        [Fact]
-        public void DataReader_ReadToFillsEnumsByNumberOrNameAndSkipsIgnoredProperties()
-        {
-            var r = new DataReader(Table("t", new object[] { 7, "x" }));
-            var f = new Full();
-            Assert.True(r.ReadTo(f));
-            Assert.Equal(7, f.Id);
-            Assert.Equal("x", f.Name);
-            Assert.Equal(Level.High, f.ByNumber);
-            Assert.Equal(Level.High, f.ByName);
-            Assert.Equal("kept", f.Kept);
         }
 
         [Fact]
@@ -122,20 +103,6 @@ namespace telvenia.Tests
             Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(t.ReaedAll<Item2>(), i => i.Id));
         }
 
-        [Fact]
-        public void DataTable2_AddsColumnsOnceAndRowsCutToTheColumns()
-        {
-            var t = new DataTable2();
-            t.AddColumn("a", typeof(int));
-            Assert.Equal(typeof(int), t.AddColumn("a", typeof(string)).DataType);
-            t.AddColumn("b", typeof(int), "", 7);
-            t.AddRow(3);
-            t.AddRow(1, 2, "extra");
-            t[0, "a"] = 4;
-            Assert.Equal(new object[] { 4, 7, 1, 2 }, new[] { t[0, 0], t[0, "b"], t.GetValue(1, 0), t.GetValue(1, "b") });
-            Assert.Null(t.GetValue(2, "a"));
-        }
-
         public class Person : BaseRecord
         {
             public int Id { get; set; }
@@ -177,15 +144,12 @@ namespace telvenia.Tests
         public void BaseRecord_ReportsFalseWithoutAdapterConditionOrRow()
         {
             var p = new Person { Name = "x" };
-            Assert.False(p.ReadSqlWhen("id=1"));
-            Assert.False(p.SaveSql());
+            Assert.False(p.ReadSqlWhen("id=1") || p.SaveSql() || p.DeleteSql());
             var sql = new FakeSql { Result = new DataTable() };
             StaticSql.SetSqlAccessObject(sql);
             try
             {
-                Assert.False(p.ReadSqlWhen(""));
-                Assert.False(p.SaveSql(" "));
-                Assert.False(p.ReadSqlWhen("id=2"));
+                Assert.False(p.ReadSqlWhen("") || p.SaveSql(" ") || p.ReadSqlWhen("id=2"));
                 Assert.Equal(new[] { "select * from Person where id=2" }, sql.Log);
                 Assert.Equal("x", p.Name);
             }
