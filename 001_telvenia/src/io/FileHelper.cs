@@ -522,7 +522,7 @@ namespace telvenia.io {
         public static System.IO.FileStream OpenFile( string _file, System.IO.FileMode _mode, System.IO.FileAccess _access, System.IO.FileShare _share ) {
             if ( string.IsNullOrEmpty( _file ) ) return null;
             try {
-                string path = GetFilePath( _file );
+                string path = System.IO.Path.GetDirectoryName( System.IO.Path.GetFullPath( _file ) );
                 // Missing parent folders are created before the stream is opened. Any failure
                 // returns null instead of throwing.
                 if ( !System.IO.Directory.Exists( path ) ) {
