@@ -495,7 +495,7 @@ namespace telvenia.io
             /*写入字符串的长度*/
             this.Write(strlen);
             /*写入实际的字符串*/
-            byte[] buff = Encoding.GetBytes(_value);
+            byte[] buff = Encoding.GetBytes(_value ?? string.Empty);
             WriteProtected(buff, 0, strlen);
             buff = null;
         }
@@ -524,7 +524,7 @@ namespace telvenia.io
             /*写入字符串的长度*/
             this.Write(strlen);
             /*写入实际的字符串*/
-            byte[] buff = Encoding.GetBytes(_value);
+            byte[] buff = Encoding.GetBytes(_value ?? string.Empty);
             WriteProtected(buff, 0, strlen);
             buff = null;
         }
@@ -1905,7 +1905,7 @@ namespace telvenia.io
 
         internal bool CheckCrc8(int _index, int _length, int _bccIndex)
         {
-            if ((_bccIndex + 2) > this.Count)
+            if ((_bccIndex + 1) > this.Count)
                 return false;
 
             UInt16 crc = Crc.CalcCrc16(this.BaseBuffer, _index, _length);
