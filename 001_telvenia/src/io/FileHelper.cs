@@ -264,13 +264,13 @@ namespace telvenia.io {
         }
 
         /// <summary>
-        /// 获取文件大小描述，单位可能是B,K,M,T或P
+        /// 获取文件大小描述，单位可能是B,K,M,G或T
         /// </summary>
         /// <param name="fileSize">文件大小</param>
         public static string GetFileSizeStr( long _value ) {
             // Zero and negative sizes both show as "0 B". Each unit step divides by 1024 and keeps
-            // up to two decimals. Example: 1536 gives "1.5 K". The step after M is labelled T, and
-            // anything of 1024 or more in that unit is shown in P.
+            // up to two decimals. Example: 1536 gives "1.5 K". The step after M is labelled G, and
+            // anything of 1024 or more in that unit is shown in T.
             if ( !( _value > 0 ) ) return "0 B";
             if ( _value < 1024 ) return _value.ToString() + " B";
             double num = _value;
@@ -284,10 +284,10 @@ namespace telvenia.io {
                 } else {
                     num /= 1024.0;
                     if ( num < 1024 ) {
-                        return num.ToString( "0.##" ) + " T";
+                        return num.ToString( "0.##" ) + " G";
                     } else {
                         num /= 1024.0;
-                        return num.ToString( "0.##" ) + " P";
+                        return num.ToString( "0.##" ) + " T";
                     }
                 }
             }
@@ -454,8 +454,6 @@ namespace telvenia.io {
             if ( bs[0] == 0xff && bs[1] == 0xfe ) {
                 return 1200;// unicode
             } else if ( bs[0] == 0xef && bs[1] == 0xbb && bs[2] == 0xbf ) {
-                _stream.Position = 0;
-                _stream.Read( bs, 0, 2 );
                 return 65001;// utf-8
             } else {
                 return 936;// default window encoding page code.
@@ -592,7 +590,7 @@ namespace telvenia.io {
             bool b = false;
             foreach ( var f in files ) {
                 b = DeleteFileCore( f );
-                if ( b ) break;
+                if ( !b ) break;
             }
             return b;
         }
@@ -613,12 +611,12 @@ namespace telvenia.io {
             if ( string.IsNullOrEmpty( _path ) ) return false;
             // With _deleteEmptyFolder set, only subfolders that IsEmptyFolder reports as empty are
             // attempted; otherwise every top-level subfolder is attempted.
-            string[] ds = System.IO.Directory.GetDirectories( _path, "", System.IO.SearchOption.TopDirectoryOnly );
+            string[] ds = System.IO.Directory.GetDirectories( _path, "*.*", System.IO.SearchOption.TopDirectoryOnly );
             bool b = false;
             foreach ( var d in ds ) {
                 if ( !_deleteEmptyFolder || IsEmptyFolder( d ) ) {
-                    b = DeleteFileCore( d );
-                    if ( b ) break;
+                    b = DeleteFolderCore( d, true );
+                    if ( !b ) break;
                 }
             }
             return b;
@@ -760,13 +758,13 @@ namespace telvenia.io {
 
         // 文件夹是否为空，即：没有文件，也没有子文件夹
         public static bool IsEmptyFolder( string _path ) {
-            // The search pattern passed here is an empty string, not "*.*". A folder counts as
-            // empty only when both the file listing and the subfolder listing are empty.
-            string[] fs = System.IO.Directory.GetFiles( _path, "", System.IO.SearchOption.TopDirectoryOnly );
+            // A folder counts as empty only when both the file listing and the subfolder listing
+            // are empty.
+            string[] fs = System.IO.Directory.GetFiles( _path, "*.*", System.IO.SearchOption.TopDirectoryOnly );
             if ( fs != null && fs.Length != 0 ) {
                 return false;
             }
-            fs = System.IO.Directory.GetDirectories( _path, "", System.IO.SearchOption.TopDirectoryOnly );
+            fs = System.IO.Directory.GetDirectories( _path, "*.*", System.IO.SearchOption.TopDirectoryOnly );
             if ( fs == null || fs.Length == 0 ) {
                 return true;
             }
