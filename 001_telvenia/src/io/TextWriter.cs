@@ -114,12 +114,12 @@ namespace telvenia.io
             }
             // FileShare.None holds the file exclusively until Close.
             m_fs = FileHelper.OpenFile(_file, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
-            m_writer = new StreamWriter(m_fs, _encode);
             if (m_fs.Length >= 1)
             {
                 // Seeking to the end makes every write an append to existing content.
                 m_fs.Position = m_fs.Length;
             }
+            m_writer = new StreamWriter(m_fs, _encode);
             m_opened = true;
             m_flushableCount = 0;
             return true;
