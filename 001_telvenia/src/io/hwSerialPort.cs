@@ -688,12 +688,15 @@ namespace telvenia.io {
                 if (m_dev == null || !m_dev.IsOpen)
                     return null;
                 byte[] buff;
+                DataProcessMode = hwPortDataProcessMode.Command;
                 m_dev.Write(_data, _index, _count);
                 if (_receiveByteLength <= 0) {//没有预期返回字节
+                    DataProcessMode = hwPortDataProcessMode.Default;
                     buff = new byte[0];
                     return buff;
                 }
                 buff = ReadCore(_receiveByteLength, _timeOut);
+                DataProcessMode = hwPortDataProcessMode.Default;
                 return buff;
             }
         }
