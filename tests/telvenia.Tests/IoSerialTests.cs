@@ -76,9 +76,10 @@ namespace telvenia.Tests
 
         public void Dispose()
         {
-            if (Peer != null && Peer.IsOpen) Peer.Close();
-            unlink(Port);
-            if (!m_socat.HasExited) m_socat.Kill();
+            try { if (!m_socat.HasExited) m_socat.Kill(); } catch (InvalidOperationException) { }
+            foreach (string link in new[] { Port, m_a + "a", m_a + "b" })
+                unlink(link);
+            try { Peer?.Close(); } catch (IOException) { }
         }
     }
 
