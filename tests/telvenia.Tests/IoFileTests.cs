@@ -6,6 +6,10 @@ using telvenia.io;
 using Xunit;
 using TFileStream = telvenia.io.FileStream;
 
+// One test at a time: many tests wait on background threads, timers and serial ports, which
+// Mono's thread pool starts late under parallel load, and libgdiplus is not thread-safe.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace telvenia.Tests
 {
     /// <summary>A unique folder under the temp path, removed on Dispose.</summary>

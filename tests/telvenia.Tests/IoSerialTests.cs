@@ -176,7 +176,7 @@ namespace telvenia.Tests
             var sp = new hwSerialPort { SendInterval = 0, ReceiveTimeOut = 400 };
             Assert.True(sp.Open(Port, 9600, Parity.None));
             var sw = Stopwatch.StartNew();
-            var call = Task.Run(() => sp.SendAndReceive(new byte[] { 9 }, 4));
+            var call = Task.Factory.StartNew(() => sp.SendAndReceive(new byte[] { 9 }, 4), TaskCreationOptions.LongRunning);
             bool sawCommand = WaitFor(() => sp.DataProcessMode == hwPortDataProcessMode.Command || call.IsCompleted);
             Assert.True(sawCommand && sp.DataProcessMode == hwPortDataProcessMode.Command);
             Assert.Empty(await call);

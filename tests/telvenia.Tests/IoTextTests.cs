@@ -69,7 +69,16 @@ namespace telvenia.Tests
         {
             string[] lines = new string[0];
             for (int i = 0; i < 100 && lines.Length < count; i++, Thread.Sleep(50))
-                try { lines = File.ReadAllLines(file); } catch (IOException) { }
+                // FileShare.ReadWrite: Mono refuses the writer's open while a reader that shares
+                // only Read holds the file.
+                try
+                {
+                    var read = new System.Collections.Generic.List<string>();
+                    using (var r = new StreamReader(new System.IO.FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        for (string line; (line = r.ReadLine()) != null; ) read.Add(line);
+                    lines = read.ToArray();
+                }
+                catch (IOException) { }
             return lines;
         }
 
