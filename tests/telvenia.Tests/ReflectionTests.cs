@@ -72,6 +72,20 @@ namespace telvenia.Tests
             Assert.True(Reflection.CheckPropAttribEqual(P("NoWrite"), typeof(IXmlIgnoreAttribute), null, (int)IXmlIgnoreAction.Write));
         }
 
+        [Fact]
+        public void CheckPropAttribNotEqualHoldsForAPropertyWithoutTheAttribute()
+        {
+            Assert.True(Reflection.CheckPropAttribNotEqual(P("Plain"), typeof(IXmlIgnoreAttribute)));
+            Assert.False(Reflection.CheckPropAttribNotEqual(P("Bare"), typeof(IXmlIgnoreAttribute)));
+        }
+
+        [Fact]
+        public void EnumNamedArgumentsCompareAsTheirEnum()
+        {
+            Assert.True(Reflection.CheckPropAttribEqual(P("Secret"), typeof(IXmlEncryptAttribute), "Mode", IXmlEncryptMode.RSA));
+            Assert.False(Reflection.CheckPropAttribEqual(P("Secret"), typeof(IXmlEncryptAttribute), "Mode", IXmlEncryptMode.BASE64));
+        }
+
         [Theory]
         [InlineData("Plain", IXmlIgnoreAction.Default, false)]
         [InlineData("Plain", IXmlIgnoreAction.Write, false)]

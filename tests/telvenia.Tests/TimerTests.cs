@@ -126,6 +126,44 @@ namespace telvenia.Tests
             Assert.Equal(1, aborted);
         }
 
+        /// <summary>Holds the BackgroundWorker's completion until the test runs it.</summary>
+        sealed class Held : SynchronizationContext
+        {
+            public readonly System.Collections.Concurrent.BlockingCollection<Action> Posts = new System.Collections.Concurrent.BlockingCollection<Action>();
+            public override void Post(SendOrPostCallback d, object state) { Posts.Add(() => d(state)); }
+            public void RunNext() { Action a; Assert.True(Posts.TryTake(out a, 5000)); a(); }
+        }
+
+        [Fact]
+        public void TimerOnceStopOrRestartAfterTheWaitEndedIsNotLost()
+        {
+            var old = SynchronizationContext.Current;
+            var held = new Held();
+            SynchronizationContext.SetSynchronizationContext(held);
+            try
+            {
+                var t = new TimerOnce { Interval = 100 };
+                int elapsed = 0, aborted = 0;
+                t.Elapsed += (s, e) => elapsed++;
+                t.TimerAborted += (s, e) => aborted++;
+                t.Start(100);
+                SpinWait.SpinUntil(() => held.Posts.Count > 0, 5000);   // the wait is over
+                t.Stop();
+                held.RunNext();
+                Assert.False(t.IsRunning);
+                Assert.Equal(new[] { 1, 0 }, new[] { aborted, elapsed });
+                t.Start(100);
+                SpinWait.SpinUntil(() => held.Posts.Count > 0, 5000);
+                t.Restart();
+                held.RunNext();
+                Assert.True(t.IsRunning);   // runs again instead of firing now
+                Assert.Equal(0, elapsed);
+                held.RunNext();
+                Assert.Equal(new[] { 1, 1 }, new[] { aborted, elapsed });
+            }
+            finally { SynchronizationContext.SetSynchronizationContext(old); }
+        }
+
         [Fact]
         public void SleepWaitsAndCanBeAborted()
         {

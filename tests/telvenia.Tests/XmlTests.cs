@@ -138,6 +138,45 @@ namespace telvenia.Tests
         }
 
         [Fact]
+        public void BinaryOptionFilesLoadBackAndForeignOrMissingFilesChangeNothing()
+        {
+            var m = new Many
+            {
+                L = DataTests.Level.High, At = new DateTime(2024, 1, 2, 3, 4, 5), C = Color.FromArgb(1, 2, 3, 4),
+                Bytes = new byte[] { 1, 0xFF }, Secret = "中文 hi", NotSaved = 1, NotLoaded = 2,
+            };
+            m.Child.X = 5;
+            Reflection.SaveBinaryObj(F("m.bin"), m);
+            var n = new Many();
+            Reflection.LoadBinaryObj(F("m.bin"), n);
+            Assert.Equal(new object[] { m.L, m.At, m.C.ToArgb(), "中文 hi", 5, 0, 0 },
+                new object[] { n.L, n.At, n.C.ToArgb(), n.Secret, n.Child.X, n.NotSaved, n.NotLoaded });
+            Assert.Equal(m.Bytes, n.Bytes);
+            Func<string, string> foreign = file =>
+            {
+                byte[] bytes = File.ReadAllBytes(F(file));
+                bytes[132] ^= 1;   // another file code, the rest as it was
+                File.WriteAllBytes(F("x" + file), bytes);
+                return F("x" + file);
+            };
+            var k = new Many { NotSaved = 3 };
+            IXmlOption.LoadBinaryObj(foreign("m.bin"), k);
+            IXmlOption.LoadBinaryObj(F("none.bin"), k);
+            Assert.Equal(new object[] { DataTests.Level.Low, null, 3 }, new object[] { k.L, k.Secret, k.NotSaved });
+
+            var c = new IXmlCustomData(F("c.bin"), false);
+            c.Add("i", 5);
+            c.Add("s", "x y");
+            c.Add("b", new byte[] { 0x0A, 0x0B });
+            c.Add("d", new DateTime(2024, 1, 2, 3, 4, 5));
+            c.SaveFile();
+            var r = new IXmlCustomData(F("c.bin"), false);
+            Assert.Equal(new object[] { 5, "x y", new DateTime(2024, 1, 2, 3, 4, 5) }, new object[] { r.GetInt32("i"), r.GetString("s"), r.GetDateTime("d") });
+            Assert.Equal(new byte[] { 0x0A, 0x0B }, r.GetBytes("b"));
+            Assert.False(new IXmlCustomData(foreign("c.bin"), false).ContainsKey("i"));
+        }
+
+        [Fact]
         public void IXmlCustomData_KeepsTypedValuesThroughXml()
         {
             var c = new IXmlCustomData();

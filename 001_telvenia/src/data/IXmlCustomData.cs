@@ -36,8 +36,6 @@ namespace telvenia.data
             }
             else
             {
-                // Binary mode leaves the dictionary empty, so a later Save writes an empty set
-                // unless values are added first.
                 LoadFile(_file);
                 m_fileExt = 1;
             }
@@ -1351,10 +1349,26 @@ namespace telvenia.data
 				return;
 			}
 
-			// This only records the path and switches Save to the binary format; no entries are
-			// read from the file here.
 			m_file = _file;
             m_fileExt = 1;
+
+			// Reads back what SaveFileCore writes; a missing file or one of another code adds
+			// nothing.
+			FileStream zts_File = new FileStream();
+			if( zts_File.Open( _file, false ) && zts_File.ReadFileVersion( FileCode.OPTIONSTRESM ) == 1 )
+			{
+				zts_File.Position = 512;
+				int count = zts_File.ReadInt32();
+				for( int i = 0; i < count; i ++ )
+				{
+					string key = zts_File.ReadString();
+					string type = zts_File.ReadString();
+					ReadValueCore( key, EncipherV2.Decrypt( util.Bits.GetHex( zts_File.ReadString() ) ), type );
+				}
+			}
+			zts_File.Close();
+			zts_File.Dispose();
+			zts_File = null;
 		}
 
 		/// <summary>

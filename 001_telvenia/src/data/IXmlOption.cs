@@ -870,6 +870,53 @@ namespace telvenia.data
             }
             m_file = _file;
             m_fileExt = 1;
+
+            // Reads back what SaveFileCore writes: the version header, then the values from
+            // offset 512. A missing file or one of another code leaves the object as it is.
+            FileStream fs = new FileStream();
+            if (fs.Open(_file, false) && fs.ReadFileVersion(FileCode.OPTIONSTRESM) == 1)
+            {
+                fs.Position = 512;
+                foreach (var item in _obj1.GetType().GetProperties())
+                {
+                    ReadStream(item, _obj1, fs);
+                }
+            }
+            fs.Close();
+            fs.Dispose();
+            fs = null;
+        }
+        private void ReadStream(PropertyInfo _prop, object _obj, FileStream _stream)
+        {
+            // Mirrors WriteStream entry by entry, so a value is read even when it is not set.
+            if (util.Reflection.CheckPropIgnoreAttribute(_prop, IXmlIgnoreAction.WriteFile))
+            {
+                return;
+            }
+            if (util.Reflection.CheckPropAttribEqual(_prop, typeof(IXmlChildsAttribute)))
+            {
+                object otherObj = _prop.GetValue(_obj);
+
+                PropertyInfo[] otherProps = _prop.PropertyType.GetProperties();
+                int count = _stream.ReadInt32();
+                for (int i = 0; i < count && i < otherProps.Length; i++)
+                {
+                    ReadStream(otherProps[i], otherObj, _stream);
+                    // Skips the four random bytes that follow each child entry.
+                    _stream.Skip(4);
+                }
+            }
+            else
+            {
+                string value = EncipherV2.Decrypt(Bits.GetHex(_stream.ReadString()));
+                // The same rules as ReadXml decide whether the value is set.
+                if (util.Reflection.CheckPropIgnoreAttribute(_prop, IXmlIgnoreAction.ReadFile) ||
+                    _prop.SetMethod == null || !_prop.SetMethod.IsPublic)
+                {
+                    return;
+                }
+                PutPropItemValueOfString(_prop, _obj, value);
+            }
         }
 
         public void SaveFile()

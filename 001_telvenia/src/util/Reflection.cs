@@ -147,15 +147,11 @@ namespace telvenia.util {
         /// <param name="_attValue">成员变量对应的特性值，如果为空，表示判断属性是否配置特性</param>
         public static bool CheckPropAttribNotEqual(PropertyInfo _item, Type _attrib, string _attName, object _attValue) {
             object[] atts = GetPorpAttribInternal(_item, _attrib, _attName);
-            // GetPorpAttribInternal never returns null for a property with attributes, so this
-            // branch rarely applies.
-            if (atts == null) { return true; }
+            // A property without the attribute gets an empty array and counts as not equal.
+            if (atts == null || atts.Length == 0) { return true; }
 
             //如果输入的指定属性的值为空，表示判断是否配置某特性，只要属性配置了，就算配置了
             if (_attValue == null) { return false; }
-
-            // No value found counts as "not equal" here, the opposite of CheckPropAttribEqual.
-            if (atts.Length == 0) { return true; }
 
             return !object.Equals(atts[0], _attValue);
         }
@@ -219,7 +215,10 @@ namespace telvenia.util {
                         // Named arguments match case-insensitively, and only the first match per
                         // usage is taken.
                         if (string.Compare(arg.MemberName, _argName, true) == 0) {
-                            args.Add(arg.TypedValue.Value);
+                            // An enum-typed value is handed back as its enum, not as the
+                            // underlying integer, so it compares equal to the enum value.
+                            CustomAttributeTypedArgument typed = arg.TypedValue;
+                            args.Add(typed.ArgumentType.IsEnum ? Enum.ToObject(typed.ArgumentType, typed.Value) : typed.Value);
                             break;
                         }
                     }

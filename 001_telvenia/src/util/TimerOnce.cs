@@ -65,19 +65,25 @@ namespace telvenia.util {
 
         //工作完成事件，异步事件
         void bw1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
-            if (e.Cancelled) {
-                if (m_state.Check(State.ExitRequest)) {
-                    //恢复状态
-                    m_state.Set(State.None);
-                    if (TimerAborted != null) {
-                        TimerAborted(this, new EventArgs());
-                    }
-                    return;
-                } else {
-                    //终止计时器
-                    Dispose();
-                    return;
+            // A Stop that arrives after the wait has ended ends the run as a stop does.
+            if (m_state.Check(State.ExitRequest)) {
+                //恢复状态
+                m_state.Set(State.None);
+                if (TimerAborted != null) {
+                    TimerAborted(this, new EventArgs());
                 }
+                return;
+            }
+            if (e.Cancelled) {
+                //终止计时器
+                Dispose();
+                return;
+            }
+            // A Restart that arrives after the wait has ended starts the timer again.
+            if (m_state.Check(State.Any)) {
+                m_state.Set(State.None);
+                Start(Interval, (CallBackMethodHandler)e.Result);
+                return;
             }
 
             //执行触发事件
