@@ -186,6 +186,36 @@ namespace telvenia.Tests
             sp.Close();
         }
 
+        // Read waits in Command mode too, so the DataReceived handler leaves the bytes to it.
+        [Fact]
+        public async Task SerialReadHoldsCommandModeUntilTimeout()
+        {
+            var sp = new hwSerialPort { SendInterval = 0 };
+            Assert.True(sp.Open(Port, 9600, Parity.None));
+            var call = Task.Factory.StartNew(() => sp.Read(4, 400), TaskCreationOptions.LongRunning);
+            bool sawCommand = WaitFor(() => sp.DataProcessMode == hwPortDataProcessMode.Command || call.IsCompleted);
+            Assert.True(sawCommand && sp.DataProcessMode == hwPortDataProcessMode.Command);
+            Assert.Empty(await call);
+            Assert.Equal(hwPortDataProcessMode.Default, sp.DataProcessMode);
+            sp.Close();
+        }
+
+        // Two sends in a row (most often within the same millisecond) are SendInterval apart.
+        [Fact]
+        public void SerialKeepsSendIntervalBetweenBackToBackSends()
+        {
+            var sp = new hwSerialPort { SendInterval = 0 };
+            Assert.True(sp.Open(Port, 9600, Parity.None));
+            Assert.True(sp.Send(new byte[] { 1 })); // compiles the path, so the next two are quick
+            sp.SendInterval = 300;
+            Assert.True(sp.Send(new byte[] { 2 }));
+            var sw = Stopwatch.StartNew();
+            Assert.True(sp.Send(new byte[] { 3 }));
+            Assert.True(sw.ElapsedMilliseconds >= 250, "gap: " + sw.ElapsedMilliseconds);
+            Assert.Equal(new byte[] { 1, 2, 3 }, m_pair.Read(3));
+            sp.Close();
+        }
+
         [Fact]
         public void SerialSendsTextAndReadsWhatArrives()
         {

@@ -424,7 +424,9 @@ namespace telvenia.io {
         /// <returns>端口未打开时返回null</returns>
         public byte[] Read(int _byteLength , int _timeOut) {
             lock (m_lockObj) {
+                DataProcessMode = hwPortDataProcessMode.Command;
                 byte[] buff = ReadCore(_byteLength, _timeOut);
+                DataProcessMode = hwPortDataProcessMode.Default;
                 return buff;
             }
         }
@@ -734,7 +736,7 @@ namespace telvenia.io {
                 return;
             uint tick = 0;
             tick = (uint)Environment.TickCount;
-            if (tick > m_sendTime) {
+            if (tick >= m_sendTime) {
                 tick = tick - m_sendTime;
             } else {
                 tick = uint.MaxValue - m_sendTime + tick;
