@@ -207,6 +207,45 @@ namespace telvenia.Tests
             Assert.False(File.Exists(P("out/a.txt")));
         }
 
+        // Each call sets IsBusy and only the finished worker clears it, so polling it is enough.
+        [Fact]
+        public void GZip2_IsBusyCanBeWaitedOnBetweenCalls()
+        {
+            var z = new GZip2();
+            Action wait = () => Assert.True(SpinWait.SpinUntil(() => !z.IsBusy, 20000), "still busy");
+            for (int i = 0; i < 20; i++)
+            {
+                z.Open(P(i + ".gz"));
+                z.AddFolder(P("src/f"), true);
+                wait();
+                z.Compress();
+                wait();
+                z.Close();
+                z.Open(P(i + ".gz"));
+                z.ExtractAll(P("out" + i));
+                wait();
+                Same(P("src/f/c.txt"), P("out" + i + "/f/c.txt"));
+                Same(P("src/f/sub/e.txt"), P("out" + i + "/f/sub/e.txt"));
+            }
+            z.Dispose();
+        }
+
+        [Fact]
+        public void GZip2_CompressPacksEachAddedFileOnce()
+        {
+            var z = new GZip2();
+            z.Open(P("z.gz"));
+            foreach (string f in new[] { a, b })
+            {
+                Run(z, () => z.AddFile(f));
+                Run(z, () => z.Compress());
+            }
+            z.Close();
+            z.Open(P("z.gz"));
+            Assert.Equal(new[] { "a.txt", "b.bin" }, Enumerable.Range(0, z.FileCount).Select(z.GetFileName));
+            z.Dispose();
+        }
+
         // out/a.txt is a folder, so writing a.txt fails; b.bin comes after it.
         [Theory]
         [InlineData(Operate.Default, 1, State.Completed, true)]

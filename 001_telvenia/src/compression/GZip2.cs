@@ -198,6 +198,7 @@ namespace telvenia.compression
                 IsBusy = false;
                 return;
             }
+            IsBusy = true;
             Tran1 tran = new Tran1Packaging(null);
             m_work1.RunWorkerAsync(tran);
         }
@@ -231,6 +232,7 @@ namespace telvenia.compression
         #region m_work1处理
         private void work1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            IsBusy = false;
             if (e.Result != null)
             {
                 object o = e.Result;
@@ -292,7 +294,6 @@ namespace telvenia.compression
                 m_st1 = telvenia.util.State.None;
             if (arg != null) arg.SetState(m_st1);
             m_st1 = telvenia.util.State.None;
-            IsBusy = false;
             e.Result = arg;
         }
         private bool IsPaused()
@@ -385,6 +386,7 @@ namespace telvenia.compression
                 if (r != null) m_files.Add(r);
                 k++;
             }
+            m_srcFiles.RemoveRange(0, k);
             if (m_st1 == telvenia.util.State.Running) m_st1 = telvenia.util.State.Completed; 
             return arg;
         }
@@ -557,6 +559,7 @@ namespace telvenia.compression
             m_err.Add();
             Tran1Extract tran = new Tran1Extract(_destFolder, _replace, null);
             m_st1 = telvenia.util.State.Running;
+            IsBusy = true;
             m_work1.RunWorkerAsync(tran);
         }
         public void ExtractFile(string _file, string _destFolder)
@@ -576,6 +579,7 @@ namespace telvenia.compression
             if (m_files.Count == 0) return;
             if (!telvenia.io.FileHelper.CreateFolder(_destFolder)) return;
             Tran1Extract tran = new Tran1Extract(_destFolder, _replace, _files);
+            IsBusy = true;
             m_work1.RunWorkerAsync(tran);
         }
         public void Close() 
