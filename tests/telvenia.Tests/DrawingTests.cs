@@ -401,6 +401,27 @@ namespace telvenia.Tests
             At(Color.FromArgb(73, 73, 73), canvas, 0, 0);
         }
 
+        // Frames are stepped on the loaded GIF, also in gray mode and while fading.
+        [Fact]
+        public void AnimationStepsFramesInGrayAndWhileFading()
+        {
+            var a = new gdiImage8();
+            a.LoadImage(Gif3());
+            a.ConvertToGray();
+            var canvas = White(1, 1);
+            var g = Graphics.FromImage(canvas);
+            for (int i = 0; i < 3; i++) a.SelectNextFrame();
+            Assert.Equal(2, a.FramePosition);
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
+            At(Color.FromArgb(28, 28, 28), canvas, 0, 0);
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None, 1);
+            At(Color.FromArgb(150, 150, 150), canvas, 0, 0);
+            a.Option.OpacityStep = -50;
+            a.SelectFirstFrame();
+            for (int i = 0; i < 3; i++) a.SelectNextFrame();
+            Assert.Equal(2, a.FramePosition);
+        }
+
         [Fact]
         public void SpriteMovesAndTurnsOnEveryDraw()
         {

@@ -310,10 +310,21 @@ namespace telvenia.drawing
             }
             else if(_frameIndex >= 0 && _frameIndex < m_frameCount )
             {
-                // The frame is selected on the image in use, which may be the gray or alpha copy
-                // rather than m_image.
-                this.m_usingImage.SelectActiveFrame(m_dime, _frameIndex);
+                // The frame is selected on m_image; the gray and alpha copies hold one frame, so
+                // the image in use is derived again from the new frame.
+                this.m_image.SelectActiveFrame(m_dime, _frameIndex);
                 m_frameIndex = _frameIndex;
+                m_usingImage = m_image;
+                if (m_isGray)
+                {
+                    m_imageGray.Dispose();
+                    m_imageGray = gdiEffect.ConvertToGray((Bitmap)m_image);
+                    m_usingImage = m_imageGray;
+                }
+                if (m_imageOption.Opacity < 255)
+                {
+                    m_usingImage = gdiEffect.ConvertAlpha((Bitmap)m_usingImage, (int)m_imageOption.Opacity);
+                }
             }
         }
 
@@ -413,13 +424,8 @@ namespace telvenia.drawing
         public void DrawImage(Graphics _g, Rectangle _destinationBounds, glLayout _layout, int _framePosition) 
         {
             if (m_usingImage == null || _g == null ) return;
-            // A valid, different index changes the frame before drawing; m_frameIndex is updated
-            // to match.
-            if (_framePosition >= 0 && _framePosition < m_frameCount && _framePosition != m_frameIndex)
-            {
-                m_frameIndex = _framePosition;
-                m_image.SelectActiveFrame(m_dime, m_frameIndex);
-            }
+            // A valid, different index changes the frame before drawing, as SelectFrame does.
+            this.SelectFrame(_framePosition);
             m_drawingOpt.Destination = _destinationBounds;
             // The source always spans the whole current image, using the bounds stored at load
             // time.
