@@ -67,11 +67,16 @@ namespace telvenia.Tests
             {
                 var buf = new byte[256];
                 while (!Volatile.Read(ref stop))
-                    try { Peer.Write(buf, 0, Peer.Read(buf, 0, buf.Length)); } catch (TimeoutException) { }
+                {
+                    // Never waits inside Peer.Read: under Mono on a pty it can outlast ReadTimeout.
+                    int n = Math.Min(Peer.BytesToRead, buf.Length);
+                    if (n == 0) Thread.Sleep(5);
+                    else try { Peer.Write(buf, 0, Peer.Read(buf, 0, n)); } catch (TimeoutException) { }
+                }
             });
             echo.Start();
             try { return act(); }
-            finally { Volatile.Write(ref stop, true); echo.Join(2000); }
+            finally { Volatile.Write(ref stop, true); Assert.True(echo.Join(2000), "the echo thread did not end"); }
         }
 
         public void Dispose()

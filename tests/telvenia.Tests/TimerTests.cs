@@ -142,7 +142,7 @@ namespace telvenia.Tests
             SynchronizationContext.SetSynchronizationContext(held);
             try
             {
-                var t = new TimerOnce { Interval = 100 };
+                var t = new TimerOnce();   // Interval keeps its 1000 ms default
                 int elapsed = 0, aborted = 0;
                 t.Elapsed += (s, e) => elapsed++;
                 t.TimerAborted += (s, e) => aborted++;
@@ -156,8 +156,11 @@ namespace telvenia.Tests
                 SpinWait.SpinUntil(() => held.Posts.Count > 0, 5000);
                 t.Restart();
                 held.RunNext();
+                var sw = Stopwatch.StartNew();
                 Assert.True(t.IsRunning);   // runs again instead of firing now
                 Assert.Equal(0, elapsed);
+                SpinWait.SpinUntil(() => held.Posts.Count > 0, 5000);
+                Assert.InRange(sw.ElapsedMilliseconds, 90, 700);   // the run's 100 ms, not Interval
                 held.RunNext();
                 Assert.Equal(new[] { 1, 1 }, new[] { aborted, elapsed });
             }

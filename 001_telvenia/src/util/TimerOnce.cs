@@ -18,6 +18,8 @@ namespace telvenia.util {
         private AsyncState m_state;
         //间隔时间，毫秒计时
         private int m_interval;
+        //本次计时的等待时间，毫秒计时
+        private int m_delay;
 
         //计时器触发事件
         public event EventHandler Elapsed;
@@ -79,10 +81,11 @@ namespace telvenia.util {
                 Dispose();
                 return;
             }
-            // A Restart that arrives after the wait has ended starts the timer again.
+            // A Restart that arrives after the wait has ended starts the timer again with the
+            // run's own delay.
             if (m_state.Check(State.Any)) {
                 m_state.Set(State.None);
-                Start(Interval, (CallBackMethodHandler)e.Result);
+                Start(m_delay, (CallBackMethodHandler)e.Result);
                 return;
             }
 
@@ -174,6 +177,7 @@ namespace telvenia.util {
             // Repeated Start calls while running or stopping are ignored.
             if (p1.HasExited || !m_state.Check(State.None)) { return; }
             m_state.Set(State.Running);
+            m_delay = _delayMilliseconds;
             //传递的参数
             object[] args = new object[] { _delayMilliseconds, _method };
             //执行异步计时任务
