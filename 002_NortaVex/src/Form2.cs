@@ -290,32 +290,34 @@ namespace NortaVex
 
         private void SaveRecord()
         {
+            SQLiteTransaction trans = null;
             try
             {
                 // The incremented serial is both the master row's FSerial and each detail row's
-                // FID, which links the two tables.
+                // FID, which links the two tables. The master row is inserted inside the same
+                // transaction as the detail rows, so a failure leaves neither behind.
                 FSerial_num++;
+                trans = dba.con.BeginTransaction();
                 dba.InsertTable(@"INSERT INTO TDataRecord (FSerial,FTimer,FInfo,FCompany,FOrder,FProductName,FProductNorm,FProductBar,FUser,FSchemeName,FFrequency,FFailType,FTestType,FCycle,FResult)VALUES (
                               '" + FSerial_num.ToString() + "','" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + @"',
                               '" + SqlText(AFInfo.Text) + "','" + SqlText(AFCompany.Text) + "','" + SqlText(AFOrder.Text) + "','" + SqlText(AFProductName.Text) + "','" + SqlText(AFProductNorm.Text) + "','" + SqlText(AFProductBar.Text) + "','" + SqlText(AFUser.Text) + @"',
                               '" + SqlText(AFFName.Text) + "','" + SqlText(AFFrequency.Text) + "','" + SqlText(AFFailType.Text) + "','" + SqlText(AFTestType.Text) + "','" + SqlText(AFCycle.Text) + "','" + SqlText(FResult) + "')");//测试方案主信息
-                // One command object is reused for every detail row. The rows are executed inside
-                // the transaction opened below and committed only after all rows succeed.
+                // One command object is reused for every detail row; its parameters are cleared
+                // for each row. The rows are committed only after all rows succeed.
                 dba.command.CommandText = @"INSERT INTO TDataRecordList (FID,FNumber,FGroup,FProject,FTestTimer,FParameter,FRLower,FRUpper,FRResult,FRUnit,FTimer,FModel,
             FCLower,FCUpper,FCResult,FPLower,FPUpper,FPResult,FFLower,FFUpper,FFResult,FResult)VALUES (@FID,@FNumber,@FGroup,@FProject,@FTestTimer,@FParameter,
             @FRLower,@FRUpper,@FRResult,@FRUnit,@FTimer,@FModel,
             @FCLower,@FCUpper,@FCResult,@FPLower,@FPUpper,@FPResult,@FFLower,@FFUpper,@FFResult,@FResult)";//方案明细信息
 
-                SQLiteTransaction trans = dba.con.BeginTransaction();
-
                 foreach (DataRow item in this.ATSchemeList.Rows)
                 {
+                    dba.command.Parameters.Clear();
                     dba.command.Parameters.AddWithValue("@FID", FSerial_num.ToString());
                     dba.command.Parameters.AddWithValue("@FNumber", item["FNumber"].ToString());
                     dba.command.Parameters.AddWithValue("@FGroup", item["FGroup"].ToString());
                     dba.command.Parameters.AddWithValue("@FProject", item["FProject"].ToString());
                     // An empty test time is replaced by the current time. Otherwise the value must
-                    // be a DateTime, or the cast throws and the commit is never reached.
+                    // be a DateTime, or the cast throws and the record is rolled back.
                     dba.command.Parameters.AddWithValue("@FTestTimer", item["FTestTimer"].ToString() == "" ? System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") : ((DateTime)item["FTestTimer"]).ToString("yyyy-MM-dd HH:mm:ss"));
                     dba.command.Parameters.AddWithValue("@FParameter", item["FParameter"].ToString());
                     dba.command.Parameters.AddWithValue("@FRLower", item["FRLower"].ToString());
@@ -340,8 +342,15 @@ namespace NortaVex
                 trans.Commit();
                 trans.Dispose();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // Disposing the uncommitted transaction rolls back the master and detail rows. The
+                // reused command cannot run again after a failed step, so it is replaced.
+                trans?.Dispose();
+                dba.command.Dispose();
+                dba.command = dba.con.CreateCommand();
+                FSerial_num--;
+                uiLabel23.Text = "保存记录失败:" + ex.Message;
             }
         }
 
@@ -761,8 +770,8 @@ namespace NortaVex
             {
                 BQ[i].Text = TS[i];
             }
-            SaveRecord();
             uiLabel23.Text = "测试完成";
+            SaveRecord();
             Auto_Test = false;
             timer2.Stop();
             uiButton21.Enabled = true;

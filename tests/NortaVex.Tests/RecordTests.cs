@@ -54,6 +54,25 @@ namespace NortaVex.Tests
         }
 
         [Fact]
+        public void AFailedDetailInsertLeavesNoRecordTellsTheUserAndLaterSavesWork()
+        {
+            using (new AppDir())
+            {
+                Form2 form = Ui.OpenMainWithPlan();
+                Db(form).InsertTable("CREATE TABLE full (x); INSERT INTO full VALUES (1); CREATE TRIGGER full BEFORE INSERT ON TDataRecordList WHEN NEW.FNumber = '12' AND EXISTS (SELECT * FROM full) BEGIN SELECT RAISE(ABORT, 'disk full'); END");
+                Save(form, "B1", "合格");
+                Assert.Contains("disk full", form.uiLabel23.Text);
+                Assert.Equal(0, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord"));
+                Assert.Equal(0, Db(form).ReadVaue("SELECT count(*) FROM TDataRecordList"));
+
+                Db(form).InsertTable("DELETE FROM full");
+                Save(form, "B2", "合格");
+                Assert.Equal(1, Db(form).ReadVaue("SELECT FSerial FROM TDataRecord WHERE FProductBar='B2'"));
+                Assert.Equal(12, Db(form).ReadVaue("SELECT count(*) FROM TDataRecordList WHERE FID=1"));
+            }
+        }
+
+        [Fact]
         public void QueryCountsTheRecordsAndFailuresOfTheRangeAndBarcode()
         {
             using (new AppDir())
