@@ -106,6 +106,9 @@ namespace telvenia.Tests
             At(Color.FromArgb(200, 0, 0, 255), m, 0, 0);
             At(Color.FromArgb(128, 0, 0, 255), m, 1, 0);
             Assert.Equal(0, m.GetPixel(2, 0).A);
+            m = gdiEffect.CreateMask(b, Color.FromArgb(200, 0, 0, 255), Red);
+            Assert.Equal(0, m.GetPixel(0, 0).A);
+            At(Color.FromArgb(128, 0, 0, 255), m, 1, 0);
         }
 
         [Theory]

@@ -1359,10 +1359,18 @@ namespace telvenia.drawing
                 Marshal.Copy(newData.Scan0, rgbValues, 0, bytes);
 
                 int counter;
+                int invalid = _invalidColor.ToArgb();
                 for (counter = 0; counter < bytes; counter += 4)
                 {
-                    // Transparent pixels stay untouched, and every visible pixel takes the mask's
-                    // RGB.
+                    // As in CreateRegion, an invalid color with alpha 0 stands for the transparent
+                    // pixels; any other is matched on the whole ARGB value and its pixels are
+                    // cleared out of the mask.
+                    if (_invalidColor.A != 0 && BitConverter.ToInt32(rgbValues, counter) == invalid)
+                    {
+                        rgbValues[counter + 3] = 0;
+                    }
+                    // Transparent pixels stay untouched, and every other visible pixel takes the
+                    // mask's RGB.
                     if (rgbValues[counter + 3] > 0)
                     {
                         rgbValues[counter] = blue;
