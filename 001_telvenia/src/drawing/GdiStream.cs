@@ -190,6 +190,7 @@ namespace telvenia.drawing {
             }
             MemoryStream _stream = new MemoryStream(_length);
             _stream.Write(Read(_length), 0, _length);
+            _stream.Position = 0;
             // The bitmap reads from this memory stream, which is not disposed here, so the stream
             // stays open as long as the returned image is in use.
             Bitmap _value = new Bitmap(_stream);
