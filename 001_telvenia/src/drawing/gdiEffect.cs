@@ -657,7 +657,7 @@ namespace telvenia.drawing
             {
                 bmap = null;
             }
-            telvenia.win32.Win32Api.DeleteObject(srcDC);
+            telvenia.win32.Win32Api.DeleteDC(srcDC);
             telvenia.win32.Win32Api.DeleteObject(dstDC);
 
             return bmap;
@@ -700,7 +700,7 @@ namespace telvenia.drawing
             {
                 bmap = null;
             }
-            telvenia.win32.Win32Api.DeleteObject(srcDC);
+            telvenia.win32.Win32Api.DeleteDC(srcDC);
             telvenia.win32.Win32Api.DeleteObject(dstDC);
 
             return bmap;
@@ -737,7 +737,7 @@ namespace telvenia.drawing
                 bmap = null;
             }
 
-            telvenia.win32.Win32Api.DeleteObject(srcDC);
+            telvenia.win32.Win32Api.DeleteDC(srcDC);
             telvenia.win32.Win32Api.DeleteObject(dstDC);
 
 
@@ -774,7 +774,7 @@ namespace telvenia.drawing
                 bmap = null;
             }
 
-            telvenia.win32.Win32Api.DeleteObject(srcDC);
+            telvenia.win32.Win32Api.DeleteDC(srcDC);
             telvenia.win32.Win32Api.DeleteObject(dstDC);
 
             return bmap;
