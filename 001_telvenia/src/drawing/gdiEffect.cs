@@ -806,7 +806,10 @@ namespace telvenia.drawing
         }
         internal static void ReleaseDC(int _dc)
         {
+            // The GDI bitmap that GetDC selected into the DC (OBJ_BITMAP = 7) is deleted with it.
+            int hBitmap = telvenia.win32.Win32Api.GetCurrentObject(_dc, 7);
             telvenia.win32.Win32Api.DeleteDC(_dc);
+            telvenia.win32.Win32Api.DeleteObject(hBitmap);
         }
         #endregion
 

@@ -103,6 +103,9 @@ namespace telvenia.win32
         [DllImport("gdi32.dll")]
         public static extern bool DeleteDC(int hdc);
 
+        [DllImport("gdi32.dll")]
+        public static extern int GetCurrentObject(int hdc, int uObjectType);
+
         [DllImport("msimg32.dll")]
         public static extern bool AlphaBlend(int hdcDest, int nXOriginDest, int nYOriginDest, int nWidthDest, int nHeightDest, int hdcSrc, int nXOriginSrc, int nYOriginSrc, int nWidthSrc, int nHeightSrc, BlendFunction blendFunction);
 
