@@ -657,7 +657,7 @@ namespace telvenia.drawing
             {
                 bmap = null;
             }
-            telvenia.win32.Win32Api.DeleteObject(srcDC);
+            telvenia.win32.Win32Api.DeleteDC(srcDC);
             telvenia.win32.Win32Api.DeleteObject(dstDC);
 
             return bmap;
@@ -700,7 +700,7 @@ namespace telvenia.drawing
             {
                 bmap = null;
             }
-            telvenia.win32.Win32Api.DeleteObject(srcDC);
+            telvenia.win32.Win32Api.DeleteDC(srcDC);
             telvenia.win32.Win32Api.DeleteObject(dstDC);
 
             return bmap;
@@ -737,7 +737,7 @@ namespace telvenia.drawing
                 bmap = null;
             }
 
-            telvenia.win32.Win32Api.DeleteObject(srcDC);
+            telvenia.win32.Win32Api.DeleteDC(srcDC);
             telvenia.win32.Win32Api.DeleteObject(dstDC);
 
 
@@ -774,7 +774,7 @@ namespace telvenia.drawing
                 bmap = null;
             }
 
-            telvenia.win32.Win32Api.DeleteObject(srcDC);
+            telvenia.win32.Win32Api.DeleteDC(srcDC);
             telvenia.win32.Win32Api.DeleteObject(dstDC);
 
             return bmap;
@@ -806,7 +806,10 @@ namespace telvenia.drawing
         }
         internal static void ReleaseDC(int _dc)
         {
+            // The GDI bitmap that GetDC selected into the DC (OBJ_BITMAP = 7) is deleted with it.
+            int hBitmap = telvenia.win32.Win32Api.GetCurrentObject(_dc, 7);
             telvenia.win32.Win32Api.DeleteDC(_dc);
+            telvenia.win32.Win32Api.DeleteObject(hBitmap);
         }
         #endregion
 
@@ -1359,10 +1362,18 @@ namespace telvenia.drawing
                 Marshal.Copy(newData.Scan0, rgbValues, 0, bytes);
 
                 int counter;
+                int invalid = _invalidColor.ToArgb();
                 for (counter = 0; counter < bytes; counter += 4)
                 {
-                    // Transparent pixels stay untouched, and every visible pixel takes the mask's
-                    // RGB.
+                    // As in CreateRegion, an invalid color with alpha 0 stands for the transparent
+                    // pixels; any other is matched on the whole ARGB value and its pixels are
+                    // cleared out of the mask.
+                    if (_invalidColor.A != 0 && BitConverter.ToInt32(rgbValues, counter) == invalid)
+                    {
+                        rgbValues[counter + 3] = 0;
+                    }
+                    // Transparent pixels stay untouched, and every other visible pixel takes the
+                    // mask's RGB.
                     if (rgbValues[counter + 3] > 0)
                     {
                         rgbValues[counter] = blue;
