@@ -30,9 +30,9 @@ namespace NortaVex
                 if (this.Text == "修改管理员密码")
                 {
                     string pass = config.ReadString("Comm", "admin", "");
-                    if( this.pass_old.Text == DesEncrypt.DesEncrypt.Decrypt(pass))
+                    if( DesEncrypt.DesEncrypt.Check(this.pass_old.Text, pass))
                     {
-                        config.WriteString("Comm", "admin",DesEncrypt.DesEncrypt.Encrypt(this.pass_new.Text));
+                        config.WriteString("Comm", "admin",DesEncrypt.DesEncrypt.Hash(this.pass_new.Text));
                         return true;
                     }
                     else
@@ -45,9 +45,9 @@ namespace NortaVex
                 else if(this.Text == "修改操作员密码")
                 {
                     string pass = config.ReadString("Comm", "guest","");
-                    if (this.pass_old.Text == DesEncrypt.DesEncrypt.Decrypt(pass))
+                    if (DesEncrypt.DesEncrypt.Check(this.pass_old.Text, pass))
                     {
-                        config.WriteString("Comm", "guest" ,DesEncrypt.DesEncrypt.Encrypt(this.pass_new.Text));
+                        config.WriteString("Comm", "guest" ,DesEncrypt.DesEncrypt.Hash(this.pass_new.Text));
 
                         return true;
                     }
@@ -60,7 +60,7 @@ namespace NortaVex
                 else if(this.Text == "管理员授权")
                 {
                     string pass = config.ReadString("Comm", "admin", "");
-                    if (this.pass_old.Text == DesEncrypt.DesEncrypt.Decrypt(pass))
+                    if (DesEncrypt.DesEncrypt.Check(this.pass_old.Text, pass))
                     {
                         return true;
                     }

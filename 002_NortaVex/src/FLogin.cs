@@ -21,7 +21,7 @@ namespace NortaVex
                 string pass1 = config.ReadString("Comm", "admin", "");
                 string pass2 = config.ReadString("Comm", "guest", "");
 
-                if (this.UserName == "admin" && this.Password == DesEncrypt.DesEncrypt.Decrypt(pass1))
+                if (this.UserName == "admin" && DesEncrypt.DesEncrypt.Check(this.Password, pass1))
                 {
                     Form2 main_form = new Form2();
                     main_form.Show();
@@ -29,7 +29,7 @@ namespace NortaVex
                     main_form.tableLayoutPanel2.Enabled = true;
                     this.Hide();
                 }
-                else if (this.UserName == "guest" && this.Password == DesEncrypt.DesEncrypt.Decrypt(pass2))
+                else if (this.UserName == "guest" && DesEncrypt.DesEncrypt.Check(this.Password, pass2))
                 {
                     Form2 main_form = new Form2();
                     main_form.Show();

@@ -60,6 +60,8 @@ namespace NortaVex.Tests
         {
             using (AppDir dir = new AppDir())
             {
+                // A Config.ini written before passwords were hashed keeps working.
+                dir.Config.WriteString("Comm", "admin", DesEncrypt.DesEncrypt.Encrypt("admin123"));
                 Form2 main = Login("admin", "admin123");
                 Ui.OnModal<FEdit>(() => Ui.Call(main, "uiButton1_Click"), edit =>
                 {
@@ -68,7 +70,9 @@ namespace NortaVex.Tests
                     edit.pass_new.Text = "n3w-pass";
                     edit.btnOK.PerformClick();
                 });
-                Assert.Equal("n3w-pass", DesEncrypt.DesEncrypt.Decrypt(dir.Config.ReadString("Comm", "admin", "")));
+                string stored = dir.Config.ReadString("Comm", "admin", "");
+                Assert.True(DesEncrypt.DesEncrypt.Check("n3w-pass", stored));
+                Assert.NotEqual(DesEncrypt.DesEncrypt.Encrypt("n3w-pass"), stored);
                 main.Dispose();
 
                 Assert.Equal("用户名或者密码错误。", LoginRefused("admin", "admin123"));
