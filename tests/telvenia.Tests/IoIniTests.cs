@@ -98,6 +98,25 @@ namespace telvenia.Tests
         }
 
         [Fact]
+        public void NamesWithDotsAndSpacesReadBackAndAFailedSaveThrows()
+        {
+            using (var t = new IoTemp())
+            {
+                var ini = new IniStream();
+                ini.Write("a", "k", "0");
+                ini.Write("v1.0 x", "k.y z", "1");
+                ini.Save(t["n.ini"]);
+                var back = new IniStream();
+                back.Open(t["n.ini"]);
+                Assert.Equal(2, back.Groups.Count);
+                Assert.Equal("v1.0 x", back.Groups[1].Key);
+                Assert.Equal("1", back.Read("v1.0 x", "k.y z"));
+
+                Assert.ThrowsAny<IOException>(() => ini.Save(t["none/n.ini"]));
+            }
+        }
+
+        [Fact]
         public void PortConfigRoundTripsThroughIni()
         {
             using (var t = new IoTemp())

@@ -305,7 +305,7 @@ namespace telvenia.io
                 }
                 catch
                 {
-                    return;
+                    throw;
                 }
             }
             // Padding width is the widest key measured in GB2312 bytes, so a Chinese character
@@ -329,7 +329,7 @@ namespace telvenia.io
             }
             catch
             {
-                return;
+                throw;
             }
             for (int i = 0; i < m_groups.Count; i++)
             {
@@ -486,7 +486,7 @@ namespace telvenia.io
                 {
                     continue;
                 }
-                else if (System.Text.RegularExpressions.Regex.IsMatch(temp, @"^\s*\[[\w\d\-_]+\]\s*$"))
+                else if (System.Text.RegularExpressions.Regex.IsMatch(temp, @"^\s*\[[\w\d\-_. ]+\]\s*$"))
                 {
                     cgIndex = this.ReadGroup(temp);
                     continue;
@@ -532,9 +532,9 @@ namespace telvenia.io
             {
                 return;
             }
-            // The key must be word characters or '-'. Lines not shaped like key=value, such as
-            // comments, are ignored.
-            if (!System.Text.RegularExpressions.Regex.IsMatch(_s, @"^\s*[\w\d\-_]+\s*=\s*.*$"))
+            // The key must be word characters, '-', '.' or spaces. Lines not shaped like key=value,
+            // such as comments, are ignored.
+            if (!System.Text.RegularExpressions.Regex.IsMatch(_s, @"^\s*[\w\d\-_. ]+\s*=\s*.*$"))
             {
                 return;
             }
