@@ -142,6 +142,18 @@ namespace telvenia.Tests
         }
 
         [Fact]
+        public void SaveToFileWritesTheDataOrThrows()
+        {
+            using (var t = new IoTemp())
+            {
+                var bs = new BufferStream(Hex("01 02"));
+                bs.Save(t["b.bin"]);
+                Assert.Equal(Hex("01 02"), System.IO.File.ReadAllBytes(t["b.bin"]));
+                Assert.ThrowsAny<System.IO.IOException>(() => bs.Save(t["none/b.bin"]));
+            }
+        }
+
+        [Fact]
         public void HwStreamWritesExpressionsAndHex()
         {
             var hs = new hwStream(512);

@@ -1269,7 +1269,7 @@ namespace telvenia.io
                     m_stream.Write(m_buffer, 0, m_bufferCount);
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <summary>
