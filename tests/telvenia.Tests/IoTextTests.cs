@@ -40,6 +40,8 @@ namespace telvenia.Tests
                 w.WriteLine("中");
                 w.Close();
                 Assert.Equal(new byte[] { 0xD6, 0xD0 }.Concat(Encoding.ASCII.GetBytes(Environment.NewLine)), File.ReadAllBytes(f));
+                // A path that cannot be opened, such as a folder, gives false.
+                Assert.False(w.Open(t.Dir));
             }
         }
 

@@ -114,6 +114,10 @@ namespace telvenia.io
             }
             // FileShare.None holds the file exclusively until Close.
             m_fs = FileHelper.OpenFile(_file, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            if (m_fs == null)
+            {
+                return false;
+            }
             if (m_fs.Length >= 1)
             {
                 // Seeking to the end makes every write an append to existing content.
