@@ -146,10 +146,16 @@ namespace telvenia.Tests
                 Assert.True(FileHelper.DeleteFiles(t.Dir, "*.tmp", SearchOption.TopDirectoryOnly));
                 Assert.Equal(new[] { t["keep.txt"] }, Directory.GetFiles(t.Dir));
 
+                // The all-files pattern deletes files only, never the folder itself.
                 Directory.CreateDirectory(t["sub/deep"]);
-                Assert.False(FileHelper.DeleteFiles(t["sub"], "*.*", SearchOption.TopDirectoryOnly));
+                File.WriteAllText(t["sub/a"], "");
+                File.WriteAllText(t["sub/deep/b.x"], "");
+                Assert.True(FileHelper.DeleteFiles(t["sub"], "*.*", SearchOption.TopDirectoryOnly));
+                Assert.Equal(new[] { t["sub/deep/b.x"] }, Directory.GetFiles(t["sub"], "*", SearchOption.AllDirectories));
                 Assert.True(FileHelper.DeleteFiles(t["sub"], "", SearchOption.AllDirectories));
-                Assert.False(Directory.Exists(t["sub"]));
+                Assert.True(Directory.Exists(t["sub/deep"]));
+                Assert.Empty(Directory.GetFiles(t["sub"], "*", SearchOption.AllDirectories));
+                Directory.Delete(t["sub"], true);
 
                 foreach (var n in new[] { "e1", "e2", "full/x" })
                     Directory.CreateDirectory(t[n]);
@@ -162,6 +168,22 @@ namespace telvenia.Tests
                 Assert.True(FileHelper.DeleteFolders(t.Dir, false));
                 Assert.Empty(Directory.GetDirectories(t.Dir));
                 Assert.True(File.Exists(t["keep.txt"]));
+            }
+        }
+
+        [Fact]
+        public void OpenFileUsesTheAccessAsked()
+        {
+            using (var t = new IoTemp())
+            {
+                File.WriteAllText(t["r.txt"], "x");
+                // Another reader that shares only Read still lets a read-only open through.
+                using (new System.IO.FileStream(t["r.txt"], FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (var fs = FileHelper.OpenFile(t["r.txt"], FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    Assert.NotNull(fs);
+                    Assert.False(fs.CanWrite);
+                }
             }
         }
 

@@ -529,8 +529,8 @@ namespace telvenia.io {
                         return null;
                     }
                 }
-                // The stream is always opened for both reading and writing.
-                System.IO.FileStream fs = new System.IO.FileStream( _file, _mode, System.IO.FileAccess.ReadWrite, _share );
+                // The stream is opened with the access asked for.
+                System.IO.FileStream fs = new System.IO.FileStream( _file, _mode, _access, _share );
                 return fs;
             } catch ( Exception ) {
                 return null;
@@ -579,9 +579,8 @@ namespace telvenia.io {
         // _path: 为要删除文件的文件夹，可以是绝对路径，也可是相对路径，或是只是通配符表达式比如: *\*.* 表示当前路径下所有的文件
         public static bool DeleteFiles( string _path, string _pattern, System.IO.SearchOption _option ) {
             if ( string.IsNullOrEmpty( _path ) ) return false;
-            // An empty pattern or "*.*" deletes the folder itself through Directory.Delete rather
-            // than only its files. With AllDirectories the contents are removed recursively;
-            // otherwise the call fails unless the folder is empty.
+            // An empty pattern or "*.*" deletes every file in the folder, and with AllDirectories
+            // in its subfolders too; the folders themselves are kept.
             if ( string.IsNullOrEmpty( _pattern ) || _pattern == "*.*" ) {
                 return DeleteAllFileCore( _path, _option );
             }
@@ -597,10 +596,9 @@ namespace telvenia.io {
 
         private static bool DeleteAllFileCore( string _path, System.IO.SearchOption _option ) {
             try {
-                // Directory.Delete with recursive set to false throws on a folder that is not
-                // empty; the exception is caught and reported as false.
-                bool b = ( _option == System.IO.SearchOption.AllDirectories );
-                System.IO.Directory.Delete( _path, b );
+                foreach ( var f in System.IO.Directory.GetFiles( _path, "*", _option ) ) {
+                    System.IO.File.Delete( f );
+                }
                 return true;
             } catch ( Exception ) {
                 return false;
