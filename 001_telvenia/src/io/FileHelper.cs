@@ -1043,8 +1043,8 @@ namespace telvenia.io {
                 path = di.Parent.FullName;
             }
             di = null;
-            // If that folder has no Full Control rule, a folder named after the application under
-            // My Documents is used instead and is created when missing.
+            // If the current user has no Full Control of that folder, a folder named after the
+            // application under My Documents is used instead and is created when missing.
             if ( IsFullControl( path ) ) {
                 return path;
             }
@@ -1061,11 +1061,20 @@ namespace telvenia.io {
         public static bool IsFullControl( string _path ) {
             DirectoryInfo di = new DirectoryInfo( _path );
             DirectorySecurity ds = di.GetAccessControl( AccessControlSections.Access );
-            // Both explicit and inherited rules are read. The method returns true if any rule, for
-            // any account and whether it allows or denies, includes every Full Control bit.
-            AuthorizationRuleCollection rules = ds.GetAccessRules( true, true, typeof( NTAccount ) );
+            // Both explicit and inherited rules are read, in their order in the list, and only those
+            // for the current user or one of the user's groups count. A deny rule that takes away
+            // any Full Control bit gives false; an allow rule with every Full Control bit gives true.
+            WindowsIdentity user = WindowsIdentity.GetCurrent();
+            AuthorizationRuleCollection rules = ds.GetAccessRules( true, true, typeof( SecurityIdentifier ) );
             foreach ( FileSystemAccessRule rule in rules ) {
-                if ( ( rule.FileSystemRights & FileSystemRights.FullControl ) == FileSystemRights.FullControl ) {
+                if ( !rule.IdentityReference.Equals( user.User ) && !user.Groups.Contains( rule.IdentityReference ) ) {
+                    continue;
+                }
+                if ( rule.AccessControlType == AccessControlType.Deny ) {
+                    if ( ( rule.FileSystemRights & FileSystemRights.FullControl ) != 0 ) {
+                        return false;
+                    }
+                } else if ( ( rule.FileSystemRights & FileSystemRights.FullControl ) == FileSystemRights.FullControl ) {
                     return true;
                 }
             }
