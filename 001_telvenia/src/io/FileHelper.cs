@@ -529,8 +529,8 @@ namespace telvenia.io {
                         return null;
                     }
                 }
-                // The stream is always opened for both reading and writing.
-                System.IO.FileStream fs = new System.IO.FileStream( _file, _mode, System.IO.FileAccess.ReadWrite, _share );
+                // The stream is opened with the access asked for.
+                System.IO.FileStream fs = new System.IO.FileStream( _file, _mode, _access, _share );
                 return fs;
             } catch ( Exception ) {
                 return null;
@@ -579,9 +579,8 @@ namespace telvenia.io {
         // _path: 为要删除文件的文件夹，可以是绝对路径，也可是相对路径，或是只是通配符表达式比如: *\*.* 表示当前路径下所有的文件
         public static bool DeleteFiles( string _path, string _pattern, System.IO.SearchOption _option ) {
             if ( string.IsNullOrEmpty( _path ) ) return false;
-            // An empty pattern or "*.*" deletes the folder itself through Directory.Delete rather
-            // than only its files. With AllDirectories the contents are removed recursively;
-            // otherwise the call fails unless the folder is empty.
+            // An empty pattern or "*.*" deletes every file in the folder, and with AllDirectories
+            // in its subfolders too; the folders themselves are kept.
             if ( string.IsNullOrEmpty( _pattern ) || _pattern == "*.*" ) {
                 return DeleteAllFileCore( _path, _option );
             }
@@ -597,10 +596,9 @@ namespace telvenia.io {
 
         private static bool DeleteAllFileCore( string _path, System.IO.SearchOption _option ) {
             try {
-                // Directory.Delete with recursive set to false throws on a folder that is not
-                // empty; the exception is caught and reported as false.
-                bool b = ( _option == System.IO.SearchOption.AllDirectories );
-                System.IO.Directory.Delete( _path, b );
+                foreach ( var f in System.IO.Directory.GetFiles( _path, "*", _option ) ) {
+                    System.IO.File.Delete( f );
+                }
                 return true;
             } catch ( Exception ) {
                 return false;
@@ -1045,8 +1043,8 @@ namespace telvenia.io {
                 path = di.Parent.FullName;
             }
             di = null;
-            // If that folder has no Full Control rule, a folder named after the application under
-            // My Documents is used instead and is created when missing.
+            // If the current user has no Full Control of that folder, a folder named after the
+            // application under My Documents is used instead and is created when missing.
             if ( IsFullControl( path ) ) {
                 return path;
             }
@@ -1063,11 +1061,20 @@ namespace telvenia.io {
         public static bool IsFullControl( string _path ) {
             DirectoryInfo di = new DirectoryInfo( _path );
             DirectorySecurity ds = di.GetAccessControl( AccessControlSections.Access );
-            // Both explicit and inherited rules are read. The method returns true if any rule, for
-            // any account and whether it allows or denies, includes every Full Control bit.
-            AuthorizationRuleCollection rules = ds.GetAccessRules( true, true, typeof( NTAccount ) );
+            // Both explicit and inherited rules are read, in their order in the list, and only those
+            // for the current user or one of the user's groups count. A deny rule that takes away
+            // any Full Control bit gives false; an allow rule with every Full Control bit gives true.
+            WindowsIdentity user = WindowsIdentity.GetCurrent();
+            AuthorizationRuleCollection rules = ds.GetAccessRules( true, true, typeof( SecurityIdentifier ) );
             foreach ( FileSystemAccessRule rule in rules ) {
-                if ( ( rule.FileSystemRights & FileSystemRights.FullControl ) == FileSystemRights.FullControl ) {
+                if ( !rule.IdentityReference.Equals( user.User ) && !user.Groups.Contains( rule.IdentityReference ) ) {
+                    continue;
+                }
+                if ( rule.AccessControlType == AccessControlType.Deny ) {
+                    if ( ( rule.FileSystemRights & FileSystemRights.FullControl ) != 0 ) {
+                        return false;
+                    }
+                } else if ( ( rule.FileSystemRights & FileSystemRights.FullControl ) == FileSystemRights.FullControl ) {
                     return true;
                 }
             }
