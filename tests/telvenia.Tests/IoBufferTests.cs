@@ -28,6 +28,9 @@ namespace telvenia.Tests
             Assert.Equal("中", bs.ReadTinyString());
             Assert.Equal("2024", bs.ReadBCD(2));
             Assert.Equal(bs.Count, bs.Position);
+            bs.Write('中');
+            bs.Position -= 2;
+            Assert.Equal('中', bs.ReadChar());
         }
 
         [Fact]

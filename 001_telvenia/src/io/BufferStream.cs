@@ -392,8 +392,8 @@ namespace telvenia.io
         /// <param name="_value"></param>
         public void Write(char _value)
         {
-            // The char's UTF-16 code unit goes out as two bytes in stream order, but ReadChar
-            // reads it back in machine order.
+            // The char's UTF-16 code unit goes out as two bytes in stream order, and ReadChar
+            // reads it back in the same order.
             this.Write((Int16)_value);
         }
 
@@ -1307,8 +1307,19 @@ namespace telvenia.io
             if (!IsReadable(2))
                 return '\0';
 
-            // The char is read in machine order regardless of Endian.
-            char result = BitConverter.ToChar(this.BaseBuffer, base.Position);
+            // The char is read in stream order, as Write(char) writes it.
+            char result;
+            if (this.Endian != SystemEndian)
+            {
+                byte[] buff = new byte[2];
+                Array.Copy(base.BaseBuffer, base.Position, buff, 0, 2);
+                Array.Reverse(buff);
+                result = BitConverter.ToChar(buff, 0);
+            }
+            else
+            {
+                result = BitConverter.ToChar(this.BaseBuffer, base.Position);
+            }
             base.Position += 2;
             return result;
         }
