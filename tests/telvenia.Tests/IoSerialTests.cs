@@ -140,8 +140,33 @@ namespace telvenia.Tests
 
             port.Close();
             Assert.Equal(0, port.Receive());
+            // A send on the closed port fails on its own thread and is recorded, not thrown there.
+            port.SendAsync(new byte[] { 8 });
+            Assert.True(WaitFor(() => port.ErrorCode != 0), "SendAsync on the closed port");
             Assert.Equal(new[] { true, false }, states);
             port.Dispose();
+        }
+
+        // hwStream keeps only the bytes Read delivers, and grows for more than it has room for.
+        [Fact]
+        public void HwStreamReceivesWhatThePortDelivers()
+        {
+            using (var sp = new SerialPort(Port, 9600) { ReadTimeout = 2000 })
+            {
+                sp.Open();
+                sp.DiscardInBuffer();
+                var hs = new hwStream(512);
+                m_pair.Peer.Write(new byte[] { 1, 2 }, 0, 2);
+                Assert.True(WaitFor(() => sp.BytesToRead >= 2));
+                hs.ReceiveFrom(sp, 5);
+                Assert.Equal(new byte[] { 1, 2 }, hs.ReadAll());
+
+                byte[] big = Enumerable.Range(0, 600).Select(i => (byte)i).ToArray();
+                m_pair.Peer.Write(big, 0, big.Length);
+                Assert.True(WaitFor(() => sp.BytesToRead >= 600));
+                hs.ReceiveFrom(sp);
+                Assert.Equal(new byte[] { 1, 2 }.Concat(big).ToArray(), hs.ReadAll());
+            }
         }
 
         [Fact]

@@ -511,20 +511,20 @@ namespace telvenia.io
         public event DataReceivedEventHandler DataReceived;
         private void ReceiveDataCore()
         {
-            int readCount = m_port.BytesToRead;
-            if (readCount == 0)
-            {
-                return;
-            }
-
             try
             {
+                int readCount = m_port.BytesToRead;
+                if (readCount == 0)
+                {
+                    return;
+                }
+
                 //防止读取数据长度超出缓存大小;
                 if (readCount > RECEIVE_BUFFER_LENGTH)
                 {
                     readCount = RECEIVE_BUFFER_LENGTH;
                 }
-                m_port.Read(m_buffRece, 0, readCount);
+                readCount = m_port.Read(m_buffRece, 0, readCount);
 
                 //接收的数据发送到对应的连接对象;
                 if (DataReceived != null)
@@ -924,10 +924,18 @@ namespace telvenia.io
             }
             // A foreground thread is used, so a pending send keeps the process alive until it
             // finishes. Ordering between several SendAsync calls is not guaranteed, but the lock
-            // in Send keeps each write whole and applies the interval.
+            // in Send keeps each write whole and applies the interval. A failed write (the port
+            // closed, for example) is kept in ErrorCode and ErrorMessage.
             System.Threading.Thread th = new System.Threading.Thread(delegate()
             {
-                Send(_data, 0, _data.Length);
+                try
+                {
+                    Send(_data, 0, _data.Length);
+                }
+                catch (Exception ex)
+                {
+                    m_excep.Add(ex.Message);
+                }
             });
             th.IsBackground = false;
             th.Start();
@@ -1033,7 +1041,9 @@ namespace telvenia.io
             if (readDataLength > 0)
             {
                 //将数据从互操作端口对象中读取到内存中;
+                Int32 count = m_bsread.Count;
                 m_bsread.ReceiveFrom(m_port, readDataLength);
+                readDataLength = m_bsread.Count - count;
             }
             return readDataLength;
         }

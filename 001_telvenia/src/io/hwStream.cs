@@ -29,12 +29,14 @@ namespace telvenia.io
         public void ReceiveFrom(System.IO.Ports.SerialPort _adapter)
         {
             // Everything pending on the port is read straight into the buffer after its current
-            // Count. The buffer must have room for it, and no capacity check is made here.
+            // Count. The buffer grows for it; past its largest size the rest stays on the port.
             Int32 readCount = _adapter.BytesToRead;
-            _adapter.Read(this.BaseBuffer, this.Count, readCount);
-            // Count grows by the number requested, not by the value returned from SerialPort.Read,
-            // which can be smaller.
-            this.AddVirtualBytes(readCount);
+            this.Capacity = this.Count + readCount;
+            if (readCount > this.FreeLength)
+                readCount = this.FreeLength;
+            // Count grows by the value returned from SerialPort.Read, which can be smaller than
+            // the number requested.
+            this.AddVirtualBytes(_adapter.Read(this.BaseBuffer, this.Count, readCount));
         }
         /// <summary>
         /// 从端口读取并将其写入内存中；
@@ -43,8 +45,10 @@ namespace telvenia.io
         /// <param name="_count">要读取的字节数；</param>
         public void ReceiveFrom(System.IO.Ports.SerialPort _adapter, int _count)
         {
-            _adapter.Read(this.BaseBuffer, this.Count, _count);
-            this.AddVirtualBytes(_count);
+            this.Capacity = this.Count + _count;
+            if (_count > this.FreeLength)
+                _count = this.FreeLength;
+            this.AddVirtualBytes(_adapter.Read(this.BaseBuffer, this.Count, _count));
         }
 
         /// <summary>
