@@ -246,6 +246,33 @@ namespace telvenia.Tests
             sp.Close();
         }
 
+        // A write that fails (the far end of the line is gone, so Mono times out) leaves the port in
+        // Default mode.
+        [Fact]
+        public void SerialFailedWriteRestoresDefaultMode()
+        {
+            const string port = "/dev/ttyUSB58";
+            string peer = Path.Combine(Path.GetTempPath(), "tvio_" + Guid.NewGuid().ToString("N"));
+            var socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + peer) { UseShellExecute = false });
+            var sp = new hwSerialPort { SendInterval = 0 };
+            try
+            {
+                Assert.True(WaitFor(() => File.Exists(port) && File.Exists(peer), 5000));
+                Assert.True(sp.Open(port, 9600, Parity.None));
+                socat.Kill();
+                Assert.True(socat.WaitForExit(5000));
+                Assert.Throws<TimeoutException>(() => sp.SendAndReceive(new byte[] { 1 }, 1));
+                Assert.Equal(hwPortDataProcessMode.Default, sp.DataProcessMode);
+            }
+            finally
+            {
+                sp.Close();
+                if (!socat.HasExited) socat.Kill();
+                File.Delete(port);
+                File.Delete(peer);
+            }
+        }
+
         [Fact]
         public void SerialSendsTextAndReadsWhatArrives()
         {

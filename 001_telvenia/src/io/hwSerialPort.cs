@@ -620,7 +620,12 @@ namespace telvenia.io {
                     m_dev.DiscardInBuffer();
                 }
                 DataProcessMode = hwPortDataProcessMode.Command;
-                m_dev.Write(_command.Data , 0 , _command.Data.Length);
+                try {
+                    m_dev.Write(_command.Data , 0 , _command.Data.Length);
+                } catch {//写入失败(如端口已关闭或超时)，恢复默认模式并放弃本次发送
+                    DataProcessMode = hwPortDataProcessMode.Default;
+                    return;
+                }
                 if (_command.ReceiveByteLength <= 0) {//没有预期返回字节
                     DataProcessMode = hwPortDataProcessMode.Default;
                     return;
@@ -669,7 +674,10 @@ namespace telvenia.io {
                 cnt = _count;
             }
             Thread th = new Thread(new ThreadStart(() => {
-                SendTh2(_data, _index, cnt);
+                try {
+                    SendTh2(_data, _index, cnt);
+                } catch {//写入失败(如端口已关闭或超时)，放弃本次发送
+                }
             }));
             th.IsBackground = true;
             th.Start();
@@ -691,7 +699,12 @@ namespace telvenia.io {
                     return null;
                 byte[] buff;
                 DataProcessMode = hwPortDataProcessMode.Command;
-                m_dev.Write(_data, _index, _count);
+                try {
+                    m_dev.Write(_data, _index, _count);
+                } catch {//写入失败，恢复默认模式后交给调用者
+                    DataProcessMode = hwPortDataProcessMode.Default;
+                    throw;
+                }
                 if (_receiveByteLength <= 0) {//没有预期返回字节
                     DataProcessMode = hwPortDataProcessMode.Default;
                     buff = new byte[0];
