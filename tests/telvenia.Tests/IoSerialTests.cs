@@ -301,6 +301,12 @@ namespace telvenia.Tests
             Assert.Null(sp.SendAndReceive(new byte[] { 1 }, 1));
             Assert.Null(sp.Read(1, 100));
             Assert.False(sp.AsyncSend(new byte[] { 1 }, 1, e => { }));
+            // An expression that compiles to no bytes is refused like empty data.
+            Assert.True(sp.Open(Port, 9600, Parity.None));
+            Assert.False(sp.Send(" "));
+            Assert.Null(sp.SendAndReceive(" ", 1));
+            Assert.False(sp.AsyncSend(" "));
+            sp.Close();
         }
 
         // AsyncSend waits for the reply on its own thread and hands it to the callback, or, with

@@ -328,7 +328,7 @@ namespace telvenia.io {
                 return false;
             }
             byte[] cmd = m_comp.GetBytes(_expression);
-            return this.Send(cmd, 0, cmd.Length);
+            return this.Send(cmd);
         }
         /// <summary>
         /// 将字符串发送到端口
@@ -393,7 +393,7 @@ namespace telvenia.io {
                 return null;
             }
             byte[] cmd = m_comp.GetBytes(_expression);
-            return this.SendAndReceive(cmd, 0, cmd.Length, _receiveByteLength);
+            return this.SendAndReceive(cmd, _receiveByteLength);
         }
         /// <summary>
         /// 发送字符串到端口并接收指定长度的字节
@@ -476,7 +476,7 @@ namespace telvenia.io {
                 return false;
             }
             byte[] cmdBytes = m_comp.GetBytes(_expression);
-            return AsyncSendCore2(cmdBytes , 0 , cmdBytes.Length);
+            return AsyncSendCore2(cmdBytes , 0 , cmdBytes == null ? 0 : cmdBytes.Length);
         }
         /// <summary>
         /// 异步发送字符串
