@@ -721,7 +721,8 @@ namespace telvenia.io {
             int count = m_dev.BytesToRead;
             if (m_dev.BytesToRead > 0) {
                 buff = new byte[count];
-                m_dev.Read(buff, 0, count);
+                count = m_dev.Read(buff, 0, count);
+                Array.Resize(ref buff, count);
             } else {
                 buff = new byte[0];
             }                            
@@ -730,8 +731,7 @@ namespace telvenia.io {
         private int ReceiveToBuff() {
             int count = m_dev.BytesToRead;
             if (count > 0 && m_buffNum + count < m_buff.Length) {
-                m_dev.Read(m_buff, m_buffNum, count);
-                m_buffNum += count;
+                m_buffNum += m_dev.Read(m_buff, m_buffNum, count);
             }
             return m_buffNum;
         }
