@@ -140,8 +140,33 @@ namespace telvenia.Tests
 
             port.Close();
             Assert.Equal(0, port.Receive());
+            // A send on the closed port fails on its own thread and is recorded, not thrown there.
+            port.SendAsync(new byte[] { 8 });
+            Assert.True(WaitFor(() => port.ErrorCode != 0), "SendAsync on the closed port");
             Assert.Equal(new[] { true, false }, states);
             port.Dispose();
+        }
+
+        // hwStream keeps only the bytes Read delivers, and grows for more than it has room for.
+        [Fact]
+        public void HwStreamReceivesWhatThePortDelivers()
+        {
+            using (var sp = new SerialPort(Port, 9600) { ReadTimeout = 2000 })
+            {
+                sp.Open();
+                sp.DiscardInBuffer();
+                var hs = new hwStream(512);
+                m_pair.Peer.Write(new byte[] { 1, 2 }, 0, 2);
+                Assert.True(WaitFor(() => sp.BytesToRead >= 2));
+                hs.ReceiveFrom(sp, 5);
+                Assert.Equal(new byte[] { 1, 2 }, hs.ReadAll());
+
+                byte[] big = Enumerable.Range(0, 600).Select(i => (byte)i).ToArray();
+                m_pair.Peer.Write(big, 0, big.Length);
+                Assert.True(WaitFor(() => sp.BytesToRead >= 600));
+                hs.ReceiveFrom(sp);
+                Assert.Equal(new byte[] { 1, 2 }.Concat(big).ToArray(), hs.ReadAll());
+            }
         }
 
         [Fact]
@@ -221,6 +246,33 @@ namespace telvenia.Tests
             sp.Close();
         }
 
+        // A write that fails (the far end of the line is gone, so Mono times out) leaves the port in
+        // Default mode.
+        [Fact]
+        public void SerialFailedWriteRestoresDefaultMode()
+        {
+            const string port = "/dev/ttyUSB58";
+            string peer = Path.Combine(Path.GetTempPath(), "tvio_" + Guid.NewGuid().ToString("N"));
+            var socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + peer) { UseShellExecute = false });
+            var sp = new hwSerialPort { SendInterval = 0 };
+            try
+            {
+                Assert.True(WaitFor(() => File.Exists(port) && File.Exists(peer), 5000));
+                Assert.True(sp.Open(port, 9600, Parity.None));
+                socat.Kill();
+                Assert.True(socat.WaitForExit(5000));
+                Assert.Throws<TimeoutException>(() => sp.SendAndReceive(new byte[] { 1 }, 1));
+                Assert.Equal(hwPortDataProcessMode.Default, sp.DataProcessMode);
+            }
+            finally
+            {
+                sp.Close();
+                if (!socat.HasExited) socat.Kill();
+                File.Delete(port);
+                File.Delete(peer);
+            }
+        }
+
         [Fact]
         public void SerialSendsTextAndReadsWhatArrives()
         {
@@ -249,6 +301,12 @@ namespace telvenia.Tests
             Assert.Null(sp.SendAndReceive(new byte[] { 1 }, 1));
             Assert.Null(sp.Read(1, 100));
             Assert.False(sp.AsyncSend(new byte[] { 1 }, 1, e => { }));
+            // An expression that compiles to no bytes is refused like empty data.
+            Assert.True(sp.Open(Port, 9600, Parity.None));
+            Assert.False(sp.Send(" "));
+            Assert.Null(sp.SendAndReceive(" ", 1));
+            Assert.False(sp.AsyncSend(" "));
+            sp.Close();
         }
 
         // AsyncSend waits for the reply on its own thread and hands it to the callback, or, with

@@ -328,7 +328,7 @@ namespace telvenia.io {
                 return false;
             }
             byte[] cmd = m_comp.GetBytes(_expression);
-            return this.Send(cmd, 0, cmd.Length);
+            return this.Send(cmd);
         }
         /// <summary>
         /// 将字符串发送到端口
@@ -393,7 +393,7 @@ namespace telvenia.io {
                 return null;
             }
             byte[] cmd = m_comp.GetBytes(_expression);
-            return this.SendAndReceive(cmd, 0, cmd.Length, _receiveByteLength);
+            return this.SendAndReceive(cmd, _receiveByteLength);
         }
         /// <summary>
         /// 发送字符串到端口并接收指定长度的字节
@@ -476,7 +476,7 @@ namespace telvenia.io {
                 return false;
             }
             byte[] cmdBytes = m_comp.GetBytes(_expression);
-            return AsyncSendCore2(cmdBytes , 0 , cmdBytes.Length);
+            return AsyncSendCore2(cmdBytes , 0 , cmdBytes == null ? 0 : cmdBytes.Length);
         }
         /// <summary>
         /// 异步发送字符串
@@ -620,7 +620,12 @@ namespace telvenia.io {
                     m_dev.DiscardInBuffer();
                 }
                 DataProcessMode = hwPortDataProcessMode.Command;
-                m_dev.Write(_command.Data , 0 , _command.Data.Length);
+                try {
+                    m_dev.Write(_command.Data , 0 , _command.Data.Length);
+                } catch {//写入失败(如端口已关闭或超时)，恢复默认模式并放弃本次发送
+                    DataProcessMode = hwPortDataProcessMode.Default;
+                    return;
+                }
                 if (_command.ReceiveByteLength <= 0) {//没有预期返回字节
                     DataProcessMode = hwPortDataProcessMode.Default;
                     return;
@@ -669,7 +674,10 @@ namespace telvenia.io {
                 cnt = _count;
             }
             Thread th = new Thread(new ThreadStart(() => {
-                SendTh2(_data, _index, cnt);
+                try {
+                    SendTh2(_data, _index, cnt);
+                } catch {//写入失败(如端口已关闭或超时)，放弃本次发送
+                }
             }));
             th.IsBackground = true;
             th.Start();
@@ -691,7 +699,12 @@ namespace telvenia.io {
                     return null;
                 byte[] buff;
                 DataProcessMode = hwPortDataProcessMode.Command;
-                m_dev.Write(_data, _index, _count);
+                try {
+                    m_dev.Write(_data, _index, _count);
+                } catch {//写入失败，恢复默认模式后交给调用者
+                    DataProcessMode = hwPortDataProcessMode.Default;
+                    throw;
+                }
                 if (_receiveByteLength <= 0) {//没有预期返回字节
                     DataProcessMode = hwPortDataProcessMode.Default;
                     buff = new byte[0];
@@ -708,7 +721,8 @@ namespace telvenia.io {
             int count = m_dev.BytesToRead;
             if (m_dev.BytesToRead > 0) {
                 buff = new byte[count];
-                m_dev.Read(buff, 0, count);
+                count = m_dev.Read(buff, 0, count);
+                Array.Resize(ref buff, count);
             } else {
                 buff = new byte[0];
             }                            
@@ -717,8 +731,7 @@ namespace telvenia.io {
         private int ReceiveToBuff() {
             int count = m_dev.BytesToRead;
             if (count > 0 && m_buffNum + count < m_buff.Length) {
-                m_dev.Read(m_buff, m_buffNum, count);
-                m_buffNum += count;
+                m_buffNum += m_dev.Read(m_buff, m_buffNum, count);
             }
             return m_buffNum;
         }
