@@ -58,6 +58,11 @@ namespace telvenia.Tests
             Assert.True(r.Read(0));
             Assert.Equal(1, r.GetInt32(0));
             Assert.Equal(new object[] { 1, 2 }, r.ReadValues("id"));
+            var q = new DataReader(Table("t", new object[] { 1, "a" }, new object[] { 2, "b" }));
+            Assert.Equal(1, q.Read<Rec>().Id);
+            Assert.Equal(2, q.Read<Rec>().Id);
+            Assert.Null(q.Read<Rec>());
+            Assert.Null(q.Read<Rec>());
         }
 
         [Fact]
@@ -79,6 +84,15 @@ namespace telvenia.Tests
             r.RemoveAll(false);
             Assert.True(r.IsEnd);
             Assert.Equal("", r.GetString("nm"));
+            Assert.False(r.ContainsField("nm"));
+            Assert.Null(r.CheckFieldName(new[] { "nm" }));
+            r.AddTable(new DataSet());
+            Assert.Equal(0, r.RecordCount);
+            r.AddTable(ds);
+            Assert.Equal(1, r.RecordCount);
+            var e = new DataReader(new DataSet());
+            Assert.False(e.Read());
+            Assert.Equal(0, e.GetInt32("id"));
         }
 
         public class Item2

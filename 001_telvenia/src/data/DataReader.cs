@@ -115,7 +115,7 @@ namespace telvenia.data
 		/// <returns></returns>
 		public bool ContainsField(string _fieldName)
 		{
-			if (string.IsNullOrEmpty(_fieldName))
+			if (m_data == null || string.IsNullOrEmpty(_fieldName))
 				return false;
 			return m_data.Columns.Contains(_fieldName);
 		}
@@ -127,7 +127,7 @@ namespace telvenia.data
 		/// <returns></returns>
 		public string CheckFieldName(string[] _fieldNames)
 		{
-			if (_fieldNames == null || _fieldNames.Length == 0)
+			if (m_data == null || _fieldNames == null || _fieldNames.Length == 0)
 				return null;
             foreach (var item in _fieldNames)
             {
@@ -255,7 +255,7 @@ namespace telvenia.data
 			{
 				m_tabs.Add(_data.Tables[i]);
 			}
-			if (m_data == null)
+			if (m_data == null && m_tabs.Count > 0)
 				SelectCore(m_tabs[0]);
 		}		
 
@@ -1018,6 +1018,8 @@ namespace telvenia.data
             object item = Activator.CreateInstance(typeof(T));
             if (this.Position < 0)
                 this.Position = 0;
+            if (IsEnd)
+                return default(T);
             this.ReadTo(item);
             this.Position++;
             return (T)item;
