@@ -3,6 +3,8 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
 using telvenia.data;
 using telvenia.security;
 using telvenia.util;
@@ -17,6 +19,13 @@ namespace telvenia.Tests
         public void Dispose() { Directory.Delete(dir, true); }
         string F(string name) { return Path.Combine(dir, name); }
         static string Flat(string file) { return Regex.Replace(File.ReadAllText(file), @">\s+<", "><"); }
+        static void UnderCommaCulture(Action act)
+        {
+            var old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { act(); }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
+        }
 
         [Fact]
         public void IXmlData_SavesPathsAsElementsAndLoadsThemBack()
@@ -58,6 +67,43 @@ namespace telvenia.Tests
             Assert.False(y.Load(F("none.xml")));
             File.WriteAllText(F("bad.xml"), "not xml");
             Assert.False(y.Load(F("bad.xml")));
+        }
+
+        [Fact]
+        public void IXmlData_KeepsAttributesSkipsCommentsKeepsTheFileOnAFailedSaveAndFractionsUnderCommaCulture()
+        {
+            var x = new IXmlData("Cfg");
+            x.Write("a/b", "1");
+            ((IXmlNode)x.Read("a")).AddAttrib("id", "7");
+            x.SaveToFile(F("e.xml"));
+            Assert.Equal("<Cfg><a id=\"7\"><b>1</b></a></Cfg>", Flat(F("e.xml")));
+            x.Write("bad key", "2");
+            Assert.Throws<XmlException>(() => x.SaveToFile());
+            var y = new IXmlData("Cfg");
+            Assert.True(y.Load(F("e.xml")));
+            Assert.Equal("7", ((IXmlNode)y.Read("a")).Attributes["id"].Text);
+
+            File.WriteAllText(F("n.xml"), "<Cfg><!-- note --><a>1</a></Cfg>");
+            var z = new IXmlData("Cfg");
+            Assert.True(z.Load(F("n.xml")));
+            z.SaveToFile(F("n2.xml"));
+            Assert.Equal("<Cfg><a>1</a></Cfg>", Flat(F("n2.xml")));
+
+            UnderCommaCulture(() =>
+            {
+                var w = new IXmlData();
+                w.Write("p", new PointF(1.5f, 2.25f));
+                w.Write("s", new SizeF(3.5f, 4));
+                w.Write("r", new RectangleF(1.5f, 2, 3.5f, 4));
+                w.Write("f", new[] { 0.5f, 2 });
+                w.SaveToFile(F("g.xml"));
+                var v = new IXmlData();
+                Assert.True(v.Load(F("g.xml")));
+                Assert.Equal(new PointF(1.5f, 2.25f), v.ReadPointF("p"));
+                Assert.Equal(new SizeF(3.5f, 4), v.ReadSizeF("s"));
+                Assert.Equal(new RectangleF(1.5f, 2, 3.5f, 4), v.ReadRectangleF("r"));
+                Assert.Equal(new[] { 0.5f, 2 }, v.ReadFloatArray("f"));
+            });
         }
 
         public class Opt : IXmlOption

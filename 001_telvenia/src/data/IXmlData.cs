@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Net;
 using System.Xml;
 using telvenia.security;
@@ -462,7 +463,7 @@ namespace telvenia.data
             }
             else
             {
-                _valueString = string.Format("{0:0.#####},{1:0.#####}", _value.X, _value.Y);
+                _valueString = string.Format(CultureInfo.InvariantCulture, "{0:0.#####},{1:0.#####}", _value.X, _value.Y);
 
             }
             Write(_path, _valueString);
@@ -494,7 +495,7 @@ namespace telvenia.data
             else
             {
 
-                _valueString = string.Format("{0:0.#####},{1:0.#####}", _value.Width, _value.Height);
+                _valueString = string.Format(CultureInfo.InvariantCulture, "{0:0.#####},{1:0.#####}", _value.Width, _value.Height);
             }
             Write(_path, _valueString);
         }
@@ -522,7 +523,7 @@ namespace telvenia.data
             }
             else
             {
-                _valueString = string.Format("{0:0.#####},{1:0.#####},{2:0.#####},{3:0.#####}", _value.X, _value.Y, _value.Width, _value.Height);
+                _valueString = string.Format(CultureInfo.InvariantCulture, "{0:0.#####},{1:0.#####},{2:0.#####},{3:0.#####}", _value.X, _value.Y, _value.Width, _value.Height);
             }
             Write(_path, _valueString);
         }
@@ -580,7 +581,7 @@ namespace telvenia.data
                 List<string> _strList = new List<string>();
                 foreach (float _v in _values)
                 {
-                    _strList.Add(_v.ToString("0.######"));
+                    _strList.Add(_v.ToString("0.######", CultureInfo.InvariantCulture));
                 }
                 _valueString = string.Join(",", _strList.ToArray());
                 Write(_path, _valueString);
@@ -628,7 +629,7 @@ namespace telvenia.data
             {
                 try
                 {
-                    _ia.Add(Convert.ToSingle(_s));
+                    _ia.Add(Convert.ToSingle(_s, CultureInfo.InvariantCulture));
                 }
                 catch
                 {
@@ -774,8 +775,12 @@ namespace telvenia.data
         private bool SaveInternal(string _file)
         {
             if (string.IsNullOrEmpty(_file)) return false;
-            // The old file is deleted before the new document is written; if the write then
-            // throws, the file is gone and the exception reaches the caller.
+            XmlDocument _doc = new XmlDocument();
+            XmlNode _root = ToXmlNodeInternal(_doc);
+            _doc.AppendChild(_root);
+            SaveChildInternal(_doc, _root, this);
+            // The old file is deleted only once the new document is built, so a name that cannot
+            // become an element leaves the file as it was; the exception reaches the caller.
             if (System.IO.File.Exists(_file))
             {
                 try
@@ -787,10 +792,6 @@ namespace telvenia.data
                     return false;
                 }
             }
-            XmlDocument _doc = new XmlDocument();
-            XmlNode _root = ToXmlNodeInternal(_doc);
-            _doc.AppendChild(_root);
-            SaveChildInternal(_doc, _root, this);
             _doc.Save(_file);
             _root = null;
             _doc = null;
@@ -872,7 +873,8 @@ namespace telvenia.data
 
         /// <summary>
         /// Text children set the node's value; element children are matched by name, and new ones
-        /// are added with empty fields filled by FromXmlNodeInternal.
+        /// are added with empty fields filled by FromXmlNodeInternal. Comments and other nodes
+        /// are skipped.
         /// </summary>
         private void LoadChildCore(XmlNode _node, IXmlNode _item)
         {
@@ -884,7 +886,7 @@ namespace telvenia.data
                     if (_item != null)
                         _item.Text = _node.ChildNodes[i].InnerText;
                 }
-                else
+                else if (_node.ChildNodes[i].NodeType == XmlNodeType.Element)
                 {
                     _child = _item.Items[_node.ChildNodes[i].Name];
                     if (_child == null)

@@ -48,8 +48,7 @@ namespace telvenia.data {
         internal XmlNode ToXmlNodeInternal(XmlDocument _doc) {
             //创建xml节点
             XmlElement element = _doc.CreateElement(this.Key);
-            // An empty Text drops the attributes as well; only the element name is written for
-            // such a node.
+            // An empty Text writes no inner text; the attributes are written either way.
             if (!string.IsNullOrEmpty(this.Text)) {
                 //内容节点
                 if (this.Items.Count == 0) {
@@ -57,14 +56,14 @@ namespace telvenia.data {
                     // Text out of the XML.
                     element.InnerText = this.Text;
                 }
-                //设置属性
-                XmlAttribute atttemp;
-                // Children are not appended here; the caller has to add child elements itself.
-                for (int i = 0; i < m_atts.Count; i++) {
-                    atttemp = _doc.CreateAttribute(m_atts[i].Key);
-                    atttemp.Value = m_atts[i].Text;
-                    element.Attributes.Append(atttemp);
-                }
+            }
+            //设置属性
+            XmlAttribute atttemp;
+            // Children are not appended here; the caller has to add child elements itself.
+            for (int i = 0; i < m_atts.Count; i++) {
+                atttemp = _doc.CreateAttribute(m_atts[i].Key);
+                atttemp.Value = m_atts[i].Text;
+                element.Attributes.Append(atttemp);
             }
             return element;
         }
