@@ -169,6 +169,40 @@ namespace telvenia.Tests
             Assert.Equal(new object[] { Color.Blue.ToArgb(), 2.5f }, new object[] { n.P.Color.ToArgb(), n.P.Width });
         }
 
+        public class Shapes
+        {
+            public bool Fail;
+            public PointF P { get; set; }
+            public SizeF S { get; set; }
+            public RectangleF R { get; set; }
+            public Font F { get; set; }
+            public Pen Pen { get; set; }
+            public int Bad { get { if (Fail) throw new InvalidOperationException(); return 1; } set { } }
+        }
+
+        [Fact]
+        public void IXmlOption_KeepsFractionsUnderCommaCultureAndTheOldFileWhenAGetterThrows()
+        {
+            UnderCommaCulture(() =>
+            {
+                var m = new Shapes
+                {
+                    P = new PointF(1.5f, 2.25f), S = new SizeF(3.5f, 4), R = new RectangleF(1.5f, 2, 3.5f, 4),
+                    F = new Font(FontFamily.GenericSansSerif, 10.5f, FontStyle.Bold), Pen = new Pen(Color.Blue, 1.5f),
+                };
+                IXmlOption.SaveXmlObj(F("s.xml"), m);
+                var n = new Shapes();
+                IXmlOption.LoadXmlObj(F("s.xml"), n);
+                Assert.Equal(new object[] { m.P, m.S, m.R, 10.5f, FontStyle.Bold, 1.5f },
+                    new object[] { n.P, n.S, n.R, n.F?.Size, n.F?.Style, n.Pen?.Width });
+                m.Fail = true;
+                Assert.ThrowsAny<Exception>(() => IXmlOption.SaveXmlObj(F("s.xml"), m));
+                var k = new Shapes();
+                IXmlOption.LoadXmlObj(F("s.xml"), k);
+                Assert.Equal(m.P, k.P);
+            });
+        }
+
         [Fact]
         public void IXmlOption_SaveFileWritesEachValueButNotIgnoredOnes()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Net;
 using System.Reflection;
 using System.Xml;
@@ -408,7 +409,7 @@ namespace telvenia.data
                     colorValue = Convert.ToInt32(values[0]);
                 }
                 Color color = Color.FromArgb(colorValue);
-                float width = Convert.ToSingle(values[1]);
+                float width = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
                 _prop.SetValue(_obj, new Pen(new SolidBrush(color), width));
             }
             catch { }
@@ -425,7 +426,7 @@ namespace telvenia.data
                     return;
                 }
                 string fName = values[0];
-                float fSize = Convert.ToSingle(values[1]);
+                float fSize = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
                 int fStyle = Convert.ToInt32(values[2]);
                 int fUnit = Convert.ToInt32(values[3]);
                 Font font = new Font(fName, fSize, (FontStyle)fStyle, (GraphicsUnit)fUnit);
@@ -458,8 +459,8 @@ namespace telvenia.data
                 {
                     return;
                 }
-                float x = Convert.ToSingle(values[0]);
-                float y = Convert.ToSingle(values[1]);
+                float x = Convert.ToSingle(values[0], CultureInfo.InvariantCulture);
+                float y = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
                 PointF obj = new PointF(x, y);
                 _prop.SetValue(_obj, obj);
             }
@@ -474,8 +475,8 @@ namespace telvenia.data
                 {
                     return;
                 }
-                float x = Convert.ToSingle(values[0]);
-                float y = Convert.ToSingle(values[1]);
+                float x = Convert.ToSingle(values[0], CultureInfo.InvariantCulture);
+                float y = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
                 SizeF obj = new SizeF(x, y);
                 _prop.SetValue(_obj, obj);
             }
@@ -524,10 +525,10 @@ namespace telvenia.data
                 {
                     return;
                 }
-                float x = Convert.ToSingle(values[0]);
-                float y = Convert.ToSingle(values[1]);
-                float w = Convert.ToSingle(values[2]);
-                float h = Convert.ToSingle(values[3]);
+                float x = Convert.ToSingle(values[0], CultureInfo.InvariantCulture);
+                float y = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
+                float w = Convert.ToSingle(values[2], CultureInfo.InvariantCulture);
+                float h = Convert.ToSingle(values[3], CultureInfo.InvariantCulture);
                 RectangleF rect = new RectangleF(x, y, w, h);
                 _prop.SetValue(_obj, rect);
             }
@@ -591,13 +592,6 @@ namespace telvenia.data
             m_file = _file;
             m_fileExt = 0;
 
-            // The old file is deleted before the new one is written. If writing then fails,
-            // neither version remains.
-            if (File.Exists(_file))
-            {
-                File.Delete(_file);
-            }
-
             Type type = obj1.GetType();
             PropertyInfo[] props = type.GetProperties();
 
@@ -607,6 +601,12 @@ namespace telvenia.data
             foreach (var item in props)
             {
                 WriteXml(item, obj1, xmlDoc);
+            }
+            // The old file is deleted only after every value has been read, so a getter that
+            // throws leaves it as it was.
+            if (File.Exists(_file))
+            {
+                File.Delete(_file);
             }
             xmlDoc.SaveToFile(m_file);
             xmlDoc.Dispose();
@@ -741,7 +741,7 @@ namespace telvenia.data
             if (val != null)
             {
                 PointF p = (PointF)val;
-                return string.Format("{0},{1}", p.X, p.Y);
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1}", p.X, p.Y);
             }
             return "";
         }
@@ -761,7 +761,7 @@ namespace telvenia.data
             if (val != null)
             {
                 SizeF p = (SizeF)val;
-                return string.Format("{0},{1}", p.Width, p.Height);
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1}", p.Width, p.Height);
             }
             return "";
         }
@@ -781,7 +781,7 @@ namespace telvenia.data
             if (val != null)
             {
                 RectangleF rect = (RectangleF)val;
-                return string.Format("{0},{1},{2},{3}", rect.X, rect.Y, rect.Width, rect.Height);
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", rect.X, rect.Y, rect.Width, rect.Height);
             }
             return "";
         }
@@ -805,7 +805,7 @@ namespace telvenia.data
                 Pen p = (Pen)val;
                 // "#.##" rounds the width to two decimals, so 2.345 is written as "2.35" and 1.5
                 // as "1.5".
-                return "#" + p.Color.ToArgb().ToString("x8") + "," + p.Width.ToString("#.##");
+                return "#" + p.Color.ToArgb().ToString("x8") + "," + p.Width.ToString("#.##", CultureInfo.InvariantCulture);
             }
             return "";
         }
@@ -827,7 +827,7 @@ namespace telvenia.data
                 Font font = (Font)val;
                 // Style and unit are stored as integers so that PutFont can cast them back. The
                 // font name must not contain a comma, or the split on reading shifts the fields.
-                return string.Format("{0},{1},{2},{3}", font.Name, font.Size, (int)font.Style, (int)font.Unit);
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", font.Name, font.Size, (int)font.Style, (int)font.Unit);
             }
             return "";
         }
