@@ -278,5 +278,25 @@ namespace telvenia.Tests
             Assert.Equal(new Point(1, -2), r.GetPoint("p"));
             Assert.Equal("High", r["e"]);
         }
+
+        [Fact]
+        public void IXmlCustomData_KeepsFractionsUnderCommaCulture()
+        {
+            UnderCommaCulture(() =>
+            {
+                var c = new IXmlCustomData();
+                c.Add("p", new PointF(1.5f, 2.25f));
+                c.Add("s", new SizeF(3.5f, 4));
+                c.Add("r", new RectangleF(1.5f, 2, 3.5f, 4));
+                c.Add("f", new Font(FontFamily.GenericSansSerif, 10.5f, FontStyle.Italic));
+                c.Add("w", new Pen(Color.Red, 1.5f));
+                c.SaveXml(F("f.xml"));
+                var r = new IXmlCustomData(F("f.xml"), true);
+                Assert.Equal(new PointF(1.5f, 2.25f), r.GetPointF("p"));
+                Assert.Equal(new SizeF(3.5f, 4), r.GetSizeF("s"));
+                Assert.Equal(new RectangleF(1.5f, 2, 3.5f, 4), r.GetRectF("r"));
+                Assert.Equal(new object[] { 10.5f, FontStyle.Italic, 1.5f }, new object[] { r.GetFont("f")?.Size, r.GetFont("f")?.Style, r.GetPen("w")?.Width });
+            });
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
+using System.Globalization;
 using System.Net;
 using System.Windows.Forms;
 using telvenia.io;
@@ -835,8 +836,8 @@ namespace telvenia.data
 		{
 			try
 			{
-				// Exactly two comma-separated parts are needed, "#aarrggbb,width". A decimal comma
-				// in the width makes three parts, and the pen is dropped.
+				// Exactly two comma-separated parts are needed, "#aarrggbb,width". The width uses
+				// a decimal point in any culture, so it never adds a part.
 				string[] zsa_Item = _value.Split( new char[] { ',' } );
 				if( zsa_Item == null || zsa_Item.Length != 2 )
 				{
@@ -858,7 +859,7 @@ namespace telvenia.data
 				}
 				zc_Color = Color.FromArgb( zi_ARGB );
 
-				zf_W = Convert.ToSingle( zsa_Item[ 1 ] );
+				zf_W = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
 
 				Add( _key, new Pen( new SolidBrush( zc_Color ), zf_W ) );
 			}
@@ -885,7 +886,7 @@ namespace telvenia.data
 				int zi_Unit;
 
 				zs_Name = zsa_Item[ 0 ];
-				zf_Size = Convert.ToSingle( zsa_Item[ 1 ] );
+				zf_Size = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
 				zi_Style = Convert.ToInt32( zsa_Item[ 2 ] );
 				zi_Unit = Convert.ToInt32( zsa_Item[ 3 ] );
 
@@ -936,8 +937,8 @@ namespace telvenia.data
 				float zf_X;
 				float zf_Y;
 
-				zf_X = Convert.ToSingle( zsa_Item[ 0 ] );
-				zf_Y = Convert.ToSingle( zsa_Item[ 1 ] );
+				zf_X = Convert.ToSingle( zsa_Item[ 0 ], CultureInfo.InvariantCulture );
+				zf_Y = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
 
 				PointF zp_Point = new PointF( zf_X, zf_Y );
 
@@ -961,8 +962,8 @@ namespace telvenia.data
 				float zf_W;
 				float zf_H;
 
-				zf_W = Convert.ToSingle( zsa_Item[ 0 ] );
-				zf_H = Convert.ToSingle( zsa_Item[ 1 ] );
+				zf_W = Convert.ToSingle( zsa_Item[ 0 ], CultureInfo.InvariantCulture );
+				zf_H = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
 
 				SizeF zp_Sz = new SizeF( zf_W, zf_H );
 
@@ -1042,10 +1043,10 @@ namespace telvenia.data
 				float zf_W;
 				float zf_H;
 
-				zf_X = Convert.ToSingle( zsa_Item[ 0 ] );
-				zf_Y = Convert.ToSingle( zsa_Item[ 1 ] );
-				zf_W = Convert.ToSingle( zsa_Item[ 2 ] );
-				zf_H = Convert.ToSingle( zsa_Item[ 3 ] );
+				zf_X = Convert.ToSingle( zsa_Item[ 0 ], CultureInfo.InvariantCulture );
+				zf_Y = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
+				zf_W = Convert.ToSingle( zsa_Item[ 2 ], CultureInfo.InvariantCulture );
+				zf_H = Convert.ToSingle( zsa_Item[ 3 ], CultureInfo.InvariantCulture );
 
 				RectangleF zp_RF = new RectangleF( zf_X, zf_Y, zf_W, zf_H );
 
@@ -1257,15 +1258,15 @@ namespace telvenia.data
 		private string GetPointCore( object _obj )
 		{
 			Point zp_Point = (Point)_obj;
-			// Numbers are formatted with the current culture. Where the decimal separator is a
-			// comma, float output such as "1,5,2" reads back as the wrong values or fails on load.
+			// The float forms below are formatted with the invariant culture, so a decimal comma
+			// never clashes with the comma between the fields.
 			return String.Format( "{0},{1}", zp_Point.X, zp_Point.Y );
 		}
 
 		private string GetPointFCore( object _obj )
 		{
 			PointF zp_Point = (PointF)_obj;
-			return String.Format( "{0},{1}", zp_Point.X, zp_Point.Y );
+			return String.Format( CultureInfo.InvariantCulture, "{0},{1}", zp_Point.X, zp_Point.Y );
 		}
 
 		private string GetSizeCore( object _obj )
@@ -1277,7 +1278,7 @@ namespace telvenia.data
 		private string GetSizeFCore( object _obj )
 		{
 			SizeF zps_Sz = (SizeF)_obj;
-			return String.Format( "{0},{1}", zps_Sz.Width, zps_Sz.Height );
+			return String.Format( CultureInfo.InvariantCulture, "{0},{1}", zps_Sz.Width, zps_Sz.Height );
 		}
 
 		private string GetRectCore( object _obj )
@@ -1290,7 +1291,7 @@ namespace telvenia.data
 		private string GetRectFCore( object _obj )
 		{
 			RectangleF zp_Rt = (RectangleF)_obj;
-			return String.Format( "{0},{1},{2},{3}", zp_Rt.X, zp_Rt.Y,
+			return String.Format( CultureInfo.InvariantCulture, "{0},{1},{2},{3}", zp_Rt.X, zp_Rt.Y,
 				zp_Rt.Width, zp_Rt.Height );
 		}
 
@@ -1308,7 +1309,7 @@ namespace telvenia.data
 			// With the "#.##" format, a width of 0 gives an empty string, and that later fails in
 			// Convert.ToSingle. Widths are also rounded to two decimals.
 			return "#" + zc_P.Color.ToArgb().ToString( "x8" )
-				+ "," + zc_P.Width.ToString( "#.##" );
+				+ "," + zc_P.Width.ToString( "#.##", CultureInfo.InvariantCulture );
 		}
 
 		private string GetSolidBrushCore( object _obj )
@@ -1320,7 +1321,7 @@ namespace telvenia.data
 		private string GetFontCore( object _obj )
 		{
 			Font zf_F = (Font)_obj;
-			return String.Format( "{0},{1},{2},{3}", zf_F.Name, zf_F.Size,
+			return String.Format( CultureInfo.InvariantCulture, "{0},{1},{2},{3}", zf_F.Name, zf_F.Size,
 				(int)zf_F.Style, (int)zf_F.Unit );
 		}
 
