@@ -3,6 +3,8 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
 using telvenia.data;
 using telvenia.security;
 using telvenia.util;
@@ -17,6 +19,13 @@ namespace telvenia.Tests
         public void Dispose() { Directory.Delete(dir, true); }
         string F(string name) { return Path.Combine(dir, name); }
         static string Flat(string file) { return Regex.Replace(File.ReadAllText(file), @">\s+<", "><"); }
+        static void UnderCommaCulture(Action act)
+        {
+            var old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { act(); }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
+        }
 
         [Fact]
         public void IXmlData_SavesPathsAsElementsAndLoadsThemBack()
@@ -58,6 +67,43 @@ namespace telvenia.Tests
             Assert.False(y.Load(F("none.xml")));
             File.WriteAllText(F("bad.xml"), "not xml");
             Assert.False(y.Load(F("bad.xml")));
+        }
+
+        [Fact]
+        public void IXmlData_KeepsAttributesSkipsCommentsKeepsTheFileOnAFailedSaveAndFractionsUnderCommaCulture()
+        {
+            var x = new IXmlData("Cfg");
+            x.Write("a/b", "1");
+            ((IXmlNode)x.Read("a")).AddAttrib("id", "7");
+            x.SaveToFile(F("e.xml"));
+            Assert.Equal("<Cfg><a id=\"7\"><b>1</b></a></Cfg>", Flat(F("e.xml")));
+            x.Write("bad key", "2");
+            Assert.Throws<XmlException>(() => x.SaveToFile());
+            var y = new IXmlData("Cfg");
+            Assert.True(y.Load(F("e.xml")));
+            Assert.Equal("7", ((IXmlNode)y.Read("a")).Attributes["id"].Text);
+
+            File.WriteAllText(F("n.xml"), "<Cfg><!-- note --><a>1</a></Cfg>");
+            var z = new IXmlData("Cfg");
+            Assert.True(z.Load(F("n.xml")));
+            z.SaveToFile(F("n2.xml"));
+            Assert.Equal("<Cfg><a>1</a></Cfg>", Flat(F("n2.xml")));
+
+            UnderCommaCulture(() =>
+            {
+                var w = new IXmlData();
+                w.Write("p", new PointF(1.5f, 2.25f));
+                w.Write("s", new SizeF(3.5f, 4));
+                w.Write("r", new RectangleF(1.5f, 2, 3.5f, 4));
+                w.Write("f", new[] { 0.5f, 2 });
+                w.SaveToFile(F("g.xml"));
+                var v = new IXmlData();
+                Assert.True(v.Load(F("g.xml")));
+                Assert.Equal(new PointF(1.5f, 2.25f), v.ReadPointF("p"));
+                Assert.Equal(new SizeF(3.5f, 4), v.ReadSizeF("s"));
+                Assert.Equal(new RectangleF(1.5f, 2, 3.5f, 4), v.ReadRectangleF("r"));
+                Assert.Equal(new[] { 0.5f, 2 }, v.ReadFloatArray("f"));
+            });
         }
 
         public class Opt : IXmlOption
@@ -121,6 +167,40 @@ namespace telvenia.Tests
                 new object[] { n.L, n.At, n.R, n.C.ToArgb(), n.E, n.Secret, n.Child.X, n.NotSaved, n.NotLoaded });
             Assert.Equal(m.Bytes, n.Bytes);
             Assert.Equal(new object[] { Color.Blue.ToArgb(), 2.5f }, new object[] { n.P.Color.ToArgb(), n.P.Width });
+        }
+
+        public class Shapes
+        {
+            public bool Fail;
+            public PointF P { get; set; }
+            public SizeF S { get; set; }
+            public RectangleF R { get; set; }
+            public Font F { get; set; }
+            public Pen Pen { get; set; }
+            public int Bad { get { if (Fail) throw new InvalidOperationException(); return 1; } set { } }
+        }
+
+        [Fact]
+        public void IXmlOption_KeepsFractionsUnderCommaCultureAndTheOldFileWhenAGetterThrows()
+        {
+            UnderCommaCulture(() =>
+            {
+                var m = new Shapes
+                {
+                    P = new PointF(1.5f, 2.25f), S = new SizeF(3.5f, 4), R = new RectangleF(1.5f, 2, 3.5f, 4),
+                    F = new Font(FontFamily.GenericSansSerif, 10.5f, FontStyle.Bold), Pen = new Pen(Color.Blue, 1.5f),
+                };
+                IXmlOption.SaveXmlObj(F("s.xml"), m);
+                var n = new Shapes();
+                IXmlOption.LoadXmlObj(F("s.xml"), n);
+                Assert.Equal(new object[] { m.P, m.S, m.R, 10.5f, FontStyle.Bold, 1.5f },
+                    new object[] { n.P, n.S, n.R, n.F?.Size, n.F?.Style, n.Pen?.Width });
+                m.Fail = true;
+                Assert.ThrowsAny<Exception>(() => IXmlOption.SaveXmlObj(F("s.xml"), m));
+                var k = new Shapes();
+                IXmlOption.LoadXmlObj(F("s.xml"), k);
+                Assert.Equal(m.P, k.P);
+            });
         }
 
         [Fact]
@@ -197,6 +277,26 @@ namespace telvenia.Tests
             Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), r.GetDateTime("d"));
             Assert.Equal(new Point(1, -2), r.GetPoint("p"));
             Assert.Equal("High", r["e"]);
+        }
+
+        [Fact]
+        public void IXmlCustomData_KeepsFractionsUnderCommaCulture()
+        {
+            UnderCommaCulture(() =>
+            {
+                var c = new IXmlCustomData();
+                c.Add("p", new PointF(1.5f, 2.25f));
+                c.Add("s", new SizeF(3.5f, 4));
+                c.Add("r", new RectangleF(1.5f, 2, 3.5f, 4));
+                c.Add("f", new Font(FontFamily.GenericSansSerif, 10.5f, FontStyle.Italic));
+                c.Add("w", new Pen(Color.Red, 1.5f));
+                c.SaveXml(F("f.xml"));
+                var r = new IXmlCustomData(F("f.xml"), true);
+                Assert.Equal(new PointF(1.5f, 2.25f), r.GetPointF("p"));
+                Assert.Equal(new SizeF(3.5f, 4), r.GetSizeF("s"));
+                Assert.Equal(new RectangleF(1.5f, 2, 3.5f, 4), r.GetRectF("r"));
+                Assert.Equal(new object[] { 10.5f, FontStyle.Italic, 1.5f }, new object[] { r.GetFont("f")?.Size, r.GetFont("f")?.Style, r.GetPen("w")?.Width });
+            });
         }
     }
 }
