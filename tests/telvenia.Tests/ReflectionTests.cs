@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using System.Reflection;
@@ -18,6 +19,24 @@ namespace telvenia.Tests
         public class Child
         {
             public int Size { get; set; }
+        }
+
+        public class Opt
+        {
+            public int? Score { get; set; }
+        }
+
+        public interface INamed
+        {
+            string Name { get; set; }
+        }
+
+        public class Named : INamed
+        {
+            public string Name { get; set; }
+            public int Locked { get; private set; }
+            public Named() { }
+            public Named(int locked) { Locked = locked; }
         }
 
         public class Marked
@@ -42,6 +61,12 @@ namespace telvenia.Tests
             Assert.Single(t.Rows);
             Assert.Equal(9, t.Rows[0]["id"]);
             Assert.Equal("z", t.Rows[0]["Name"]);
+
+            // a nullable property gives a column of its value type; unset, it is DBNull
+            t = Reflection.ConvertToDataTable(new Opt { Score = 5 });
+            Assert.Equal(typeof(int), t.Columns["Score"].DataType);
+            Assert.Equal(5, t.Rows[0]["Score"]);
+            Assert.Equal(DBNull.Value, Reflection.ConvertToDataTable(new Opt()).Rows[0]["Score"]);
         }
 
         [Fact]
@@ -53,6 +78,11 @@ namespace telvenia.Tests
             Assert.Equal(7, t.Rows[0]["Size"]);
             Assert.False(t.Columns.Contains("Sub"));
             Assert.Equal(2, t.Rows[0]["Renamed"]);
+
+            // an unset child adds nothing
+            t = Reflection.ConvertToDataTable(new Marked { Plain = 3, Sub = null, Secret = "s" });
+            Assert.Equal(3, t.Rows[0]["Plain"]);
+            Assert.False(t.Columns.Contains("Size"));
         }
 
         [Fact]
@@ -123,6 +153,12 @@ namespace telvenia.Tests
             Assert.NotSame(src.Sub, c.Sub);
             Assert.Equal(5, c.Sub.Size);
             Assert.Null(Reflection.Clone<Marked>(null));
+
+            // a property that implements an interface member is copied, a private setter is not
+            var dst = new Named();
+            Reflection.Copy(new Named(4) { Name = "n" }, dst);
+            Assert.Equal("n", dst.Name);
+            Assert.Equal(0, dst.Locked);
         }
 
         [Fact]

@@ -83,7 +83,7 @@ namespace telvenia.util {
                 //如果成员配置写入操作被忽略，将会跳过拷贝，特别是合并的时候，不拷贝
                 if (CheckPropAttribEqual(prop_obj2, typeof(IXmlIgnoreAttribute))) { continue; }
                 //必须可以写入
-                if (!prop_obj2.CanWrite || prop_obj2.GetMethod == null || !prop_obj2.GetMethod.IsPublic || prop_obj2.GetMethod.IsFinal) {
+                if (!prop_obj2.CanWrite || prop_obj2.SetMethod == null || !prop_obj2.SetMethod.IsPublic) {
                     continue;
                 }
 

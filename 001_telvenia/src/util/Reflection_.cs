@@ -62,22 +62,24 @@ namespace telvenia.util {
 
                 //如果没有添加列名时，才添加
                 if (!_data.Columns.Contains(key1)) {
-                    _data.Columns.Add(key1, prop.PropertyType);
+                    // A nullable property gets a column of its value type, since DataTable
+                    // rejects Nullable<> columns.
+                    _data.Columns.Add(key1, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
                     //至少添加一行
                     if (_data.Rows.Count == 0) {
                         // The table always holds a single row; all values go into row 0.
                         _data.Rows.Add(new object[] { });
                     }
-                    // A null property value throws here, since DataTable needs DBNull for missing
-                    // values.
-                    _data.Rows[0][key1] = prop.GetValue(_item);
+                    // A null property value is stored as DBNull, since DataTable needs DBNull for
+                    // missing values.
+                    _data.Rows[0][key1] = prop.GetValue(_item) ?? DBNull.Value;
                 }//if-end
             }//loop-end
 
             //迭代子节点
             foreach (object child in childs) {
-                // A null child object throws in the recursive call, because GetType is called on
-                // it.
+                // An unset (null) child object adds no columns and is skipped.
+                if (child == null) { continue; }
                 ConvertToCore(_data, child);
             }
         }//func-end
