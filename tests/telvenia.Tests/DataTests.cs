@@ -103,6 +103,31 @@ namespace telvenia.Tests
             Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(t.ReaedAll<Item2>(), i => i.Id));
         }
 
+        public class Holder
+        {
+            public int Key { get; set; }
+            [IXmlChilds] public Item2 Sub { get; set; }
+        }
+
+        public struct Pt
+        {
+            public int X { get; set; }
+        }
+
+        [Fact]
+        public void DataTable2_ImportsUnsetChildsAndValueTypeItems()
+        {
+            var t = new DataTable2();
+            t.ImportData(new Holder { Key = 3 });
+            Assert.Equal(3, t[0, "Key"]);
+            Assert.Equal(DBNull.Value, t[0, "title"]);
+
+            t = new DataTable2();
+            t.ImportData(new List<Pt> { new Pt { X = 1 }, new Pt { X = 2 } });
+            Assert.Equal(2, t.Rows.Count);
+            Assert.Equal(2, t[1, "X"]);
+        }
+
         public class Person : BaseRecord
         {
             public int Id { get; set; }

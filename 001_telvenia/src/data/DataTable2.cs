@@ -207,9 +207,9 @@ namespace telvenia.data
 			if (this.Columns.Count == 0)
 			{
 				object d2 = _data;
-				if (_data is IEnumerable<object>)
+				if (_data is System.Collections.IEnumerable)
 				{
-					IEnumerable<object> eo = (IEnumerable<object>)_data;
+					System.Collections.IEnumerable eo = (System.Collections.IEnumerable)_data;
 					foreach (var item in eo)
 					{
 						d2 = item;
@@ -218,9 +218,9 @@ namespace telvenia.data
 				}
 				ImportColumnInfo(d2.GetType());
 			}
-			if (_data is IEnumerable<object>)
+			if (_data is System.Collections.IEnumerable)
 			{
-				IEnumerable<object> eo = (IEnumerable<object>)_data;
+				System.Collections.IEnumerable eo = (System.Collections.IEnumerable)_data;
 				foreach (var item in eo)
 				{
 					DataRow row = NewRow();
@@ -246,7 +246,10 @@ namespace telvenia.data
 			{
 				if (telvenia.util.Reflection.CheckPropAttribEqual(item, typeof(IXmlChildsAttribute)))
 				{
-					ImportValue(item.GetValue(_item, null), _row);
+					// An unset (null) child leaves its columns empty.
+					object child = item.GetValue(_item, null);
+					if (child != null)
+						ImportValue(child, _row);
 					continue;
 				}
 				cn = telvenia.util.Reflection.GetPropWriteFieldName(item);
