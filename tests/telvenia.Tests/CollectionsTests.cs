@@ -82,6 +82,11 @@ namespace telvenia.Tests
             Assert.Equal(new object[] { 7, "k", "text", 42, tag },
                 new object[] { copy.ID, copy.Key, copy.Text, copy.Value, copy.Tag });
             Assert.False(copy.Equals(item));
+
+            // clearing a cloned collection leaves the original's items intact
+            var items = Fruits();
+            items.Clone().Clear();
+            Assert.Equal("cherry,Banana,apple", Texts(items));
         }
 
         [Theory]
@@ -259,6 +264,8 @@ namespace telvenia.Tests
                 b.Visible = false;
 
                 root.SaveFile(file);
+                root.SaveFile(file);                       // over the old file
+                Assert.Single(Directory.GetFiles(dir));
                 var loaded = new NodeData();
                 Assert.True(loaded.LoadFile(file));
 
@@ -300,6 +307,8 @@ namespace telvenia.Tests
             Assert.Null(root.FindNode(2, false));
             Assert.Null(root.FindNode(null));
             Assert.Same(b, root.FindNodeByGuid(b.Guid));
+            Assert.Equal("2", b.ToString());
+            Assert.Equal("", root.AddNode("x").ToString());   // no value
         }
 
         [Fact]
@@ -319,10 +328,14 @@ namespace telvenia.Tests
             root.Nodes[0].AddNode("D");
             root.Nodes.Remove("c");               // cancelled
             Assert.Equal(2, root.Nodes.Count);
+            Node c = root.Nodes[1];
+            c.Remove();                           // cancelled too: c stays attached
+            Assert.Same(root, c.Parent);
+            Assert.Equal("root\\c", c.Path);
             cancel = false;
             root.Nodes.Remove("c");
 
-            Assert.Equal(new[] { "updated B2", "added D", "removing C", "removing C", "removed C" }, log);
+            Assert.Equal(new[] { "updated B2", "added D", "removing C", "removing C", "removing C", "removed C" }, log);
             Assert.Equal(1, root.Nodes.Count);
         }
 

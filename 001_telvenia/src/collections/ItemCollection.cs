@@ -249,7 +249,8 @@ namespace telvenia.collections {
             /// </summary>
             public ItemCollection Clone() {
                 ItemCollection col = new ItemCollection();
-                col.AddRange( m_items.ToArray() );
+                // The items are cloned too, since Clear and Dispose dispose the items they hold.
+                col.AddRange( m_items.ConvertAll( value => (Item)value.Clone() ).ToArray() );
                 return col;
             }
 

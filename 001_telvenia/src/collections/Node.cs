@@ -202,8 +202,8 @@ namespace telvenia.collections
         /// <returns></returns>
         public override string ToString()
         {
-            // Throws when Value is null, which is the default for nodes made by AddNode(text).
-            return Value.ToString();
+            // A null Value, the default for nodes made by AddNode(text), gives an empty string.
+            return Value == null ? string.Empty : Value.ToString();
         }
 
         /// <summary>
@@ -238,9 +238,10 @@ namespace telvenia.collections
         public void Remove() {
             if (this.Parent != null)
             {
-                // RemoveAt can be cancelled by a removing handler. The two lines after it still
-                // detach the node, leaving it in the parent's list with a null Parent.
+                // RemoveAt can be cancelled by a removing handler; the node then keeps its Index
+                // and stays attached, so it is only detached here once it has been removed.
                 this.Parent.Nodes.RemoveAt(this.Index);
+                if (this.Index >= 0) { return; }
                 this.Parent = null;
                 this.Index = -1;
             }
