@@ -219,13 +219,10 @@ namespace telvenia.collections
             {
                 return;
             }
-            if (System.IO.File.Exists(_file))
-            {
-                // The old file is deleted before the new one is written. If creating the new one
-                // fails, both the old and new data are lost.
-                System.IO.File.Delete(_file);
-            }
-            io.FileStream fs = io.FileHelper.CreateFileStream(_file, FILE_CODE, FILE_VERSION);
+            // The new data is written to a side file first, and the old file is replaced only
+            // after that write has finished, so a failed create keeps the old data.
+            string tmp = _file + ".tmp";
+            io.FileStream fs = io.FileHelper.CreateFileStream(tmp, FILE_CODE, FILE_VERSION);
             if (fs == null)
             {
                 return;
@@ -237,6 +234,11 @@ namespace telvenia.collections
             fs.Close();
             fs.Dispose();
             fs = null;
+            if (System.IO.File.Exists(_file))
+            {
+                System.IO.File.Delete(_file);
+            }
+            System.IO.File.Move(tmp, _file);
         }
 
     }
