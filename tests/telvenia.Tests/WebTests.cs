@@ -75,6 +75,8 @@ namespace telvenia.Tests
                 Assert.Equal("héllo 你好", HttpAssists.SubmitPost(s.Url + "echo", "héllo 你好"));
                 Assert.Equal("got /page", HttpAssists.RequestHttpGet(s.Url + "page"));
             }
+            using (var s = new Server((c, n) => Send(c, System.Text.Encoding.UTF8.GetBytes(c.Request.ContentType))))
+                Assert.Equal("application/x-www-form-urlencoded", HttpAssists.SubmitPost(s.Url, "a=1&b=2"));
         }
 
         [Fact]
@@ -176,6 +178,41 @@ namespace telvenia.Tests
                     Assert.True(failed.Wait(20000));
                     Assert.Equal(info.Code, args.Code);
                     Assert.Equal(State.Failed, args.State);
+                    failed.Reset();
+                    Assert.NotNull(await Task.Run(() => ant.Download(s.Url + "f.bin", Path.Combine(dir, "d.bin"))));
+                    Assert.True(failed.Wait(20000));
+                }
+                finally { Directory.Delete(dir, true); }
+            }
+        }
+
+        [Fact]
+        public async Task DownloadFailsWhenTheServerFailsMidway()
+        {
+            byte[] data = new byte[100 * 1024];
+            var fails = new System.Collections.Concurrent.BlockingCollection<DownloadEventArgs>();
+            string dir = TempDir();
+            // 1 and 3 answer the length probe; 2 is a 404 for the data request, 4 closes after 10 KB of 100 KB.
+            using (var s = new Server((c, n) =>
+            {
+                if (n == 2) { c.Response.StatusCode = 404; return; }
+                c.Response.KeepAlive = false;
+                c.Response.ContentLength64 = data.Length;
+                c.Response.OutputStream.Write(data, 0, n == 4 ? 10 * 1024 : data.Length);
+            }))
+            {
+                var ant = new Ant();
+                ant.DownloadFail += (o, e) => fails.Add(e);
+                try
+                {
+                    foreach (string name in new[] { "a.bin", "b.bin" })
+                    {
+                        DownloadFileInfo info = await Task.Run(() => ant.Download(s.Url + name, Path.Combine(dir, name)));
+                        DownloadEventArgs args;
+                        Assert.True(fails.TryTake(out args, 30000), name);
+                        Assert.Equal(info.Code, args.Code);
+                        Assert.Equal(State.Failed, args.State);
+                    }
                 }
                 finally { Directory.Delete(dir, true); }
             }

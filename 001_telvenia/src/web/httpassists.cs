@@ -146,7 +146,7 @@ namespace telvenia.web {
                 Uri uri = new Uri(_url);
                 HttpWebRequest url = (HttpWebRequest)WebRequest.Create(uri);
                 url.Method = "POST";
-                url.ContentType = "text/html";
+                url.ContentType = "application/x-www-form-urlencoded";
 
                 if (_data == null || _data.Length == 0) {
                     url.ContentLength = 0;
@@ -455,8 +455,7 @@ namespace telvenia.web {
         
         /// <summary>
         /// Runs on the worker thread. Exceptions from creating the request or getting the response
-        /// are not caught here; BackgroundWorker passes them to RunWorkerCompleted, where e.Result
-        /// is not set.
+        /// are caught here and end the task as Failed, so e.Result is always set.
         /// </summary>
         void wk1_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e) {
             
@@ -471,29 +470,41 @@ namespace telvenia.web {
             Int64 fileLen = ReadWebFileLength(info.Url);
 
             // A length of 0 or less, from a failed probe or a missing Content-Length, ends the
-            // task as Failed before any data is requested.
+            // task as Failed before any data is requested, and releases the local file.
             if (fileLen > 0) {
                 info.FileLength = fileLen;
             } else {
                 info.FileLength = fileLen;
                 info.State = State.Failed;
+                info.Close();
                 e.Result = info;
                 // 異常回傳
                 return;
             }
 
             // 2.取得遠端串流
-            req = (HttpWebRequest)WebRequest.Create(info.Url);
+            WebResponse resp = null;
+            try {
+                req = (HttpWebRequest)WebRequest.Create(info.Url);
 
-            req.ReadWriteTimeout = TIMEOUT;
-            req.Timeout = TIMEOUT;
+                req.ReadWriteTimeout = TIMEOUT;
+                req.Timeout = TIMEOUT;
 
-            // 如果需要續傳，就要這樣
-            if (info.Position > 0) {
-                req.AddRange(info.Position);
+                // 如果需要續傳，就要這樣
+                if (info.Position > 0) {
+                    req.AddRange(info.Position);
+                }
+
+                resp = req.GetResponse();
+            } catch (Exception _exc) {
+                // A failed request ends the task as Failed, like a failed probe, so that
+                // RunWorkerCompleted removes it and raises DownloadFail.
+                ThrowError(255, _exc.Message);
+                info.State = State.Failed;
+                info.Close();
+                e.Result = info;
+                return;
             }
-
-            WebResponse resp = req.GetResponse();
 
             Int64 fileSeek = info.Position;
             System.IO.Stream sm = resp.GetResponseStream();
@@ -528,9 +539,12 @@ namespace telvenia.web {
 
                 try {
 
-                    // Read returning 0 at end of stream adds nothing; if fileLen is never reached,
-                    // this loop keeps calling Read.
+                    // Read returning 0 means the stream ended before fileLen was reached; that
+                    // fails the task through the catch below instead of calling Read forever.
                     len = sm.Read(buff, 0, DOWNLOAD_DATASIZE);
+                    if (len == 0) {
+                        throw new EndOfStreamException();
+                    }
                     info.WriteBytes(buff, len);
                     fileSeek += len;
                     info.Position = fileSeek;
