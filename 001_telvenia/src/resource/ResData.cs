@@ -192,9 +192,10 @@ namespace telvenia.resource
                 MemoryStream _stream = new MemoryStream();
                 _stream.Write(_data, 0, _data.Length);
                 _stream.Position = 0;
-                // The stream is not disposed: GDI+ reads from it for as long as the image is used.
                 Image _image = Image.FromStream(_stream);
                 Image = _image;
+                _stream.Dispose();
+                _stream = null;
             }
             catch
             {
