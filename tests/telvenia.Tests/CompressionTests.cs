@@ -127,6 +127,23 @@ namespace telvenia.Tests
             Assert.StartsWith(expected, File.ReadAllText(old));
         }
 
+        // A damaged deflated packet (its gzip magic overwritten) unpacks to nothing: the extraction fails.
+        [Fact]
+        public void GZip_ExtractOfADamagedPacketFails()
+        {
+            GZip z = Pack("z.gz", a);
+            z.Close();
+            byte[] data = File.ReadAllBytes(P("z.gz"));
+            int at = Enumerable.Range(512, data.Length - 514).First(i => data[i] == 0x1F && data[i + 1] == 0x8B && data[i + 2] == 8);
+            data[at] = 0;
+            File.WriteAllBytes(P("z.gz"), data);
+            z.Open(P("z.gz"));
+            z.ExtractAll(P("out"));
+            z.WaitForCompleted();
+            Assert.Equal(new[] { 1, 0 }, new[] { z.CompressResult.FailedCount, z.CompressResult.SuccessCount });
+            z.Dispose();
+        }
+
         // Posts run inline, so the events arrive in order on the worker and the last one ends the operation.
         sealed class Inline : SynchronizationContext
         {
@@ -244,6 +261,44 @@ namespace telvenia.Tests
             z.Open(P("z.gz"));
             Assert.Equal(new[] { "a.txt", "b.bin" }, Enumerable.Range(0, z.FileCount).Select(z.GetFileName));
             z.Dispose();
+        }
+
+        // A missing file is reported by IsExist; a worker that throws (null list) raises ExtractError and
+        // sets ErrorCode; a version 1 archive (name, lengths, packets) extracts under the entry's name.
+        [Fact]
+        public void GZip2_MissingFilesWorkerErrorsAndVersion1Archives()
+        {
+            Assert.False(new GZipFile(P("nope.txt")).IsExist);
+
+            var z = new GZip2();
+            z.Open(P("z.gz"));
+            var seen = new List<ProcessFileErrorEventArgs>();
+            z.ExtractError += (s, e) => seen.Add(e);
+            var old = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new Inline());
+            try { z.AddFiles(null); } finally { SynchronizationContext.SetSynchronizationContext(old); }
+            Assert.True(SpinWait.SpinUntil(() => seen.Count > 0, 20000), "no error was reported");
+            Assert.NotEqual(0, z.ErrorCode);
+            Assert.False(z.IsBusy);
+            z.Close();
+
+            byte[] raw = File.ReadAllBytes(a);
+            var v1 = telvenia.io.FileHelper.WriteFileVersion(P("v1.gz"), 0x1A300020, 1);
+            v1.Write(1);
+            v1.Write("a.txt");
+            v1.Write((long)raw.Length);
+            v1.Write((long)raw.Length);
+            v1.Write((long)0);
+            v1.Write(1);
+            v1.Write(raw.Length);
+            v1.Write(false);
+            v1.Write(raw);
+            v1.Close();
+            z.Open(P("v1.gz"));
+            Assert.Equal(1, z.FileCount);
+            Assert.Equal(State.Completed, Run(z, () => z.ExtractAll(P("out"))).State);
+            z.Dispose();
+            Same(a, P("out/a.txt"));
         }
 
         // out/a.txt is a folder, so writing a.txt fails; b.bin comes after it.

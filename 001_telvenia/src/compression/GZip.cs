@@ -91,6 +91,7 @@ namespace telvenia.compression
             if (!System.IO.Path.IsPathRooted(_file)) return;
 			System.IO.FileInfo file = new System.IO.FileInfo(_file);
 			this.IsExist = file.Exists;
+			if (!this.IsExist) return;
 			this.Length = file.Length;
 			this.CreateTime = file.CreationTime;
 			this.ModifyTime = file.LastWriteTime;
@@ -768,6 +769,7 @@ namespace telvenia.compression
                         destFileStream.Flush();
                     }
                     else {
+                        m_trans.Message = "数据解压缩失败!";
                         break;
                     }
                 }
@@ -780,7 +782,7 @@ namespace telvenia.compression
             destFileStream.Close();
             destFileStream.Dispose();
             destFileStream = null;
-            return true;
+            return i == packCount;
 		}
 						
         #endregion

@@ -233,7 +233,12 @@ namespace telvenia.compression
         private void work1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             IsBusy = false;
-            if (e.Result != null)
+            if (e.Error != null)
+            {
+                m_err.Add(e.Error.Message);
+                OnExtractError(new ProcessFileErrorEventArgs(e.Error.Message));
+            }
+            else if (e.Result != null)
             {
                 object o = e.Result;
                 if (o is AddFileEventArgs)
@@ -641,6 +646,7 @@ namespace telvenia.compression
                 info.Position = m_zipStream.Position;
                 info.Name = m_zipStream.ReadString();
                 info.ZipPath = "";
+                info.FullName = info.Name;
                 info.Length = m_zipStream.ReadInt64();
                 info.CompressedLength = m_zipStream.ReadInt64();
                 m_zipStream.Skip(8);
