@@ -65,6 +65,7 @@ namespace telvenia.compression
         }
         internal virtual object Clone() {
             ProcessFileEventArgs result = new ProcessFileEventArgs(this.File, this.Index, this.Count, this.ListIndex, this.ListCount);
+            result.State = this.State;
             return result;
         }
         internal void SetState(State _newState) {
@@ -86,6 +87,7 @@ namespace telvenia.compression
         internal override object Clone() { 
             AddFileEventArgs result = new AddFileEventArgs(this.File, this.Index, this.Count, this.ListIndex, this.ListCount);
             result.FileCount = this.FileCount;
+            result.State = this.State;
             return result;
         }
     }
@@ -96,6 +98,7 @@ namespace telvenia.compression
         internal CompressFileEventArgs(string _file, Int32 _index, Int32 _count, Int32 _listIndex, Int32 _listCount) : base(_file, _index, _count, _listIndex, _listCount) { }
         internal override object Clone() { 
             CompressFileEventArgs result = new CompressFileEventArgs(this.File, this.Index, this.Count, this.ListIndex, this.ListCount);
+            result.State = this.State;
             return result;
         }
     }
@@ -105,6 +108,7 @@ namespace telvenia.compression
         internal ExtractFileEventArgs(string _file, Int32 _index, Int32 _count, Int32 _listIndex, Int32 _listCount) : base(_file, _index, _count, _listIndex, _listCount) { }
         internal override object Clone() { 
             ExtractFileEventArgs result = new ExtractFileEventArgs(this.File, this.Index, this.Count, this.ListIndex, this.ListCount);
+            result.State = this.State;
             return result;
         }
     }
