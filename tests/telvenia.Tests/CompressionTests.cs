@@ -39,6 +39,24 @@ namespace telvenia.Tests
         static byte[] Text(string s, int times) { return Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat(s, times))); }
         static void Same(string expected, string actual) { Assert.Equal(File.ReadAllBytes(expected), File.ReadAllBytes(actual)); }
 
+        // A version 1 archive as older releases wrote it: a.txt stored in one packet.
+        string V1(string zip)
+        {
+            byte[] raw = File.ReadAllBytes(a);
+            var v1 = telvenia.io.FileHelper.WriteFileVersion(P(zip), 0x1A300020, 1);
+            v1.Write(1);
+            v1.Write("a.txt");
+            v1.Write((long)raw.Length);
+            v1.Write((long)raw.Length);
+            v1.Write((long)0);
+            v1.Write(1);
+            v1.Write(raw.Length);
+            v1.Write(false);
+            v1.Write(raw);
+            v1.Close();
+            return P(zip);
+        }
+
         GZip Pack(string zip, params string[] files)
         {
             var z = new GZip();
@@ -142,6 +160,24 @@ namespace telvenia.Tests
             z.WaitForCompleted();
             Assert.Equal(new[] { 1, 0 }, new[] { z.CompressResult.FailedCount, z.CompressResult.SuccessCount });
             z.Dispose();
+        }
+
+        // Files are not added to a version 1 archive, whose records have another layout; it still extracts.
+        [Fact]
+        public void GZip_Version1ArchiveTakesNoNewFilesAndStillExtracts()
+        {
+            GZip z = new GZip();
+            z.Open(V1("v1.gz"));
+            z.AddFiles(b);
+            z.WaitForCompleted();
+            Assert.Equal(new[] { 1, 0 }, new[] { z.CompressResult.FailedCount, z.CompressResult.SuccessCount });
+            z.Close();
+            z.Open(P("v1.gz"));
+            Assert.Equal(1, z.FileCount);
+            z.ExtractAll(P("out"));
+            z.WaitForCompleted();
+            z.Dispose();
+            Same(a, P("out/a.txt"));
         }
 
         // Posts run inline, so the events arrive in order on the worker and the last one ends the operation.
@@ -282,19 +318,7 @@ namespace telvenia.Tests
             Assert.False(z.IsBusy);
             z.Close();
 
-            byte[] raw = File.ReadAllBytes(a);
-            var v1 = telvenia.io.FileHelper.WriteFileVersion(P("v1.gz"), 0x1A300020, 1);
-            v1.Write(1);
-            v1.Write("a.txt");
-            v1.Write((long)raw.Length);
-            v1.Write((long)raw.Length);
-            v1.Write((long)0);
-            v1.Write(1);
-            v1.Write(raw.Length);
-            v1.Write(false);
-            v1.Write(raw);
-            v1.Close();
-            z.Open(P("v1.gz"));
+            z.Open(V1("v1.gz"));
             Assert.Equal(1, z.FileCount);
             Assert.Equal(State.Completed, Run(z, () => z.ExtractAll(P("out"))).State);
             z.Dispose();

@@ -636,6 +636,11 @@ namespace telvenia.compression
             info.Position = 0;
             info.CompressedLength = 0;
             info.IsEmpty = true;
+            // 旧版本的压缩包记录格式不同, 不能添加文件.
+            if(FileHelper.ReadFileVersion(m_zipStream, FILECODE) != FILEVERSION) {
+                m_trans.Message = "不能添加文件到旧版本的压缩包!";
+                return info;
+            }
             if(!File.Exists(_file)) {
                 if(!Directory.Exists(_file)) m_trans.Message = "文件没有找到!";
                 return info;
