@@ -162,6 +162,18 @@ namespace telvenia.Tests
             z.Dispose();
         }
 
+        // A folder that is not there starts nothing, so there is nothing to wait for.
+        [Fact]
+        public void GZip_WaitForCompletedReturnsWhenNothingWasStarted()
+        {
+            var z = new GZip();
+            z.Open(P("z.gz"));
+            z.AddFolder(P("missing"));
+            Assert.True(System.Threading.Tasks.Task.Run(() => z.WaitForCompleted()).Wait(20000), "WaitForCompleted hung");
+            Assert.Equal(0, z.FileCount);
+            z.Dispose();
+        }
+
         // Files are not added to a version 1 archive, whose records have another layout; it still extracts.
         [Fact]
         public void GZip_Version1ArchiveTakesNoNewFilesAndStillExtracts()

@@ -347,7 +347,7 @@ namespace telvenia.compression
 
         public void WaitForCompleted() {
             while(true) {
-                if(m_state == CompressState.Completed || m_state == CompressState.Abort) {
+                if(m_state == CompressState.None || m_state == CompressState.Completed || m_state == CompressState.Abort) {
                     return;
                 }
                 System.Threading.Thread.Sleep(40);
