@@ -91,6 +91,7 @@ namespace telvenia.compression
             if (!System.IO.Path.IsPathRooted(_file)) return;
 			System.IO.FileInfo file = new System.IO.FileInfo(_file);
 			this.IsExist = file.Exists;
+			if (!this.IsExist) return;
 			this.Length = file.Length;
 			this.CreateTime = file.CreationTime;
 			this.ModifyTime = file.LastWriteTime;
@@ -346,7 +347,7 @@ namespace telvenia.compression
 
         public void WaitForCompleted() {
             while(true) {
-                if(m_state == CompressState.Completed || m_state == CompressState.Abort) {
+                if(m_state == CompressState.None || m_state == CompressState.Completed || m_state == CompressState.Abort) {
                     return;
                 }
                 System.Threading.Thread.Sleep(40);
@@ -635,6 +636,11 @@ namespace telvenia.compression
             info.Position = 0;
             info.CompressedLength = 0;
             info.IsEmpty = true;
+            // 旧版本的压缩包记录格式不同, 不能添加文件.
+            if(FileHelper.ReadFileVersion(m_zipStream, FILECODE) != FILEVERSION) {
+                m_trans.Message = "不能添加文件到旧版本的压缩包!";
+                return info;
+            }
             if(!File.Exists(_file)) {
                 if(!Directory.Exists(_file)) m_trans.Message = "文件没有找到!";
                 return info;
@@ -768,6 +774,7 @@ namespace telvenia.compression
                         destFileStream.Flush();
                     }
                     else {
+                        m_trans.Message = "数据解压缩失败!";
                         break;
                     }
                 }
@@ -780,7 +787,7 @@ namespace telvenia.compression
             destFileStream.Close();
             destFileStream.Dispose();
             destFileStream = null;
-            return true;
+            return i == packCount;
 		}
 						
         #endregion
