@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using telvenia.compiler;
 using telvenia.util;
 using Xunit;
@@ -53,6 +55,8 @@ namespace telvenia.Tests
         [InlineData("1.5r", false, "00 00 00 00 00 00 F8 3F")]
         [InlineData("%rnd(258,258,2)%", true, "01 02")]
         [InlineData("%rnd(5,5,*)%", false, "05")]
+        [InlineData("%rnd(5,5,)%", false, "05")]               // empty kind: sized from max
+        [InlineData("%rnd(258,258)%", true, "01 02")]          // no kind: the same
         public void BitCompilerValueTokens(string expr, bool big, string expected)
         {
             var c = new BitCompiler { Endian = big ? Endian.Big : Endian.Little };
@@ -66,6 +70,7 @@ namespace telvenia.Tests
         [InlineData("01 %incr(1,3,1,1)%", "01")]
         [InlineData("01 02 // 03 04\n05 ; 06\r\n07", "01 02 05 07")]
         [InlineData("{A B}", "41 20 42")]        // no split inside braces
+        [InlineData("01 \\ ; 02", "01")]          // an escaped space does not escape the ';' after it
         [InlineData("", "")]
         public void BitCompilerTokenRules(string expr, string expected)
         {
@@ -89,6 +94,24 @@ namespace telvenia.Tests
             Assert.Equal(now.Year, bs[0] + bs[1] * 256);
             Assert.Equal(Convert.ToByte(now.Month.ToString(), 16), bs[2]);
             Assert.Equal(now.Year % 100, bs[3]);
+        }
+
+        [Fact]
+        public void CompilerReadsDecimalsWithAPointInAnyCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal("00 00 C0 3F", Hex(new BitCompiler().GetBytes("1.5")));
+                Assert.Equal("00 00 00 00 00 00 F8 3F", Hex(new BitCompiler().GetBytes("1.5r")));
+                Assert.Equal("01 00,01 32,02 00", string.Join(",", Builds(new HexExpression("%incr(1,2,0.5,t)%"), 3)));
+                Assert.Equal("00 00 00 00 00 00 F8 3F", new HexExpression("%rnd(1.5,1.5,d)%").GetHexString());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         // ---- job 28: HexExpression ----
@@ -150,6 +173,9 @@ namespace telvenia.Tests
             Assert.Equal(new[] { "01", "02" }, Builds(e, 2));
             e.Compile("");
             Assert.Empty(e.GetBytes());
+
+            Assert.Equal("01", new HexExpression("01 %rnd(0,10,)").GetHexString());   // empty type: empty block
+            Assert.Equal("01", new HexExpression("01 \\ ; 02").GetHexString());     // escaped space, then a comment
         }
     }
 }

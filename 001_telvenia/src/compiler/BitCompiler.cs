@@ -158,7 +158,7 @@ namespace telvenia.compiler {
                 if(_comment >= 2)
                     continue;
 
-                if(char.IsWhiteSpace(_c) && !_inGroup) {
+                if(char.IsWhiteSpace(_c) && !_inGroup && !_escape) {
                     if(_count > 0) {
                         _list.Add(new string(_chars, 0, _count));
                         _count = 0;
@@ -359,13 +359,13 @@ namespace telvenia.compiler {
 
             byte[] _bs;
             if(_mode == 2) {
-                _bs = Bits.GetBytes(Convert.ToDecimal(_m.Value));
+                _bs = Bits.GetBytes(Convert.ToDecimal(_m.Value, CultureInfo.InvariantCulture));
             } else if(_mode == 1) {
-                _bs = BitConverter.GetBytes(Convert.ToDouble(_m.Value));
+                _bs = BitConverter.GetBytes(Convert.ToDouble(_m.Value, CultureInfo.InvariantCulture));
                 if(!this.UseIEEE)
                     Array.Reverse(_bs);
             } else {
-                _bs = BitConverter.GetBytes(Convert.ToSingle(_m.Value));
+                _bs = BitConverter.GetBytes(Convert.ToSingle(_m.Value, CultureInfo.InvariantCulture));
                 if(!this.UseIEEE)
                     Array.Reverse(_bs);
             }
@@ -803,6 +803,10 @@ namespace telvenia.compiler {
         /// </summary>
         private int CompileD2(string s, byte[] _buffer, int _index) {
             string[] _ss = Regex.Split(s, "[\\(|\\)\\(|\\)|,]+");
+            // Separators merge, so "%rnd(1,5,)%" and "%rnd(1,5)%" both split into four parts; the
+            // missing kind is the empty one.
+            if(_ss != null && _ss.Length == 4 && _ss[3] == "%")
+                _ss = new string[] { _ss[0], _ss[1], _ss[2], "", _ss[3] };
             if(_ss == null || _ss.Length != 5)
                 return 0;
 

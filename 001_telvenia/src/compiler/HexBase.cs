@@ -40,8 +40,8 @@ namespace telvenia.compiler {
 
         internal void WriteTo(BufferStream _stream) {
             byte[] _bs = this.CompileExpression();
-            // Results of a single byte are not written, only those longer than one byte.
-            if(_bs != null && _bs.Length > 1)
+            // Every non-empty result is written, a single byte included.
+            if(_bs != null && _bs.Length > 0)
                 _stream.Write(_bs);
         }
     }

@@ -115,8 +115,8 @@ namespace telvenia.compiler
                 // 注释内容，忽略至行尾。
                 if (commentFlag >= 2) { continue; }
 
-                // 括号外的空白字符作为分隔符。
-                if (char.IsWhiteSpace(currentChar) && !inBracket)
+                // 括号外未转义的空白字符作为分隔符。
+                if (char.IsWhiteSpace(currentChar) && !inBracket && !isEscape)
                 {
                     if (index >= 1)
                     {

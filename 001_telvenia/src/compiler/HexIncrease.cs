@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using telvenia.util;
 using System.Text.RegularExpressions;
 
@@ -113,7 +114,7 @@ namespace telvenia.compiler
             {
                 try
                 {
-                    return Convert.ToDouble(_str);
+                    return Convert.ToDouble(_str, CultureInfo.InvariantCulture);
                 }
                 catch
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using telvenia.util;
 using System.Text.RegularExpressions;
 
@@ -45,9 +46,9 @@ namespace telvenia.compiler
                 m_minValue = m_maxValue;
                 m_maxValue = num;
             }
-            // The type must be a substring of "1234dft"; a longer match such as "34" is accepted,
-            // and its first character is used.
-            if ("1234dft".Contains(expressionArray[3]))
+            // The type must be a non-empty substring of "1234dft"; a longer match such as "34" is
+            // accepted, and its first character is used.
+            if (expressionArray[3].Length > 0 && "1234dft".Contains(expressionArray[3]))
             {
                 m_dataType = expressionArray[3][0];
             }
@@ -103,7 +104,7 @@ namespace telvenia.compiler
             {
                 try
                 {
-                    return Convert.ToDouble(_str);
+                    return Convert.ToDouble(_str, CultureInfo.InvariantCulture);
                 }
                 catch
                 {
