@@ -1,7 +1,9 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Runtime.Serialization.Json;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using telvenia.data;
@@ -57,6 +59,42 @@ namespace telvenia.Tests
             Assert.Equal("x\"y", (string)x.Element("o"));
             j.IgnoreNullValue = false;
             Assert.Equal("null", Parse(j.ToJson()).Element("n").Attribute("type").Value);
+        }
+
+        [Fact]
+        public void Json_EscapesControlCharsAndWritesCellsAsValidValues()
+        {
+            var t = new DataTable();
+            t.Columns.Add("nm", typeof(string));
+            t.Columns.Add("v", typeof(double));
+            t.Columns.Add("ok", typeof(bool));
+            t.Rows.Add("l1\r\nl2\t", 2.5, true);
+            t.Rows.Add(DBNull.Value, DBNull.Value, DBNull.Value);
+            var j = new JsonContent { AddQuoteForValue = false, Text = "rows" };
+            j.AddItem("s", "it's\na");
+            j.AddObject("C:\\temp", "x\ny\u0001");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            string json;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                j.AddItem("f", 1.25);
+                j.AddData(t);
+                json = j.ToJson();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Contains("\"s\": \"it's\\na\", \"C:\\\\temp\": \"x\\ny\\u0001\", \"f\": 1.25", json);
+            Assert.Contains("\"nm\": \"l1\\r\\nl2\\t\", \"v\": 2.5, \"ok\": true}", json);
+            XElement x = Parse(json);
+            Assert.Equal("it's\na", (string)x.Element("s"));
+            XElement[] rows = new System.Collections.Generic.List<XElement>(x.Element("rows").Elements()).ToArray();
+            Assert.Equal("l1\r\nl2\t", (string)rows[0].Element("nm"));
+            Assert.Equal("null", rows[1].Element("nm").Attribute("type").Value);
+            Assert.Equal("null", rows[1].Element("v").Attribute("type").Value);
+            Assert.Equal("null", rows[1].Element("ok").Attribute("type").Value);
         }
 
         [Fact]

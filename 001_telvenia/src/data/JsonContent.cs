@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Data;
+using System.Globalization;
 using telvenia.collections;
 
 namespace telvenia.data
@@ -159,15 +160,43 @@ namespace telvenia.data
 
         /// <summary>
         /// Null becomes empty text; the null value itself is kept so IgnoreNullValue and the "null"
-        /// literal still see it.
+        /// literal still see it. Numbers are written with a point whatever the culture, and bools
+        /// as the JSON literals true and false.
         /// </summary>
         public void AddObject(string _key, object _value)
         {
             string key = _key;
-            string text = _value != null ? _value.ToString() : null;
+            string text = _value != null ? Convert.ToString(_value, CultureInfo.InvariantCulture) : null;
             if (text == null) text = "";
-            text = text.Replace("\\", "\\\\").Replace("\"", "\\\"");
+            if (_value is bool) text = text.ToLowerInvariant();
+            text = EscapeText(text);
             AddItemCore(key, text, _value);
+        }
+
+        /// <summary>
+        /// JSON string escaping (RFC 8259): quote, backslash and every control character.
+        /// </summary>
+        private static string EscapeText(string _text)
+        {
+            StringBuilder sb = new StringBuilder(_text.Length);
+            foreach (char c in _text)
+            {
+                switch (c)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\b': sb.Append("\\b"); break;
+                    case '\f': sb.Append("\\f"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (c < ' ') sb.Append("\\u" + ((int)c).ToString("x4"));
+                        else sb.Append(c);
+                        break;
+                }
+            }
+            return sb.ToString();
         }
 
         public void AddItem(string _key, string _value)
@@ -176,8 +205,7 @@ namespace telvenia.data
         }
 
         /// <summary>
-        /// Without Base64 the text is escaped for backslash first, then quotes; reversing the order
-        /// would double the backslashes added for quotes.
+        /// Without Base64 the text is escaped for JSON: quotes, backslashes and control characters.
         /// </summary>
         public void AddItem(string _key, string _value, bool _convertToBase64)
         {
@@ -189,8 +217,7 @@ namespace telvenia.data
             else
             {
                 // A null _value throws here.
-                _value = _value.Replace("\\", "\\\\");
-                _value = _value.Replace("\"", "\\\"");
+                _value = EscapeText(_value);
             }
             AddItemCore(_key, _value, _value);
         }
@@ -207,16 +234,16 @@ namespace telvenia.data
 
         /// <summary>
         /// Up to six decimals, trailing zeros dropped: 2.50 becomes "2.5", 1.0 becomes "1". The
-        /// decimal mark follows the current culture.
+        /// decimal mark is a point whatever the culture.
         /// </summary>
         public void AddItem(string _key, double _value)
         {
-            AddItemCore(_key, _value.ToString("0.######"), _value);
+            AddItemCore(_key, _value.ToString("0.######", CultureInfo.InvariantCulture), _value);
         }
 
         public void AddItem(string _key, float _value)
         {
-            AddItemCore(_key, _value.ToString("0.######"), _value);
+            AddItemCore(_key, _value.ToString("0.######", CultureInfo.InvariantCulture), _value);
         }
 
         public void AddItem(string _key, long _value)
@@ -577,6 +604,7 @@ namespace telvenia.data
         /// </summary>
         private string GetKeyStr(string _value, int _len)
         {
+            _value = EscapeText(_value ?? "");
             if (_len < 0)
             {
                 return string.Format("\"{0}\"", _value);
@@ -605,7 +633,8 @@ namespace telvenia.data
             }
             else
             {
-                return _item.Text;
+                // A DBNull cell has empty text, which unquoted would leave the key without a value.
+                return _item.Value is DBNull ? "null" : _item.Text;
             }
         }
 
