@@ -160,13 +160,13 @@ namespace telvenia.data
 
         /// <summary>
         /// Null becomes empty text; the null value itself is kept so IgnoreNullValue and the "null"
-        /// literal still see it. Numbers are written with a point whatever the culture, and bools
-        /// as the JSON literals true and false.
+        /// literal still see it. Numbers are written with a point whatever the culture (dates keep the
+        /// culture's form), and bools as the JSON literals true and false.
         /// </summary>
         public void AddObject(string _key, object _value)
         {
             string key = _key;
-            string text = _value != null ? Convert.ToString(_value, CultureInfo.InvariantCulture) : null;
+            string text = _value != null ? (_value is DateTime ? _value.ToString() : Convert.ToString(_value, CultureInfo.InvariantCulture)) : null;
             if (text == null) text = "";
             if (_value is bool) text = text.ToLowerInvariant();
             text = EscapeText(text);
