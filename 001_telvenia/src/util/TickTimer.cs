@@ -108,12 +108,14 @@ namespace telvenia.util {
         }//func-end
         //触发事件，需要详述已消耗的时间数
         protected void OnElapse(int _elapsedTicks, int _restTicks, int _totalTicks, TimerRunState _state) {
-            if (Elapsed == null) { return; }
+            // Dispose may clear the event on another thread, so the handlers are read once.
+            ElapsedEventHandler _elapsed = Elapsed;
+            if (_elapsed == null) { return; }
             TimerEventArgs _arg = new TimerEventArgs(_elapsedTicks, _restTicks, _totalTicks, _state);
             if (this.InvokeUI) {
                 //控制台模式不跨线程执行
                 if (Process.GetCurrentProcess().MainWindowHandle.ToInt32() == 0) {
-                    Elapsed(this, _arg);
+                    _elapsed(this, _arg);
                 } else {
                     Control p1;
                     if (m_owner != null) {
@@ -124,13 +126,15 @@ namespace telvenia.util {
                     // With no usable control the event runs on the timer thread, so handlers must
                     // cope with either thread.
                     if (p1 == null || !p1.Created || p1.IsDisposed || p1.Disposing) {
-                        Elapsed(this, _arg); return;
+                        _elapsed(this, _arg); return;
                     } else {
                         try {
                             // BeginInvoke does not wait, so the timer loop keeps running while the
                             // UI handles the event.
                             p1.BeginInvoke(new System.Action(() => {
-                                Elapsed(this, _arg);
+                                // A Dispose while this call was queued has cleared the event.
+                                ElapsedEventHandler _queued = Elapsed;
+                                if (_queued != null) { _queued(this, _arg); }
                             }));
                         } catch {
                         }
@@ -138,7 +142,7 @@ namespace telvenia.util {
                     p1 = null;
                 }//cont-end
             } else {
-                Elapsed(this, _arg);
+                _elapsed(this, _arg);
             }
         }//func-end
         //获取一个已经创建的窗体
