@@ -124,6 +124,16 @@ namespace telvenia.Tests
             t.Restart();   // not running: starts again
             WaitFor(() => elapsed == 2);
             Assert.Equal(1, aborted);
+            t.Start(5000);
+            t.Restart();
+            t.Stop();   // a stop right after a restart is kept
+            WaitFor(() => aborted == 2, 2000);
+            Assert.False(t.IsRunning);
+            t.Start(5000);
+            t.Restart();
+            t.Dispose();   // so is a dispose
+            WaitFor(() => aborted == 3, 2000);
+            Assert.Equal(2, elapsed);
         }
 
         /// <summary>Holds the BackgroundWorker's completion until the test runs it.</summary>

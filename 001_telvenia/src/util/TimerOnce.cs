@@ -44,10 +44,10 @@ namespace telvenia.util {
 
         //释放
         public void Dispose() {
-            // While running, Dispose only requests exit; the worker then cancels and the resources
-            // stay alive.
+            // While running (or with a restart pending), Dispose only requests exit; the worker
+            // then cancels and the resources stay alive.
             if (!m_state.Check(State.None)) {
-                m_state.SetWhenEqual(State.ExitRequest, State.Running);
+                m_state.SetWhenEqual(State.ExitRequest, State.Running, State.Any);
             } else {
                 bw1.Dispose();
                 bw1 = null;
@@ -82,9 +82,8 @@ namespace telvenia.util {
                 return;
             }
             // A Restart that arrives after the wait has ended starts the timer again with the
-            // run's own delay.
-            if (m_state.Check(State.Any)) {
-                m_state.Set(State.None);
+            // run's own delay. Test and write are one step, so a Stop in between is not lost.
+            if (m_state.SetWhenEqual(State.None, State.Any)) {
                 Start(m_delay, (CallBackMethodHandler)e.Result);
                 return;
             }
@@ -127,10 +126,9 @@ namespace telvenia.util {
                 }//if-end
 
                 //计时器重启
-                if (m_state.Check(State.Any)) {
+                if (m_state.SetWhenEqual(State.Running, State.Any)) {
                     // Any marks a restart: the start point is reset so the full delay counts
-                    // again.
-                    m_state.Set(State.Running);
+                    // again. Test and write are one step, so a Stop in between is not lost.
                     _tickcount_ends = System.Environment.TickCount;//重设计时起点
                     //工作间隔
                     Thread.Sleep(30);
@@ -196,9 +194,9 @@ namespace telvenia.util {
         }//func-end
         //停止计时
         public void Stop() {
-            // Only a running timer can be asked to stop; the worker then ends early, the state
-            // returns to None and TimerAborted is raised.
-            m_state.SetWhenEqual(State.ExitRequest, State.Running);
+            // Only a running timer, or one with a restart pending (Any), can be asked to stop; the
+            // worker then ends early, the state returns to None and TimerAborted is raised.
+            m_state.SetWhenEqual(State.ExitRequest, State.Running, State.Any);
         }//func-end
 
         //是否正在运行
