@@ -81,7 +81,9 @@ namespace telvenia.security
             if (string.IsNullOrEmpty(_str)) return string.Empty;
 
             byte[] enBytes = Encrypt(_str, 1, 8, true);
-            return StringHelper.GB2312.GetString(enBytes);
+            // One character per byte (Latin-1): as GB2312 text, a byte above 0x7F pairs with the
+            // filler byte after it and is lost.
+            return Encoding.GetEncoding(28591).GetString(enBytes);
         }
 
         /// <summary>
@@ -105,7 +107,9 @@ namespace telvenia.security
         {
             if (string.IsNullOrEmpty(_encryptStr)) return string.Empty;
 
-            byte[] encryptData = StringHelper.GB2312.GetBytes(_encryptStr);
+            // Strings made as GB2312 text hold characters above U+00FF; pure ASCII reads the same
+            // either way.
+            byte[] encryptData = (_encryptStr.Any(c => c > '\u00FF') ? StringHelper.GB2312 : Encoding.GetEncoding(28591)).GetBytes(_encryptStr);
             return Decrypt(encryptData);
         }
         /// <summary>
