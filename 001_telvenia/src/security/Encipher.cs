@@ -59,7 +59,9 @@ namespace telvenia.security {
             return str;
         }
 
-        private static byte DecryptCharCore(char _value, int _factor) {
+        private static char DecryptCharCore(char _value, int _factor) {
+            // Only characters 32..125 are shifted; the others are kept as they are.
+            if (_value < 32 || _value > 125) return _value;
 
             if (_factor > 8) {
                 _factor %= 8;
@@ -77,10 +79,12 @@ namespace telvenia.security {
                 if (lcode >= 126) lcode -= (126 - 32);
             }
 
-            return (byte)lcode;
+            return (char)lcode;
         }
 
-        private static byte EncryptCharCore(char _value, int _factor) {
+        private static char EncryptCharCore(char _value, int _factor) {
+            // Only characters 32..125 are shifted; the others are kept as they are.
+            if (_value < 32 || _value > 125) return _value;
 
             if (_factor > 8) {
                 _factor %= 8;
@@ -98,7 +102,7 @@ namespace telvenia.security {
                 if (lcode < 32) lcode += (126 - 32);
             }
 
-            return (byte)lcode;
+            return (char)lcode;
         }
 
     }
