@@ -494,11 +494,14 @@ namespace telvenia.util
                     break;
 
                 // The CRC is computed entirely by Crc.CalcCrc16 over the same range. As with the
-                // sums, byte order (CRC16R) and narrowing (CRC8) are left to the caller.
+                // sums, byte order (CRC16R) is left to the caller. CRC8 is the low byte of that
+                // CRC, as BufferStream and BitCompiler write it.
                 case BccMode.CRC16:
                 case BccMode.CRC16R:
-                case BccMode.CRC8:
                     retVal = Crc.CalcCrc16(_data, _index, _count);
+                    break;
+                case BccMode.CRC8:
+                    retVal = Crc.CalcCrc16(_data, _index, _count) & 0xFFu;
                     break;
                 default:
                     retVal = 0;
