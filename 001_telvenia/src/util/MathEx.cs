@@ -75,9 +75,8 @@ namespace telvenia.util
             double x = _endPoint.X - _startPoint.X;
             double y = _endPoint.Y - _startPoint.Y;
 
-            // When the end is above the start in screen coordinates, this flips y to positive. As
-            // a result y is never negative, atan2 stays within 0 to π, and the angle returned
-            // always lies between 0 and 180 degrees.
+            // When the end is above the start in screen coordinates, this flips y to positive, so
+            // atan2 gives the size of the angle within 0 to π; its sign is given back below.
             if (_startPoint.Y > _endPoint.Y)
             {
                 y = y * (-1);
@@ -87,8 +86,10 @@ namespace telvenia.util
             double radian = Math.Atan2(y, x);
 
             // The radians are converted to degrees, matching the degree input of CalcPoint and
-            // CalcPointF.
+            // CalcPointF. An end above the start gets a negative angle (-180 to 0), so CalcPoint
+            // goes back towards it.
             double angle = radian * 180 / Math.PI;
+            if (_startPoint.Y > _endPoint.Y) angle = -angle;
 
             return angle;
         }
