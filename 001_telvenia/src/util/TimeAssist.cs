@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using telvenia.collections.concurrent;
@@ -220,7 +221,8 @@ namespace telvenia.util
             d = 0;
             // A unit is split off only if its token appears; otherwise its amount stays in the
             // smaller units. With "mm:ss", 3700 seconds gives "61:40".
-            if (_format.Contains("dd") || _format.Contains("d") || _format.Contains("day"))
+            // The d of "second" is no day token.
+            if (_format.Contains("dd") || Regex.IsMatch(_format, "(?<!secon)d") || _format.Contains("day"))
             {
                 d = tmpvalue / 86400;
                 tmpvalue = tmpvalue % 86400;
@@ -237,7 +239,8 @@ namespace telvenia.util
                 tmpvalue = tmpvalue % 60;
             }
             // Longer tokens are replaced before shorter ones so that "day" is not broken up by the
-            // "d" pass. Digits already inserted have no letters, so later passes leave them alone.
+            // "d" pass, and the "d" pass skips the d of "second". Digits already inserted have no
+            // letters, so later passes leave them alone.
             if (_format.Contains("day"))
             {
                 _format = _format.Replace("day", d.ToString());
@@ -248,7 +251,7 @@ namespace telvenia.util
             }
             if (_format.Contains("d"))
             {
-                _format = _format.Replace("d", d.ToString());
+                _format = Regex.Replace(_format, "(?<!secon)d", d.ToString());
             }
             if (_format.Contains("hour"))
             {
