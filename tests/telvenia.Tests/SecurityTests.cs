@@ -107,7 +107,9 @@ namespace telvenia.Tests
             string enc = Encipher.EncryptString("Hello World");
             Assert.NotEqual("Hello World", enc.Substring(0, 11));
             Assert.Equal("Hello World", Encipher.DecryptString(enc));
-            Assert.Equal("a b", Encipher.DecryptString(Encipher.EncryptString("a~b")));
+            Assert.Equal("a~b", Encipher.DecryptString(Encipher.EncryptString("a~b")));
+            Assert.Equal("中文\r\n\t~", Encipher.DecryptString(Encipher.EncryptString("中文\r\n\t~")));
+            Assert.Equal("Hello World", Encipher.DecryptString("Xu||!0g!$|tP"));   // made before characters outside 32..125 were kept
             Assert.Equal("x", Encipher.DecryptString("x"));
         }
 
@@ -115,6 +117,8 @@ namespace telvenia.Tests
         public void EncipherV2RoundTrip()
         {
             Assert.Equal("Hello", EncipherV2.DecryptStr(EncipherV2.EncryptStr("Hello")));
+            Assert.Equal("啊a", EncipherV2.DecryptStr(EncipherV2.EncryptStr("啊a")));   // GB2312 B0 A1: A1 next to a filler byte is no GB2312 character
+            Assert.Equal("中文ab", EncipherV2.DecryptStr("b\u8B0CUB1Wo\u8852k' H\u8750E\u81448fabbA"));   // made by the GB2312 form
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace telvenia.Tests
             byte[] data = System.Text.Encoding.ASCII.GetBytes("x123456789");
             Assert.Equal(0x4B37u, GetBcc(data, 1, 9, BccMode.CRC16));
             Assert.Equal(0x4B37u, GetBcc(data, 1, 9, BccMode.CRC16R));
-            Assert.Equal(0x4B37u, GetBcc(data, 1, 9, BccMode.CRC8));
+            Assert.Equal(0x37u, GetBcc(data, 1, 9, BccMode.CRC8));   // the low byte, as BufferStream writes it
             Assert.Equal(0x1Bu, GetBcc(D));
             Assert.Equal(0u, GetBcc(data, -1, 2, BccMode.Add));
             Assert.Equal(0u, GetBcc(data, 0, 0, BccMode.Add));
@@ -189,7 +189,8 @@ namespace telvenia.Tests
             Assert.Equal(0, MathEx.CalcAngle(new PointF(0, 0), new PointF(10, 0)), 6);
             Assert.Equal(180, MathEx.CalcAngle(new PointF(0, 0), new PointF(-10, 0)), 6);
             Assert.Equal(90, MathEx.CalcAngle(new PointF(0, 0), new PointF(0, 10)), 6);
-            Assert.Equal(90, MathEx.CalcAngle(new PointF(0, 0), new PointF(0, -10)), 6);  // folded to 0..180
+            Assert.Equal(-90, MathEx.CalcAngle(new PointF(0, 0), new PointF(0, -10)), 6);  // above the start
+            Assert.Equal(new Point(3, -4), MathEx.CalcPoint(new Point(0, 0), MathEx.CalcAngle(new PointF(0, 0), new PointF(3, -4)), 5));
             using (var r = new Region(new Rectangle(0, 0, 10, 10)))
             {
                 Assert.True(MathEx.InRegion(5, 5, r));
@@ -238,6 +239,7 @@ namespace telvenia.Tests
             Assert.Equal(new DateTime(1, 1, 1, 6, 7, 8), GetDateTime(22028, DateParts.Time));
             Assert.Equal("1天 01:01:01", GetTimeString(90061));
             Assert.Equal("1:1:1", GetTimeString(3661, "H:M:S"));
+            Assert.Equal("25:1:1", GetTimeString(90061, "hour:minute:second"));
             Assert.Equal("1:5", GetMinutesString(-65));
             Assert.Equal("星期二", GetWeekString(d));
             Assert.Equal(86401, GetCenturySeconds(new DateTime(2000, 1, 2, 0, 0, 0, 600)));
