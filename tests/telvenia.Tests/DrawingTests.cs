@@ -291,6 +291,27 @@ namespace telvenia.Tests
             Assert.Equal(7, count);
         }
 
+        // An image that starts left of and above the board is cropped there, not shifted in.
+        [Theory]
+        [InlineData(typeof(Rectangle))]
+        [InlineData(typeof(RectangleF))]
+        public void BoardCropsAnImageStartingOffTheTopLeft(Type rect)
+        {
+            var img = Bands(10, 10, Red);
+            for (int x = 5; x < 10; x++)
+                for (int y = 5; y < 10; y++)
+                    img.SetPixel(x, y, Green);
+            var board = new glBoard(20, 20);
+            board.Clear(Color.White);
+            object dst = new Rectangle(-5, -5, 10, 10), src = new Rectangle(0, 0, 10, 10);
+            if (rect == typeof(RectangleF)) { dst = new RectangleF(-5, -5, 10, 10); src = new RectangleF(0, 0, 10, 10); }
+            typeof(glBoard).GetMethod("baseDrawImage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance,
+                null, new[] { typeof(Bitmap), rect, rect }, null).Invoke(board, new[] { img, dst, src });
+            At(Green, board.BaseBitmap, 2, 2);
+            At(Color.White, board.BaseBitmap, 6, 2);
+            At(Color.White, board.BaseBitmap, 2, 6);
+        }
+
         // ---- pools and glImage (job 59), glTile (job 60) ----
 
         [Fact]

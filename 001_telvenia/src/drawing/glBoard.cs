@@ -1341,17 +1341,17 @@ namespace telvenia.drawing
 
             if (destRect.X < 0)
             {
-                destRect.X = 0;
                 destRect.Width += destRect.X;
-                srcRect.X += destRect.X;
+                srcRect.X -= destRect.X;
                 srcRect.Width += destRect.X;
+                destRect.X = 0;
             }
             if (destRect.Y < 0)
             {
-                destRect.Y = 0;
                 destRect.Height += destRect.Y;
-                srcRect.Y += destRect.Y;
+                srcRect.Y -= destRect.Y;
                 srcRect.Height += destRect.Y;
+                destRect.Y = 0;
             }
             // Width and height are each reduced to the smaller of source and destination, so the
             // image is drawn unscaled and cropped rather than stretched.
@@ -1389,17 +1389,17 @@ namespace telvenia.drawing
 
             if (destRect.X < 0f)
             {
-                destRect.X = 0f;
                 destRect.Width += destRect.X;
-                srcRect.X += destRect.X;
+                srcRect.X -= destRect.X;
                 srcRect.Width += destRect.X;
+                destRect.X = 0f;
             }
             if (destRect.Y < 0f)
             {
-                destRect.Y = 0f;
                 destRect.Height += destRect.Y;
-                srcRect.Y += destRect.Y;
+                srcRect.Y -= destRect.Y;
                 srcRect.Height += destRect.Y;
+                destRect.Y = 0f;
             }
             if (destRect.Width != srcRect.Width)
             {
