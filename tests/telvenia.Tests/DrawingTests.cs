@@ -152,6 +152,11 @@ namespace telvenia.Tests
             gdiRendererApi.DrawImage(g, img, new Rectangle(0, 0, 40, 20), glLayout.Fill);
             At(Red, canvas, 5, 10);
             At(Blue, canvas, 35, 10);
+            // A percentage destination with a zero source takes its share of the whole image.
+            var half = White(40, 20);
+            gdiRendererApi.DrawImage(Graphics.FromImage(half), img, new glImageContent(0, 0, 0.5f, 0.5f) { DestinationUsePerent = true });
+            At(Red, half, 5, 2);
+            At(Color.White, half, 15, 7);
         }
 
         [Theory]

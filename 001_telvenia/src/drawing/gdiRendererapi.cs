@@ -308,8 +308,8 @@ namespace telvenia.drawing
                 // 根据目标图像的宽度设置
                 if (_option.DestinationUsePerent)
                 {
-                    dstRect.Width = (int)(_option.Destination.Width * _option.Source.Width);
-                    dstRect.Height = (int)(_option.Destination.Height * _option.Source.Height);
+                    dstRect.Width = (int)(_option.Destination.Width * srcRect.Width);
+                    dstRect.Height = (int)(_option.Destination.Height * srcRect.Height);
                 }
                 
                 gdiRendererApi.baseCalc(_option.Layout, ref dstRect, ref srcRect);
