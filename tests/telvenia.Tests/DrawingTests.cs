@@ -332,6 +332,22 @@ namespace telvenia.Tests
             pens.Clear();
             Assert.Equal(0, pens.Count);
             Assert.ThrowsAny<Exception>(() => p.Width);
+            // Brushes handed in stay the caller's; only those the collection made are disposed.
+            var g = Graphics.FromImage(White(1, 1));
+            var own = new SolidBrush(Color.Red);
+            var brushes = new glBrushCollection();
+            brushes.Add("own", own);
+            brushes.Add("sys", Brushes.Blue);
+            brushes.Add("made", Color.Green);
+            Brush made = brushes["made"];
+            brushes.Remove("own");
+            brushes.RemoveAt(0);
+            brushes.Add("own", own);
+            brushes.Add("sys", Brushes.Blue);
+            brushes.Clear();
+            g.FillRectangle(own, 0, 0, 1, 1);
+            g.FillRectangle(Brushes.Blue, 0, 0, 1, 1);
+            Assert.ThrowsAny<Exception>(() => g.FillRectangle(made, 0, 0, 1, 1));
         }
 
         [Fact]

@@ -13,6 +13,8 @@ namespace telvenia.drawing {
 
         private IList<Brush> m_items;
         private IList<String> m_keys;
+        // Brushes passed in through Add(String, Brush) stay the caller's and are never disposed here.
+        private IList<Brush> m_callerItems;
 
         /// <summary>
         /// 初始化Brush管理物件
@@ -20,6 +22,7 @@ namespace telvenia.drawing {
         public glBrushCollection() {
             m_items = new List<Brush>();
             m_keys = new List<String>();
+            m_callerItems = new List<Brush>();
         }
 
         /// <summary>
@@ -88,6 +91,7 @@ namespace telvenia.drawing {
         public void Add(String _key, Brush _brush) {
             m_keys.Add(_key);
             m_items.Add(_brush);
+            m_callerItems.Add(_brush);
         }
 
         /// <summary>
@@ -118,8 +122,10 @@ namespace telvenia.drawing {
         public void RemoveAt(Int32 _index) {
             if ((_index >= 0) && (_index < m_items.Count)) {
                 m_keys.RemoveAt(_index);
-                // Removing disposes the brush, including one the caller supplied.
-                m_items[_index].Dispose();
+                // Removing disposes the brush, unless the caller supplied it.
+                if (!m_callerItems.Contains(m_items[_index])) {
+                    m_items[_index].Dispose();
+                }
                 m_items.RemoveAt(_index);
             }
         }
@@ -133,7 +139,9 @@ namespace telvenia.drawing {
             Int32 index = m_keys.IndexOf(_key);
             if (index >= 0) {
                 m_keys.RemoveAt(index);
-                m_items[index].Dispose();
+                if (!m_callerItems.Contains(m_items[index])) {
+                    m_items[index].Dispose();
+                }
                 m_items.RemoveAt(index);
             }
         }
@@ -142,12 +150,15 @@ namespace telvenia.drawing {
         /// 清除Brush
         /// </summary>
         public void Clear() {
-            // Every brush is disposed, including ones passed in from outside.
+            // Every brush the collection made is disposed; ones passed in from outside are kept.
             foreach (Brush brush in m_items) {
-                brush.Dispose();
+                if (!m_callerItems.Contains(brush)) {
+                    brush.Dispose();
+                }
             }
             m_items.Clear();
             m_keys.Clear();
+            m_callerItems.Clear();
         }
     }
 }
