@@ -441,6 +441,18 @@ namespace telvenia.Tests
             a.ConvertToGray();
             a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
             At(Color.FromArgb(73, 73, 73), canvas, 0, 0);
+            // Gray can be turned off and on again, also after a frame change in colour.
+            a.Restore();
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
+            At(Red, canvas, 0, 0);
+            a.ConvertToGray();
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
+            At(Color.FromArgb(73, 73, 73), canvas, 0, 0);
+            a.Restore();
+            a.SelectFrame(2);
+            a.ConvertToGray();
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
+            At(Color.FromArgb(28, 28, 28), canvas, 0, 0);
         }
 
         // Frames are stepped on the loaded GIF, also in gray mode and while fading.
@@ -462,6 +474,13 @@ namespace telvenia.Tests
             a.SelectFirstFrame();
             for (int i = 0; i < 3; i++) a.SelectNextFrame();
             Assert.Equal(2, a.FramePosition);
+            // The faded copy is released when the next one replaces it.
+            var used = typeof(gdiImage8).GetField("m_usingImage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var faded = (Image)used.GetValue(a);
+            a.SelectFirstFrame();
+            a.SelectNextFrame();
+            Assert.ThrowsAny<Exception>(() => faded.Width);
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
         }
 
         [Fact]

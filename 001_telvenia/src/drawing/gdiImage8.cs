@@ -183,6 +183,13 @@ namespace telvenia.drawing
         {
             m_usingImage = m_image;
             m_isGray = false;
+            // The gray copy follows frame changes only in gray mode, so it is dropped here and the
+            // next ConvertToGray builds it again from the current frame.
+            if (m_imageGray != null)
+            {
+                m_imageGray.Dispose();
+                m_imageGray = null;
+            }
         }
 
         ///<summary>
@@ -190,8 +197,8 @@ namespace telvenia.drawing
         ///</summary>
         public void ConvertToGray() 
         {
-            // The gray copy is built only when none is cached. LoadImage clears the cache first,
-            // so a new image is converted again.
+            // The gray copy is built only when none is cached. LoadImage and Restore clear the
+            // cache first, so a new image or frame is converted again.
             if (m_imageGray == null && m_image != null) 
             {
                 // The cast requires the loaded image to be a Bitmap.
@@ -314,6 +321,11 @@ namespace telvenia.drawing
                 // the image in use is derived again from the new frame.
                 this.m_image.SelectActiveFrame(m_dime, _frameIndex);
                 m_frameIndex = _frameIndex;
+                if (m_usingImage != m_image && m_usingImage != m_imageGray)
+                {
+                    // The faded copy in use was made here and is replaced below.
+                    m_usingImage.Dispose();
+                }
                 m_usingImage = m_image;
                 if (m_isGray)
                 {
@@ -377,11 +389,15 @@ namespace telvenia.drawing
                 System.Drawing.Image img = m_image;
                 if (m_isGray) 
                 {
-                    // The alpha image is derived from m_image, so gray must be reapplied first or
-                    // the fade would show colour.
-                    img = gdiEffect.ConvertToGray( (Bitmap)img );
+                    // The fade is made from the gray copy of the current frame, or it would show
+                    // colour.
+                    img = m_imageGray;
                 }
                 img = gdiEffect.ConvertAlpha((Bitmap)img, frm);
+                if (m_usingImage != m_image && m_usingImage != m_imageGray)
+                {
+                    m_usingImage.Dispose();
+                }
                 m_usingImage = img;
             }
         }
