@@ -504,6 +504,11 @@ namespace telvenia.Tests
             Assert.Equal(new Point(21, 0), s.Location);
             s.DrawImage(g, new Rectangle(0, 0, 20, 4));
             Assert.Equal(new Point(21, 0), s.Location);
+            // A negative step stops just past the near edges in the same way.
+            s.ResetImage();
+            s.MoveStep = new Size(-5, -5);
+            for (int i = 0; i < 3; i++) s.DrawImage(g, new Rectangle(0, 0, 20, 4));
+            Assert.Equal(new Point(-5, -5), s.Location);
         }
 
         [Theory]

@@ -310,15 +310,23 @@ namespace telvenia.drawing
                 m_moveLocation.X += m_moveStep.Width;
                 m_moveLocation.Y += m_moveStep.Height;
 
-                // Only the far edges are checked. With a width of 200, an image of 50 and a step
-                // of 10, X of 210 is moved back to 160.
+                // With a width of 200, an image of 50 and a step of 10, X of 210 is moved back to
+                // 160. A negative step mirrors this at the near edge: with -10, X of -60 becomes -10.
                 if (m_moveLocation.X > _bounds.Width)
                 {
                     m_moveLocation.X = _bounds.Width - this.Width + m_moveStep.Width;
                 }
+                else if (m_moveLocation.X < -this.Width)
+                {
+                    m_moveLocation.X = m_moveStep.Width;
+                }
                 if (m_moveLocation.Y > _bounds.Height)
                 {
                     m_moveLocation.Y = _bounds.Height - this.Height + m_moveStep.Height;
+                }
+                else if (m_moveLocation.Y < -this.Height)
+                {
+                    m_moveLocation.Y = m_moveStep.Height;
                 }
             }
         }
