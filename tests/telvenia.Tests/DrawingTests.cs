@@ -154,7 +154,8 @@ namespace telvenia.Tests
             At(Blue, canvas, 35, 10);
             // A percentage destination with a zero source takes its share of the whole image.
             var half = White(40, 20);
-            gdiRendererApi.DrawImage(Graphics.FromImage(half), img, new glImageContent(0, 0, 0.5f, 0.5f) { DestinationUsePerent = true });
+            using (var hg = Graphics.FromImage(half))
+                gdiRendererApi.DrawImage(hg, img, new glImageContent(0, 0, 0.5f, 0.5f) { DestinationUsePerent = true });
             At(Red, half, 5, 2);
             At(Color.White, half, 15, 7);
         }
@@ -315,6 +316,7 @@ namespace telvenia.Tests
             At(Green, board.BaseBitmap, 2, 2);
             At(Color.White, board.BaseBitmap, 6, 2);
             At(Color.White, board.BaseBitmap, 2, 6);
+            board.Dispose();
         }
 
         // ---- pools and glImage (job 59), glTile (job 60) ----
@@ -333,7 +335,8 @@ namespace telvenia.Tests
             Assert.Equal(0, pens.Count);
             Assert.ThrowsAny<Exception>(() => p.Width);
             // Brushes handed in stay the caller's; only those the collection made are disposed.
-            var g = Graphics.FromImage(White(1, 1));
+            var bmp = White(1, 1);
+            var g = Graphics.FromImage(bmp);
             var own = new SolidBrush(Color.Red);
             var brushes = new glBrushCollection();
             brushes.Add("own", own);
@@ -348,6 +351,8 @@ namespace telvenia.Tests
             g.FillRectangle(own, 0, 0, 1, 1);
             g.FillRectangle(Brushes.Blue, 0, 0, 1, 1);
             Assert.ThrowsAny<Exception>(() => g.FillRectangle(made, 0, 0, 1, 1));
+            g.Dispose();
+            bmp.Dispose();
         }
 
         [Fact]
