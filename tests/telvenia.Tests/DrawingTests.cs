@@ -155,6 +155,12 @@ namespace telvenia.Tests
             gdiRendererApi.DrawImage(g, img, new Rectangle(0, 0, 40, 20), glLayout.Fill);
             At(Red, canvas, 5, 10);
             At(Blue, canvas, 35, 10);
+            // A percentage destination with a zero source takes its share of the whole image.
+            var half = White(40, 20);
+            using (var hg = Graphics.FromImage(half))
+                gdiRendererApi.DrawImage(hg, img, new glImageContent(0, 0, 0.5f, 0.5f) { DestinationUsePerent = true });
+            At(Red, half, 5, 2);
+            At(Color.White, half, 15, 7);
         }
 
         [Theory]
@@ -294,6 +300,28 @@ namespace telvenia.Tests
             Assert.Equal(7, count);
         }
 
+        // An image that starts left of and above the board is cropped there, not shifted in.
+        [Theory]
+        [InlineData(typeof(Rectangle))]
+        [InlineData(typeof(RectangleF))]
+        public void BoardCropsAnImageStartingOffTheTopLeft(Type rect)
+        {
+            var img = Bands(10, 10, Red);
+            for (int x = 5; x < 10; x++)
+                for (int y = 5; y < 10; y++)
+                    img.SetPixel(x, y, Green);
+            var board = new glBoard(20, 20);
+            board.Clear(Color.White);
+            object dst = new Rectangle(-5, -5, 10, 10), src = new Rectangle(0, 0, 10, 10);
+            if (rect == typeof(RectangleF)) { dst = new RectangleF(-5, -5, 10, 10); src = new RectangleF(0, 0, 10, 10); }
+            typeof(glBoard).GetMethod("baseDrawImage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance,
+                null, new[] { typeof(Bitmap), rect, rect }, null).Invoke(board, new[] { img, dst, src });
+            At(Green, board.BaseBitmap, 2, 2);
+            At(Color.White, board.BaseBitmap, 6, 2);
+            At(Color.White, board.BaseBitmap, 2, 6);
+            board.Dispose();
+        }
+
         // ---- pools and glImage (job 59), glTile (job 60) ----
 
         [Fact]
@@ -309,6 +337,25 @@ namespace telvenia.Tests
             pens.Clear();
             Assert.Equal(0, pens.Count);
             Assert.ThrowsAny<Exception>(() => p.Width);
+            // Brushes handed in stay the caller's; only those the collection made are disposed.
+            var bmp = White(1, 1);
+            var g = Graphics.FromImage(bmp);
+            var own = new SolidBrush(Color.Red);
+            var brushes = new glBrushCollection();
+            brushes.Add("own", own);
+            brushes.Add("sys", Brushes.Blue);
+            brushes.Add("made", Color.Green);
+            Brush made = brushes["made"];
+            brushes.Remove("own");
+            brushes.RemoveAt(0);
+            brushes.Add("own", own);
+            brushes.Add("sys", Brushes.Blue);
+            brushes.Clear();
+            g.FillRectangle(own, 0, 0, 1, 1);
+            g.FillRectangle(Brushes.Blue, 0, 0, 1, 1);
+            Assert.ThrowsAny<Exception>(() => g.FillRectangle(made, 0, 0, 1, 1));
+            g.Dispose();
+            bmp.Dispose();
         }
 
         [Fact]
@@ -402,6 +449,18 @@ namespace telvenia.Tests
             a.ConvertToGray();
             a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
             At(Color.FromArgb(73, 73, 73), canvas, 0, 0);
+            // Gray can be turned off and on again, also after a frame change in colour.
+            a.Restore();
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
+            At(Red, canvas, 0, 0);
+            a.ConvertToGray();
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
+            At(Color.FromArgb(73, 73, 73), canvas, 0, 0);
+            a.Restore();
+            a.SelectFrame(2);
+            a.ConvertToGray();
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
+            At(Color.FromArgb(28, 28, 28), canvas, 0, 0);
         }
 
         // Frames are stepped on the loaded GIF, also in gray mode and while fading.
@@ -423,6 +482,13 @@ namespace telvenia.Tests
             a.SelectFirstFrame();
             for (int i = 0; i < 3; i++) a.SelectNextFrame();
             Assert.Equal(2, a.FramePosition);
+            // The faded copy is released when the next one replaces it.
+            var used = typeof(gdiImage8).GetField("m_usingImage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var faded = (Image)used.GetValue(a);
+            a.SelectFirstFrame();
+            a.SelectNextFrame();
+            Assert.ThrowsAny<Exception>(() => faded.Width);
+            a.DrawImage(g, new Rectangle(0, 0, 1, 1), glLayout.None);
         }
 
         [Fact]
@@ -446,6 +512,11 @@ namespace telvenia.Tests
             Assert.Equal(new Point(21, 0), s.Location);
             s.DrawImage(g, new Rectangle(0, 0, 20, 4));
             Assert.Equal(new Point(21, 0), s.Location);
+            // A negative step stops just past the near edges in the same way.
+            s.ResetImage();
+            s.MoveStep = new Size(-5, -5);
+            for (int i = 0; i < 3; i++) s.DrawImage(g, new Rectangle(0, 0, 20, 4));
+            Assert.Equal(new Point(-5, -5), s.Location);
         }
 
         [Theory]
