@@ -123,7 +123,7 @@ namespace telvenia.drawing {
             if ((_index >= 0) && (_index < m_items.Count)) {
                 m_keys.RemoveAt(_index);
                 // Removing disposes the brush, unless the caller supplied it.
-                if (!m_callerItems.Contains(m_items[_index])) {
+                if (!m_callerItems.Remove(m_items[_index])) {
                     m_items[_index].Dispose();
                 }
                 m_items.RemoveAt(_index);
@@ -138,11 +138,7 @@ namespace telvenia.drawing {
 
             Int32 index = m_keys.IndexOf(_key);
             if (index >= 0) {
-                m_keys.RemoveAt(index);
-                if (!m_callerItems.Contains(m_items[index])) {
-                    m_items[index].Dispose();
-                }
-                m_items.RemoveAt(index);
+                RemoveAt(index);
             }
         }
 

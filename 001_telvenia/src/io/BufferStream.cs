@@ -1304,24 +1304,9 @@ namespace telvenia.io
         /// <returns></returns>
         public char ReadChar()
         {
-            if (!IsReadable(2))
-                return '\0';
-
-            // The char is read in stream order, as Write(char) writes it.
-            char result;
-            if (this.Endian != SystemEndian)
-            {
-                byte[] buff = new byte[2];
-                Array.Copy(base.BaseBuffer, base.Position, buff, 0, 2);
-                Array.Reverse(buff);
-                result = BitConverter.ToChar(buff, 0);
-            }
-            else
-            {
-                result = BitConverter.ToChar(this.BaseBuffer, base.Position);
-            }
-            base.Position += 2;
-            return result;
+            // The char is read in stream order as an Int16, as Write(char) writes it; past the
+            // end this gives '\0'.
+            return (char)this.ReadInt16();
         }
 
         /// <summary>
