@@ -25,16 +25,16 @@ namespace NortaVex
                 {
                     Form2 main_form = new Form2();
                     main_form.Show();
-                    main_form.uiLabel22.Text = "登录用户:管理员";
-                    main_form.tableLayoutPanel2.Enabled = true;
+                    main_form.lblLoginUser.Text = "登录用户:管理员";
+                    main_form.panelAdmin.Enabled = true;
                     this.Hide();
                 }
                 else if (this.UserName == "guest" && DesEncrypt.DesEncrypt.Check(this.Password, pass2))
                 {
                     Form2 main_form = new Form2();
                     main_form.Show();
-                    main_form.uiLabel22.Text = "登录用户:操作员";
-                    main_form.tableLayoutPanel2.Enabled = false;
+                    main_form.lblLoginUser.Text = "登录用户:操作员";
+                    main_form.panelAdmin.Enabled = false;
                     this.Hide();
                 }
                 else

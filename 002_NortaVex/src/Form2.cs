@@ -66,17 +66,17 @@ namespace NortaVex
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void uiButton21_Click(object sender, EventArgs e)
+        private void btnWritePlan_Click(object sender, EventArgs e)
         {
             try
             {
                 if (AGrid_TScheme.Rows.Count > 0)
                 {
-                    uiButton21.Enabled = false;
-                    uiButton13.Enabled = false;
-                    uiButton12.Enabled = false;
-                    timer2.Enabled = false;
-                    timer2.Stop();
+                    btnWritePlan.Enabled = false;
+                    btnContinuousTest.Enabled = false;
+                    btnStopTest.Enabled = false;
+                    pollTimer.Enabled = false;
+                    pollTimer.Stop();
 
                     // Only the exact text "50" maps to 1. Any other frequency text, including an
                     // empty box, maps to 2. E and T follow the same two-way rule.
@@ -85,11 +85,11 @@ namespace NortaVex
                     short T = (short)(AFTestType.Text == "单相" ? 1 : 2);
 
                     // Convert.ToInt16 throws on non-numeric text or a value outside -32768..32767.
-                    // The catch below then leaves only uiButton21 enabled.
+                    // The catch below then leaves only btnWritePlan enabled.
                     short C = Convert.ToInt16(AFCycle.Text);
 
                     // A true result from WriteData ends the handler here. In that case the three
-                    // buttons stay disabled and timer2 stays stopped.
+                    // buttons stay disabled and pollTimer stays stopped.
                     if (WriteData(0, 6)) return;
 
                     // The 27 registers are written from address 120, so dx[2] lands at 122,
@@ -105,29 +105,29 @@ namespace NortaVex
                     dx[26] = 1;//写入语言 中文/英文
                     if (ModbusWriteData(120, dx)) return;
 
-                    uiLabel23.Text = "数据已经写入";
-                    // timer2 polls only while Auto_Test is true. RradType false selects the short
+                    lblStatus.Text = "数据已经写入";
+                    // pollTimer polls only while Auto_Test is true. RradType false selects the short
                     // 5-register status read.
                     Auto_Test = true;
                     RradType = false;
-                    timer2.Interval = 500;
-                    timer2.Enabled = true;
-                    timer2.Start();
+                    pollTimer.Interval = 500;
+                    pollTimer.Enabled = true;
+                    pollTimer.Start();
 
-                    uiButton13.Enabled = true;//数据写入时强制执行此步骤
+                    btnContinuousTest.Enabled = true;//数据写入时强制执行此步骤
                 }
                 else
                 {
-                    uiLabel23.Text = "请先选择测试方案";
+                    lblStatus.Text = "请先选择测试方案";
                 }
             }
             catch (Exception)
             {
-                timer2.Enabled = false;
-                uiLabel23.Text = "写入数据时异常,请检查";
-                uiButton21.Enabled = true;
-                uiButton12.Enabled = false;
-                uiButton13.Enabled = false;
+                pollTimer.Enabled = false;
+                lblStatus.Text = "写入数据时异常,请检查";
+                btnWritePlan.Enabled = true;
+                btnStopTest.Enabled = false;
+                btnContinuousTest.Enabled = false;
             }
         }
 
@@ -141,7 +141,7 @@ namespace NortaVex
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void uiButton13_Click(object sender, EventArgs e)
+        private void btnContinuousTest_Click(object sender, EventArgs e)
         {
             // The plan runs in groups of six rows. GroupCount is an integer division, so 14 rows
             // give 2 groups and the last two rows fall outside any group.
@@ -191,30 +191,30 @@ namespace NortaVex
                 // each insert.
                 FSerial_num = dba.ReadVaue("select FSerial from TDataRecord order by FSerial desc limit 0,1");
 
-                timer2.Enabled = false;//向单片机写入数据时强制关闭定时器,因为写数据过程中全程需要读取数据
-                timer2.Stop();
+                pollTimer.Enabled = false;//向单片机写入数据时强制关闭定时器,因为写数据过程中全程需要读取数据
+                pollTimer.Stop();
                 // Here the WriteData result is not checked, so the test start continues even if
                 // that write reports failure.
                 WriteData(0, 6);//写入源数据
-                timer2.Enabled = true;//写入完成后开定时器
-                timer2.Start();
+                pollTimer.Enabled = true;//写入完成后开定时器
+                pollTimer.Start();
 
-                uiLabel23.Text = "正在测试第:" + GroupNum.ToString() + "组";
+                lblStatus.Text = "正在测试第:" + GroupNum.ToString() + "组";
                 // Register 121 is cleared first, then 1 is written to register 147 to start.
-                // uiButton12 writes 2 to the same register to stop.
+                // btnStopTest writes 2 to the same register to stop.
                 if (ModbusWriteData(121, new short[1] { (short)0 })) return;
                 if (ModbusWriteData(147, new short[1] { (short)1 })) return;
-                uiLabel23.Text = "正在测试第" + GroupNum.ToString() + "组:";
-                uiButton13.Enabled = false;
-                uiButton12.Enabled = true;
-                timer2.Interval = 500;
-                timer2.Enabled = true;
+                lblStatus.Text = "正在测试第" + GroupNum.ToString() + "组:";
+                btnContinuousTest.Enabled = false;
+                btnStopTest.Enabled = true;
+                pollTimer.Interval = 500;
+                pollTimer.Enabled = true;
 
                 this.AFFName.Enabled = false;
             }
             else
             {
-                uiLabel23.Text = "测试方案里必须要有6行记录才能测试:";
+                lblStatus.Text = "测试方案里必须要有6行记录才能测试:";
             }
         }
         /// <summary>
@@ -222,23 +222,23 @@ namespace NortaVex
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void uiButton12_Click(object sender, EventArgs e)
+        private void btnStopTest_Click(object sender, EventArgs e)
         {
             // Removes the entry added when the test started. RemoveAt throws if TS is empty.
             TS.RemoveAt(TS.Count - 1);
             RradType = false;
-            uiButton13.Enabled = true;
-            uiButton12.Enabled = false;
+            btnContinuousTest.Enabled = true;
+            btnStopTest.Enabled = false;
             AFFName.Enabled = true;
             // The stop command's result is ignored, so the UI returns to idle even if the write
             // fails.
             ModbusWriteData(147, new short[1] { (short)2 });
-            if (!uiLabel23.Text.Contains("测试完成"))
-                uiLabel23.Text = "已经停止测试";
+            if (!lblStatus.Text.Contains("测试完成"))
+                lblStatus.Text = "已经停止测试";
             UIWaitFormService.HideWaitForm();//只有完成了测试需要将正在测试的窗口关闭
         }
 
-        private void timer2_Tick(object sender, EventArgs e)
+        private void pollTimer_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -270,8 +270,8 @@ namespace NortaVex
                 }
                 else
                 {
-                    this.timer2.Stop();
-                    this.timer2.Enabled = false;
+                    this.pollTimer.Stop();
+                    this.pollTimer.Enabled = false;
                 }
 
             }
@@ -279,11 +279,11 @@ namespace NortaVex
             {
                 // After any polling failure, the interval drops to 2500 ms. It only returns to 500
                 // ms when a test is started again.
-                timer2.Interval = 2500;
+                pollTimer.Interval = 2500;
             }
         }
 
-        private void uiButton10_Click(object sender, EventArgs e)
+        private void btnSaveRecord_Click(object sender, EventArgs e)
         {
             SaveRecord();
         }
@@ -350,7 +350,7 @@ namespace NortaVex
                 dba.command.Dispose();
                 dba.command = dba.con.CreateCommand();
                 FSerial_num--;
-                uiLabel23.Text = "保存记录失败:" + ex.Message;
+                lblStatus.Text = "保存记录失败:" + ex.Message;
             }
         }
 
@@ -359,29 +359,29 @@ namespace NortaVex
             float FTestNum, FResultNum;
             float I;
 
-            if (string.IsNullOrEmpty(uiTextBox3.Text))
+            if (string.IsNullOrEmpty(txtQueryBar.Text))
             {
                 // The range covers whole days, from 00:00:00 on the first date to 23:59:59 on the
                 // last. Text comparison works only because FTimer is stored as yyyy-MM-dd
                 // HH:mm:ss.
-                string sql = "SELECT * FROM TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "' order by FSerial";
+                string sql = "SELECT * FROM TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", dtpQueryStart.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", dtpQueryEnd.Value) + "' order by FSerial";
                 TDataRecord = dba.ReadTable("TDataRecord", sql);
-                rowMergeView2.DataSource = TDataRecord;
+                gridRecords.DataSource = TDataRecord;
                 dba.ReadTable("TDataRecord", sql);
             }
             else
             {
-                string sql = "SELECT * FROM TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "' and FProductBar='" + SqlText(uiTextBox3.Text) + "' order by FSerial";
+                string sql = "SELECT * FROM TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", dtpQueryStart.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", dtpQueryEnd.Value) + "' and FProductBar='" + SqlText(txtQueryBar.Text) + "' order by FSerial";
                 TDataRecord = dba.ReadTable("TDataRecord", sql);
-                rowMergeView2.DataSource = TDataRecord;
+                gridRecords.DataSource = TDataRecord;
             }
 
             FTestNum = TDataRecord.Rows.Count;
             // Counts only rows whose result is exactly "不合格".
             FResultNum = (int)TDataRecord.Compute("Count(FResult)", "FResult='不合格'");
 
-            uiLabel25.Text = FTestNum.ToString();
-            uiLabel26.Text = FResultNum.ToString();
+            lblTestCount.Text = FTestNum.ToString();
+            lblFailCount.Text = FResultNum.ToString();
             I = 0;
             // Failure rate in percent, e.g. 3 failed out of 40 gives 7.50. The guard also avoids
             // 0/0 when no records match.
@@ -390,26 +390,26 @@ namespace NortaVex
             else
                 I = 0;
 
-            uiLabel28.Text = I.ToString("n2");
+            lblFailRate.Text = I.ToString("n2");
         }
 
-        private void uiButton22_Click(object sender, EventArgs e)
+        private void btnQuery_Click(object sender, EventArgs e)
         {
             SelectRecord();
         }
 
-        private void uiButton23_Click(object sender, EventArgs e)
+        private void btnDeleteRecords_Click(object sender, EventArgs e)
         {
-            if (UIMessageDialog.ShowMessageDialog("请确认是否删除: [" + uiDatetimePicker1.Value.ToString("yyyy-MM-dd") + "]至[" +
-                uiDatetimePicker2.Value.ToString("yyyy-MM-dd") + "]" + "的记录,删除后无法恢复!",
+            if (UIMessageDialog.ShowMessageDialog("请确认是否删除: [" + dtpQueryStart.Value.ToString("yyyy-MM-dd") + "]至[" +
+                dtpQueryEnd.Value.ToString("yyyy-MM-dd") + "]" + "的记录,删除后无法恢复!",
                 UILocalize.AskTitle, true, UIStyle.Blue, true, true))
             {
-                if (string.IsNullOrEmpty(uiTextBox3.Text))
+                if (string.IsNullOrEmpty(txtQueryBar.Text))
                 {
                     // Detail rows are deleted first, because the subquery needs the master rows to
                     // still exist. Reversing the two deletes would leave the details in place.
-                    dba.DeleteTable("delete from TDataRecordList where (FID) in (select FSerial from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "')");
-                    dba.DeleteTable("delete from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "'");
+                    dba.DeleteTable("delete from TDataRecordList where (FID) in (select FSerial from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", dtpQueryStart.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", dtpQueryEnd.Value) + "')");
+                    dba.DeleteTable("delete from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", dtpQueryStart.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", dtpQueryEnd.Value) + "'");
                     // Runs after both deletes, then the view is reloaded so the counts reflect the
                     // removal.
                     dba.ExecuteZip();//执行压缩操作
@@ -419,22 +419,22 @@ namespace NortaVex
                 {
                     // Same order as above, with the barcode filter repeated in both statements so
                     // that only the matching masters and their details are removed.
-                    dba.DeleteTable("delete from TDataRecordList where (FID) in (select FSerial from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "' and  FProductBar='" + SqlText(uiTextBox3.Text) + "' )");
-                    dba.DeleteTable("delete from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", uiDatetimePicker1.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", uiDatetimePicker2.Value) + "' and  FProductBar='" + SqlText(uiTextBox3.Text) + "' ");
+                    dba.DeleteTable("delete from TDataRecordList where (FID) in (select FSerial from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", dtpQueryStart.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", dtpQueryEnd.Value) + "' and  FProductBar='" + SqlText(txtQueryBar.Text) + "' )");
+                    dba.DeleteTable("delete from TDataRecord where FTimer Between '" + string.Format("{0:yyyy-MM-dd 00:00:00}", dtpQueryStart.Value) + "'and '" + string.Format("{0:yyyy-MM-dd 23:59:59}", dtpQueryEnd.Value) + "' and  FProductBar='" + SqlText(txtQueryBar.Text) + "' ");
                     dba.ExecuteZip();//执行压缩操作
                     SelectRecord();
                 }
             }
         }
 
-        private void rowMergeView2_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        private void gridRecords_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (rowMergeView2.CurrentRow != null)
+            if (gridRecords.CurrentRow != null)
             {
-                int Row_Index = rowMergeView2.CurrentRow.Index;
+                int Row_Index = gridRecords.CurrentRow.Index;
                 if (Row_Index >= 0)
                 {
-                    if (rowMergeView2.Rows.Count > 0)
+                    if (gridRecords.Rows.Count > 0)
                     {
                         // The grid row index is used directly on TDataRecord, so the grid must
                         // show the rows in table order.
@@ -443,7 +443,7 @@ namespace NortaVex
                         {
                             string sql = "SELECT * FROM TDataRecordList where FID='" + FID + "' order by FGroup";
                             TDataRecordList = dba.ReadTable("TDataRecordList", sql);
-                            rowMergeView1.DataSource = TDataRecordList;
+                            gridRecordDetails.DataSource = TDataRecordList;
                         }
                     }
                 }
@@ -553,7 +553,7 @@ namespace NortaVex
             }
         }
 
-        private void uiButton14_Click(object sender, EventArgs e)
+        private void btnExport_Click(object sender, EventArgs e)
         {
             //存储
             SaveFileDialog save1 = new SaveFileDialog();
@@ -645,7 +645,7 @@ namespace NortaVex
             }
             catch (Exception)
             {
-                uiLabel23.Text = "串口打开失败,请检查Config.ini";
+                lblStatus.Text = "串口打开失败,请检查Config.ini";
             }
             master = ModbusSerialMaster.CreateRtu(SPClass.serialPort);
             master.Transport.ReadTimeout = 2000;
@@ -755,7 +755,7 @@ namespace NortaVex
                 if (WriteData((GroupNum - 1) * 6, 6)) return;
                 if (ModbusWriteData(121, new short[1] { (short)0 })) return;
                 if (ModbusWriteData(147, new short[1] { (short)1 })) return;
-                uiLabel23.Text = "正在测试第" + GroupNum.ToString() + "组:";
+                lblStatus.Text = "正在测试第" + GroupNum.ToString() + "组:";
                 return;
             }
             FResult = "合格";
@@ -770,30 +770,30 @@ namespace NortaVex
             {
                 BQ[i].Text = TS[i];
             }
-            uiLabel23.Text = "测试完成";
+            lblStatus.Text = "测试完成";
             SaveRecord();
             Auto_Test = false;
-            timer2.Stop();
-            uiButton21.Enabled = true;
-            uiButton13.Enabled = true;
-            uiButton12.Enabled = false;
+            pollTimer.Stop();
+            btnWritePlan.Enabled = true;
+            btnContinuousTest.Enabled = true;
+            btnStopTest.Enabled = false;
             AFFName.Enabled = true;
         }
 
-        private void uiButton1_Click(object sender, EventArgs e)
+        private void btnAdminPassword_Click(object sender, EventArgs e)
         {
             ShowEdit("修改管理员密码");
         }
 
-        private void uiButton2_Click(object sender, EventArgs e)
+        private void btnOperatorPassword_Click(object sender, EventArgs e)
         {
             ShowEdit("修改操作员密码");
         }
 
-        private void uiButton4_Click(object sender, EventArgs e)
+        private void btnAdminAuthorize_Click(object sender, EventArgs e)
         {
             if (ShowEdit("管理员授权"))
-                tableLayoutPanel2.Enabled = true;
+                panelAdmin.Enabled = true;
         }
 
         /// <summary>

@@ -16,11 +16,11 @@ namespace NortaVex
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.tabControl1 = new System.Windows.Forms.TabControl();
-            this.tabPage1 = new System.Windows.Forms.TabPage();
-            this.tabPage2 = new System.Windows.Forms.TabPage();
-            this.uiLabel22 = new Sunny.UI.UILabel();
-            this.uiLabel23 = new Sunny.UI.UILabel();
+            this.tabMain = new System.Windows.Forms.TabControl();
+            this.tabTest = new System.Windows.Forms.TabPage();
+            this.tabRecords = new System.Windows.Forms.TabPage();
+            this.lblLoginUser = new Sunny.UI.UILabel();
+            this.lblStatus = new Sunny.UI.UILabel();
             this.lblAFCompany = new Sunny.UI.UILabel();
             this.AFCompany = new Sunny.UI.UITextBox();
             this.lblAFOrder = new Sunny.UI.UILabel();
@@ -45,17 +45,17 @@ namespace NortaVex
             this.AFTestType = new Sunny.UI.UITextBox();
             this.lblAFCycle = new Sunny.UI.UILabel();
             this.AFCycle = new Sunny.UI.UITextBox();
-            this.uiLabel21 = new Sunny.UI.UILabel();
+            this.lblRecentResults = new Sunny.UI.UILabel();
             this.BQ1 = new Sunny.UI.UITextBox();
             this.BQ2 = new Sunny.UI.UITextBox();
             this.BQ3 = new Sunny.UI.UITextBox();
             this.BQ4 = new Sunny.UI.UITextBox();
             this.BQ5 = new Sunny.UI.UITextBox();
             this.BQ6 = new Sunny.UI.UITextBox();
-            this.uiButton21 = new Sunny.UI.UIButton();
-            this.uiButton13 = new Sunny.UI.UIButton();
-            this.uiButton12 = new Sunny.UI.UIButton();
-            this.uiButton10 = new Sunny.UI.UIButton();
+            this.btnWritePlan = new Sunny.UI.UIButton();
+            this.btnContinuousTest = new Sunny.UI.UIButton();
+            this.btnStopTest = new Sunny.UI.UIButton();
+            this.btnSaveRecord = new Sunny.UI.UIButton();
             this.button1 = new System.Windows.Forms.Button();
             this.uiButton3 = new Sunny.UI.UIButton();
             this.AGrid_TScheme = new Sunny.UI.UIDataGridView();
@@ -80,32 +80,32 @@ namespace NortaVex
             this.AFFUpper = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.AFFResult = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.AFResult = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.uiDatetimePicker1 = new Sunny.UI.UIDatetimePicker();
-            this.uiDatetimePicker2 = new Sunny.UI.UIDatetimePicker();
-            this.uiTextBox3 = new Sunny.UI.UITextBox();
-            this.uiLabel1 = new Sunny.UI.UILabel();
-            this.uiLabel2 = new Sunny.UI.UILabel();
-            this.uiLabel3 = new Sunny.UI.UILabel();
-            this.uiButton22 = new Sunny.UI.UIButton();
-            this.uiButton14 = new Sunny.UI.UIButton();
-            this.tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
-            this.uiButton23 = new Sunny.UI.UIButton();
-            this.uiButton1 = new Sunny.UI.UIButton();
-            this.uiButton2 = new Sunny.UI.UIButton();
-            this.uiButton4 = new Sunny.UI.UIButton();
-            this.uiLabel24 = new Sunny.UI.UILabel();
-            this.uiLabel25 = new Sunny.UI.UILabel();
-            this.uiLabel27 = new Sunny.UI.UILabel();
-            this.uiLabel26 = new Sunny.UI.UILabel();
-            this.uiLabel29 = new Sunny.UI.UILabel();
-            this.uiLabel28 = new Sunny.UI.UILabel();
-            this.rowMergeView2 = new NortaVex.RowMergeView();
-            this.rowMergeView1 = new NortaVex.RowMergeView();
-            this.timer2 = new System.Windows.Forms.Timer(this.components);
+            this.dtpQueryStart = new Sunny.UI.UIDatetimePicker();
+            this.dtpQueryEnd = new Sunny.UI.UIDatetimePicker();
+            this.txtQueryBar = new Sunny.UI.UITextBox();
+            this.lblQueryStart = new Sunny.UI.UILabel();
+            this.lblQueryEnd = new Sunny.UI.UILabel();
+            this.lblQueryBar = new Sunny.UI.UILabel();
+            this.btnQuery = new Sunny.UI.UIButton();
+            this.btnExport = new Sunny.UI.UIButton();
+            this.panelAdmin = new System.Windows.Forms.TableLayoutPanel();
+            this.btnDeleteRecords = new Sunny.UI.UIButton();
+            this.btnAdminPassword = new Sunny.UI.UIButton();
+            this.btnOperatorPassword = new Sunny.UI.UIButton();
+            this.btnAdminAuthorize = new Sunny.UI.UIButton();
+            this.lblTestCountTitle = new Sunny.UI.UILabel();
+            this.lblTestCount = new Sunny.UI.UILabel();
+            this.lblFailCountTitle = new Sunny.UI.UILabel();
+            this.lblFailCount = new Sunny.UI.UILabel();
+            this.lblFailRateTitle = new Sunny.UI.UILabel();
+            this.lblFailRate = new Sunny.UI.UILabel();
+            this.gridRecords = new NortaVex.RowMergeView();
+            this.gridRecordDetails = new NortaVex.RowMergeView();
+            this.pollTimer = new System.Windows.Forms.Timer(this.components);
             this.timer3 = new System.Windows.Forms.Timer(this.components);
             ((System.ComponentModel.ISupportInitialize)(this.AGrid_TScheme)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.rowMergeView2)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.rowMergeView1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.gridRecords)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.gridRecordDetails)).BeginInit();
             this.SuspendLayout();
             // 
             // lblAFCompany
@@ -302,13 +302,13 @@ namespace NortaVex
             this.AFCycle.Size = new System.Drawing.Size(190, 29);
             this.AFCycle.Name = "AFCycle";
             // 
-            // uiLabel21
+            // lblRecentResults
             // 
-            this.uiLabel21.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel21.Location = new System.Drawing.Point(610, 10);
-            this.uiLabel21.Size = new System.Drawing.Size(200, 24);
-            this.uiLabel21.Name = "uiLabel21";
-            this.uiLabel21.Text = "最近结果:";
+            this.lblRecentResults.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblRecentResults.Location = new System.Drawing.Point(610, 10);
+            this.lblRecentResults.Size = new System.Drawing.Size(200, 24);
+            this.lblRecentResults.Name = "lblRecentResults";
+            this.lblRecentResults.Text = "最近结果:";
             // 
             // BQ1
             // 
@@ -358,60 +358,60 @@ namespace NortaVex
             this.BQ6.Name = "BQ6";
             this.BQ6.ReadOnly = true;
             // 
-            // uiButton21
+            // btnWritePlan
             // 
-            this.uiButton21.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton21.Location = new System.Drawing.Point(610, 120);
-            this.uiButton21.Size = new System.Drawing.Size(100, 35);
-            this.uiButton21.Name = "uiButton21";
-            this.uiButton21.Text = "写入方案";
-            this.uiButton21.Click += new System.EventHandler(this.uiButton21_Click);
+            this.btnWritePlan.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnWritePlan.Location = new System.Drawing.Point(610, 120);
+            this.btnWritePlan.Size = new System.Drawing.Size(100, 35);
+            this.btnWritePlan.Name = "btnWritePlan";
+            this.btnWritePlan.Text = "写入方案";
+            this.btnWritePlan.Click += new System.EventHandler(this.btnWritePlan_Click);
             // 
-            // uiButton13
+            // btnContinuousTest
             // 
-            this.uiButton13.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton13.Location = new System.Drawing.Point(720, 120);
-            this.uiButton13.Size = new System.Drawing.Size(100, 35);
-            this.uiButton13.Name = "uiButton13";
-            this.uiButton13.Text = "连续测试";
-            this.uiButton13.Enabled = false;
-            this.uiButton13.Click += new System.EventHandler(this.uiButton13_Click);
+            this.btnContinuousTest.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnContinuousTest.Location = new System.Drawing.Point(720, 120);
+            this.btnContinuousTest.Size = new System.Drawing.Size(100, 35);
+            this.btnContinuousTest.Name = "btnContinuousTest";
+            this.btnContinuousTest.Text = "连续测试";
+            this.btnContinuousTest.Enabled = false;
+            this.btnContinuousTest.Click += new System.EventHandler(this.btnContinuousTest_Click);
             // 
-            // uiButton12
+            // btnStopTest
             // 
-            this.uiButton12.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton12.Location = new System.Drawing.Point(830, 120);
-            this.uiButton12.Size = new System.Drawing.Size(100, 35);
-            this.uiButton12.Name = "uiButton12";
-            this.uiButton12.Text = "停止测试";
-            this.uiButton12.Enabled = false;
-            this.uiButton12.Click += new System.EventHandler(this.uiButton12_Click);
+            this.btnStopTest.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnStopTest.Location = new System.Drawing.Point(830, 120);
+            this.btnStopTest.Size = new System.Drawing.Size(100, 35);
+            this.btnStopTest.Name = "btnStopTest";
+            this.btnStopTest.Text = "停止测试";
+            this.btnStopTest.Enabled = false;
+            this.btnStopTest.Click += new System.EventHandler(this.btnStopTest_Click);
             // 
-            // uiButton10
+            // btnSaveRecord
             // 
-            this.uiButton10.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton10.Location = new System.Drawing.Point(940, 120);
-            this.uiButton10.Size = new System.Drawing.Size(100, 35);
-            this.uiButton10.Name = "uiButton10";
-            this.uiButton10.Text = "保存记录";
-            this.uiButton10.Click += new System.EventHandler(this.uiButton10_Click);
+            this.btnSaveRecord.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnSaveRecord.Location = new System.Drawing.Point(940, 120);
+            this.btnSaveRecord.Size = new System.Drawing.Size(100, 35);
+            this.btnSaveRecord.Name = "btnSaveRecord";
+            this.btnSaveRecord.Text = "保存记录";
+            this.btnSaveRecord.Click += new System.EventHandler(this.btnSaveRecord_Click);
             // 
-            // uiLabel23
+            // lblStatus
             // 
-            this.uiLabel23.Font = new System.Drawing.Font("微软雅黑", 14F, System.Drawing.FontStyle.Bold);
-            this.uiLabel23.ForeColor = System.Drawing.Color.Blue;
-            this.uiLabel23.Location = new System.Drawing.Point(610, 170);
-            this.uiLabel23.Size = new System.Drawing.Size(540, 30);
-            this.uiLabel23.Name = "uiLabel23";
-            this.uiLabel23.Text = "";
+            this.lblStatus.Font = new System.Drawing.Font("微软雅黑", 14F, System.Drawing.FontStyle.Bold);
+            this.lblStatus.ForeColor = System.Drawing.Color.Blue;
+            this.lblStatus.Location = new System.Drawing.Point(610, 170);
+            this.lblStatus.Size = new System.Drawing.Size(540, 30);
+            this.lblStatus.Name = "lblStatus";
+            this.lblStatus.Text = "";
             // 
-            // uiLabel22
+            // lblLoginUser
             // 
-            this.uiLabel22.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel22.Location = new System.Drawing.Point(610, 210);
-            this.uiLabel22.Size = new System.Drawing.Size(300, 24);
-            this.uiLabel22.Name = "uiLabel22";
-            this.uiLabel22.Text = "登录用户:";
+            this.lblLoginUser.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblLoginUser.Location = new System.Drawing.Point(610, 210);
+            this.lblLoginUser.Size = new System.Drawing.Size(300, 24);
+            this.lblLoginUser.Name = "lblLoginUser";
+            this.lblLoginUser.Text = "登录用户:";
             // 
             // button1
             // 
@@ -610,292 +610,292 @@ namespace NortaVex
             this.AGrid_TScheme.Name = "AGrid_TScheme";
             this.AGrid_TScheme.RowHeadersVisible = false;
             // 
-            // uiLabel1
+            // lblQueryStart
             // 
-            this.uiLabel1.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel1.Location = new System.Drawing.Point(10, 13);
-            this.uiLabel1.Size = new System.Drawing.Size(70, 24);
-            this.uiLabel1.Name = "uiLabel1";
-            this.uiLabel1.Text = "开始日期:";
+            this.lblQueryStart.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblQueryStart.Location = new System.Drawing.Point(10, 13);
+            this.lblQueryStart.Size = new System.Drawing.Size(70, 24);
+            this.lblQueryStart.Name = "lblQueryStart";
+            this.lblQueryStart.Text = "开始日期:";
             // 
-            // uiDatetimePicker1
+            // dtpQueryStart
             // 
-            this.uiDatetimePicker1.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiDatetimePicker1.Location = new System.Drawing.Point(85, 10);
-            this.uiDatetimePicker1.Size = new System.Drawing.Size(130, 29);
-            this.uiDatetimePicker1.Name = "uiDatetimePicker1";
-            this.uiDatetimePicker1.Format = System.Windows.Forms.DateTimePickerFormat.Short;
+            this.dtpQueryStart.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.dtpQueryStart.Location = new System.Drawing.Point(85, 10);
+            this.dtpQueryStart.Size = new System.Drawing.Size(130, 29);
+            this.dtpQueryStart.Name = "dtpQueryStart";
+            this.dtpQueryStart.Format = System.Windows.Forms.DateTimePickerFormat.Short;
             // 
-            // uiLabel2
+            // lblQueryEnd
             // 
-            this.uiLabel2.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel2.Location = new System.Drawing.Point(225, 13);
-            this.uiLabel2.Size = new System.Drawing.Size(70, 24);
-            this.uiLabel2.Name = "uiLabel2";
-            this.uiLabel2.Text = "结束日期:";
+            this.lblQueryEnd.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblQueryEnd.Location = new System.Drawing.Point(225, 13);
+            this.lblQueryEnd.Size = new System.Drawing.Size(70, 24);
+            this.lblQueryEnd.Name = "lblQueryEnd";
+            this.lblQueryEnd.Text = "结束日期:";
             // 
-            // uiDatetimePicker2
+            // dtpQueryEnd
             // 
-            this.uiDatetimePicker2.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiDatetimePicker2.Location = new System.Drawing.Point(300, 10);
-            this.uiDatetimePicker2.Size = new System.Drawing.Size(130, 29);
-            this.uiDatetimePicker2.Name = "uiDatetimePicker2";
-            this.uiDatetimePicker2.Format = System.Windows.Forms.DateTimePickerFormat.Short;
+            this.dtpQueryEnd.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.dtpQueryEnd.Location = new System.Drawing.Point(300, 10);
+            this.dtpQueryEnd.Size = new System.Drawing.Size(130, 29);
+            this.dtpQueryEnd.Name = "dtpQueryEnd";
+            this.dtpQueryEnd.Format = System.Windows.Forms.DateTimePickerFormat.Short;
             // 
-            // uiLabel3
+            // lblQueryBar
             // 
-            this.uiLabel3.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel3.Location = new System.Drawing.Point(440, 13);
-            this.uiLabel3.Size = new System.Drawing.Size(70, 24);
-            this.uiLabel3.Name = "uiLabel3";
-            this.uiLabel3.Text = "产品条码:";
+            this.lblQueryBar.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblQueryBar.Location = new System.Drawing.Point(440, 13);
+            this.lblQueryBar.Size = new System.Drawing.Size(70, 24);
+            this.lblQueryBar.Name = "lblQueryBar";
+            this.lblQueryBar.Text = "产品条码:";
             // 
-            // uiTextBox3
+            // txtQueryBar
             // 
-            this.uiTextBox3.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiTextBox3.Location = new System.Drawing.Point(515, 10);
-            this.uiTextBox3.Size = new System.Drawing.Size(160, 29);
-            this.uiTextBox3.Name = "uiTextBox3";
+            this.txtQueryBar.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.txtQueryBar.Location = new System.Drawing.Point(515, 10);
+            this.txtQueryBar.Size = new System.Drawing.Size(160, 29);
+            this.txtQueryBar.Name = "txtQueryBar";
             // 
-            // uiButton22
+            // btnQuery
             // 
-            this.uiButton22.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton22.Location = new System.Drawing.Point(690, 7);
-            this.uiButton22.Size = new System.Drawing.Size(80, 35);
-            this.uiButton22.Name = "uiButton22";
-            this.uiButton22.Text = "查询";
-            this.uiButton22.Click += new System.EventHandler(this.uiButton22_Click);
+            this.btnQuery.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnQuery.Location = new System.Drawing.Point(690, 7);
+            this.btnQuery.Size = new System.Drawing.Size(80, 35);
+            this.btnQuery.Name = "btnQuery";
+            this.btnQuery.Text = "查询";
+            this.btnQuery.Click += new System.EventHandler(this.btnQuery_Click);
             // 
-            // uiButton14
+            // btnExport
             // 
-            this.uiButton14.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton14.Location = new System.Drawing.Point(780, 7);
-            this.uiButton14.Size = new System.Drawing.Size(80, 35);
-            this.uiButton14.Name = "uiButton14";
-            this.uiButton14.Text = "导出";
-            this.uiButton14.Click += new System.EventHandler(this.uiButton14_Click);
+            this.btnExport.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnExport.Location = new System.Drawing.Point(780, 7);
+            this.btnExport.Size = new System.Drawing.Size(80, 35);
+            this.btnExport.Name = "btnExport";
+            this.btnExport.Text = "导出";
+            this.btnExport.Click += new System.EventHandler(this.btnExport_Click);
             // 
-            // uiButton23
+            // btnDeleteRecords
             // 
-            this.uiButton23.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton23.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.uiButton23.Name = "uiButton23";
-            this.uiButton23.Text = "删除记录";
-            this.uiButton23.Click += new System.EventHandler(this.uiButton23_Click);
+            this.btnDeleteRecords.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnDeleteRecords.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.btnDeleteRecords.Name = "btnDeleteRecords";
+            this.btnDeleteRecords.Text = "删除记录";
+            this.btnDeleteRecords.Click += new System.EventHandler(this.btnDeleteRecords_Click);
             // 
-            // uiButton1
+            // btnAdminPassword
             // 
-            this.uiButton1.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.uiButton1.Name = "uiButton1";
-            this.uiButton1.Text = "修改管理员密码";
-            this.uiButton1.Click += new System.EventHandler(this.uiButton1_Click);
+            this.btnAdminPassword.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnAdminPassword.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.btnAdminPassword.Name = "btnAdminPassword";
+            this.btnAdminPassword.Text = "修改管理员密码";
+            this.btnAdminPassword.Click += new System.EventHandler(this.btnAdminPassword_Click);
             // 
-            // uiButton2
+            // btnOperatorPassword
             // 
-            this.uiButton2.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton2.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.uiButton2.Name = "uiButton2";
-            this.uiButton2.Text = "修改操作员密码";
-            this.uiButton2.Click += new System.EventHandler(this.uiButton2_Click);
+            this.btnOperatorPassword.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnOperatorPassword.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.btnOperatorPassword.Name = "btnOperatorPassword";
+            this.btnOperatorPassword.Text = "修改操作员密码";
+            this.btnOperatorPassword.Click += new System.EventHandler(this.btnOperatorPassword_Click);
             // 
-            // tableLayoutPanel2
+            // panelAdmin
             // 
-            this.tableLayoutPanel2.ColumnCount = 3;
-            this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 33.3F));
-            this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 33.3F));
-            this.tableLayoutPanel2.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 33.3F));
-            this.tableLayoutPanel2.Controls.Add(this.uiButton23, 0, 0);
-            this.tableLayoutPanel2.Controls.Add(this.uiButton1, 1, 0);
-            this.tableLayoutPanel2.Controls.Add(this.uiButton2, 2, 0);
-            this.tableLayoutPanel2.Enabled = false;
-            this.tableLayoutPanel2.Location = new System.Drawing.Point(560, 48);
-            this.tableLayoutPanel2.Size = new System.Drawing.Size(400, 40);
-            this.tableLayoutPanel2.Name = "tableLayoutPanel2";
-            this.tableLayoutPanel2.RowCount = 1;
+            this.panelAdmin.ColumnCount = 3;
+            this.panelAdmin.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 33.3F));
+            this.panelAdmin.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 33.3F));
+            this.panelAdmin.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 33.3F));
+            this.panelAdmin.Controls.Add(this.btnDeleteRecords, 0, 0);
+            this.panelAdmin.Controls.Add(this.btnAdminPassword, 1, 0);
+            this.panelAdmin.Controls.Add(this.btnOperatorPassword, 2, 0);
+            this.panelAdmin.Enabled = false;
+            this.panelAdmin.Location = new System.Drawing.Point(560, 48);
+            this.panelAdmin.Size = new System.Drawing.Size(400, 40);
+            this.panelAdmin.Name = "panelAdmin";
+            this.panelAdmin.RowCount = 1;
             // 
-            // uiButton4
+            // btnAdminAuthorize
             // 
-            this.uiButton4.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiButton4.Location = new System.Drawing.Point(970, 50);
-            this.uiButton4.Size = new System.Drawing.Size(120, 35);
-            this.uiButton4.Name = "uiButton4";
-            this.uiButton4.Text = "管理员授权";
-            this.uiButton4.Click += new System.EventHandler(this.uiButton4_Click);
+            this.btnAdminAuthorize.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.btnAdminAuthorize.Location = new System.Drawing.Point(970, 50);
+            this.btnAdminAuthorize.Size = new System.Drawing.Size(120, 35);
+            this.btnAdminAuthorize.Name = "btnAdminAuthorize";
+            this.btnAdminAuthorize.Text = "管理员授权";
+            this.btnAdminAuthorize.Click += new System.EventHandler(this.btnAdminAuthorize_Click);
             // 
-            // uiLabel24
+            // lblTestCountTitle
             // 
-            this.uiLabel24.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel24.Location = new System.Drawing.Point(10, 55);
-            this.uiLabel24.Size = new System.Drawing.Size(80, 24);
-            this.uiLabel24.Name = "uiLabel24";
-            this.uiLabel24.Text = "测试数量:";
+            this.lblTestCountTitle.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblTestCountTitle.Location = new System.Drawing.Point(10, 55);
+            this.lblTestCountTitle.Size = new System.Drawing.Size(80, 24);
+            this.lblTestCountTitle.Name = "lblTestCountTitle";
+            this.lblTestCountTitle.Text = "测试数量:";
             // 
-            // uiLabel25
+            // lblTestCount
             // 
-            this.uiLabel25.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel25.Location = new System.Drawing.Point(90, 55);
-            this.uiLabel25.Size = new System.Drawing.Size(80, 24);
-            this.uiLabel25.Name = "uiLabel25";
-            this.uiLabel25.Text = "0";
+            this.lblTestCount.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblTestCount.Location = new System.Drawing.Point(90, 55);
+            this.lblTestCount.Size = new System.Drawing.Size(80, 24);
+            this.lblTestCount.Name = "lblTestCount";
+            this.lblTestCount.Text = "0";
             // 
-            // uiLabel27
+            // lblFailCountTitle
             // 
-            this.uiLabel27.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel27.Location = new System.Drawing.Point(170, 55);
-            this.uiLabel27.Size = new System.Drawing.Size(80, 24);
-            this.uiLabel27.Name = "uiLabel27";
-            this.uiLabel27.Text = "不合格数:";
+            this.lblFailCountTitle.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblFailCountTitle.Location = new System.Drawing.Point(170, 55);
+            this.lblFailCountTitle.Size = new System.Drawing.Size(80, 24);
+            this.lblFailCountTitle.Name = "lblFailCountTitle";
+            this.lblFailCountTitle.Text = "不合格数:";
             // 
-            // uiLabel26
+            // lblFailCount
             // 
-            this.uiLabel26.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel26.Location = new System.Drawing.Point(250, 55);
-            this.uiLabel26.Size = new System.Drawing.Size(80, 24);
-            this.uiLabel26.Name = "uiLabel26";
-            this.uiLabel26.Text = "0";
+            this.lblFailCount.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblFailCount.Location = new System.Drawing.Point(250, 55);
+            this.lblFailCount.Size = new System.Drawing.Size(80, 24);
+            this.lblFailCount.Name = "lblFailCount";
+            this.lblFailCount.Text = "0";
             // 
-            // uiLabel29
+            // lblFailRateTitle
             // 
-            this.uiLabel29.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel29.Location = new System.Drawing.Point(330, 55);
-            this.uiLabel29.Size = new System.Drawing.Size(100, 24);
-            this.uiLabel29.Name = "uiLabel29";
-            this.uiLabel29.Text = "不合格率(%):";
+            this.lblFailRateTitle.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblFailRateTitle.Location = new System.Drawing.Point(330, 55);
+            this.lblFailRateTitle.Size = new System.Drawing.Size(100, 24);
+            this.lblFailRateTitle.Name = "lblFailRateTitle";
+            this.lblFailRateTitle.Text = "不合格率(%):";
             // 
-            // uiLabel28
+            // lblFailRate
             // 
-            this.uiLabel28.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.uiLabel28.Location = new System.Drawing.Point(430, 55);
-            this.uiLabel28.Size = new System.Drawing.Size(80, 24);
-            this.uiLabel28.Name = "uiLabel28";
-            this.uiLabel28.Text = "0.00";
+            this.lblFailRate.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.lblFailRate.Location = new System.Drawing.Point(430, 55);
+            this.lblFailRate.Size = new System.Drawing.Size(80, 24);
+            this.lblFailRate.Name = "lblFailRate";
+            this.lblFailRate.Text = "0.00";
             // 
-            // rowMergeView2
+            // gridRecords
             // 
-            this.rowMergeView2.AllowUserToAddRows = false;
-            this.rowMergeView2.ReadOnly = true;
-            this.rowMergeView2.Location = new System.Drawing.Point(10, 90);
-            this.rowMergeView2.Size = new System.Drawing.Size(1160, 300);
-            this.rowMergeView2.Name = "rowMergeView2";
-            this.rowMergeView2.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
-            this.rowMergeView2.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.rowMergeView2_CellDoubleClick);
+            this.gridRecords.AllowUserToAddRows = false;
+            this.gridRecords.ReadOnly = true;
+            this.gridRecords.Location = new System.Drawing.Point(10, 90);
+            this.gridRecords.Size = new System.Drawing.Size(1160, 300);
+            this.gridRecords.Name = "gridRecords";
+            this.gridRecords.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
+            this.gridRecords.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.gridRecords_CellDoubleClick);
             // 
-            // rowMergeView1
+            // gridRecordDetails
             // 
-            this.rowMergeView1.AllowUserToAddRows = false;
-            this.rowMergeView1.ReadOnly = true;
-            this.rowMergeView1.Location = new System.Drawing.Point(10, 400);
-            this.rowMergeView1.Size = new System.Drawing.Size(1160, 270);
-            this.rowMergeView1.Name = "rowMergeView1";
+            this.gridRecordDetails.AllowUserToAddRows = false;
+            this.gridRecordDetails.ReadOnly = true;
+            this.gridRecordDetails.Location = new System.Drawing.Point(10, 400);
+            this.gridRecordDetails.Size = new System.Drawing.Size(1160, 270);
+            this.gridRecordDetails.Name = "gridRecordDetails";
             // 
-            // timer2
+            // pollTimer
             // 
-            this.timer2.Interval = 500;
-            this.timer2.Tick += new System.EventHandler(this.timer2_Tick);
+            this.pollTimer.Interval = 500;
+            this.pollTimer.Tick += new System.EventHandler(this.pollTimer_Tick);
             // 
             // timer3
             // 
             this.timer3.Tick += new System.EventHandler(this.timer3_Tick);
             // 
-            // tabPage1
+            // tabTest
             // 
-            this.tabPage1.Controls.Add(this.uiLabel22);
-            this.tabPage1.Controls.Add(this.uiLabel23);
-            this.tabPage1.Controls.Add(this.lblAFCompany);
-            this.tabPage1.Controls.Add(this.AFCompany);
-            this.tabPage1.Controls.Add(this.lblAFOrder);
-            this.tabPage1.Controls.Add(this.AFOrder);
-            this.tabPage1.Controls.Add(this.lblAFProductName);
-            this.tabPage1.Controls.Add(this.AFProductName);
-            this.tabPage1.Controls.Add(this.lblAFProductNorm);
-            this.tabPage1.Controls.Add(this.AFProductNorm);
-            this.tabPage1.Controls.Add(this.lblAFProductBar);
-            this.tabPage1.Controls.Add(this.AFProductBar);
-            this.tabPage1.Controls.Add(this.lblAFUser);
-            this.tabPage1.Controls.Add(this.AFUser);
-            this.tabPage1.Controls.Add(this.lblAFInfo);
-            this.tabPage1.Controls.Add(this.AFInfo);
-            this.tabPage1.Controls.Add(this.lblAFFName);
-            this.tabPage1.Controls.Add(this.AFFName);
-            this.tabPage1.Controls.Add(this.lblAFFrequency);
-            this.tabPage1.Controls.Add(this.AFFrequency);
-            this.tabPage1.Controls.Add(this.lblAFFailType);
-            this.tabPage1.Controls.Add(this.AFFailType);
-            this.tabPage1.Controls.Add(this.lblAFTestType);
-            this.tabPage1.Controls.Add(this.AFTestType);
-            this.tabPage1.Controls.Add(this.lblAFCycle);
-            this.tabPage1.Controls.Add(this.AFCycle);
-            this.tabPage1.Controls.Add(this.uiLabel21);
-            this.tabPage1.Controls.Add(this.BQ1);
-            this.tabPage1.Controls.Add(this.BQ2);
-            this.tabPage1.Controls.Add(this.BQ3);
-            this.tabPage1.Controls.Add(this.BQ4);
-            this.tabPage1.Controls.Add(this.BQ5);
-            this.tabPage1.Controls.Add(this.BQ6);
-            this.tabPage1.Controls.Add(this.uiButton21);
-            this.tabPage1.Controls.Add(this.uiButton13);
-            this.tabPage1.Controls.Add(this.uiButton12);
-            this.tabPage1.Controls.Add(this.uiButton10);
-            this.tabPage1.Controls.Add(this.button1);
-            this.tabPage1.Controls.Add(this.uiButton3);
-            this.tabPage1.Controls.Add(this.AGrid_TScheme);
-            this.tabPage1.Name = "tabPage1";
-            this.tabPage1.Text = "测试";
+            this.tabTest.Controls.Add(this.lblLoginUser);
+            this.tabTest.Controls.Add(this.lblStatus);
+            this.tabTest.Controls.Add(this.lblAFCompany);
+            this.tabTest.Controls.Add(this.AFCompany);
+            this.tabTest.Controls.Add(this.lblAFOrder);
+            this.tabTest.Controls.Add(this.AFOrder);
+            this.tabTest.Controls.Add(this.lblAFProductName);
+            this.tabTest.Controls.Add(this.AFProductName);
+            this.tabTest.Controls.Add(this.lblAFProductNorm);
+            this.tabTest.Controls.Add(this.AFProductNorm);
+            this.tabTest.Controls.Add(this.lblAFProductBar);
+            this.tabTest.Controls.Add(this.AFProductBar);
+            this.tabTest.Controls.Add(this.lblAFUser);
+            this.tabTest.Controls.Add(this.AFUser);
+            this.tabTest.Controls.Add(this.lblAFInfo);
+            this.tabTest.Controls.Add(this.AFInfo);
+            this.tabTest.Controls.Add(this.lblAFFName);
+            this.tabTest.Controls.Add(this.AFFName);
+            this.tabTest.Controls.Add(this.lblAFFrequency);
+            this.tabTest.Controls.Add(this.AFFrequency);
+            this.tabTest.Controls.Add(this.lblAFFailType);
+            this.tabTest.Controls.Add(this.AFFailType);
+            this.tabTest.Controls.Add(this.lblAFTestType);
+            this.tabTest.Controls.Add(this.AFTestType);
+            this.tabTest.Controls.Add(this.lblAFCycle);
+            this.tabTest.Controls.Add(this.AFCycle);
+            this.tabTest.Controls.Add(this.lblRecentResults);
+            this.tabTest.Controls.Add(this.BQ1);
+            this.tabTest.Controls.Add(this.BQ2);
+            this.tabTest.Controls.Add(this.BQ3);
+            this.tabTest.Controls.Add(this.BQ4);
+            this.tabTest.Controls.Add(this.BQ5);
+            this.tabTest.Controls.Add(this.BQ6);
+            this.tabTest.Controls.Add(this.btnWritePlan);
+            this.tabTest.Controls.Add(this.btnContinuousTest);
+            this.tabTest.Controls.Add(this.btnStopTest);
+            this.tabTest.Controls.Add(this.btnSaveRecord);
+            this.tabTest.Controls.Add(this.button1);
+            this.tabTest.Controls.Add(this.uiButton3);
+            this.tabTest.Controls.Add(this.AGrid_TScheme);
+            this.tabTest.Name = "tabTest";
+            this.tabTest.Text = "测试";
             // 
-            // tabPage2
+            // tabRecords
             // 
-            this.tabPage2.Controls.Add(this.uiLabel1);
-            this.tabPage2.Controls.Add(this.uiDatetimePicker1);
-            this.tabPage2.Controls.Add(this.uiLabel2);
-            this.tabPage2.Controls.Add(this.uiDatetimePicker2);
-            this.tabPage2.Controls.Add(this.uiLabel3);
-            this.tabPage2.Controls.Add(this.uiTextBox3);
-            this.tabPage2.Controls.Add(this.uiButton22);
-            this.tabPage2.Controls.Add(this.uiButton14);
-            this.tabPage2.Controls.Add(this.tableLayoutPanel2);
-            this.tabPage2.Controls.Add(this.uiButton4);
-            this.tabPage2.Controls.Add(this.uiLabel24);
-            this.tabPage2.Controls.Add(this.uiLabel25);
-            this.tabPage2.Controls.Add(this.uiLabel27);
-            this.tabPage2.Controls.Add(this.uiLabel26);
-            this.tabPage2.Controls.Add(this.uiLabel29);
-            this.tabPage2.Controls.Add(this.uiLabel28);
-            this.tabPage2.Controls.Add(this.rowMergeView2);
-            this.tabPage2.Controls.Add(this.rowMergeView1);
-            this.tabPage2.Name = "tabPage2";
-            this.tabPage2.Text = "记录";
+            this.tabRecords.Controls.Add(this.lblQueryStart);
+            this.tabRecords.Controls.Add(this.dtpQueryStart);
+            this.tabRecords.Controls.Add(this.lblQueryEnd);
+            this.tabRecords.Controls.Add(this.dtpQueryEnd);
+            this.tabRecords.Controls.Add(this.lblQueryBar);
+            this.tabRecords.Controls.Add(this.txtQueryBar);
+            this.tabRecords.Controls.Add(this.btnQuery);
+            this.tabRecords.Controls.Add(this.btnExport);
+            this.tabRecords.Controls.Add(this.panelAdmin);
+            this.tabRecords.Controls.Add(this.btnAdminAuthorize);
+            this.tabRecords.Controls.Add(this.lblTestCountTitle);
+            this.tabRecords.Controls.Add(this.lblTestCount);
+            this.tabRecords.Controls.Add(this.lblFailCountTitle);
+            this.tabRecords.Controls.Add(this.lblFailCount);
+            this.tabRecords.Controls.Add(this.lblFailRateTitle);
+            this.tabRecords.Controls.Add(this.lblFailRate);
+            this.tabRecords.Controls.Add(this.gridRecords);
+            this.tabRecords.Controls.Add(this.gridRecordDetails);
+            this.tabRecords.Name = "tabRecords";
+            this.tabRecords.Text = "记录";
             // 
-            // tabControl1
+            // tabMain
             // 
-            this.tabControl1.Controls.Add(this.tabPage1);
-            this.tabControl1.Controls.Add(this.tabPage2);
-            this.tabControl1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.tabControl1.Font = new System.Drawing.Font("微软雅黑", 10.5F);
-            this.tabControl1.Name = "tabControl1";
+            this.tabMain.Controls.Add(this.tabTest);
+            this.tabMain.Controls.Add(this.tabRecords);
+            this.tabMain.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tabMain.Font = new System.Drawing.Font("微软雅黑", 10.5F);
+            this.tabMain.Name = "tabMain";
             // 
             // Form2
             // 
             this.ClientSize = new System.Drawing.Size(1190, 720);
-            this.Controls.Add(this.tabControl1);
+            this.Controls.Add(this.tabMain);
             this.Name = "Form2";
             this.Text = "安全性能综合测试系统";
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form2_FormClosed);
             this.Load += new System.EventHandler(this.Form2_Load);
             ((System.ComponentModel.ISupportInitialize)(this.AGrid_TScheme)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.rowMergeView2)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.rowMergeView1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.gridRecords)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.gridRecordDetails)).EndInit();
             this.ResumeLayout(false);
 
         }
 
         #endregion
 
-        internal System.Windows.Forms.TabControl tabControl1;
-        internal System.Windows.Forms.TabPage tabPage1;
-        internal System.Windows.Forms.TabPage tabPage2;
-        internal Sunny.UI.UILabel uiLabel22;
-        internal Sunny.UI.UILabel uiLabel23;
+        internal System.Windows.Forms.TabControl tabMain;
+        internal System.Windows.Forms.TabPage tabTest;
+        internal System.Windows.Forms.TabPage tabRecords;
+        internal Sunny.UI.UILabel lblLoginUser;
+        internal Sunny.UI.UILabel lblStatus;
         internal Sunny.UI.UILabel lblAFCompany;
         internal Sunny.UI.UITextBox AFCompany;
         internal Sunny.UI.UILabel lblAFOrder;
@@ -920,17 +920,17 @@ namespace NortaVex
         internal Sunny.UI.UITextBox AFTestType;
         internal Sunny.UI.UILabel lblAFCycle;
         internal Sunny.UI.UITextBox AFCycle;
-        internal Sunny.UI.UILabel uiLabel21;
+        internal Sunny.UI.UILabel lblRecentResults;
         private Sunny.UI.UITextBox BQ1;
         private Sunny.UI.UITextBox BQ2;
         private Sunny.UI.UITextBox BQ3;
         private Sunny.UI.UITextBox BQ4;
         private Sunny.UI.UITextBox BQ5;
         private Sunny.UI.UITextBox BQ6;
-        internal Sunny.UI.UIButton uiButton21;
-        internal Sunny.UI.UIButton uiButton13;
-        internal Sunny.UI.UIButton uiButton12;
-        internal Sunny.UI.UIButton uiButton10;
+        internal Sunny.UI.UIButton btnWritePlan;
+        internal Sunny.UI.UIButton btnContinuousTest;
+        internal Sunny.UI.UIButton btnStopTest;
+        internal Sunny.UI.UIButton btnSaveRecord;
         internal System.Windows.Forms.Button button1;
         internal Sunny.UI.UIButton uiButton3;
         internal Sunny.UI.UIDataGridView AGrid_TScheme;
@@ -955,28 +955,28 @@ namespace NortaVex
         private System.Windows.Forms.DataGridViewTextBoxColumn AFFUpper;
         private System.Windows.Forms.DataGridViewTextBoxColumn AFFResult;
         private System.Windows.Forms.DataGridViewTextBoxColumn AFResult;
-        internal Sunny.UI.UIDatetimePicker uiDatetimePicker1;
-        internal Sunny.UI.UIDatetimePicker uiDatetimePicker2;
-        internal Sunny.UI.UITextBox uiTextBox3;
-        internal Sunny.UI.UILabel uiLabel1;
-        internal Sunny.UI.UILabel uiLabel2;
-        internal Sunny.UI.UILabel uiLabel3;
-        internal Sunny.UI.UIButton uiButton22;
-        internal Sunny.UI.UIButton uiButton14;
-        internal System.Windows.Forms.TableLayoutPanel tableLayoutPanel2;
-        internal Sunny.UI.UIButton uiButton23;
-        internal Sunny.UI.UIButton uiButton1;
-        internal Sunny.UI.UIButton uiButton2;
-        internal Sunny.UI.UIButton uiButton4;
-        internal Sunny.UI.UILabel uiLabel24;
-        internal Sunny.UI.UILabel uiLabel25;
-        internal Sunny.UI.UILabel uiLabel27;
-        internal Sunny.UI.UILabel uiLabel26;
-        internal Sunny.UI.UILabel uiLabel29;
-        internal Sunny.UI.UILabel uiLabel28;
-        internal NortaVex.RowMergeView rowMergeView2;
-        internal NortaVex.RowMergeView rowMergeView1;
-        internal System.Windows.Forms.Timer timer2;
+        internal Sunny.UI.UIDatetimePicker dtpQueryStart;
+        internal Sunny.UI.UIDatetimePicker dtpQueryEnd;
+        internal Sunny.UI.UITextBox txtQueryBar;
+        internal Sunny.UI.UILabel lblQueryStart;
+        internal Sunny.UI.UILabel lblQueryEnd;
+        internal Sunny.UI.UILabel lblQueryBar;
+        internal Sunny.UI.UIButton btnQuery;
+        internal Sunny.UI.UIButton btnExport;
+        internal System.Windows.Forms.TableLayoutPanel panelAdmin;
+        internal Sunny.UI.UIButton btnDeleteRecords;
+        internal Sunny.UI.UIButton btnAdminPassword;
+        internal Sunny.UI.UIButton btnOperatorPassword;
+        internal Sunny.UI.UIButton btnAdminAuthorize;
+        internal Sunny.UI.UILabel lblTestCountTitle;
+        internal Sunny.UI.UILabel lblTestCount;
+        internal Sunny.UI.UILabel lblFailCountTitle;
+        internal Sunny.UI.UILabel lblFailCount;
+        internal Sunny.UI.UILabel lblFailRateTitle;
+        internal Sunny.UI.UILabel lblFailRate;
+        internal NortaVex.RowMergeView gridRecords;
+        internal NortaVex.RowMergeView gridRecordDetails;
+        internal System.Windows.Forms.Timer pollTimer;
         internal System.Windows.Forms.Timer timer3;
     }
 }

@@ -37,8 +37,8 @@ namespace NortaVex.Tests
             using (new AppDir())
             {
                 Form2 main = Login(_user, _password);
-                Assert.Equal(_label, main.uiLabel22.Text);
-                Assert.Equal(_admin, main.tableLayoutPanel2.Enabled);
+                Assert.Equal(_label, main.lblLoginUser.Text);
+                Assert.Equal(_admin, main.panelAdmin.Enabled);
                 Assert.False(Application.OpenForms.OfType<FLogin>().Single().Visible);
             }
         }
@@ -63,7 +63,7 @@ namespace NortaVex.Tests
                 // A Config.ini written before passwords were hashed keeps working.
                 dir.Config.WriteString("Comm", "admin", DesEncrypt.DesEncrypt.Encrypt("admin123"));
                 Form2 main = Login("admin", "admin123");
-                Ui.OnModal<FEdit>(() => Ui.Call(main, "uiButton1_Click"), edit =>
+                Ui.OnModal<FEdit>(() => Ui.Call(main, "btnAdminPassword_Click"), edit =>
                 {
                     Assert.Equal("修改管理员密码", edit.Text);
                     edit.pass_old.Text = "admin123";
@@ -91,7 +91,7 @@ namespace NortaVex.Tests
                 string before = dir.Config.ReadString("Comm", "guest", "");
                 Form2 main = Login("admin", "admin123");
                 string message = null;
-                Ui.OnModal<FEdit>(() => Ui.Call(main, "uiButton2_Click"), edit =>
+                Ui.OnModal<FEdit>(() => Ui.Call(main, "btnOperatorPassword_Click"), edit =>
                 {
                     edit.pass_old.Text = _old;
                     edit.pass_new.Text = _new;
@@ -111,7 +111,7 @@ namespace NortaVex.Tests
             {
                 Form2 main = Login("guest", "guest123");
                 string message = null;
-                Ui.OnModal<FEdit>(() => Ui.Call(main, "uiButton4_Click"), edit =>
+                Ui.OnModal<FEdit>(() => Ui.Call(main, "btnAdminAuthorize_Click"), edit =>
                 {
                     Assert.Equal("管理员授权", edit.Text);
                     edit.pass_old.Text = "guest123";
@@ -119,14 +119,14 @@ namespace NortaVex.Tests
                     edit.btnCancel.PerformClick();
                 });
                 Assert.Equal("密码输入错误,请重新输入。", message);
-                Assert.False(main.tableLayoutPanel2.Enabled);
+                Assert.False(main.panelAdmin.Enabled);
 
-                Ui.OnModal<FEdit>(() => Ui.Call(main, "uiButton4_Click"), edit =>
+                Ui.OnModal<FEdit>(() => Ui.Call(main, "btnAdminAuthorize_Click"), edit =>
                 {
                     edit.pass_old.Text = "admin123";
                     edit.btnOK.PerformClick();
                 });
-                Assert.True(main.tableLayoutPanel2.Enabled);
+                Assert.True(main.panelAdmin.Enabled);
             }
         }
     }

@@ -21,15 +21,15 @@ namespace NortaVex.Tests
             _form.AFCompany.Text = "ACME";
             _form.AFProductBar.Text = _bar;
             typeof(Form2).GetField("FResult", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(_form, _result);
-            Ui.Call(_form, "uiButton10_Click");
+            Ui.Call(_form, "btnSaveRecord_Click");
         }
 
         private static void Query(Form2 _form, DateTime _from, DateTime _to, string _bar)
         {
-            _form.uiDatetimePicker1.Value = _from;
-            _form.uiDatetimePicker2.Value = _to;
-            _form.uiTextBox3.Text = _bar;
-            Ui.Call(_form, "uiButton22_Click");
+            _form.dtpQueryStart.Value = _from;
+            _form.dtpQueryEnd.Value = _to;
+            _form.txtQueryBar.Text = _bar;
+            Ui.Call(_form, "btnQuery_Click");
         }
 
         [Fact]
@@ -61,7 +61,7 @@ namespace NortaVex.Tests
                 Form2 form = Ui.OpenMainWithPlan();
                 Db(form).InsertTable("CREATE TABLE full (x); INSERT INTO full VALUES (1); CREATE TRIGGER full BEFORE INSERT ON TDataRecordList WHEN NEW.FNumber = '12' AND EXISTS (SELECT * FROM full) BEGIN SELECT RAISE(ABORT, 'disk full'); END");
                 Save(form, "B1", "合格");
-                Assert.Contains("disk full", form.uiLabel23.Text);
+                Assert.Contains("disk full", form.lblStatus.Text);
                 Assert.Equal(0, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord"));
                 Assert.Equal(0, Db(form).ReadVaue("SELECT count(*) FROM TDataRecordList"));
 
@@ -83,14 +83,14 @@ namespace NortaVex.Tests
                 Save(form, "B2", "合格");
                 Save(form, "B2", "合格");
                 Query(form, DateTime.Today, DateTime.Today, "");
-                Assert.Equal(4, form.rowMergeView2.Rows.Count);
-                Assert.Equal(new[] { "4", "1", "25.00" }, new[] { form.uiLabel25.Text, form.uiLabel26.Text, form.uiLabel28.Text });
+                Assert.Equal(4, form.gridRecords.Rows.Count);
+                Assert.Equal(new[] { "4", "1", "25.00" }, new[] { form.lblTestCount.Text, form.lblFailCount.Text, form.lblFailRate.Text });
 
                 Query(form, DateTime.Today.AddDays(-3), DateTime.Today, "B1");
-                Assert.Equal(new[] { "2", "1", "50.00" }, new[] { form.uiLabel25.Text, form.uiLabel26.Text, form.uiLabel28.Text });
+                Assert.Equal(new[] { "2", "1", "50.00" }, new[] { form.lblTestCount.Text, form.lblFailCount.Text, form.lblFailRate.Text });
 
                 Query(form, DateTime.Today.AddDays(-3), DateTime.Today.AddDays(-1), "");
-                Assert.Equal(new[] { "0", "0", "0.00" }, new[] { form.uiLabel25.Text, form.uiLabel26.Text, form.uiLabel28.Text });
+                Assert.Equal(new[] { "0", "0", "0.00" }, new[] { form.lblTestCount.Text, form.lblFailCount.Text, form.lblFailRate.Text });
             }
         }
 
@@ -102,12 +102,12 @@ namespace NortaVex.Tests
                 Form2 form = Ui.OpenMainWithPlan();
                 Save(form, "B1", "合格");
                 Save(form, "B2", "合格");
-                form.tabControl1.SelectedTab = form.tabPage2;
+                form.tabMain.SelectedTab = form.tabRecords;
                 Query(form, DateTime.Today, DateTime.Today, "");
-                form.rowMergeView2.CurrentCell = form.rowMergeView2.Rows[1].Cells[0];
-                Ui.Call(form, "rowMergeView2_CellDoubleClick", new System.Windows.Forms.DataGridViewCellEventArgs(0, 1));
-                DataTable rows = (DataTable)form.rowMergeView1.DataSource;
-                Assert.Equal(12, form.rowMergeView1.Rows.Count);
+                form.gridRecords.CurrentCell = form.gridRecords.Rows[1].Cells[0];
+                Ui.Call(form, "gridRecords_CellDoubleClick", new System.Windows.Forms.DataGridViewCellEventArgs(0, 1));
+                DataTable rows = (DataTable)form.gridRecordDetails.DataSource;
+                Assert.Equal(12, form.gridRecordDetails.Rows.Count);
                 Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal("2", r["FID"].ToString()));
             }
         }
@@ -122,15 +122,15 @@ namespace NortaVex.Tests
                 Form2 form = Ui.OpenMainWithPlan();
                 Save(form, "B1", "合格");
                 Save(form, "B2", "合格");
-                form.uiTextBox3.Text = _bar;
-                Ui.OnModal<UIMessageForm>(() => Ui.Call(form, "uiButton23_Click"), m => m.btnCancel.PerformClick());
+                form.txtQueryBar.Text = _bar;
+                Ui.OnModal<UIMessageForm>(() => Ui.Call(form, "btnDeleteRecords_Click"), m => m.btnCancel.PerformClick());
                 Assert.Equal(2, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord"));
 
-                Ui.OnModal<UIMessageForm>(() => Ui.Call(form, "uiButton23_Click"), m => m.btnOK.PerformClick());
+                Ui.OnModal<UIMessageForm>(() => Ui.Call(form, "btnDeleteRecords_Click"), m => m.btnOK.PerformClick());
                 Assert.Equal(_left, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord"));
                 Assert.Equal(_left * 12, Db(form).ReadVaue("SELECT count(*) FROM TDataRecordList"));
                 Assert.Equal(0, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord where FProductBar='B1'"));
-                Assert.Equal("0", form.uiLabel25.Text);
+                Assert.Equal("0", form.lblTestCount.Text);
             }
         }
 

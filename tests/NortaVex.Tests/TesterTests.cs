@@ -21,9 +21,9 @@ namespace NortaVex.Tests
             using (new TesterLink(dir))
             {
                 Form2 form = Ui.OpenMainWithPlan();
-                Ui.Call(form, "uiButton21_Click");
-                Assert.Equal("数据已经写入", form.uiLabel23.Text);
-                Assert.True(form.uiButton13.Enabled);
+                Ui.Call(form, "btnWritePlan_Click");
+                Assert.Equal("数据已经写入", form.lblStatus.Text);
+                Assert.True(form.btnContinuousTest.Enabled);
                 short[] settings = Registers(form, 120, 27);
                 Assert.Equal(new short[] { 1, 1, 1, 1, 1 }, new[] { settings[2], settings[21], settings[22], settings[23], settings[24] });
                 Assert.Equal(1, settings[26]);
@@ -42,9 +42,9 @@ namespace NortaVex.Tests
             {
                 Form2 form = _plan ? Ui.OpenMainWithPlan() : Ui.OpenMain();
                 form.AFCycle.Text = _cycle;
-                Ui.Call(form, "uiButton21_Click");
-                Assert.Equal(_message, form.uiLabel23.Text);
-                Assert.False(form.uiButton13.Enabled);
+                Ui.Call(form, "btnWritePlan_Click");
+                Assert.Equal(_message, form.lblStatus.Text);
+                Assert.False(form.btnContinuousTest.Enabled);
             }
         }
 
@@ -56,16 +56,16 @@ namespace NortaVex.Tests
             {
                 Form2 form = Ui.OpenMainWithPlan();
                 form.AFProductBar.Text = "B7";
-                Ui.Call(form, "uiButton21_Click");
-                Ui.Call(form, "uiButton13_Click");
-                Assert.Equal("正在测试第1组:", form.uiLabel23.Text);
-                Assert.True(Ui.Pump(() => form.uiLabel23.Text == "测试完成", 30000), form.uiLabel23.Text);
+                Ui.Call(form, "btnWritePlan_Click");
+                Ui.Call(form, "btnContinuousTest_Click");
+                Assert.Equal("正在测试第1组:", form.lblStatus.Text);
+                Assert.True(Ui.Pump(() => form.lblStatus.Text == "测试完成", 30000), form.lblStatus.Text);
 
                 DataGridViewRow[] rows = form.AGrid_TScheme.Rows.Cast<DataGridViewRow>().ToArray();
                 Assert.All(rows, r => Assert.Equal("合格", r.Cells["AFResult"].Value));
                 Assert.Equal("50", rows[0].Cells["AFRResult"].Value);
                 Assert.Equal("505", rows[11].Cells["AFPResult"].Value);
-                Assert.True(form.uiButton13.Enabled && form.uiButton21.Enabled && !form.uiButton12.Enabled);
+                Assert.True(form.btnContinuousTest.Enabled && form.btnWritePlan.Enabled && !form.btnStopTest.Enabled);
                 Assert.Equal("合格", ((Sunny.UI.UITextBox)Ui.Field(form, "BQ1")).Text);
 
                 DataTable saved = ((dba)Ui.Field(form, "dba")).ReadTable("r", "SELECT * FROM TDataRecordList order by ID");
@@ -84,8 +84,8 @@ namespace NortaVex.Tests
                 Form2 form = Ui.OpenMainWithPlan();
                 DataTable plan = (DataTable)form.AGrid_TScheme.DataSource;
                 while (plan.Rows.Count > 5) plan.Rows.RemoveAt(5);
-                Ui.Call(form, "uiButton13_Click");
-                Assert.Equal("测试方案里必须要有6行记录才能测试:", form.uiLabel23.Text);
+                Ui.Call(form, "btnContinuousTest_Click");
+                Assert.Equal("测试方案里必须要有6行记录才能测试:", form.lblStatus.Text);
             }
         }
 
@@ -96,13 +96,13 @@ namespace NortaVex.Tests
             using (new TesterLink(dir))
             {
                 Form2 form = Ui.OpenMainWithPlan();
-                Ui.Call(form, "uiButton21_Click");
-                Ui.Call(form, "uiButton13_Click");
+                Ui.Call(form, "btnWritePlan_Click");
+                Ui.Call(form, "btnContinuousTest_Click");
                 Assert.Equal(1, Registers(form, 147, 1)[0]);
-                Ui.Call(form, "uiButton12_Click");
+                Ui.Call(form, "btnStopTest_Click");
                 Assert.Equal(2, Registers(form, 147, 1)[0]);
-                Assert.Equal("已经停止测试", form.uiLabel23.Text);
-                Assert.True(form.uiButton13.Enabled && !form.uiButton12.Enabled && form.AFFName.Enabled);
+                Assert.Equal("已经停止测试", form.lblStatus.Text);
+                Assert.True(form.btnContinuousTest.Enabled && !form.btnStopTest.Enabled && form.AFFName.Enabled);
             }
         }
     }
