@@ -46,19 +46,19 @@ namespace NortaVex
         /// </summary>
         private static async Task<short[]> AcquireStatus(byte slaveID, ushort address, ushort len)
         {
-            short[] coils = null;
+            short[] registers = null;
             // Read timeout is 2000 ms.
             form2.master.Transport.ReadTimeout = 2000;//设置读取超时
             try
             {
                 //如果遇到状态更新不上时,异步刷新，同步读取
-                coils = await form2.master.ReadHoldingRegistersAsync(slaveID, address, len);
+                registers = await form2.master.ReadHoldingRegistersAsync(slaveID, address, len);
             }
             catch (Exception)
             {
 
             }
-            return coils;
+            return registers;
         }
 
         /// <summary>
@@ -79,37 +79,37 @@ namespace NortaVex
                     pollTimer.Stop();
 
                     // Only the exact text "50" maps to 1. Any other frequency text, including an
-                    // empty box, maps to 2. E and T follow the same two-way rule.
-                    short F = (short)(AFFrequency.Text == "50" ? 1 : 2);
-                    short E = (short)(AFFailType.Text == "继续" ? 1 : 2);
-                    short T = (short)(AFTestType.Text == "单相" ? 1 : 2);
+                    // empty box, maps to 2. failType and testType follow the same two-way rule.
+                    short frequency = (short)(AFFrequency.Text == "50" ? 1 : 2);
+                    short failType = (short)(AFFailType.Text == "继续" ? 1 : 2);
+                    short testType = (short)(AFTestType.Text == "单相" ? 1 : 2);
 
                     // Convert.ToInt16 throws on non-numeric text or a value outside -32768..32767.
                     // The catch below then leaves only btnWritePlan enabled.
-                    short C = Convert.ToInt16(AFCycle.Text);
+                    short cycle = Convert.ToInt16(AFCycle.Text);
 
                     // A true result from WriteData ends the handler here. In that case the three
                     // buttons stay disabled and pollTimer stays stopped.
                     if (WriteData(0, 6)) return;
 
-                    // The 27 registers are written from address 120, so dx[2] lands at 122,
-                    // dx[21]..dx[24] at 141..144 and dx[26] at 146. Every slot not set here is
+                    // The 27 registers are written from address 120, so settings[2] lands at 122,
+                    // settings[21]..settings[24] at 141..144 and settings[26] at 146. Every slot not set here is
                     // written as zero.
-                    short[] dx = new short[27];
+                    short[] settings = new short[27];
 
-                    dx[2] = 1;//主机性质
-                    dx[21] = F;
-                    dx[22] = E;
-                    dx[23] = T;
-                    dx[24] = C;
-                    dx[26] = 1;//写入语言 中文/英文
-                    if (ModbusWriteData(120, dx)) return;
+                    settings[2] = 1;//主机性质
+                    settings[21] = frequency;
+                    settings[22] = failType;
+                    settings[23] = testType;
+                    settings[24] = cycle;
+                    settings[26] = 1;//写入语言 中文/英文
+                    if (ModbusWriteData(120, settings)) return;
 
                     lblStatus.Text = "数据已经写入";
-                    // pollTimer polls only while Auto_Test is true. RradType false selects the short
+                    // pollTimer polls only while Auto_Test is true. ReadType false selects the short
                     // 5-register status read.
                     Auto_Test = true;
-                    RradType = false;
+                    ReadType = false;
                     pollTimer.Interval = 500;
                     pollTimer.Enabled = true;
                     pollTimer.Start();
@@ -162,34 +162,34 @@ namespace NortaVex
                 GroupNum = 1;//刚点击时将组数赋为1
                 // Integer division, e.g. 12 rows / 6 = 2 groups.
                 GroupCount = AGrid_TScheme.Rows.Count / 6;
-                RradType = false;
+                ReadType = false;
                 // Moves the bound current row back to the first plan row.
                 this.AGrid_TScheme.BindingContext[AGrid_TScheme.DataSource].Position = 0;
                 AGrid_TScheme.Refresh();
-                // TS keeps at most six entries. Once a seventh is added, the oldest is dropped, so
+                // RecentResults keeps at most six entries. Once a seventh is added, the oldest is dropped, so
                 // BQ1..BQ6 always show the newest six.
-                TS.Add("");
-                int x = 0;
-                if (TS.Count > 6)
+                RecentResults.Add("");
+                int shown = 0;
+                if (RecentResults.Count > 6)
                 {
-                    TS.RemoveAt(0);
-                    x = 6;
+                    RecentResults.RemoveAt(0);
+                    shown = 6;
                 }
                 else
-                    x = TS.Count;
+                    shown = RecentResults.Count;
 
-                for (int i = 0; i < x; i++)
+                for (int i = 0; i < shown; i++)
                 {
                     // Looks up the fields BQ1..BQ6 by name, case-insensitive and non-public.
                     // Renaming any of them makes GetField return null and this line throw.
                     var BQ = this.GetType().GetField("BQ" + (i + 1).ToString(), System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                    .GetValue(this) as UITextBox;
-                    BQ.Text = TS[i].ToString();
+                    BQ.Text = RecentResults[i].ToString();
                 }
 
                 // The highest stored FSerial becomes the base. SaveRecord increments it before
                 // each insert.
-                FSerial_num = dba.ReadVaue("select FSerial from TDataRecord order by FSerial desc limit 0,1");
+                FSerial_num = dba.ReadValue("select FSerial from TDataRecord order by FSerial desc limit 0,1");
 
                 pollTimer.Enabled = false;//向单片机写入数据时强制关闭定时器,因为写数据过程中全程需要读取数据
                 pollTimer.Stop();
@@ -224,9 +224,9 @@ namespace NortaVex
         /// <param name="e"></param>
         private void btnStopTest_Click(object sender, EventArgs e)
         {
-            // Removes the entry added when the test started. RemoveAt throws if TS is empty.
-            TS.RemoveAt(TS.Count - 1);
-            RradType = false;
+            // Removes the entry added when the test started. RemoveAt throws if RecentResults is empty.
+            RecentResults.RemoveAt(RecentResults.Count - 1);
+            ReadType = false;
             btnContinuousTest.Enabled = true;
             btnStopTest.Enabled = false;
             AFFName.Enabled = true;
@@ -247,10 +247,10 @@ namespace NortaVex
                     if (SPClass.serialPort.IsOpen)
                     {
                         short[] data = null;
-                        if (!RradType)
+                        if (!ReadType)
                         {
                             // In the status phase, 5 registers are read from 120. In the result
-                            // phase (RradType true), 120 registers are read from 150.
+                            // phase (ReadType true), 120 registers are read from 150.
                             data = master.ReadHoldingRegisters(slaveId, (ushort)120, (ushort)5);
                         }
                         else
@@ -357,7 +357,7 @@ namespace NortaVex
         private void SelectRecord()
         {
             float FTestNum, FResultNum;
-            float I;
+            float failRate;
 
             if (string.IsNullOrEmpty(txtQueryBar.Text))
             {
@@ -382,15 +382,15 @@ namespace NortaVex
 
             lblTestCount.Text = FTestNum.ToString();
             lblFailCount.Text = FResultNum.ToString();
-            I = 0;
+            failRate = 0;
             // Failure rate in percent, e.g. 3 failed out of 40 gives 7.50. The guard also avoids
             // 0/0 when no records match.
             if (FResultNum > 0)
-                I = (FResultNum / FTestNum) * 100;
+                failRate = (FResultNum / FTestNum) * 100;
             else
-                I = 0;
+                failRate = 0;
 
-            lblFailRate.Text = I.ToString("n2");
+            lblFailRate.Text = failRate.ToString("n2");
         }
 
         private void btnQuery_Click(object sender, EventArgs e)
@@ -468,13 +468,13 @@ namespace NortaVex
                 cellStyle.FillForegroundColor = (short)HSSFColor.PaleBlue.Index;
                 cellStyle.FillPattern = FillPattern.SolidForeground;
                 //创建工作簿
-                int T = 0; ISheet sheet; IRow rowtitle;
-                // T is the next free sheet row. Each record uses one info row, an optional header
+                int rowIndex = 0; ISheet sheet; IRow rowtitle;
+                // rowIndex is the next free sheet row. Each record uses one info row, an optional header
                 // row plus detail rows, and two spacer rows.
                 sheet = workbook.CreateSheet("sheet1");
                 foreach (DataRow dr in TDataRecord.Rows)
                 {
-                    rowtitle = sheet.CreateRow(T);
+                    rowtitle = sheet.CreateRow(rowIndex);
                     
                     string info = "";
                     string FID = dr["FSerial"].ToString();
@@ -486,7 +486,7 @@ namespace NortaVex
 
                     // The info line is merged across columns 0..21, matching the 22 header columns
                     // below.
-                    sheet.AddMergedRegion(new CellRangeAddress(T, T, 0, 21));
+                    sheet.AddMergedRegion(new CellRangeAddress(rowIndex, rowIndex, 0, 21));
                     rowtitle.CreateCell(0).CellStyle = cellStyle;
                     rowtitle.Cells[0].SetCellValue(info);
 
@@ -496,8 +496,8 @@ namespace NortaVex
                         DataTable TList = dba.ReadTable("TDataRecordList", sql);
                         if (TList.Rows.Count > 0)
                         {
-                            T++;
-                            rowtitle = sheet.CreateRow(T);
+                            rowIndex++;
+                            rowtitle = sheet.CreateRow(rowIndex);
                             rowtitle.CreateCell(0).SetCellValue("序号");
                             rowtitle.CreateCell(1).SetCellValue("组号");
                             rowtitle.CreateCell(2).SetCellValue("测试项目");
@@ -523,28 +523,28 @@ namespace NortaVex
 
                             foreach (DataRow item in TList.Rows)
                             {
-                                T++;
-                                rowtitle = sheet.CreateRow(T);
+                                rowIndex++;
+                                rowtitle = sheet.CreateRow(rowIndex);
                                 // Table columns 2..22 go to sheet columns 0..20, so the detail
                                 // table's column order must match the headers. The remark column
                                 // 21 stays empty. Sheet column 3 (test time) gets width 5000, the
                                 // others 2500.
-                                for (int I = 2; I < 23; I++)
+                                for (int column = 2; column < 23; column++)
                                 {
-                                    rowtitle.CreateCell(I - 2).SetCellValue(item[I].ToString());
-                                    if (I == 5)
-                                        sheet.SetColumnWidth(I-2, 5000);
+                                    rowtitle.CreateCell(column - 2).SetCellValue(item[column].ToString());
+                                    if (column == 5)
+                                        sheet.SetColumnWidth(column-2, 5000);
                                     else
-                                        sheet.SetColumnWidth(I - 2, 2500);
+                                        sheet.SetColumnWidth(column - 2, 2500);
                                 }
                             }
                         }
                     }
-                    // A merged blank row separates records. T then steps past it to the next
+                    // A merged blank row separates records. rowIndex then steps past it to the next
                     // record's info row.
-                    T++;
-                    sheet.AddMergedRegion(new CellRangeAddress(T, T, 0, 21));
-                    T++;
+                    rowIndex++;
+                    sheet.AddMergedRegion(new CellRangeAddress(rowIndex, rowIndex, 0, 21));
+                    rowIndex++;
                 }
                 //写入到excel
                 FileStream fs = new FileStream(SavePath, FileMode.Create);
@@ -556,19 +556,19 @@ namespace NortaVex
         private void btnExport_Click(object sender, EventArgs e)
         {
             //存储
-            SaveFileDialog save1 = new SaveFileDialog();
-            save1.Filter = "EXCEL文件|*.xls";
-            save1.FilterIndex = 0;
-            save1.RestoreDirectory = true;
-            save1.CheckPathExists = true; //验证路径有效性
+            SaveFileDialog saveDialog = new SaveFileDialog();
+            saveDialog.Filter = "EXCEL文件|*.xls";
+            saveDialog.FilterIndex = 0;
+            saveDialog.RestoreDirectory = true;
+            saveDialog.CheckPathExists = true; //验证路径有效性
             // The default name carries a second-resolution timestamp, e.g. 测试记录20240101120000.xls.
-            save1.FileName = "测试记录" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".xls";
-            if (save1.ShowDialog() == DialogResult.OK)
+            saveDialog.FileName = "测试记录" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".xls";
+            if (saveDialog.ShowDialog() == DialogResult.OK)
             {
                 // The wait form wraps a synchronous export, so it stays up until the file is
                 // written.
                 UIWaitFormService.ShowWaitForm("文件正在导出");
-                DataTabletoExcel(save1.FileName);
+                DataTabletoExcel(saveDialog.FileName);
                 UIWaitFormService.HideWaitForm();
             }
         }
@@ -596,12 +596,12 @@ namespace NortaVex
         /// <summary>
         /// 最近的测试结果，最多六个，显示在 BQ1..BQ6
         /// </summary>
-        private List<string> TS = new List<string>();
+        private List<string> RecentResults = new List<string>();
         private bool Auto_Test;
         /// <summary>
         /// false: 读取状态; true: 读取结果
         /// </summary>
-        private bool RradType;
+        private bool ReadType;
         private int GroupNum;
         private int GroupCount;
         private int FSerial_num;
@@ -632,7 +632,7 @@ namespace NortaVex
             dba = new dba(Path.Combine(System.Environment.CurrentDirectory, "NortaVex.db"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NortaVex.sql"));
             ATSchemeList = dba.ReadTable("TSchemeList", "SELECT * FROM TSchemeList where 1=0");
             AGrid_TScheme.DataSource = ATSchemeList;
-            FSerial_num = dba.ReadVaue("select FSerial from TDataRecord order by FSerial desc limit 0,1");
+            FSerial_num = dba.ReadValue("select FSerial from TDataRecord order by FSerial desc limit 0,1");
             foreach (DataRow row in dba.ReadTable("TScheme", "SELECT FName FROM TScheme order by FName").Rows)
             {
                 AFFName.Items.Add(row["FName"].ToString());
@@ -729,11 +729,11 @@ namespace NortaVex
         /// </summary>
         private void Com_UpdateUI(short[] data)
         {
-            if (!RradType)
+            if (!ReadType)
             {
                 if (data.Length > 1 && data[1] == 1)
                 {
-                    RradType = true;
+                    ReadType = true;
                 }
                 return;
             }
@@ -751,7 +751,7 @@ namespace NortaVex
             if (GroupNum < GroupCount)
             {
                 GroupNum++;
-                RradType = false;
+                ReadType = false;
                 if (WriteData((GroupNum - 1) * 6, 6)) return;
                 if (ModbusWriteData(121, new short[1] { (short)0 })) return;
                 if (ModbusWriteData(147, new short[1] { (short)1 })) return;
@@ -764,11 +764,11 @@ namespace NortaVex
                 if (Convert.ToString(AGrid_TScheme.Rows[i].Cells["AFResult"].Value) != "合格")
                     FResult = "不合格";
             }
-            TS[TS.Count - 1] = FResult;
+            RecentResults[RecentResults.Count - 1] = FResult;
             UITextBox[] BQ = { BQ1, BQ2, BQ3, BQ4, BQ5, BQ6 };
-            for (int i = 0; i < TS.Count; i++)
+            for (int i = 0; i < RecentResults.Count; i++)
             {
-                BQ[i].Text = TS[i];
+                BQ[i].Text = RecentResults[i];
             }
             lblStatus.Text = "测试完成";
             SaveRecord();

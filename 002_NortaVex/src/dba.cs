@@ -36,7 +36,7 @@ namespace NortaVex
         /// <summary>
         /// 返回第一行第一列的整数，没有记录时为 0
         /// </summary>
-        public int ReadVaue(string _sql)
+        public int ReadValue(string _sql)
         {
             using (SQLiteCommand cmd = new SQLiteCommand(_sql, con))
             {

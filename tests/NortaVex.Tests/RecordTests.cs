@@ -62,13 +62,13 @@ namespace NortaVex.Tests
                 Db(form).InsertTable("CREATE TABLE full (x); INSERT INTO full VALUES (1); CREATE TRIGGER full BEFORE INSERT ON TDataRecordList WHEN NEW.FNumber = '12' AND EXISTS (SELECT * FROM full) BEGIN SELECT RAISE(ABORT, 'disk full'); END");
                 Save(form, "B1", "合格");
                 Assert.Contains("disk full", form.lblStatus.Text);
-                Assert.Equal(0, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord"));
-                Assert.Equal(0, Db(form).ReadVaue("SELECT count(*) FROM TDataRecordList"));
+                Assert.Equal(0, Db(form).ReadValue("SELECT count(*) FROM TDataRecord"));
+                Assert.Equal(0, Db(form).ReadValue("SELECT count(*) FROM TDataRecordList"));
 
                 Db(form).InsertTable("DELETE FROM full");
                 Save(form, "B2", "合格");
-                Assert.Equal(1, Db(form).ReadVaue("SELECT FSerial FROM TDataRecord WHERE FProductBar='B2'"));
-                Assert.Equal(12, Db(form).ReadVaue("SELECT count(*) FROM TDataRecordList WHERE FID=1"));
+                Assert.Equal(1, Db(form).ReadValue("SELECT FSerial FROM TDataRecord WHERE FProductBar='B2'"));
+                Assert.Equal(12, Db(form).ReadValue("SELECT count(*) FROM TDataRecordList WHERE FID=1"));
             }
         }
 
@@ -124,12 +124,12 @@ namespace NortaVex.Tests
                 Save(form, "B2", "合格");
                 form.txtQueryBar.Text = _bar;
                 Ui.OnModal<UIMessageForm>(() => Ui.Call(form, "btnDeleteRecords_Click"), m => m.btnCancel.PerformClick());
-                Assert.Equal(2, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord"));
+                Assert.Equal(2, Db(form).ReadValue("SELECT count(*) FROM TDataRecord"));
 
                 Ui.OnModal<UIMessageForm>(() => Ui.Call(form, "btnDeleteRecords_Click"), m => m.btnOK.PerformClick());
-                Assert.Equal(_left, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord"));
-                Assert.Equal(_left * 12, Db(form).ReadVaue("SELECT count(*) FROM TDataRecordList"));
-                Assert.Equal(0, Db(form).ReadVaue("SELECT count(*) FROM TDataRecord where FProductBar='B1'"));
+                Assert.Equal(_left, Db(form).ReadValue("SELECT count(*) FROM TDataRecord"));
+                Assert.Equal(_left * 12, Db(form).ReadValue("SELECT count(*) FROM TDataRecordList"));
+                Assert.Equal(0, Db(form).ReadValue("SELECT count(*) FROM TDataRecord where FProductBar='B1'"));
                 Assert.Equal("0", form.lblTestCount.Text);
             }
         }
