@@ -79,7 +79,7 @@ namespace NortaVex
             }
         }
 
-        private void btnOK_Click_1(object sender, EventArgs e)
+        private void btnOK_Click(object sender, EventArgs e)
         {
 
         }

@@ -14,9 +14,9 @@ namespace NortaVex
         /// 密码类型
         /// </summary>
         public Sunny.UI.UITextBox pass_new;
-        public Sunny.UI.UILabel uiLabel3;
+        public Sunny.UI.UILabel lblNewPassword;
 
-        public Sunny.UI.UILabel uiLabel2;
+        public Sunny.UI.UILabel lblOldPassword;
         /// <summary>
         /// 清理所有正在使用的资源。
         /// </summary>
@@ -39,8 +39,8 @@ namespace NortaVex
         private void InitializeComponent()
         {
             this.pass_old = new Sunny.UI.UITextBox();
-            this.uiLabel2 = new Sunny.UI.UILabel();
-            this.uiLabel3 = new Sunny.UI.UILabel();
+            this.lblOldPassword = new Sunny.UI.UILabel();
+            this.lblNewPassword = new Sunny.UI.UILabel();
             this.pass_new = new Sunny.UI.UITextBox();
             this.pnlBtm.SuspendLayout();
             this.SuspendLayout();
@@ -58,7 +58,7 @@ namespace NortaVex
             // btnOK
             // 
             this.btnOK.Location = new System.Drawing.Point(149, 12);
-            this.btnOK.Click += new System.EventHandler(this.btnOK_Click_1);
+            this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
             // 
             // pass_old
             // 
@@ -81,27 +81,27 @@ namespace NortaVex
             this.pass_old.Watermark = "请输入旧密码";
             this.pass_old.WatermarkColor = System.Drawing.Color.Black;
             // 
-            // uiLabel2
+            // lblOldPassword
             // 
-            this.uiLabel2.AutoSize = true;
-            this.uiLabel2.Font = new System.Drawing.Font("微软雅黑", 12F);
-            this.uiLabel2.Location = new System.Drawing.Point(69, 90);
-            this.uiLabel2.Name = "uiLabel2";
-            this.uiLabel2.Size = new System.Drawing.Size(62, 21);
-            this.uiLabel2.TabIndex = 4;
-            this.uiLabel2.Text = "旧密码:";
-            this.uiLabel2.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.lblOldPassword.AutoSize = true;
+            this.lblOldPassword.Font = new System.Drawing.Font("微软雅黑", 12F);
+            this.lblOldPassword.Location = new System.Drawing.Point(69, 90);
+            this.lblOldPassword.Name = "lblOldPassword";
+            this.lblOldPassword.Size = new System.Drawing.Size(62, 21);
+            this.lblOldPassword.TabIndex = 4;
+            this.lblOldPassword.Text = "旧密码:";
+            this.lblOldPassword.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
-            // uiLabel3
+            // lblNewPassword
             // 
-            this.uiLabel3.AutoSize = true;
-            this.uiLabel3.Font = new System.Drawing.Font("微软雅黑", 12F);
-            this.uiLabel3.Location = new System.Drawing.Point(69, 130);
-            this.uiLabel3.Name = "uiLabel3";
-            this.uiLabel3.Size = new System.Drawing.Size(62, 21);
-            this.uiLabel3.TabIndex = 6;
-            this.uiLabel3.Text = "新密码:";
-            this.uiLabel3.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.lblNewPassword.AutoSize = true;
+            this.lblNewPassword.Font = new System.Drawing.Font("微软雅黑", 12F);
+            this.lblNewPassword.Location = new System.Drawing.Point(69, 130);
+            this.lblNewPassword.Name = "lblNewPassword";
+            this.lblNewPassword.Size = new System.Drawing.Size(62, 21);
+            this.lblNewPassword.TabIndex = 6;
+            this.lblNewPassword.Text = "新密码:";
+            this.lblNewPassword.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // pass_new
             // 
@@ -129,15 +129,15 @@ namespace NortaVex
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.ClientSize = new System.Drawing.Size(394, 259);
             this.Controls.Add(this.pass_new);
-            this.Controls.Add(this.uiLabel3);
+            this.Controls.Add(this.lblNewPassword);
             this.Controls.Add(this.pass_old);
-            this.Controls.Add(this.uiLabel2);
+            this.Controls.Add(this.lblOldPassword);
             this.Name = "FEdit";
             this.Text = "密码修改";
             this.Controls.SetChildIndex(this.pnlBtm, 0);
-            this.Controls.SetChildIndex(this.uiLabel2, 0);
+            this.Controls.SetChildIndex(this.lblOldPassword, 0);
             this.Controls.SetChildIndex(this.pass_old, 0);
-            this.Controls.SetChildIndex(this.uiLabel3, 0);
+            this.Controls.SetChildIndex(this.lblNewPassword, 0);
             this.Controls.SetChildIndex(this.pass_new, 0);
             this.pnlBtm.ResumeLayout(false);
             this.ResumeLayout(false);

@@ -18,10 +18,10 @@ namespace NortaVex
             try
             {
                 IniFile.IniFile config = new IniFile.IniFile(System.Environment.CurrentDirectory + @"\Config.ini");
-                string pass1 = config.ReadString("Comm", "admin", "");
-                string pass2 = config.ReadString("Comm", "guest", "");
+                string adminPassword = config.ReadString("Comm", "admin", "");
+                string guestPassword = config.ReadString("Comm", "guest", "");
 
-                if (this.UserName == "admin" && DesEncrypt.DesEncrypt.Check(this.Password, pass1))
+                if (this.UserName == "admin" && DesEncrypt.DesEncrypt.Check(this.Password, adminPassword))
                 {
                     Form2 main_form = new Form2();
                     main_form.Show();
@@ -29,7 +29,7 @@ namespace NortaVex
                     main_form.panelAdmin.Enabled = true;
                     this.Hide();
                 }
-                else if (this.UserName == "guest" && DesEncrypt.DesEncrypt.Check(this.Password, pass2))
+                else if (this.UserName == "guest" && DesEncrypt.DesEncrypt.Check(this.Password, guestPassword))
                 {
                     Form2 main_form = new Form2();
                     main_form.Show();
