@@ -202,8 +202,8 @@ namespace NortaVex
                 lblStatus.Text = "正在测试第:" + GroupNum.ToString() + "组";
                 // Register 121 is cleared first, then 1 is written to register 147 to start.
                 // btnStopTest writes 2 to the same register to stop.
-                if (ModbusWriteData(121, new short[1] { (short)0 })) return;
-                if (ModbusWriteData(147, new short[1] { (short)1 })) return;
+                if (ModbusWriteData(121, new short[1] { 0 })) return;
+                if (ModbusWriteData(147, new short[1] { 1 })) return;
                 lblStatus.Text = "正在测试第" + GroupNum.ToString() + "组:";
                 btnContinuousTest.Enabled = false;
                 btnStopTest.Enabled = true;
@@ -232,7 +232,7 @@ namespace NortaVex
             AFFName.Enabled = true;
             // The stop command's result is ignored, so the UI returns to idle even if the write
             // fails.
-            ModbusWriteData(147, new short[1] { (short)2 });
+            ModbusWriteData(147, new short[1] { 2 });
             if (!lblStatus.Text.Contains("测试完成"))
                 lblStatus.Text = "已经停止测试";
             UIWaitFormService.HideWaitForm();//只有完成了测试需要将正在测试的窗口关闭
@@ -251,11 +251,11 @@ namespace NortaVex
                         {
                             // In the status phase, 5 registers are read from 120. In the result
                             // phase (ReadType true), 120 registers are read from 150.
-                            data = master.ReadHoldingRegisters(slaveId, (ushort)120, (ushort)5);
+                            data = master.ReadHoldingRegisters(slaveId, 120, 5);
                         }
                         else
                         {
-                            data = master.ReadHoldingRegisters(slaveId, (ushort)150, (ushort)120);
+                            data = master.ReadHoldingRegisters(slaveId, 150, 120);
                         }
                         
                         if (data != null)
@@ -465,7 +465,7 @@ namespace NortaVex
             {
                 IWorkbook workbook = new HSSFWorkbook();
                 ICellStyle cellStyle = workbook.CreateCellStyle();
-                cellStyle.FillForegroundColor = (short)HSSFColor.PaleBlue.Index;
+                cellStyle.FillForegroundColor = HSSFColor.PaleBlue.Index;
                 cellStyle.FillPattern = FillPattern.SolidForeground;
                 //创建工作簿
                 int rowIndex = 0; ISheet sheet; IRow rowtitle;
@@ -583,8 +583,7 @@ namespace NortaVex
             Pass_num = 2;
             NG_num = 34;
 
-            double aasss = (Pass_num / (NG_num + Pass_num))*100;
-            Pass_Rate = (int)aasss;
+            Pass_Rate = (Pass_num / (NG_num + Pass_num))*100;
             Console.WriteLine(Pass_Rate);
 
         }
@@ -753,8 +752,8 @@ namespace NortaVex
                 GroupNum++;
                 ReadType = false;
                 if (WriteData((GroupNum - 1) * 6, 6)) return;
-                if (ModbusWriteData(121, new short[1] { (short)0 })) return;
-                if (ModbusWriteData(147, new short[1] { (short)1 })) return;
+                if (ModbusWriteData(121, new short[1] { 0 })) return;
+                if (ModbusWriteData(147, new short[1] { 1 })) return;
                 lblStatus.Text = "正在测试第" + GroupNum.ToString() + "组:";
                 return;
             }
