@@ -227,7 +227,7 @@ namespace telvenia.drawing
                 int bytes = bmpData.Stride * bmpData.Height;
                 byte[] rgbValues = new byte[bytes];
                 Marshal.Copy(bmpData.Scan0, rgbValues, 0, bytes);
-                int x = 0, t = 0;
+                int x = 0, y = 0;
                 int pos = 3;
                 ///直接操作像素，4 字节的是 BGRA 格式，所以要操作第 4 字节
                 int counter = pos;
@@ -244,9 +244,9 @@ namespace telvenia.drawing
                         pos += bmpData.Stride;
                         counter = pos;
                         x = 0;
-                        t++;
+                        y++;
 
-                        if (t >= _region.Height) break;
+                        if (y >= _region.Height) break;
                     }
                 }
 
@@ -296,9 +296,9 @@ namespace telvenia.drawing
 
                 // This difference is negative when the image fades from more opaque to less
                 // opaque.
-                double cutterOpacity = _endOpacity - _beginOpacity;
+                double opacityDifference = _endOpacity - _beginOpacity;
 
-                double[] cutters;
+                double[] opacityFactors;
 
                 // Horizontal gradients run left to right across the width. Any other orientation
                 // runs top to bottom across the height.
@@ -311,16 +311,16 @@ namespace telvenia.drawing
                     value = _image.Height;
                 }
 
-                cutters = new double[value];
+                opacityFactors = new double[value];
 
                 for (int counter = 0; counter < value; counter++)
                 {
-                    double tempValue = counter;
+                    double factor = counter;
                     // Each column or row gets its own factor. For a width of 4 going from 0 to 1,
                     // the factors are 0, 0.25, 0.5 and 0.75. The last entry never quite reaches
                     // the end opacity.
-                    tempValue = (tempValue / value) * (cutterOpacity) + _beginOpacity;
-                    cutters[counter] = tempValue;
+                    factor = (factor / value) * (opacityDifference) + _beginOpacity;
+                    opacityFactors[counter] = factor;
                 }
 
 
@@ -338,9 +338,9 @@ namespace telvenia.drawing
                     // A horizontal gradient indexes the factors by column x, and a vertical one by
                     // row y.
                     if (_orient == glOrientation.Horizontal)
-                        rgbValues[counter] = (byte)(cutters[x] * rgbValues[counter]);
+                        rgbValues[counter] = (byte)(opacityFactors[x] * rgbValues[counter]);
                     else
-                        rgbValues[counter] = (byte)(cutters[y] * rgbValues[counter]);
+                        rgbValues[counter] = (byte)(opacityFactors[y] * rgbValues[counter]);
 
                     x++;
                     // x wraps at the image width because a 32bpp row holds exactly Width * 4
@@ -436,11 +436,11 @@ namespace telvenia.drawing
 
                     if (value > 255) value = 255;
 
-                    var tempValue = (byte)value;
+                    var grayByte = (byte)value;
 
-                    rgbValues[counter] = tempValue;
-                    rgbValues[counter + 1] = tempValue;
-                    rgbValues[counter + 2] = tempValue;
+                    rgbValues[counter] = grayByte;
+                    rgbValues[counter + 1] = grayByte;
+                    rgbValues[counter + 2] = grayByte;
                     if (pixelSize == 4)
                     {
                         // Opacity scales the existing alpha rather than replacing it, and the
@@ -633,16 +633,16 @@ namespace telvenia.drawing
             int w = (int)_g.VisibleClipBounds.Width;
             int h = (int)_g.VisibleClipBounds.Height;
 
-            int srcDC, dstDC;
+            int hMemoryDC, hBitmap;
             // While the HDC is held, the Graphics must not be drawn on. ReleaseHdc has to follow
             // before the Graphics is used again.
             int hTarget = _g.GetHdc().ToInt32();
-            dstDC = telvenia.win32.Win32Api.CreateCompatibleBitmap(hTarget, w, h);
-            srcDC = telvenia.win32.Win32Api.CreateCompatibleDC(hTarget);
-            // srcDC holds the memory DC and dstDC holds the compatible bitmap that is selected
+            hBitmap = telvenia.win32.Win32Api.CreateCompatibleBitmap(hTarget, w, h);
+            hMemoryDC = telvenia.win32.Win32Api.CreateCompatibleDC(hTarget);
+            // hMemoryDC holds the memory DC and hBitmap holds the compatible bitmap that is selected
             // into it. BitBlt then copies the target into that bitmap.
-            telvenia.win32.Win32Api.SelectObject(srcDC, dstDC);
-            telvenia.win32.Win32Api.BitBlt(srcDC, 0, 0, w, h, hTarget, 0, 0, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
+            telvenia.win32.Win32Api.SelectObject(hMemoryDC, hBitmap);
+            telvenia.win32.Win32Api.BitBlt(hMemoryDC, 0, 0, w, h, hTarget, 0, 0, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
             // The device context is released before FromHbitmap so the Graphics is usable again
             // whether or not the conversion fails.
             _g.ReleaseHdc();
@@ -651,14 +651,14 @@ namespace telvenia.drawing
             {
                 // FromHbitmap makes a GDI+ copy, which is why both GDI objects can be deleted
                 // afterwards. If the conversion fails, null is returned instead of throwing.
-                bmap = Image.FromHbitmap(new IntPtr(dstDC));
+                bmap = Image.FromHbitmap(new IntPtr(hBitmap));
             }
             catch
             {
                 bmap = null;
             }
-            telvenia.win32.Win32Api.DeleteDC(srcDC);
-            telvenia.win32.Win32Api.DeleteObject(dstDC);
+            telvenia.win32.Win32Api.DeleteDC(hMemoryDC);
+            telvenia.win32.Win32Api.DeleteObject(hBitmap);
 
             return bmap;
         }
@@ -684,24 +684,24 @@ namespace telvenia.drawing
         public static Bitmap CopyForm(Graphics _g, int _x, int _y, int _width, int _height)
         {
             Bitmap bmap;
-            int srcDC, dstDC;
+            int hMemoryDC, hBitmap;
             int hTarget = _g.GetHdc().ToInt32();
-            dstDC = telvenia.win32.Win32Api.CreateCompatibleBitmap(hTarget, _width, _height);
-            srcDC = telvenia.win32.Win32Api.CreateCompatibleDC(hTarget);
-            telvenia.win32.Win32Api.SelectObject(srcDC, dstDC);
-            telvenia.win32.Win32Api.BitBlt(srcDC, 0, 0, _width, _height, hTarget, _x, _y, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
+            hBitmap = telvenia.win32.Win32Api.CreateCompatibleBitmap(hTarget, _width, _height);
+            hMemoryDC = telvenia.win32.Win32Api.CreateCompatibleDC(hTarget);
+            telvenia.win32.Win32Api.SelectObject(hMemoryDC, hBitmap);
+            telvenia.win32.Win32Api.BitBlt(hMemoryDC, 0, 0, _width, _height, hTarget, _x, _y, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
             _g.ReleaseHdc();
 
             try
             {
-                bmap = Image.FromHbitmap(new IntPtr(dstDC));
+                bmap = Image.FromHbitmap(new IntPtr(hBitmap));
             }
             catch
             {
                 bmap = null;
             }
-            telvenia.win32.Win32Api.DeleteDC(srcDC);
-            telvenia.win32.Win32Api.DeleteObject(dstDC);
+            telvenia.win32.Win32Api.DeleteDC(hMemoryDC);
+            telvenia.win32.Win32Api.DeleteObject(hBitmap);
 
             return bmap;
         }
@@ -717,28 +717,28 @@ namespace telvenia.drawing
         public static Bitmap CopyForm(IntPtr _handle, int _x, int _y, int _width, int _height)
         {
             Bitmap bmap;
-            int srcDC, dstDC;
+            int hMemoryDC, hBitmap;
             // GetDC is used here because only a window handle is given; the source origin (_x, _y)
             // is in that window's coordinates.
             int hTarget = telvenia.win32.Win32Api.GetDC(_handle.ToInt32());
-            dstDC = telvenia.win32.Win32Api.CreateCompatibleBitmap(hTarget, _width, _height);
-            srcDC = telvenia.win32.Win32Api.CreateCompatibleDC(hTarget);
-            telvenia.win32.Win32Api.SelectObject(srcDC, dstDC);
-            telvenia.win32.Win32Api.BitBlt(srcDC, 0, 0, _width, _height, hTarget, _x, _y, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
+            hBitmap = telvenia.win32.Win32Api.CreateCompatibleBitmap(hTarget, _width, _height);
+            hMemoryDC = telvenia.win32.Win32Api.CreateCompatibleDC(hTarget);
+            telvenia.win32.Win32Api.SelectObject(hMemoryDC, hBitmap);
+            telvenia.win32.Win32Api.BitBlt(hMemoryDC, 0, 0, _width, _height, hTarget, _x, _y, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
 
             telvenia.win32.Win32Api.ReleaseDC(_handle.ToInt32(), hTarget);
 
             try
             {
-                bmap = Image.FromHbitmap(new IntPtr(dstDC));
+                bmap = Image.FromHbitmap(new IntPtr(hBitmap));
             }
             catch
             {
                 bmap = null;
             }
 
-            telvenia.win32.Win32Api.DeleteDC(srcDC);
-            telvenia.win32.Win32Api.DeleteObject(dstDC);
+            telvenia.win32.Win32Api.DeleteDC(hMemoryDC);
+            telvenia.win32.Win32Api.DeleteObject(hBitmap);
 
 
             return bmap;
@@ -753,29 +753,29 @@ namespace telvenia.drawing
         {
             Bitmap bmap;
             telvenia.win32.RECTAPI rect;
-            int srcDC, dstDC;
+            int hMemoryDC, hBitmap;
             int hTarget = telvenia.win32.Win32Api.GetDC(_handle.ToInt32());
             rect = new telvenia.win32.RECTAPI();
             // The copy covers the window's client area. Its size is Right - X by Bottom - Y.
             telvenia.win32.Win32Api.GetClientRect(_handle.ToInt32(), ref rect);
-            dstDC = telvenia.win32.Win32Api.CreateCompatibleBitmap(hTarget, rect.Right - rect.X, rect.Bottom - rect.Y);
-            srcDC = telvenia.win32.Win32Api.CreateCompatibleDC(hTarget);
-            telvenia.win32.Win32Api.SelectObject(srcDC, dstDC);
-            telvenia.win32.Win32Api.BitBlt(srcDC, 0, 0, rect.Right - rect.X, rect.Bottom - rect.Y, hTarget, 0, 0, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
+            hBitmap = telvenia.win32.Win32Api.CreateCompatibleBitmap(hTarget, rect.Right - rect.X, rect.Bottom - rect.Y);
+            hMemoryDC = telvenia.win32.Win32Api.CreateCompatibleDC(hTarget);
+            telvenia.win32.Win32Api.SelectObject(hMemoryDC, hBitmap);
+            telvenia.win32.Win32Api.BitBlt(hMemoryDC, 0, 0, rect.Right - rect.X, rect.Bottom - rect.Y, hTarget, 0, 0, (int)telvenia.win32.Win32Api.RasterOperations.SRCCOPY);
 
             telvenia.win32.Win32Api.ReleaseDC(_handle.ToInt32(), hTarget);
 
             try
             {
-                bmap = Image.FromHbitmap(new IntPtr(dstDC));
+                bmap = Image.FromHbitmap(new IntPtr(hBitmap));
             }
             catch
             {
                 bmap = null;
             }
 
-            telvenia.win32.Win32Api.DeleteDC(srcDC);
-            telvenia.win32.Win32Api.DeleteObject(dstDC);
+            telvenia.win32.Win32Api.DeleteDC(hMemoryDC);
+            telvenia.win32.Win32Api.DeleteObject(hBitmap);
 
             return bmap;
         }
@@ -1348,18 +1348,18 @@ namespace telvenia.drawing
                 byte red = _maskColor.R, blue = _maskColor.B, green = _maskColor.G, alpha = _maskColor.A;
 
                 Bitmap mask;
-                BitmapData newData;
-                Rectangle newRect = new Rectangle(0, 0, _image.Width, _image.Height);
+                BitmapData maskData;
+                Rectangle maskRect = new Rectangle(0, 0, _image.Width, _image.Height);
 
-                mask = _image.Clone(newRect, PixelFormat.Format32bppArgb);
-                newData = mask.LockBits(newRect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+                mask = _image.Clone(maskRect, PixelFormat.Format32bppArgb);
+                maskData = mask.LockBits(maskRect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
 
-                int bytes = newData.Stride * newData.Height;
+                int bytes = maskData.Stride * maskData.Height;
 
                 byte[] rgbValues = new byte[bytes];
 
-                Marshal.Copy(newData.Scan0, rgbValues, 0, bytes);
+                Marshal.Copy(maskData.Scan0, rgbValues, 0, bytes);
 
                 int counter;
                 int invalid = _invalidColor.ToArgb();
@@ -1389,9 +1389,9 @@ namespace telvenia.drawing
                         }
                     }
                 }
-                Marshal.Copy(rgbValues, 0, newData.Scan0, bytes);
+                Marshal.Copy(rgbValues, 0, maskData.Scan0, bytes);
 
-                mask.UnlockBits(newData);
+                mask.UnlockBits(maskData);
 
                 rgbValues = null;
 

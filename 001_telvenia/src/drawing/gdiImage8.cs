@@ -35,7 +35,7 @@ namespace telvenia.drawing
             this.m_imageBounds = Rectangle.Empty;
             this.m_frameCount = 0;
             this.m_frameIndex = 0;
-            m_dime = null;
+            m_frameDimension = null;
             m_playCompleted = false;
         }
 
@@ -52,7 +52,7 @@ namespace telvenia.drawing
             if (m_image != null) 
             {
                 m_image = null;
-                m_dime = null;
+                m_frameDimension = null;
             }
 
             // After Dispose, the Option getter returns null, and PlayCompleted and SelectNextFrame
@@ -68,7 +68,7 @@ namespace telvenia.drawing
         int m_frameCount;
         int m_frameIndex;
         Rectangle m_imageBounds;
-        FrameDimension m_dime;
+        FrameDimension m_frameDimension;
 
         ///<summary>
         ///获取或设置对象所对应的图像
@@ -253,7 +253,7 @@ namespace telvenia.drawing
             m_imageBounds = Rectangle.Empty;
             m_frameCount = 0;
             m_frameIndex = 0;
-            m_dime = null;
+            m_frameDimension = null;
             m_usingImage = null;
             this.IsEmpty = true;
 
@@ -277,8 +277,8 @@ namespace telvenia.drawing
                     Guid[] guids = m_image.FrameDimensionsList;
                     if (guids != null && guids.Length >= 1)
                     {
-                        m_dime = new FrameDimension(guids[0]);
-                        m_frameCount = m_image.GetFrameCount(m_dime);
+                        m_frameDimension = new FrameDimension(guids[0]);
+                        m_frameCount = m_image.GetFrameCount(m_frameDimension);
                         m_frameIndex = 0;
                     }
                 }
@@ -319,7 +319,7 @@ namespace telvenia.drawing
             {
                 // The frame is selected on m_image; the gray and alpha copies hold one frame, so
                 // the image in use is derived again from the new frame.
-                this.m_image.SelectActiveFrame(m_dime, _frameIndex);
+                this.m_image.SelectActiveFrame(m_frameDimension, _frameIndex);
                 m_frameIndex = _frameIndex;
                 if (m_usingImage != m_image && m_usingImage != m_imageGray)
                 {
@@ -382,9 +382,9 @@ namespace telvenia.drawing
             // Opacity is compared as an integer before and after stepping, so a new image is built
             // only when the whole-number value changes. The value read before NextFrame is the one
             // applied.
-            int frm = (int)m_imageOption.Opacity;
+            int previousOpacity = (int)m_imageOption.Opacity;
             this.m_imageOption.NextFrame(_bounds);
-            if (frm != (int)m_imageOption.Opacity) 
+            if (previousOpacity != (int)m_imageOption.Opacity) 
             {
                 System.Drawing.Image img = m_image;
                 if (m_isGray) 
@@ -393,7 +393,7 @@ namespace telvenia.drawing
                     // colour.
                     img = m_imageGray;
                 }
-                img = gdiEffect.ConvertAlpha((Bitmap)img, frm);
+                img = gdiEffect.ConvertAlpha((Bitmap)img, previousOpacity);
                 if (m_usingImage != m_image && m_usingImage != m_imageGray)
                 {
                     m_usingImage.Dispose();

@@ -70,7 +70,7 @@ namespace telvenia.drawing
             private set;
         }
 
-        int m_rotateCount;
+        int m_rotateAngle;
 
         ///<summary>
         ///运行时旋转的总度数
@@ -80,7 +80,7 @@ namespace telvenia.drawing
         [System.ComponentModel.Browsable(false)]
         public int RotateAngle
         {
-            get { return m_rotateCount; }
+            get { return m_rotateAngle; }
         }
 
         int m_rotateStep;
@@ -136,7 +136,7 @@ namespace telvenia.drawing
             this.Image = null;
             this.IsEmpty = true;
             this.m_imageBounds = Rectangle.Empty;
-            this.m_rotateCount = 0;
+            this.m_rotateAngle = 0;
             // The default step turns the picture 30 degrees on every DrawImage call.
             this.m_rotateStep = 30;
             m_moveLocation = new Point(0, 0);
@@ -204,8 +204,8 @@ namespace telvenia.drawing
                     }
                     // All bytes are read first, so the file itself is not held open. The image
                     // then reads from the memory stream.
-                    byte[] bs = System.IO.File.ReadAllBytes(_file);
-                    System.IO.MemoryStream ms = new System.IO.MemoryStream(bs);
+                    byte[] fileBytes = System.IO.File.ReadAllBytes(_file);
+                    System.IO.MemoryStream ms = new System.IO.MemoryStream(fileBytes);
                     System.Drawing.Image img =System.Drawing.Image.FromStream(ms);
                     LoadImage(img);
                 }
@@ -227,7 +227,7 @@ namespace telvenia.drawing
             m_image = null;
             this.m_imageBounds = Rectangle.Empty;
             m_moveLocation = new Point(0, 0);
-            m_rotateCount = 0;
+            m_rotateAngle = 0;
             this.IsEmpty = true;
 
             if (_image == null) 
@@ -248,7 +248,7 @@ namespace telvenia.drawing
         /// </summary>
         public void ResetImage() 
         {
-            m_rotateCount = 0;
+            m_rotateAngle = 0;
             m_moveLocation = new Point();
         }
 
@@ -270,20 +270,20 @@ namespace telvenia.drawing
             // top-left of _bounds.
             rect.Size = this.ImageBounds.Size;
 
-            if (m_rotateCount != 0) 
+            if (m_rotateAngle != 0) 
             {
-                int ctx = rect.X + rect.Width / 2;
-                int cty = rect.Y + rect.Height / 2;
+                int centerX = rect.X + rect.Width / 2;
+                int centerY = rect.Y + rect.Height / 2;
                 // 矩阵转换，先将单位中心移动到中心，旋转后再移动回来
-                _g.TranslateTransform(ctx, cty);
+                _g.TranslateTransform(centerX, centerY);
                 // The rotation is applied before drawing and is removed right after.
-                _g.RotateTransform(m_rotateCount);
-                _g.TranslateTransform(-ctx, -cty);
+                _g.RotateTransform(m_rotateAngle);
+                _g.TranslateTransform(-centerX, -centerY);
             }
 
             _g.DrawImage(m_image, rect, m_imageBounds, GraphicsUnit.Pixel);
 
-            if (m_rotateCount != 0)
+            if (m_rotateAngle != 0)
             {
                 // ResetTransform clears the whole transform, including any the caller had set
                 // before this call.
@@ -293,16 +293,16 @@ namespace telvenia.drawing
             // State advances after each draw, so every DrawImage call is one animation frame.
             if (m_rotateStep != 0)
             {
-                m_rotateCount += m_rotateStep;
+                m_rotateAngle += m_rotateStep;
                 // Wraps the angle back into range. For example, 350 + 30 = 380 becomes 20, and -30
                 // becomes 330. Exactly 360 is kept as 360.
-                if (m_rotateCount > 360)
+                if (m_rotateAngle > 360)
                 {
-                    m_rotateCount -= 360;
+                    m_rotateAngle -= 360;
                 }
-                else if (m_rotateCount < 0)
+                else if (m_rotateAngle < 0)
                 {
-                    m_rotateCount += 360;
+                    m_rotateAngle += 360;
                 }
             }
             if (m_moveStep.Width != 0 || m_moveStep.Height != 0)

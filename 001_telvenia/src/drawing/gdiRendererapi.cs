@@ -139,10 +139,10 @@ namespace telvenia.drawing
             if (_g == null || _image == null) { }
             else 
             {
-                glImageContent op = new glImageContent();
-                op.Destination = new RectangleF(_x, _y, _width, _height);
-                op.Source = new RectangleF(0, 0, _image.Width, _image.Height);
-                baseDrawImage(_g, _image, op);
+                glImageContent option = new glImageContent();
+                option.Destination = new RectangleF(_x, _y, _width, _height);
+                option.Source = new RectangleF(0, 0, _image.Width, _image.Height);
+                baseDrawImage(_g, _image, option);
             } 
         }
 
@@ -160,10 +160,10 @@ namespace telvenia.drawing
             if (_g == null || _image == null) { }
             else
             {
-                glImageContent op = new glImageContent();
-                op.Destination = new RectangleF(_x, _y, _width, _height);
-                op.Source = new RectangleF(0, 0, _image.Width, _image.Height);
-                baseDrawImage(_g, _image, op);
+                glImageContent option = new glImageContent();
+                option.Destination = new RectangleF(_x, _y, _width, _height);
+                option.Source = new RectangleF(0, 0, _image.Width, _image.Height);
+                baseDrawImage(_g, _image, option);
             } 
         }
 
@@ -179,10 +179,10 @@ namespace telvenia.drawing
             if (_g == null || _image == null) { }
             else
             {
-                glImageContent op = new glImageContent();
-                op.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
-                op.Source = new RectangleF(_srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height);
-                baseDrawImage(_g, _image, op);
+                glImageContent option = new glImageContent();
+                option.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
+                option.Source = new RectangleF(_srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height);
+                baseDrawImage(_g, _image, option);
             }
         }
 
@@ -198,10 +198,10 @@ namespace telvenia.drawing
             if (_g == null || _image == null) { }
             else 
             {
-                glImageContent op = new glImageContent();
-                op.Destination = _dstRect;
-                op.Source = _srcRect;
-                baseDrawImage(_g, _image, op);
+                glImageContent option = new glImageContent();
+                option.Destination = _dstRect;
+                option.Source = _srcRect;
+                baseDrawImage(_g, _image, option);
             }  
         }
 
@@ -218,11 +218,11 @@ namespace telvenia.drawing
             if (_g == null || _image == null) { }
             else 
             {
-                glImageContent op = new glImageContent();
-                op.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
-                op.Source = new RectangleF(_srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height);
-                op.Layout = _layout;
-                baseDrawImage(_g, _image, op);
+                glImageContent option = new glImageContent();
+                option.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
+                option.Source = new RectangleF(_srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height);
+                option.Layout = _layout;
+                baseDrawImage(_g, _image, option);
             } 
         }
 
@@ -238,11 +238,11 @@ namespace telvenia.drawing
             if (_g == null || _image == null) { }
             else
             {
-                glImageContent op = new glImageContent();
-                op.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
-                op.Source = new RectangleF(0, 0, _image.Width, _image.Height);
-                op.Layout = _layout;
-                baseDrawImage(_g, _image, op);
+                glImageContent option = new glImageContent();
+                option.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
+                option.Source = new RectangleF(0, 0, _image.Width, _image.Height);
+                option.Layout = _layout;
+                baseDrawImage(_g, _image, option);
             }
         }
 
@@ -258,11 +258,11 @@ namespace telvenia.drawing
             if (_g == null || _image == null) { }
             else
             {
-                glImageContent op = new glImageContent();
-                op.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
-                op.Source = new RectangleF(0, 0, _image.Width, _image.Height);
-                op.Layout = _layout;
-                baseDrawImage(_g, _image, op);
+                glImageContent option = new glImageContent();
+                option.Destination = new RectangleF(_dstRect.X, _dstRect.Y, _dstRect.Width, _dstRect.Height);
+                option.Source = new RectangleF(0, 0, _image.Width, _image.Height);
+                option.Layout = _layout;
+                baseDrawImage(_g, _image, option);
             }
         }
 
@@ -279,11 +279,11 @@ namespace telvenia.drawing
             if (_g == null || _image == null) { }
             else
             {
-                glImageContent op = new glImageContent();
-                op.Destination = _dstRect;
-                op.Source = _srcRect;
-                op.Layout = _layout;
-                baseDrawImage(_g, _image, op);
+                glImageContent option = new glImageContent();
+                option.Destination = _dstRect;
+                option.Source = _srcRect;
+                option.Layout = _layout;
+                baseDrawImage(_g, _image, option);
             } 
         }
 
@@ -319,10 +319,10 @@ namespace telvenia.drawing
                 if (_option.Rotate > 0)
                 {
 
-                    PointF pt = new PointF(0, 0);
-                    pt.X = dstRect.X + dstRect.Width / 2;
-                    pt.Y = dstRect.Y + dstRect.Height / 2;
-                    gdiRendererApi.baseTransForm(_g, pt, _option.Rotate);
+                    PointF center = new PointF(0, 0);
+                    center.X = dstRect.X + dstRect.Width / 2;
+                    center.Y = dstRect.Y + dstRect.Height / 2;
+                    gdiRendererApi.baseTransForm(_g, center, _option.Rotate);
                 }
                 _g.DrawImage(_image, dstRect, srcRect, GraphicsUnit.Pixel);
                 if (_option.Rotate > 0) gdiRendererApi.baseTransForm(_g);
@@ -424,30 +424,30 @@ namespace telvenia.drawing
 
             // Integer division truncates toward zero, so a 3-pixel difference gives an offset of 1
             // and an odd pixel is lost.
-            int offx = (_dstRect.Width - src.Width) / 2;
-            int offy = (_dstRect.Height - src.Height) / 2;
+            int offsetX = (_dstRect.Width - src.Width) / 2;
+            int offsetY = (_dstRect.Height - src.Height) / 2;
 
             // When the image is larger, the source window moves inward. For example, with a target
             // of 100 and a source of 140, the offset is -20, giving source X +20 and width 100.
-            if (offx < 0)
+            if (offsetX < 0)
             {
-                src.X -= offx;
+                src.X -= offsetX;
                 src.Width = dst.Width;
             }
-            else if (offx > 0)
+            else if (offsetX > 0)
             {
-                dst.X += offx;
+                dst.X += offsetX;
                 dst.Width = src.Width;
             }
 
-            if (offy < 0)
+            if (offsetY < 0)
             {
-                src.Y -= offy;
+                src.Y -= offsetY;
                 src.Height = dst.Height;
             }
-            else if (offy > 0)
+            else if (offsetY > 0)
             {
-                dst.Y += offy;
+                dst.Y += offsetY;
                 dst.Height = src.Height;
             }
 
@@ -461,28 +461,28 @@ namespace telvenia.drawing
             RectangleF dst = _dstRect;
             src = _srcRect;
 
-            float offx = (_dstRect.Width - src.Width) / 2;
-            float offy = (_dstRect.Height - src.Height) / 2;
+            float offsetX = (_dstRect.Width - src.Width) / 2;
+            float offsetY = (_dstRect.Height - src.Height) / 2;
 
-            if (offx < 0)
+            if (offsetX < 0)
             {
-                src.X -= offx;
+                src.X -= offsetX;
                 src.Width = dst.Width;
             }
-            else if (offx > 0)
+            else if (offsetX > 0)
             {
-                dst.X += offx;
+                dst.X += offsetX;
                 dst.Width = src.Width;
             }
 
-            if (offy < 0)
+            if (offsetY < 0)
             {
-                src.Y -= offy;
+                src.Y -= offsetY;
                 src.Height = dst.Height;
             }
-            else if (offy > 0)
+            else if (offsetY > 0)
             {
-                dst.Y += offy;
+                dst.Y += offsetY;
                 dst.Height = src.Height;
             }
 
@@ -499,14 +499,14 @@ namespace telvenia.drawing
             // The larger shrink ratio is kept, so the image fits on both axes and keeps its
             // aspect. For example, 400x200 into 200x200 gives ratios 2 and 1, so 2 is used. The
             // result is 200x100, moved down by 50.
-            float bx = (float)src.Width / (float)dst.Width;
-            float by = (float)src.Height / (float)dst.Height;
-            if (bx < by)
+            float ratio = (float)src.Width / (float)dst.Width;
+            float heightRatio = (float)src.Height / (float)dst.Height;
+            if (ratio < heightRatio)
             {
-                bx = by;
+                ratio = heightRatio;
             }
-            dst.Width = (int)((float)src.Width / bx);
-            dst.Height = (int)((float)src.Height / bx);
+            dst.Width = (int)((float)src.Width / ratio);
+            dst.Height = (int)((float)src.Height / ratio);
 
             dst.X += (_dstRect.Width - dst.Width) / 2;
             dst.Y += (_dstRect.Height - dst.Height) / 2;
@@ -520,14 +520,14 @@ namespace telvenia.drawing
             RectangleF dst = _dstRect;
             src = _srcRect;
 
-            float bx =  src.Width /  dst.Width;
-            float by =  src.Height /  dst.Height;
-            if (bx < by)
+            float ratio =  src.Width /  dst.Width;
+            float heightRatio =  src.Height /  dst.Height;
+            if (ratio < heightRatio)
             {
-                bx = by;
+                ratio = heightRatio;
             }
-            dst.Width = (float)src.Width / bx;
-            dst.Height = (float)src.Height / bx;
+            dst.Width = (float)src.Width / ratio;
+            dst.Height = (float)src.Height / ratio;
 
             dst.X += (_dstRect.Width - dst.Width) / 2;
             dst.Y += (_dstRect.Height - dst.Height) / 2;
@@ -536,36 +536,36 @@ namespace telvenia.drawing
 
         internal static void baseDrawImage(Graphics _g, Image _image, Rectangle _dstRect, Rectangle _srcRect)
         {
-            Rectangle s = _srcRect;
-            Rectangle d = _dstRect;
+            Rectangle src = _srcRect;
+            Rectangle dst = _dstRect;
 
             // No stretching takes place: each axis is cut to the smaller of the two sizes before
             // StretchBlt.
-            if (s.Width != d.Width)
+            if (src.Width != dst.Width)
             {
-                if (s.Width > d.Width)
+                if (src.Width > dst.Width)
                 {
-                    s.Width = d.Width;
+                    src.Width = dst.Width;
                 }
                 else
                 {
-                    d.Width = s.Width;
+                    dst.Width = src.Width;
                 }
             }
 
-            if (s.Height != d.Height)
+            if (src.Height != dst.Height)
             {
-                if (s.Height > d.Height)
+                if (src.Height > dst.Height)
                 {
-                    s.Height = d.Height;
+                    src.Height = dst.Height;
                 }
                 else
                 {
-                    d.Height = s.Height;
+                    dst.Height = src.Height;
                 }
             }
 
-            Win32Api.StretchBltImage(_g, d, _image, s, Win32Api.BitBltRop.SRCCOPY);
+            Win32Api.StretchBltImage(_g, dst, _image, src, Win32Api.BitBltRop.SRCCOPY);
         }
 
         internal static void baseTransForm(Graphics _g, PointF _center, float _rotate)

@@ -15,13 +15,13 @@ namespace telvenia.media
         /// <summary>
         /// PlaySound and StopSound share one lazily created player.
         /// </summary>
-        private static SoundPlayer snd1 = null;
+        private static SoundPlayer m_sharedPlayer = null;
 
-        private static void InitSnd()
+        private static void InitSharedPlayer()
         {
-            if (snd1 == null)
+            if (m_sharedPlayer == null)
             {
-                snd1 = new SoundPlayer();
+                m_sharedPlayer = new SoundPlayer();
             }
         }
 
@@ -29,17 +29,17 @@ namespace telvenia.media
         {
             if (string.IsNullOrEmpty(_file)) { return; }
 
-            InitSnd();
+            InitSharedPlayer();
 
-            snd1.Play(_file,false);
+            m_sharedPlayer.Play(_file,false);
         }
 
         public static void StopSound()
         {
-            if (snd1 != null)
+            if (m_sharedPlayer != null)
             {
-                snd1.Stop();
-                snd1.CloseMedia();
+                m_sharedPlayer.Stop();
+                m_sharedPlayer.CloseMedia();
             }
         }
 
