@@ -154,21 +154,19 @@ namespace telvenia.drawing {
             }
             // Object initializer assignments run in source order, which keeps the reads in step
             // with the field order in Write(Pen).
-            Pen _value = new Pen(Color.FromArgb(ReadInt32())) {
+            return new Pen(Color.FromArgb(ReadInt32())) {
                 Width = ReadSingle(), 
                 StartCap = (System.Drawing.Drawing2D.LineCap)ReadInt32(), 
                 EndCap = (System.Drawing.Drawing2D.LineCap)ReadInt32(), 
                 Alignment = (System.Drawing.Drawing2D.PenAlignment)ReadInt32(), 
                 DashStyle = (System.Drawing.Drawing2D.DashStyle)ReadInt32()
             };
-            return _value;
         }
         public SolidBrush ReadSolidBrush() {
             if (ReadInt32() == 0) {
                 return null;
             }
-            SolidBrush _value = new SolidBrush(Color.FromArgb(ReadInt32()));
-            return _value;
+            return new SolidBrush(Color.FromArgb(ReadInt32()));
         }
         public Font ReadFont() {
             if (ReadInt32() == 0) {
@@ -193,8 +191,7 @@ namespace telvenia.drawing {
             _stream.Position = 0;
             // The bitmap reads from this memory stream, which is not disposed here, so the stream
             // stays open as long as the returned image is in use.
-            Bitmap _value = new Bitmap(_stream);
-            return _value;
+            return new Bitmap(_stream);
         }
     }
 }

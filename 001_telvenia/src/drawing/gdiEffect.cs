@@ -87,8 +87,7 @@ namespace telvenia.drawing
         [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
         public static int GetGrayValue(Color _baseColor)
         {
-            int gray = (int)(_baseColor.R * 0.29F + _baseColor.G * 0.59F + _baseColor.B * 0.11F);
-            return gray;
+            return (int)(_baseColor.R * 0.29F + _baseColor.G * 0.59F + _baseColor.B * 0.11F);
         }
 
         #endregion
@@ -105,8 +104,7 @@ namespace telvenia.drawing
         {
             // Maps the 0..255 opacity onto 0..1. For example, 128 becomes about 0.502. Values
             // outside 0..255 are clamped by the double overload.
-            double value = _opacity / (double)255;
-            return ConvertAlpha(_image, value);
+            return ConvertAlpha(_image, _opacity / (double)255);
         }
         /// <summary>
         /// 将图片整个图片作 Alpha 修改并返回。
@@ -184,8 +182,7 @@ namespace telvenia.drawing
         /// <returns></returns>
         public static Bitmap ConvertAlpha(Bitmap _image, int _opacity, Rectangle _region)
         {
-            double value = _opacity / (double)255;
-            return ConvertAlpha(_image, value, _region);
+            return ConvertAlpha(_image, _opacity / (double)255, _region);
         }
         /// <summary>
         /// 将图片按照区域作 Alpha 修改并返回。
@@ -1081,8 +1078,7 @@ namespace telvenia.drawing
                 // Alpha moves into the top byte. For example, alpha 0x80 with rgb 0x00FF00 gives
                 // 0x8000FF00.
                 _alpha <<= 24;
-                var color = Color.FromArgb(_alpha + _rgb);
-                return Overlap(_image, color);
+                return Overlap(_image, Color.FromArgb(_alpha + _rgb));
             }
         }
 

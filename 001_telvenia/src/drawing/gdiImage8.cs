@@ -217,8 +217,7 @@ namespace telvenia.drawing
         ///<param name="_file">要加载的图像文件名</param>
         public void LoadImage(string _file)
         {
-            System.Drawing.Image img = FileHelper.LoadImage(_file);
-            LoadImage(img, Rectangle.Empty);
+            LoadImage(FileHelper.LoadImage(_file), Rectangle.Empty);
         }
 
         ///<summary>

@@ -206,8 +206,7 @@ namespace telvenia.drawing
                     // then reads from the memory stream.
                     byte[] fileBytes = System.IO.File.ReadAllBytes(_file);
                     System.IO.MemoryStream ms = new System.IO.MemoryStream(fileBytes);
-                    System.Drawing.Image img =System.Drawing.Image.FromStream(ms);
-                    LoadImage(img);
+                    LoadImage(System.Drawing.Image.FromStream(ms));
                 }
                 catch { }
             }

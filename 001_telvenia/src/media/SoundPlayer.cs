@@ -196,10 +196,7 @@ namespace telvenia.media
             {
                 if(GetPlayState()==PlayState.Playing)
                 {
-                    string cmd;
-
-                    cmd="stop mymedia";
-                    Win32Api.MciSendString(cmd,null,0,0);
+                    Win32Api.MciSendString("stop mymedia",null,0,0);
                 }
             }
         }
@@ -207,10 +204,7 @@ namespace telvenia.media
         public void Resume()
         {
             if (!m_enable) { return; }
-            string cmd;
-
-            cmd="resume mymedia" ;
-            Win32Api.MciSendString(cmd,null,0,0);
+            Win32Api.MciSendString("resume mymedia",null,0,0);
         }
 
         public void Seek(int _position)
@@ -220,19 +214,13 @@ namespace telvenia.media
             // Positions outside 0..length-1 are ignored.
             if (_position >= 0 && _position < m_length)
             {
-                string cmd;
-
-                cmd = "seek mymedia to " + _position.ToString();
-                Win32Api.MciSendString(cmd, null, 0, 0);
+                Win32Api.MciSendString("seek mymedia to " + _position.ToString(), null, 0, 0);
             }
         }
 
         public void Pause()
         {
-            string cmd;
-
-            cmd="pause mymedia";
-            Win32Api.MciSendString(cmd,null,0,0);
+            Win32Api.MciSendString("pause mymedia",null,0,0);
         }
 
         public bool Enable { get { return m_enable; } set { m_enable = value; } }
