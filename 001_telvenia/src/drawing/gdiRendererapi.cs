@@ -526,8 +526,8 @@ namespace telvenia.drawing
             {
                 ratio = heightRatio;
             }
-            dst.Width = (float)src.Width / ratio;
-            dst.Height = (float)src.Height / ratio;
+            dst.Width = src.Width / ratio;
+            dst.Height = src.Height / ratio;
 
             dst.X += (_dstRect.Width - dst.Width) / 2;
             dst.Y += (_dstRect.Height - dst.Height) / 2;
