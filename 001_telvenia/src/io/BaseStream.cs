@@ -285,12 +285,12 @@ namespace telvenia.io
                 return;
             }
 
-            byte[] m_recvData = m_buffer;
+            byte[] oldBuffer = m_buffer;
             m_bufferSize = _newSize;
             m_buffer = new byte[m_bufferSize];
             // The whole old array is copied, not just Count bytes, so bytes past Count survive a
             // resize.
-            Buffer.BlockCopy(m_recvData, 0, m_buffer, 0, m_recvData.Length);
+            Buffer.BlockCopy(oldBuffer, 0, m_buffer, 0, oldBuffer.Length);
         }
         /// <summary>
         /// 增加缓冲区的大小
@@ -735,9 +735,9 @@ namespace telvenia.io
                 return new byte[0];
             }
 
-            byte[] m_result = new byte[m_bufferCount];
-            Buffer.BlockCopy(m_buffer, 0, m_result, 0, m_bufferCount);
-            return m_result;
+            byte[] result = new byte[m_bufferCount];
+            Buffer.BlockCopy(m_buffer, 0, result, 0, m_bufferCount);
+            return result;
         }
         /// <summary>
         /// 查找单字节数据，开始搜索的索引是0
@@ -1047,36 +1047,36 @@ namespace telvenia.io
                 return false;
             }
 
-            bool m_ignored = false;
-            byte m_ignore = 0;
+            bool ignoreEnabled = false;
+            byte ignoreByte = 0;
             // Only 0 to 255 turns on the wildcard; -1 or any other value means an exact compare.
             // With _ignore 0xFF, the pattern 01 FF 03 matches 01 xx 03 for any middle byte.
             if (_ignore >= 0 && _ignore <= 255)
             {
-                m_ignored = true;
-                m_ignore = (byte)_ignore;
+                ignoreEnabled = true;
+                ignoreByte = (byte)_ignore;
             }
 
             // 逐一匹配指定的字符串
             bool ret = true;
-            int index2 = _index;
+            int bufferIndex = _index;
             for (int i = 0, j = _value.Length; i < j; ++i)
             {
-                if (m_ignored)
+                if (ignoreEnabled)
                 {
-                    if (_value[i] == m_ignore)
+                    if (_value[i] == ignoreByte)
                     {
-                        ++index2;
+                        ++bufferIndex;
                         continue;
                     }
                 }
 
-                if (m_buffer[index2] != _value[i])
+                if (m_buffer[bufferIndex] != _value[i])
                 {
                     ret = false;
                     break;
                 }
-                ++index2;
+                ++bufferIndex;
             }
             return ret;
         }
@@ -1259,14 +1259,14 @@ namespace telvenia.io
             {
                 // Append mode adds to the end of an existing file or creates it; FileShare.Read
                 // lets others read while it is open.
-                using (System.IO.FileStream m_stream = new System.IO.FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read, KBYTE))
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read, KBYTE))
                 {
                     // 移动数据的访问索引，目的是保证添加的数据是追加到最后面的
-                    if (m_stream.Length > 0)
+                    if (fileStream.Length > 0)
                     {
-                        m_stream.Position = m_stream.Length;
+                        fileStream.Position = fileStream.Length;
                     }
-                    m_stream.Write(m_buffer, 0, m_bufferCount);
+                    fileStream.Write(m_buffer, 0, m_bufferCount);
                 }
             }
             catch { throw; }

@@ -944,27 +944,27 @@ namespace telvenia.io
             // The checksum is the low byte of the sum written as two ASCII characters, from 0x30
             // upward. For example, 171 = 0xAB gives 0x30+10 = ':' and 0x30+11 = ';', not hex
             // letters.
-            UInt32 ch = Bits.GetAdd32(this.BaseBuffer, 0, this.Count);
-            ch %= 256;
-            byte[] cs = new byte[2];
-            cs[0] = (byte)(0x30 + (ch / 16));    //BCC1,商
-            cs[1] = (byte)(0x30 + (ch % 16));    //BCC2,余数
-            this.Write(cs);
+            UInt32 sum = Bits.GetAdd32(this.BaseBuffer, 0, this.Count);
+            sum %= 256;
+            byte[] checksum = new byte[2];
+            checksum[0] = (byte)(0x30 + (sum / 16));    //BCC1,商
+            checksum[1] = (byte)(0x30 + (sum % 16));    //BCC2,余数
+            this.Write(checksum);
         }
 
         protected void WriteCrc16(bool _reverse)
         {
             UInt16 crc = Crc.CalcCrc16(this.BaseBuffer, 0, this.Count);
-            byte[] crc8 = new byte[2];
+            byte[] crcBytes = new byte[2];
             // The low byte comes first by default. _reverse puts the high byte first, so 0x1234 is
             // written as 34 12, or 12 34 when reversed.
-            crc8[0] = (byte)(crc % 256);
-            crc8[1] = (byte)(crc / 256);
+            crcBytes[0] = (byte)(crc % 256);
+            crcBytes[1] = (byte)(crc / 256);
             if (_reverse)
             {
-                Array.Reverse(crc8);
+                Array.Reverse(crcBytes);
             }
-            this.Write(crc8);
+            this.Write(crcBytes);
         }
 
         protected void WriteCrc8()
@@ -989,9 +989,9 @@ namespace telvenia.io
             if (!IsReadable(_count))
                 return null;
 
-            byte[] temp = new byte[_count];
-            this.ReadProtect(temp, 0, _count);
-            return temp;
+            byte[] result = new byte[_count];
+            this.ReadProtect(result, 0, _count);
+            return result;
         }
 
         /// <summary>
@@ -1870,15 +1870,15 @@ namespace telvenia.io
             if ((_bccIndex + 2) > this.Count)
                 return false;
 
-            UInt32 ch = Bits.GetAdd32(this.BaseBuffer, _index, _length);
-            ch %= 256;
-            byte[] cs = new byte[2];
+            UInt32 sum = Bits.GetAdd32(this.BaseBuffer, _index, _length);
+            sum %= 256;
+            byte[] checksum = new byte[2];
             // This rebuilds the two ASCII characters exactly as WriteSum1 does, so 0xAB is
             // expected as ':' ';'.
-            cs[0] = (byte)(0x30 + (ch / 16));    //BCC1,商
-            cs[1] = (byte)(0x30 + (ch % 16));    //BCC2,余数
+            checksum[0] = (byte)(0x30 + (sum / 16));    //BCC1,商
+            checksum[1] = (byte)(0x30 + (sum % 16));    //BCC2,余数
 
-            return IsMatch(cs, _bccIndex);
+            return IsMatch(checksum, _bccIndex);
         }
 
         internal bool CheckCrc16(int _index, int _length, int _bccIndex, bool _reverse)
@@ -1887,16 +1887,16 @@ namespace telvenia.io
                 return false;
 
             UInt16 crc = Crc.CalcCrc16(this.BaseBuffer, _index, _length);
-            byte[] crc8 = new byte[2];
-            crc8[0] = (byte)(crc % 256);
-            crc8[1] = (byte)(crc / 256);
-            crc8 = BitConverter.GetBytes(crc);
+            byte[] crcBytes = new byte[2];
+            crcBytes[0] = (byte)(crc % 256);
+            crcBytes[1] = (byte)(crc / 256);
+            crcBytes = BitConverter.GetBytes(crc);
             if (_reverse)
             {
-                Array.Reverse(crc8);
+                Array.Reverse(crcBytes);
             }
 
-            return IsMatch(crc8, _bccIndex);
+            return IsMatch(crcBytes, _bccIndex);
         }
 
         internal bool CheckCrc8(int _index, int _length, int _bccIndex)
@@ -1917,12 +1917,12 @@ namespace telvenia.io
                 return false;
 
             UInt16 crc = Crc.CalcCrc16(this.BaseBuffer, _index, _length);
-            byte[] crc8 = new byte[2];
+            byte[] crcBytes = new byte[2];
             // The low byte comes first, with no reverse option, so 0x1234 is expected as 34 12.
-            crc8[0] = (byte)(crc % 256);
-            crc8[1] = (byte)(crc / 256);
+            crcBytes[0] = (byte)(crc % 256);
+            crcBytes[1] = (byte)(crc / 256);
 
-            return IsMatch(crc8, _bccIndex);
+            return IsMatch(crcBytes, _bccIndex);
         }
         #endregion
         #endregion // 数据校验、运算以及读写方法

@@ -179,8 +179,8 @@ namespace telvenia.io
         private void ReadVer1(FileStream _fs)
         {
             _fs.Position = 512;
-            int num = _fs.ReadInt32();
-            for (int i = 0; i < num; i++)
+            int count = _fs.ReadInt32();
+            for (int i = 0; i < count; i++)
             {
                 string key = _fs.ReadString();
                 string value = _fs.ReadString();

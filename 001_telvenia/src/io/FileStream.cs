@@ -244,12 +244,12 @@ namespace telvenia.io
             Byte[] arrayBytes = new Byte[_count];
             // The source stream's position is saved and restored, so copying out of it does not
             // disturb the caller's read or write cursor.
-            Int64 ownPosition = _stream.Position;
+            Int64 sourcePosition = _stream.Position;
             _stream.Position = _index;
             // The return value of Read is ignored. If the source returns fewer bytes than asked,
             // the tail of arrayBytes stays zero and is still written.
             _stream.Read(arrayBytes, 0, _count);
-            _stream.Position = ownPosition;
+            _stream.Position = sourcePosition;
 
             this.WriteCore(arrayBytes, 0, arrayBytes.Length);
         }
@@ -265,12 +265,12 @@ namespace telvenia.io
             }
             // Cryptographic random bytes are used, so the padding carries no pattern. The
             // generator is disposed straight after the single fill.
-            System.Security.Cryptography.RandomNumberGenerator r = System.Security.Cryptography.RandomNumberGenerator.Create();
-            byte[] temp = new byte[_count];
-            r.GetBytes(temp);
-            r.Dispose();
-            WriteCore(temp, 0, temp.Length);
-            temp = null;
+            System.Security.Cryptography.RandomNumberGenerator random = System.Security.Cryptography.RandomNumberGenerator.Create();
+            byte[] randomBytes = new byte[_count];
+            random.GetBytes(randomBytes);
+            random.Dispose();
+            WriteCore(randomBytes, 0, randomBytes.Length);
+            randomBytes = null;
         }
 
         /// <summary>
@@ -585,10 +585,10 @@ namespace telvenia.io
         protected Int32 ReadCore(Byte[] _data, Int32 _index, Int32 _count)
         {
             long lastPosition = m_fstream.Position;
-            int r = m_fstream.Read(_data, _index, _count);
+            int readCount = m_fstream.Read(_data, _index, _count);
             //跳过已读取的数据;
-            m_fstream.Position = lastPosition + r;
-            return r;
+            m_fstream.Position = lastPosition + readCount;
+            return readCount;
         }
         /// <summary>
         /// 从流中读指定数量的字节; 读取成功后缓冲区的位置会加长;
