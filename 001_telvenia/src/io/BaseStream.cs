@@ -632,8 +632,7 @@ namespace telvenia.io
             }
 
             // 复制数据
-            int boxIndex = Count;
-            Buffer.BlockCopy(_data, _index, m_buffer, boxIndex, left);
+            Buffer.BlockCopy(_data, _index, m_buffer, Count, left);
             m_bufferCount += left;
             return true;
         }
@@ -970,8 +969,7 @@ namespace telvenia.io
                 // called without a wildcard, so every byte must match.
                 if (m_buffer[i] == _value[0])
                 {
-                    bool m_isMatch = IsMatch(_value, i);
-                    if (m_isMatch)
+                    if (IsMatch(_value, i))
                     {
                         return i;
                     }

@@ -603,8 +603,7 @@ namespace telvenia.io
         {
             // BcdConverter cuts or extends the digits to _length, so the bytes written depend on
             // _length and not on the string's size.
-            byte[] bcd = BcdConverter.GetBCD(_value, _length);
-            this.Write(bcd);
+            this.Write(BcdConverter.GetBCD(_value, _length));
         }
 
         /// <summary>
@@ -615,8 +614,7 @@ namespace telvenia.io
         /// <param name="_containsDayOfWeek"></param>
         public void WriteBcdDateTime(DateTime _value, bool _longYear, bool _containsDayOfWeek)
         {
-            byte[] bcd = BcdConverter.GetBCD(_value, _longYear, _containsDayOfWeek);
-            this.Write(bcd);
+            this.Write(BcdConverter.GetBCD(_value, _longYear, _containsDayOfWeek));
         }
 
         /// <summary>
@@ -633,8 +631,7 @@ namespace telvenia.io
             {
                 fmt = "yyyyMMdd";
             }
-            byte[] bcd = BcdConverter.GetBCD(_value, fmt);
-            this.Write(bcd);
+            this.Write(BcdConverter.GetBCD(_value, fmt));
         }
 
         /// <summary>
@@ -644,9 +641,7 @@ namespace telvenia.io
         public void WriteBcdTime(DateTime _value)
         {
             // "HH" is the 24-hour clock, so 3 BCD bytes cover 00 to 23 hours.
-            string fmt = "HHmmss";
-            byte[] bcd = BcdConverter.GetBCD(_value, fmt);
-            this.Write(bcd);
+            this.Write(BcdConverter.GetBCD(_value, "HHmmss"));
         }
         #endregion //写入
 
@@ -666,8 +661,7 @@ namespace telvenia.io
 
             // Without trimming, leading zero digits are kept, so the text length is twice the byte
             // count.
-            String s = BcdConverter.FromBCD(bcd, 0, bcd.Length, false);
-            return s;
+            return BcdConverter.FromBCD(bcd, 0, bcd.Length, false);
         }
 
         public String ReadBCD(int _length, bool _trimLeft)
@@ -676,8 +670,7 @@ namespace telvenia.io
             if (bcd == null)
                 return string.Empty;
 
-            String s = BcdConverter.FromBCD(bcd, 0, bcd.Length, _trimLeft);
-            return s;
+            return BcdConverter.FromBCD(bcd, 0, bcd.Length, _trimLeft);
         }
 
         /// <summary>
@@ -694,8 +687,7 @@ namespace telvenia.io
             if (bcd == null)
                 return DateTime.MinValue;
 
-            DateTime dt = BcdConverter.ToDate(bcd, 0, _longYear);
-            return dt;
+            return BcdConverter.ToDate(bcd, 0, _longYear);
         }
 
         /// <summary>
@@ -708,8 +700,7 @@ namespace telvenia.io
             if (bcd == null)
                 return DateTime.MinValue;
 
-            DateTime dt = BcdConverter.ToTime(bcd, 0);
-            return dt;
+            return BcdConverter.ToTime(bcd, 0);
         }
         
         /// <summary>
@@ -730,8 +721,7 @@ namespace telvenia.io
             if (bcd == null)
                 return DateTime.MinValue;
 
-            DateTime dt = BcdConverter.ToDateTime(bcd, 0, _longYear, _containsDayOfWeek);
-            return dt;
+            return BcdConverter.ToDateTime(bcd, 0, _longYear, _containsDayOfWeek);
         }
         #endregion //读取
 
@@ -809,8 +799,7 @@ namespace telvenia.io
         {
             // Every writer below checks from offset 0 to Count, so it must be called last, after
             // the whole frame body, and it covers any header as well.
-            byte xor = (byte)Bits.GetXor(this.BaseBuffer, 0, this.Count);
-            this.Write(xor);
+            this.Write((byte)Bits.GetXor(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -820,8 +809,7 @@ namespace telvenia.io
         protected void WriteAdd()
         {
             // Only the lowest byte of the 32-bit sum is kept; 0x1234 is written as 0x34.
-            byte add = (byte)Bits.GetAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write(add);
+            this.Write((byte)Bits.GetAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -831,8 +819,7 @@ namespace telvenia.io
         protected void WriteAdd16()
         {
             // The low 16 bits of the sum are written in stream order.
-            UInt16 add16 = (UInt16)Bits.GetAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write(add16);
+            this.Write((UInt16)Bits.GetAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -840,8 +827,7 @@ namespace telvenia.io
         /// </summary>
         protected void WriteAdd32()
         {
-            UInt32 add = Bits.GetAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write(add);
+            this.Write(Bits.GetAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -887,8 +873,7 @@ namespace telvenia.io
         /// </summary>
         protected void WriteHAdd()
         {
-            UInt32 add32 = Bits.GetHAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write((byte)add32);
+            this.Write((byte)Bits.GetHAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -896,8 +881,7 @@ namespace telvenia.io
         /// </summary>
         protected void WriteHAdd16()
         {
-            UInt32 add32 = Bits.GetHAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write((UInt16)add32);
+            this.Write((UInt16)Bits.GetHAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -905,8 +889,7 @@ namespace telvenia.io
         /// </summary>
         protected void WriteHAdd32()
         {
-            UInt32 add32 = Bits.GetHAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write(add32);
+            this.Write(Bits.GetHAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -914,8 +897,7 @@ namespace telvenia.io
         /// </summary>
         protected void WriteLAdd()
         {
-            UInt32 add32 = Bits.GetLAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write((byte)add32);
+            this.Write((byte)Bits.GetLAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -923,8 +905,7 @@ namespace telvenia.io
         /// </summary>
         protected void WriteLAdd16()
         {
-            UInt32 add32 = Bits.GetLAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write((UInt16)add32);
+            this.Write((UInt16)Bits.GetLAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -932,8 +913,7 @@ namespace telvenia.io
         /// </summary>
         protected void WriteLAdd32()
         {
-            UInt32 add32 = Bits.GetLAdd32(this.BaseBuffer, 0, this.Count);
-            this.Write(add32);
+            this.Write(Bits.GetLAdd32(this.BaseBuffer, 0, this.Count));
         }
 
         /// <summary>
@@ -970,8 +950,7 @@ namespace telvenia.io
         protected void WriteCrc8()
         {
             // The "CRC8" value is the low byte of the 16-bit CRC, not a separate 8-bit CRC.
-            UInt16 crc = Crc.CalcCrc16(this.BaseBuffer, 0, this.Count);
-            this.Write((byte)(crc & 0xFF));
+            this.Write((byte)(Crc.CalcCrc16(this.BaseBuffer, 0, this.Count) & 0xFF));
         }
         #endregion // 写入运算的方法
 
@@ -1673,8 +1652,7 @@ namespace telvenia.io
         {
             // The XOR covers only _index to _index+_length, unlike the writers, which always start
             // at 0.
-            byte xor = (byte)Bits.GetXor(this.BaseBuffer, _index, _length);
-            if (xor == this.BaseBuffer[_bccIndex])
+            if ((byte)Bits.GetXor(this.BaseBuffer, _index, _length) == this.BaseBuffer[_bccIndex])
                 return true;
 
             return false;
@@ -1682,8 +1660,7 @@ namespace telvenia.io
 
         internal bool CheckAdd(int _index, int _length, int _bccIndex)
         {
-            byte add = (byte)Bits.GetAdd32(this.BaseBuffer, _index, _length);
-            if (add == this.BaseBuffer[_bccIndex])
+            if ((byte)Bits.GetAdd32(this.BaseBuffer, _index, _length) == this.BaseBuffer[_bccIndex])
                 return true;
 
             return false;
@@ -1710,8 +1687,7 @@ namespace telvenia.io
 
             // The expected bytes are built in stream order, matching WriteAdd16, and compared in
             // place.
-            UInt16 add16 = (UInt16)Bits.GetAdd32(this.BaseBuffer, _index, _length);
-            byte[] buffer = BitConverter.GetBytes(add16);
+            byte[] buffer = BitConverter.GetBytes((UInt16)Bits.GetAdd32(this.BaseBuffer, _index, _length));
             if (this.Endian != SystemEndian)
             {
                 Array.Reverse(buffer);
@@ -1724,8 +1700,7 @@ namespace telvenia.io
             if ((_bccIndex + 4) > this.Count)  //4 表示检验码的长度
                 return false;
 
-            UInt32 add = Bits.GetAdd32(this.BaseBuffer, _index, _length);
-            byte[] buffer = BitConverter.GetBytes(add);
+            byte[] buffer = BitConverter.GetBytes(Bits.GetAdd32(this.BaseBuffer, _index, _length));
             if (this.Endian != SystemEndian)
             {
                 Array.Reverse(buffer);
@@ -1790,8 +1765,7 @@ namespace telvenia.io
             if (_bccIndex >= this.Count)
                 return false;
 
-            byte HAdd = (byte)Bits.GetHAdd32(this.BaseBuffer, _index, _length);
-            if (HAdd == this.BaseBuffer[_bccIndex])
+            if ((byte)Bits.GetHAdd32(this.BaseBuffer, _index, _length) == this.BaseBuffer[_bccIndex])
                 return true;
 
             return false;
@@ -1802,8 +1776,7 @@ namespace telvenia.io
             if ((_bccIndex + 2) > this.Count)  //2 表示检验码的长度
                 return false;
 
-            UInt16 add16 = (UInt16)Bits.GetHAdd32(this.BaseBuffer, _index, _length);
-            byte[] buffer = BitConverter.GetBytes(add16);
+            byte[] buffer = BitConverter.GetBytes((UInt16)Bits.GetHAdd32(this.BaseBuffer, _index, _length));
             if (this.Endian != SystemEndian)
             {
                 Array.Reverse(buffer);
@@ -1816,8 +1789,7 @@ namespace telvenia.io
             if ((_bccIndex + 4) > this.Count)  //4 表示检验码的长度
                 return false;
 
-            UInt32 add = Bits.GetHAdd32(this.BaseBuffer, _index, _length);
-            byte[] buffer = BitConverter.GetBytes(add);
+            byte[] buffer = BitConverter.GetBytes(Bits.GetHAdd32(this.BaseBuffer, _index, _length));
             if (this.Endian != SystemEndian)
             {
                 Array.Reverse(buffer);
@@ -1830,8 +1802,7 @@ namespace telvenia.io
             if (_bccIndex >= this.Count)
                 return false;
 
-            byte LAdd = (byte)Bits.GetLAdd32(this.BaseBuffer, _index, _length);
-            if (LAdd == this.BaseBuffer[_bccIndex])
+            if ((byte)Bits.GetLAdd32(this.BaseBuffer, _index, _length) == this.BaseBuffer[_bccIndex])
                 return true;
 
             return false;
@@ -1842,8 +1813,7 @@ namespace telvenia.io
             if ((_bccIndex + 2) > this.Count)  //2 表示检验码的长度
                 return false;
 
-            UInt16 add16 = (UInt16)Bits.GetLAdd32(this.BaseBuffer, _index, _length);
-            byte[] buffer = BitConverter.GetBytes(add16);
+            byte[] buffer = BitConverter.GetBytes((UInt16)Bits.GetLAdd32(this.BaseBuffer, _index, _length));
             if (this.Endian != SystemEndian)
             {
                 Array.Reverse(buffer);
@@ -1856,8 +1826,7 @@ namespace telvenia.io
             if ((_bccIndex + 4) > this.Count)  //4 表示检验码的长度
                 return false;
 
-            UInt32 add = Bits.GetLAdd32(this.BaseBuffer, _index, _length);
-            byte[] buffer = BitConverter.GetBytes(add);
+            byte[] buffer = BitConverter.GetBytes(Bits.GetLAdd32(this.BaseBuffer, _index, _length));
             if (this.Endian != SystemEndian)
             {
                 Array.Reverse(buffer);

@@ -102,8 +102,7 @@ namespace telvenia.io
             }
             else
             {
-                string ctlText = GetControlEditText(_control);
-                if (ctlText != null)
+                if (GetControlEditText(_control) != null)
                 {
                     // The stored value is the control's Text, not the string returned by the
                     // override; the override only decides whether the control counts as handled.
@@ -159,8 +158,7 @@ namespace telvenia.io
                 return false;
             }
 
-            int num = FileHelper.ReadFileVersion(fs, type_id);
-            if (num == 1)
+            if (FileHelper.ReadFileVersion(fs, type_id) == 1)
             {
                 ReadVer1(fs);
             }

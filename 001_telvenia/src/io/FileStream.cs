@@ -606,8 +606,7 @@ namespace telvenia.io
                 return null;
             }
 
-            Byte[] array = ReadCore(_count);
-            return array;
+            return ReadCore(_count);
         }
         /// <summary>
         /// 从流中读取指定数量的字节;
@@ -629,9 +628,7 @@ namespace telvenia.io
             {
                 return 0;
             }
-            Int32 readCount = ReadCore(_data, _index, _count);
-
-            return readCount;
+            return ReadCore(_data, _index, _count);
         }
         /// <summary>
         /// 流中读取布尔值; - 读取 1 个字节;
@@ -643,8 +640,7 @@ namespace telvenia.io
             {
                 return false;
             }
-            byte[] data = ReadCore( 1 );
-            if( data[0] == 0 )
+            if( ReadCore( 1 )[0] == 0 )
             {
                 return false;
             }
@@ -659,8 +655,7 @@ namespace telvenia.io
             {
                 return 0;
             }
-            byte[] data = ReadCore(1);
-            return data[0];
+            return ReadCore(1)[0];
         }
         /// <summary>
         /// 从此流中读取两个字节并使流的当前位置提升两个字节;

@@ -174,8 +174,7 @@ namespace telvenia.io
         {
             // The true argument makes fileName the object's current file after the save. A failed
             // write throws through ThrowExceptionForHR.
-            int hr = AsPersist.Save(fileName, true);
-            Marshal.ThrowExceptionForHR(hr);
+            Marshal.ThrowExceptionForHR(AsPersist.Save(fileName, true));
         }
     }
 }
