@@ -774,12 +774,12 @@ namespace telvenia.io
             // BitConverter yields machine order, so the bytes are reversed when the chosen Endian
             // differs. That makes the pattern match values stored in the chosen order:
             // FindInt32(1) with Endian Big on a little-endian machine searches for 00 00 00 01.
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找双字节数据，开始搜索的索引是0，按默认的次序查找
@@ -789,12 +789,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt16(short _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找无符号双字节数据，开始搜索的索引是0，按默认的次序查找
@@ -803,12 +803,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt16(ushort _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找无符号双字节数据，开始搜索的索引是0，按默认的次序查找
@@ -818,12 +818,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt16(ushort _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找4字节数据，开始搜索的索引是0，按默认的次序查找
@@ -832,12 +832,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt32(int _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找4字节数据，开始搜索的索引是0，按默认的次序查找
@@ -847,12 +847,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt32(int _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找无符号4字节数据，开始搜索的索引是0，按默认的次序查找
@@ -861,12 +861,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt32(uint _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找无符号4字节数据，开始搜索的索引是0，按默认的次序查找
@@ -876,12 +876,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt32(uint _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找8字节数据，开始搜索的索引是0，按默认的次序查找
@@ -890,12 +890,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt64(long _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找8字节数据，开始搜索的索引是0，按默认的次序查找
@@ -905,12 +905,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt64(long _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找无符号8字节数据，开始搜索的索引是0，按默认的次序查找
@@ -919,12 +919,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt64(ulong _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找无符号8字节数据，开始搜索的索引是0，按默认的次序查找
@@ -934,12 +934,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt64(ulong _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找一组数据，开始搜索的索引是0
