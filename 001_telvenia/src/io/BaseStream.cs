@@ -285,12 +285,12 @@ namespace telvenia.io
                 return;
             }
 
-            byte[] m_recvData = m_buffer;
+            byte[] oldBuffer = m_buffer;
             m_bufferSize = _newSize;
             m_buffer = new byte[m_bufferSize];
             // The whole old array is copied, not just Count bytes, so bytes past Count survive a
             // resize.
-            Buffer.BlockCopy(m_recvData, 0, m_buffer, 0, m_recvData.Length);
+            Buffer.BlockCopy(oldBuffer, 0, m_buffer, 0, oldBuffer.Length);
         }
         /// <summary>
         /// 增加缓冲区的大小
@@ -632,8 +632,7 @@ namespace telvenia.io
             }
 
             // 复制数据
-            int boxIndex = Count;
-            Buffer.BlockCopy(_data, _index, m_buffer, boxIndex, left);
+            Buffer.BlockCopy(_data, _index, m_buffer, Count, left);
             m_bufferCount += left;
             return true;
         }
@@ -735,9 +734,9 @@ namespace telvenia.io
                 return new byte[0];
             }
 
-            byte[] m_result = new byte[m_bufferCount];
-            Buffer.BlockCopy(m_buffer, 0, m_result, 0, m_bufferCount);
-            return m_result;
+            byte[] result = new byte[m_bufferCount];
+            Buffer.BlockCopy(m_buffer, 0, result, 0, m_bufferCount);
+            return result;
         }
         /// <summary>
         /// 查找单字节数据，开始搜索的索引是0
@@ -775,12 +774,12 @@ namespace telvenia.io
             // BitConverter yields machine order, so the bytes are reversed when the chosen Endian
             // differs. That makes the pattern match values stored in the chosen order:
             // FindInt32(1) with Endian Big on a little-endian machine searches for 00 00 00 01.
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找双字节数据，开始搜索的索引是0，按默认的次序查找
@@ -790,12 +789,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt16(short _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找无符号双字节数据，开始搜索的索引是0，按默认的次序查找
@@ -804,12 +803,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt16(ushort _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找无符号双字节数据，开始搜索的索引是0，按默认的次序查找
@@ -819,12 +818,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt16(ushort _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找4字节数据，开始搜索的索引是0，按默认的次序查找
@@ -833,12 +832,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt32(int _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找4字节数据，开始搜索的索引是0，按默认的次序查找
@@ -848,12 +847,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt32(int _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找无符号4字节数据，开始搜索的索引是0，按默认的次序查找
@@ -862,12 +861,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt32(uint _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找无符号4字节数据，开始搜索的索引是0，按默认的次序查找
@@ -877,12 +876,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt32(uint _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找8字节数据，开始搜索的索引是0，按默认的次序查找
@@ -891,12 +890,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt64(long _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找8字节数据，开始搜索的索引是0，按默认的次序查找
@@ -906,12 +905,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindInt64(long _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找无符号8字节数据，开始搜索的索引是0，按默认的次序查找
@@ -920,12 +919,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt64(ulong _value)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, 0);
+            return FindBytes(pattern, 0);
         }
         /// <summary>
         /// 查找无符号8字节数据，开始搜索的索引是0，按默认的次序查找
@@ -935,12 +934,12 @@ namespace telvenia.io
         /// <returns>找到的索引下标</returns>
         public int FindUInt64(ulong _value, int _index)
         {
-            byte[] box = BitConverter.GetBytes(_value);
+            byte[] pattern = BitConverter.GetBytes(_value);
             if (m_endian != m_endianSys)
             {
-                Array.Reverse(box);
+                Array.Reverse(pattern);
             }
-            return FindBytes(box, _index);
+            return FindBytes(pattern, _index);
         }
         /// <summary>
         /// 查找一组数据，开始搜索的索引是0
@@ -970,8 +969,7 @@ namespace telvenia.io
                 // called without a wildcard, so every byte must match.
                 if (m_buffer[i] == _value[0])
                 {
-                    bool m_isMatch = IsMatch(_value, i);
-                    if (m_isMatch)
+                    if (IsMatch(_value, i))
                     {
                         return i;
                     }
@@ -1047,36 +1045,36 @@ namespace telvenia.io
                 return false;
             }
 
-            bool m_ignored = false;
-            byte m_ignore = 0;
+            bool ignoreEnabled = false;
+            byte ignoreByte = 0;
             // Only 0 to 255 turns on the wildcard; -1 or any other value means an exact compare.
             // With _ignore 0xFF, the pattern 01 FF 03 matches 01 xx 03 for any middle byte.
             if (_ignore >= 0 && _ignore <= 255)
             {
-                m_ignored = true;
-                m_ignore = (byte)_ignore;
+                ignoreEnabled = true;
+                ignoreByte = (byte)_ignore;
             }
 
             // 逐一匹配指定的字符串
             bool ret = true;
-            int index2 = _index;
+            int bufferIndex = _index;
             for (int i = 0, j = _value.Length; i < j; ++i)
             {
-                if (m_ignored)
+                if (ignoreEnabled)
                 {
-                    if (_value[i] == m_ignore)
+                    if (_value[i] == ignoreByte)
                     {
-                        ++index2;
+                        ++bufferIndex;
                         continue;
                     }
                 }
 
-                if (m_buffer[index2] != _value[i])
+                if (m_buffer[bufferIndex] != _value[i])
                 {
                     ret = false;
                     break;
                 }
-                ++index2;
+                ++bufferIndex;
             }
             return ret;
         }
@@ -1259,14 +1257,14 @@ namespace telvenia.io
             {
                 // Append mode adds to the end of an existing file or creates it; FileShare.Read
                 // lets others read while it is open.
-                using (System.IO.FileStream m_stream = new System.IO.FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read, KBYTE))
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read, KBYTE))
                 {
                     // 移动数据的访问索引，目的是保证添加的数据是追加到最后面的
-                    if (m_stream.Length > 0)
+                    if (fileStream.Length > 0)
                     {
-                        m_stream.Position = m_stream.Length;
+                        fileStream.Position = fileStream.Length;
                     }
-                    m_stream.Write(m_buffer, 0, m_bufferCount);
+                    fileStream.Write(m_buffer, 0, m_bufferCount);
                 }
             }
             catch { throw; }
