@@ -1741,7 +1741,7 @@ namespace telvenia.drawing
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
 
-            d2 = (int)gdiEffect.GetDC(_image, d1);
+            d2 = gdiEffect.GetDC(_image, d1);
 
             // The source and destination sizes are both the image size here, so the image is
             // blended unscaled at (_x, _y).
@@ -1777,7 +1777,7 @@ namespace telvenia.drawing
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
 
-            d2 = (int)gdiEffect.GetDC(_image, d1);
+            d2 = gdiEffect.GetDC(_image, d1);
 
             // The whole image is blended into the destination box, scaled to _width by _height.
             Win32Api.AlphaBlend(d1, _x, _y, _width, _height,
@@ -1809,7 +1809,7 @@ namespace telvenia.drawing
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
 
-            d2 = (int)gdiEffect.GetDC(_image, d1);
+            d2 = gdiEffect.GetDC(_image, d1);
 
             Win32Api.AlphaBlend(d1, _rect.X, _rect.Y, _rect.Width, _rect.Height,
                 d2, 0, 0, size.Width, size.Height,
@@ -1841,7 +1841,7 @@ namespace telvenia.drawing
             ptrDestDC = m_buffG.GetHdc();
             d1 = (int)ptrDestDC;
 
-            d2 = (int)gdiEffect.GetDC(_image, d1);
+            d2 = gdiEffect.GetDC(_image, d1);
 
             Win32Api.AlphaBlend(d1, _destRect.X, _destRect.Y, _destRect.Width, _destRect.Height,
                 d2, _srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height,

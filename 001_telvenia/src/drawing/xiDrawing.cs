@@ -74,7 +74,7 @@ namespace telvenia.drawing
             {
                 if (_index >= 0 && _index < m_items.Count)
                 {
-                    return (Font)m_items[_index];
+                    return m_items[_index];
                 }
                 else
                     return null;
@@ -775,7 +775,7 @@ namespace telvenia.drawing
             {
                 if (_index >= 0 && _index < m_items.Count)
                 {
-                    return (Pen)m_items[_index];
+                    return m_items[_index];
                 }
                 else
                     return new Pen(Color.Black, 1.0f);
@@ -1318,7 +1318,7 @@ namespace telvenia.drawing
             {
                 if (_index >= 0 && _index < m_items.Count)
                 {
-                    return (glTile)m_items[_index];
+                    return m_items[_index];
                 }
                 else
                     return null;
