@@ -1730,16 +1730,13 @@ namespace telvenia.drawing
             int d2 = 0;
             Size size = _image.Size;
 
-            IntPtr ptrDestDC;
-
             BlendFunction blendFunc = new BlendFunction();
             blendFunc.SourceConstantAlpha = 255;
             blendFunc.AlphaFormat = 1;
 
             // GetHdc locks the Graphics for GDI use. It must be matched by ReleaseHdc below, and
             // no GDI+ drawing may be done on m_buffG in between.
-            ptrDestDC = m_buffG.GetHdc();
-            d1 = (int)ptrDestDC;
+            d1 = (int)m_buffG.GetHdc();
 
             d2 = gdiEffect.GetDC(_image, d1);
 
@@ -1768,14 +1765,11 @@ namespace telvenia.drawing
             int d2 = 0;
             Size size = _image.Size;
 
-            IntPtr ptrDestDC;
-
             BlendFunction blendFunc = new BlendFunction();
             blendFunc.SourceConstantAlpha = 255;
             blendFunc.AlphaFormat = 1;
 
-            ptrDestDC = m_buffG.GetHdc();
-            d1 = (int)ptrDestDC;
+            d1 = (int)m_buffG.GetHdc();
 
             d2 = gdiEffect.GetDC(_image, d1);
 
@@ -1800,14 +1794,11 @@ namespace telvenia.drawing
             int d2 = 0;
             Size size = _image.Size;
 
-            IntPtr ptrDestDC;
-
             BlendFunction blendFunc = new BlendFunction();
             blendFunc.SourceConstantAlpha = 255;
             blendFunc.AlphaFormat = 1;
 
-            ptrDestDC = m_buffG.GetHdc();
-            d1 = (int)ptrDestDC;
+            d1 = (int)m_buffG.GetHdc();
 
             d2 = gdiEffect.GetDC(_image, d1);
 
@@ -1832,14 +1823,11 @@ namespace telvenia.drawing
             int d2 = 0;
             Size size = _image.Size;
 
-            IntPtr ptrDestDC;
-
             BlendFunction blendFunc = new BlendFunction();
             blendFunc.SourceConstantAlpha = 255;
             blendFunc.AlphaFormat = 1;
 
-            ptrDestDC = m_buffG.GetHdc();
-            d1 = (int)ptrDestDC;
+            d1 = (int)m_buffG.GetHdc();
 
             d2 = gdiEffect.GetDC(_image, d1);
 

@@ -624,8 +624,7 @@ namespace telvenia.drawing
                 Bitmap bitmap = (Bitmap)Image.FromStream(ms);
                 ms = null;
                 // 添加图像
-                glImage _item = new glImage(_name, bitmap);
-                AddCore(_item);
+                AddCore(new glImage(_name, bitmap));
             }
             catch
             {
@@ -645,8 +644,7 @@ namespace telvenia.drawing
             // 加载图像
             try
             {
-                byte[] _byte = File.ReadAllBytes(_imageFile);
-                Add(_name, _byte);
+                Add(_name, File.ReadAllBytes(_imageFile));
             }
             catch
             {
@@ -675,8 +673,7 @@ namespace telvenia.drawing
         /// <param name="_key">数据名称</param>
         public void Remove(string _key)
         {
-            int _index = IndexOf(_key);
-            RemoveAt(_index);
+            RemoveAt(IndexOf(_key));
         }
 
         /// <summary>
