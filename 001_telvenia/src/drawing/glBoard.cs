@@ -765,10 +765,10 @@ namespace telvenia.drawing
 
             int i;
             int count = 0;
-            int s_count = 0;
-            int x;
-            x = 0;
-            i = x;
+            int rowCount = 0;
+            int rowStart;
+            rowStart = 0;
+            i = rowStart;
             while (i < len)
             {
                 // Format32bppArgb stores each pixel in memory as B, G, R, A, so the color is
@@ -779,17 +779,17 @@ namespace telvenia.drawing
                 buff[i + 3] = (byte)(_color.A);
                 i = i + 4;
                 count++;
-                // After Width pixels the write position jumps to the start of the next row, x plus
+                // After Width pixels the write position jumps to the start of the next row, rowStart plus
                 // Stride, skipping the padding. For example, with Width=3 and Stride=16, bytes 0
                 // to 11 are written, then row two starts at byte 16.
                 if (count >= _region.Width)
                 {
-                    x += bmpData.Stride;
-                    i = x;
+                    rowStart += bmpData.Stride;
+                    i = rowStart;
                     count = 0;
-                    s_count++;
+                    rowCount++;
                     // The loop ends after Height rows, even when len would allow more bytes.
-                    if (s_count >= _region.Height) { break; }
+                    if (rowCount >= _region.Height) { break; }
                 }
             }
 
@@ -971,11 +971,11 @@ namespace telvenia.drawing
         {
             if (m_buffSize.Width == 0 || m_buffSize.Height == 0) { return; }
 
-            Rectangle rc1 = new Rectangle(_x, _y, m_buffSize.Width, m_buffSize.Height);
-            Rectangle rc2 = new Rectangle(0, 0, m_buffSize.Width, m_buffSize.Height);
+            Rectangle destRect = new Rectangle(_x, _y, m_buffSize.Width, m_buffSize.Height);
+            Rectangle srcRect = new Rectangle(0, 0, m_buffSize.Width, m_buffSize.Height);
             // Source and destination are the same size, so the buffer is copied unscaled to (_x,
             // _y).
-            _g.DrawImage(m_buff, rc1, rc2, GraphicsUnit.Pixel);
+            _g.DrawImage(m_buff, destRect, srcRect, GraphicsUnit.Pixel);
         }
 
         /// <summary>
@@ -989,10 +989,10 @@ namespace telvenia.drawing
         public void Present(Graphics _g, int _x, int _y, int _width, int _height)
         {
             if (m_buffSize.Width == 0 || m_buffSize.Height == 0) { return; }
-            Rectangle rc1 = new Rectangle(_x, _y, _width, _height);
-            Rectangle rc2 = new Rectangle(0, 0, m_buffSize.Width, m_buffSize.Height);
+            Rectangle destRect = new Rectangle(_x, _y, _width, _height);
+            Rectangle srcRect = new Rectangle(0, 0, m_buffSize.Width, m_buffSize.Height);
             // The whole buffer is stretched or shrunk to fit _width by _height.
-            _g.DrawImage(m_buff, rc1, rc2, GraphicsUnit.Pixel);
+            _g.DrawImage(m_buff, destRect, srcRect, GraphicsUnit.Pixel);
         }
 
         /// <summary>
@@ -1003,8 +1003,8 @@ namespace telvenia.drawing
         public void Present(Graphics _g, Rectangle _dest)
         {
             if (m_buffSize.Width == 0 || m_buffSize.Height == 0) { return; }
-            Rectangle rc2 = new Rectangle(0, 0, m_buffSize.Width, m_buffSize.Height);
-            _g.DrawImage(m_buff, _dest, rc2, GraphicsUnit.Pixel);
+            Rectangle srcRect = new Rectangle(0, 0, m_buffSize.Width, m_buffSize.Height);
+            _g.DrawImage(m_buff, _dest, srcRect, GraphicsUnit.Pixel);
         }
 
         /// <summary>
@@ -1017,10 +1017,10 @@ namespace telvenia.drawing
         public void Present(Graphics _g, Rectangle _dest, int _srcwidth, int _srcheight)
         {
             if (m_buffSize.Width == 0 || m_buffSize.Height == 0) { return; }
-            Rectangle rc2 = new Rectangle(0, 0, _srcwidth, _srcheight);
+            Rectangle srcRect = new Rectangle(0, 0, _srcwidth, _srcheight);
             // The source rectangle always starts at the top-left corner of the buffer. Only its
             // size is taken from the arguments.
-            _g.DrawImage(m_buff, _dest, rc2, GraphicsUnit.Pixel);
+            _g.DrawImage(m_buff, _dest, srcRect, GraphicsUnit.Pixel);
         }
 
         /// <summary>
@@ -1032,8 +1032,8 @@ namespace telvenia.drawing
         public void Present(Graphics _g, Rectangle _dest, Size _srcsize)
         {
             if (m_buffSize.Width == 0 || m_buffSize.Height == 0) { return; }
-            Rectangle rc2 = new Rectangle(0, 0, _srcsize.Width, _srcsize.Height);
-            _g.DrawImage(m_buff, _dest, rc2, GraphicsUnit.Pixel);
+            Rectangle srcRect = new Rectangle(0, 0, _srcsize.Width, _srcsize.Height);
+            _g.DrawImage(m_buff, _dest, srcRect, GraphicsUnit.Pixel);
         }
 
         /// <summary>
@@ -1258,21 +1258,21 @@ namespace telvenia.drawing
         /// <param name="_radius">Radius of the rounded corner.</param>
         public void DrawRoundedRectangle(int _x, int _y, int _width, int _height, int _radius)
         {
-            // radius2 is the diameter, because an arc is defined by the square that bounds the
+            // The arcs take the diameter, because an arc is defined by the square that bounds the
             // full circle. For example, with radius 5 each corner arc sits in a 10x10 square.
-            int radius2 = _radius * 2;
+            int diameter = _radius * 2;
             int x2 = _x + _width; //Right
             int y2 = _y + _height; //Bottom
             // The edges run clockwise from the top-left corner: a corner arc, then a straight
             // edge, four times. Each straight edge stops _radius short of the corners so it meets
             // the arcs.
-            m_buffG.DrawArc(m_pen, _x, _y, radius2, radius2, 180, 90);
+            m_buffG.DrawArc(m_pen, _x, _y, diameter, diameter, 180, 90);
             m_buffG.DrawLine(m_pen, _x + _radius, _y, x2 - _radius, _y);
-            m_buffG.DrawArc(m_pen, x2 - radius2, _y, radius2, radius2, 270, 90);
+            m_buffG.DrawArc(m_pen, x2 - diameter, _y, diameter, diameter, 270, 90);
             m_buffG.DrawLine(m_pen, x2, _y + _radius, x2, y2 - _radius);
-            m_buffG.DrawArc(m_pen, x2 - radius2, y2 - radius2, radius2, radius2, 0, 90);
+            m_buffG.DrawArc(m_pen, x2 - diameter, y2 - diameter, diameter, diameter, 0, 90);
             m_buffG.DrawLine(m_pen, x2 - _radius, y2, _x + _radius, y2);
-            m_buffG.DrawArc(m_pen, _x, y2 - radius2, radius2, radius2, 90, 90);
+            m_buffG.DrawArc(m_pen, _x, y2 - diameter, diameter, diameter, 90, 90);
             m_buffG.DrawLine(m_pen, _x, y2 - _radius, _x, _y + _radius);
         }
 
@@ -1296,20 +1296,20 @@ namespace telvenia.drawing
         /// <param name="_radius">Radius of the rounded corner.</param>
         public void FillRoundedRectangle(int _x, int _y, int _width, int _height, int _radius)
         {
-            int radius2 = _radius * 2;
+            int diameter = _radius * 2;
             int x2 = _x + _width; //Right
             int y2 = _y + _height; //Bottom
 
             // The same outline as DrawRoundedRectangle is built as a closed path so it can be
             // filled in one call.
             GraphicsPath gp = new GraphicsPath();
-            gp.AddArc(_x, _y, radius2, radius2, 180f, 90f);
+            gp.AddArc(_x, _y, diameter, diameter, 180f, 90f);
             gp.AddLine(_x + _radius, _y, x2 - _radius, _y);
-            gp.AddArc(x2 - radius2, _y, radius2, radius2, 270f, 90f);
+            gp.AddArc(x2 - diameter, _y, diameter, diameter, 270f, 90f);
             gp.AddLine(x2, _y + _radius, x2, y2 - _radius);
-            gp.AddArc(x2 - radius2, y2 - radius2, radius2, radius2, 0f, 90f);
+            gp.AddArc(x2 - diameter, y2 - diameter, diameter, diameter, 0f, 90f);
             gp.AddLine(x2 - _radius, y2, _x + _radius, y2);
-            gp.AddArc(_x, y2 - radius2, radius2, radius2, 90f, 90f);
+            gp.AddArc(_x, y2 - diameter, diameter, diameter, 90f, 90f);
             gp.AddLine(_x, y2 - _radius, _x, _y + _radius);
             // Closing the figure joins the last edge back to the first arc, giving a single
             // fillable shape.
@@ -1542,9 +1542,9 @@ namespace telvenia.drawing
         {
             // Converts to float rectangles and delegates, so integer and float calls scale the
             // same way.
-            RectangleF rect1 = new RectangleF((float)_dstRect.X, (float)_dstRect.Y, (float)_dstRect.Width, (float)_dstRect.Height);
-            RectangleF rect2 = new RectangleF((float)_srcRect.X, (float)_srcRect.Y, (float)_srcRect.Width, (float)_srcRect.Height);
-            this.baseDrawImageScale(_image, rect1, rect2, _center);
+            RectangleF destRect = new RectangleF((float)_dstRect.X, (float)_dstRect.Y, (float)_dstRect.Width, (float)_dstRect.Height);
+            RectangleF srcRect = new RectangleF((float)_srcRect.X, (float)_srcRect.Y, (float)_srcRect.Width, (float)_srcRect.Height);
+            this.baseDrawImageScale(_image, destRect, srcRect, _center);
         }
 
         internal void baseDrawImageScale(Bitmap _image, RectangleF _dstRect, RectangleF _srcRect, bool _center)
@@ -1579,9 +1579,9 @@ namespace telvenia.drawing
 
         internal void baseDrawImageTile(Bitmap _image, Rectangle _dstRect, Rectangle _srcRect, int _totalX, int _totalY)
         {
-            RectangleF rect1 = new RectangleF((float)_dstRect.X, (float)_dstRect.Y, (float)_dstRect.Width, (float)_dstRect.Height);
-            RectangleF rect2 = new RectangleF((float)_srcRect.X, (float)_srcRect.Y, (float)_srcRect.Width, (float)_srcRect.Height);
-            this.baseDrawImageTile(_image, rect1, rect2, _totalX, _totalY);
+            RectangleF destRect = new RectangleF((float)_dstRect.X, (float)_dstRect.Y, (float)_dstRect.Width, (float)_dstRect.Height);
+            RectangleF srcRect = new RectangleF((float)_srcRect.X, (float)_srcRect.Y, (float)_srcRect.Width, (float)_srcRect.Height);
+            this.baseDrawImageTile(_image, destRect, srcRect, _totalX, _totalY);
         }
 
         internal void baseDrawImageTile(Bitmap _image, RectangleF _dstRect, RectangleF _srcRect, int _totalX, int _totalY)
@@ -1726,8 +1726,8 @@ namespace telvenia.drawing
         /// <param name="_y">Top coordinate to draw image.</param>
         public void DrawImageAB(Bitmap _image, int _x, int _y)
         {
-            int d1 = 0;
-            int d2 = 0;
+            int hdcDest = 0;
+            int hdcSrc = 0;
             Size size = _image.Size;
 
             BlendFunction blendFunc = new BlendFunction();
@@ -1736,17 +1736,17 @@ namespace telvenia.drawing
 
             // GetHdc locks the Graphics for GDI use. It must be matched by ReleaseHdc below, and
             // no GDI+ drawing may be done on m_buffG in between.
-            d1 = (int)m_buffG.GetHdc();
+            hdcDest = (int)m_buffG.GetHdc();
 
-            d2 = gdiEffect.GetDC(_image, d1);
+            hdcSrc = gdiEffect.GetDC(_image, hdcDest);
 
             // The source and destination sizes are both the image size here, so the image is
             // blended unscaled at (_x, _y).
-            Win32Api.AlphaBlend(d1, _x, _y, size.Width, size.Height,
-                d2, 0, 0, size.Width, size.Height,
+            Win32Api.AlphaBlend(hdcDest, _x, _y, size.Width, size.Height,
+                hdcSrc, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiEffect.ReleaseDC(d2);
+            gdiEffect.ReleaseDC(hdcSrc);
 
             m_buffG.ReleaseHdc();
         }
@@ -1761,24 +1761,24 @@ namespace telvenia.drawing
         /// <param name="_height">Height of image.</param>
         public void DrawImageAB(Bitmap _image, int _x, int _y, int _width, int _height)
         {
-            int d1 = 0;
-            int d2 = 0;
+            int hdcDest = 0;
+            int hdcSrc = 0;
             Size size = _image.Size;
 
             BlendFunction blendFunc = new BlendFunction();
             blendFunc.SourceConstantAlpha = 255;
             blendFunc.AlphaFormat = 1;
 
-            d1 = (int)m_buffG.GetHdc();
+            hdcDest = (int)m_buffG.GetHdc();
 
-            d2 = gdiEffect.GetDC(_image, d1);
+            hdcSrc = gdiEffect.GetDC(_image, hdcDest);
 
             // The whole image is blended into the destination box, scaled to _width by _height.
-            Win32Api.AlphaBlend(d1, _x, _y, _width, _height,
-                d2, 0, 0, size.Width, size.Height,
+            Win32Api.AlphaBlend(hdcDest, _x, _y, _width, _height,
+                hdcSrc, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiEffect.ReleaseDC(d2);
+            gdiEffect.ReleaseDC(hdcSrc);
 
             m_buffG.ReleaseHdc();
         }
@@ -1790,23 +1790,23 @@ namespace telvenia.drawing
         /// <param name="_rect">Region where the image is to be drawn.</param>
         public void DrawImageAB(Bitmap _image, Rectangle _rect)
         {
-            int d1 = 0;
-            int d2 = 0;
+            int hdcDest = 0;
+            int hdcSrc = 0;
             Size size = _image.Size;
 
             BlendFunction blendFunc = new BlendFunction();
             blendFunc.SourceConstantAlpha = 255;
             blendFunc.AlphaFormat = 1;
 
-            d1 = (int)m_buffG.GetHdc();
+            hdcDest = (int)m_buffG.GetHdc();
 
-            d2 = gdiEffect.GetDC(_image, d1);
+            hdcSrc = gdiEffect.GetDC(_image, hdcDest);
 
-            Win32Api.AlphaBlend(d1, _rect.X, _rect.Y, _rect.Width, _rect.Height,
-                d2, 0, 0, size.Width, size.Height,
+            Win32Api.AlphaBlend(hdcDest, _rect.X, _rect.Y, _rect.Width, _rect.Height,
+                hdcSrc, 0, 0, size.Width, size.Height,
                 blendFunc);
 
-            gdiEffect.ReleaseDC(d2);
+            gdiEffect.ReleaseDC(hdcSrc);
 
             m_buffG.ReleaseHdc();
         }
@@ -1819,23 +1819,23 @@ namespace telvenia.drawing
         /// <param name="_srcRect">Region of the image.</param>
         public void DrawImageAB(Bitmap _image, Rectangle _destRect, Rectangle _srcRect)
         {
-            int d1 = 0;
-            int d2 = 0;
+            int hdcDest = 0;
+            int hdcSrc = 0;
             Size size = _image.Size;
 
             BlendFunction blendFunc = new BlendFunction();
             blendFunc.SourceConstantAlpha = 255;
             blendFunc.AlphaFormat = 1;
 
-            d1 = (int)m_buffG.GetHdc();
+            hdcDest = (int)m_buffG.GetHdc();
 
-            d2 = gdiEffect.GetDC(_image, d1);
+            hdcSrc = gdiEffect.GetDC(_image, hdcDest);
 
-            Win32Api.AlphaBlend(d1, _destRect.X, _destRect.Y, _destRect.Width, _destRect.Height,
-                d2, _srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height,
+            Win32Api.AlphaBlend(hdcDest, _destRect.X, _destRect.Y, _destRect.Width, _destRect.Height,
+                hdcSrc, _srcRect.X, _srcRect.Y, _srcRect.Width, _srcRect.Height,
                 blendFunc);
 
-            gdiEffect.ReleaseDC(d2);
+            gdiEffect.ReleaseDC(hdcSrc);
 
             m_buffG.ReleaseHdc();
         }
@@ -1940,12 +1940,12 @@ namespace telvenia.drawing
         {
             // Converts a center and radius to a bounding box. For example, center (50,50) with
             // radius 10 gives the box (40,40,20,20).
-            Rectangle _rect = new Rectangle(0, 0, 0, 0);
-            _rect.X = _x - _radius;
-            _rect.Y = _y - _radius;
-            _rect.Width = _radius * 2;
-            _rect.Height = _radius * 2;
-            m_buffG.DrawEllipse(m_pen, _rect.X, _rect.Y, _rect.Width, _rect.Height);
+            Rectangle rect = new Rectangle(0, 0, 0, 0);
+            rect.X = _x - _radius;
+            rect.Y = _y - _radius;
+            rect.Width = _radius * 2;
+            rect.Height = _radius * 2;
+            m_buffG.DrawEllipse(m_pen, rect.X, rect.Y, rect.Width, rect.Height);
         }
 
         /// <summary>
@@ -1956,12 +1956,12 @@ namespace telvenia.drawing
         /// <param name="_radius">Radius of ellipse.</param>
         public void DrawEllipse(float _x, float _y, float _radius)
         {
-            RectangleF _rect = new RectangleF(0f, 0f, 0f, 0f);
-            _rect.X = _x - _radius;
-            _rect.Y = _y - _radius;
-            _rect.Width = _radius * 2f;
-            _rect.Height = _radius * 2f;
-            m_buffG.DrawEllipse(m_pen, _rect.X, _rect.Y, _rect.Width, _rect.Height);
+            RectangleF rect = new RectangleF(0f, 0f, 0f, 0f);
+            rect.X = _x - _radius;
+            rect.Y = _y - _radius;
+            rect.Width = _radius * 2f;
+            rect.Height = _radius * 2f;
+            m_buffG.DrawEllipse(m_pen, rect.X, rect.Y, rect.Width, rect.Height);
         }
 
         /// <summary>
@@ -2014,12 +2014,12 @@ namespace telvenia.drawing
         /// <param name="_radius">Radius of ellipse.</param>
         public void FillEllipse(int _x, int _y, int _radius)
         {
-            Rectangle _rect = new Rectangle(0, 0, 0, 0);
-            _rect.X = _x - _radius;
-            _rect.Y = _y - _radius;
-            _rect.Width = _radius * 2;
-            _rect.Height = _radius * 2;
-            m_buffG.FillEllipse(m_brush, _rect.X, _rect.Y, _rect.Width, _rect.Height);
+            Rectangle rect = new Rectangle(0, 0, 0, 0);
+            rect.X = _x - _radius;
+            rect.Y = _y - _radius;
+            rect.Width = _radius * 2;
+            rect.Height = _radius * 2;
+            m_buffG.FillEllipse(m_brush, rect.X, rect.Y, rect.Width, rect.Height);
         }
 
         /// <summary>
@@ -2030,12 +2030,12 @@ namespace telvenia.drawing
         /// <param name="_radius">Radius of ellipse.</param>
         public void FillEllipse(float _x, float _y, float _radius)
         {
-            RectangleF _rect = new RectangleF(0f, 0f, 0f, 0f);
-            _rect.X = _x - _radius;
-            _rect.Y = _y - _radius;
-            _rect.Width = _radius * 2f;
-            _rect.Height = _radius * 2f;
-            m_buffG.FillEllipse(m_brush, _rect.X, _rect.Y, _rect.Width, _rect.Height);
+            RectangleF rect = new RectangleF(0f, 0f, 0f, 0f);
+            rect.X = _x - _radius;
+            rect.Y = _y - _radius;
+            rect.Width = _radius * 2f;
+            rect.Height = _radius * 2f;
+            m_buffG.FillEllipse(m_brush, rect.X, rect.Y, rect.Width, rect.Height);
         }
 
         /// <summary>
@@ -2359,8 +2359,8 @@ namespace telvenia.drawing
         {
             if (String.IsNullOrEmpty(_s)) { return new SizeF(0f, 0f); }
             string[] lines;
-            SizeF sz1 = new SizeF(0f, 0f);
-            SizeF sz2;
+            SizeF totalSize = new SizeF(0f, 0f);
+            SizeF lineSize;
             // Splits on a real newline and also on the two-character sequence backslash + n, so
             // escaped text from data files breaks lines too.
             lines = _s.Split(new string[] { "\n", "\\n" }, StringSplitOptions.None);
@@ -2368,22 +2368,22 @@ namespace telvenia.drawing
             {
                 if (String.IsNullOrEmpty(lines[i]))
                 {
-                    sz2 = new SizeF(0f, 0f);
+                    lineSize = new SizeF(0f, 0f);
                 }
                 else
                 {
-                    sz2 = m_buffG.MeasureString(lines[i], m_font, int.MaxValue, m_strfmt);
+                    lineSize = m_buffG.MeasureString(lines[i], m_font, int.MaxValue, m_strfmt);
                 }
-                if (sz1.Width < sz2.Width)
+                if (totalSize.Width < lineSize.Width)
                 {
-                    sz1.Width = sz2.Width;
+                    totalSize.Width = lineSize.Width;
                 }
                 // Empty lines still add a full line height, so blank lines take up space in the
                 // total.
-                sz1.Height += m_font.Height;
+                totalSize.Height += m_font.Height;
             }
             lines = null;
-            return sz1;
+            return totalSize;
         }
 
         /// <summary>
@@ -2394,25 +2394,25 @@ namespace telvenia.drawing
         public SizeF MeasureMultiLineString(string[] _lines)
         {
             if (_lines == null) { return new SizeF(0f, 0f); }
-            SizeF sz1 = new SizeF(0f, 0f);
-            SizeF sz2;
+            SizeF totalSize = new SizeF(0f, 0f);
+            SizeF lineSize;
             for (int i = 0; i < _lines.Length; i++)
             {
                 if (String.IsNullOrEmpty(_lines[i]))
                 {
-                    sz2 = new SizeF(0f, 0f);
+                    lineSize = new SizeF(0f, 0f);
                 }
                 else
                 {
-                    sz2 = m_buffG.MeasureString(_lines[i], m_font, int.MaxValue, m_strfmt);
+                    lineSize = m_buffG.MeasureString(_lines[i], m_font, int.MaxValue, m_strfmt);
                 }
-                if (sz1.Width < sz2.Width)
+                if (totalSize.Width < lineSize.Width)
                 {
-                    sz1.Width = sz2.Width;
+                    totalSize.Width = lineSize.Width;
                 }
-                sz1.Height += m_font.Height;
+                totalSize.Height += m_font.Height;
             }
-            return sz1;
+            return totalSize;
         }
 
         /// <summary>
@@ -2428,25 +2428,25 @@ namespace telvenia.drawing
             // The row height is scaled from the font height. For example, a 16-pixel font with
             // _rowheight 1.5 gives 24 per line.
             h *= _rowheight;
-            SizeF sz1 = new SizeF(0f, 0f);
-            SizeF sz2;
+            SizeF totalSize = new SizeF(0f, 0f);
+            SizeF lineSize;
             for (int i = 0; i < _lines.Length; i++)
             {
                 if (String.IsNullOrEmpty(_lines[i]))
                 {
-                    sz2 = new SizeF(0f, 0f);
+                    lineSize = new SizeF(0f, 0f);
                 }
                 else
                 {
-                    sz2 = m_buffG.MeasureString(_lines[i], m_font, int.MaxValue, m_strfmt);
+                    lineSize = m_buffG.MeasureString(_lines[i], m_font, int.MaxValue, m_strfmt);
                 }
-                if (sz1.Width < sz2.Width)
+                if (totalSize.Width < lineSize.Width)
                 {
-                    sz1.Width = sz2.Width;
+                    totalSize.Width = lineSize.Width;
                 }
-                sz1.Height += h;
+                totalSize.Height += h;
             }
-            return sz1;
+            return totalSize;
         }
 
         /// <summary>
@@ -2461,10 +2461,10 @@ namespace telvenia.drawing
             if (String.IsNullOrEmpty(_s)) { return new string[] { string.Empty }; }
             if (_width <= 0f) { _width = 0f; }
             List<string> lines = new List<string>();
-            char[] chbuff = new char[256];
-            int chbuff_c;
-            float size_t = 0f;
-            chbuff_c = 0;
+            char[] charBuffer = new char[256];
+            int charCount;
+            float lineWidth = 0f;
+            charCount = 0;
             SizeF sz;
             foreach (char ch in _s)
             {
@@ -2472,57 +2472,57 @@ namespace telvenia.drawing
                 if (ch == '\r') { continue; }
                 if (ch == '\n')
                 {
-                    if (chbuff_c == 0)
+                    if (charCount == 0)
                     {
                         lines.Add(String.Empty);
                     }
                     else
                     {
-                        lines.Add(new string(chbuff, 0, chbuff_c));
+                        lines.Add(new string(charBuffer, 0, charCount));
                     }
-                    chbuff_c = 0;
-                    size_t = 0f;
+                    charCount = 0;
+                    lineWidth = 0f;
                 }
                 else
                 {
                     // Measuring one character at a time gives per-character widths, so a line can
                     // break between any two characters, not just at spaces.
                     sz = this.MeasureString(ch.ToString());
-                    size_t += sz.Width;
+                    lineWidth += sz.Width;
                     // The character that overflows starts the next line, and its width becomes
                     // that line's running total.
-                    if (size_t > _width)
+                    if (lineWidth > _width)
                     {
-                        if (chbuff_c == 0)
+                        if (charCount == 0)
                         {
                             lines.Add(String.Empty);
                         }
                         else
                         {
-                            lines.Add(new string(chbuff, 0, chbuff_c));
+                            lines.Add(new string(charBuffer, 0, charCount));
                         }
-                        chbuff_c = 0;
-                        size_t = sz.Width;
+                        charCount = 0;
+                        lineWidth = sz.Width;
                     }
 
                     // The buffer doubles when full, so lines longer than 256 characters are kept
                     // whole.
-                    if (chbuff_c >= chbuff.Length)
+                    if (charCount >= charBuffer.Length)
                     {
-                        char[] newbuff = new char[chbuff_c * 2];
-                        Array.Copy(chbuff, 0, newbuff, 0, chbuff.Length);
-                        chbuff = newbuff;
+                        char[] newbuff = new char[charCount * 2];
+                        Array.Copy(charBuffer, 0, newbuff, 0, charBuffer.Length);
+                        charBuffer = newbuff;
                     }
-                    chbuff[chbuff_c] = ch;
-                    chbuff_c++;
+                    charBuffer[charCount] = ch;
+                    charCount++;
                 }
             }
             // Text after the last break is flushed. A trailing '\n' adds no extra empty line.
-            if (chbuff_c >= 1)
+            if (charCount >= 1)
             {
-                lines.Add(new string(chbuff, 0, chbuff_c));
+                lines.Add(new string(charBuffer, 0, charCount));
             }
-            chbuff = null;
+            charBuffer = null;
             return lines.ToArray();
         }
 
