@@ -215,7 +215,7 @@ namespace telvenia.drawing
     public class glImage
     {
         private Image m_image; // 原始图像数据
-        private Image m_image2; // 图像效果处理的缓存
+        private Image m_effectImage; // 图像效果处理的缓存
         private bool m_effect; // 图像效果的开关
 
         /// <summary>
@@ -247,8 +247,8 @@ namespace telvenia.drawing
             // is already null and the flag is false.
             if (m_effect)
             {
-                m_image2.Dispose();
-                m_image2 = null;
+                m_effectImage.Dispose();
+                m_effectImage = null;
             }
         }
 
@@ -268,7 +268,7 @@ namespace telvenia.drawing
             {
                 // Once an effect is applied, this returns the processed copy instead of the
                 // original.
-                if (!m_effect) return m_image; else return m_image2;
+                if (!m_effect) return m_image; else return m_effectImage;
             }
         }
 
@@ -306,7 +306,7 @@ namespace telvenia.drawing
             // Each effect is built from the original, not from an earlier effect, so effects
             // replace each other and do not stack. Any earlier effect copy is overwritten without
             // being disposed.
-            m_image2 = gdiRendererApi.ConvertGray(m_image);
+            m_effectImage = gdiRendererApi.ConvertGray(m_image);
             m_effect = true;
         }
 
@@ -316,7 +316,7 @@ namespace telvenia.drawing
         /// <param name="_alpha">Alpha</param>
         public void EffectToAlpha(byte _alpha)
         {
-            m_image2 = gdiRendererApi.ConvertAlpha(m_image, _alpha);
+            m_effectImage = gdiRendererApi.ConvertAlpha(m_image, _alpha);
             m_effect = true;
         }
 
@@ -326,7 +326,7 @@ namespace telvenia.drawing
         /// <param name="_argb">Color</param>
         public void EffectToTransparent(int _argb)
         {
-            m_image2 = gdiRendererApi.ConvertTransparent(m_image, _argb);
+            m_effectImage = gdiRendererApi.ConvertTransparent(m_image, _argb);
             m_effect = true;
         }
 
@@ -337,7 +337,7 @@ namespace telvenia.drawing
         /// <param name="_y">Y</param>
         public void EffectToTransparent(int _x, int _y)
         {
-            m_image2 = gdiRendererApi.ConvertTransparent(m_image, _x, _y);
+            m_effectImage = gdiRendererApi.ConvertTransparent(m_image, _x, _y);
             m_effect = true;
         }
 
@@ -347,10 +347,10 @@ namespace telvenia.drawing
         public void Restore()
         {
             // This frees only the effect copy. The original image stays and is shown again.
-            if (m_image2 != null)
+            if (m_effectImage != null)
             {
-                m_image2.Dispose();
-                m_image2 = null;
+                m_effectImage.Dispose();
+                m_effectImage = null;
             }
             m_effect = false;
         }
@@ -374,11 +374,11 @@ namespace telvenia.drawing
         {
             // Drawing picks whichever copy exists, without checking m_effect. Both overloads draw
             // at the image's pixel size.
-            if (m_image2 != null)
+            if (m_effectImage != null)
             {
-                Rectangle rectSrc = new Rectangle(0, 0, m_image2.Width, m_image2.Height);
-                Rectangle rectDest = new Rectangle(_x, _y, m_image2.Width, m_image2.Height);
-                _g.DrawImage(m_image2, rectDest, rectSrc, GraphicsUnit.Pixel);
+                Rectangle rectSrc = new Rectangle(0, 0, m_effectImage.Width, m_effectImage.Height);
+                Rectangle rectDest = new Rectangle(_x, _y, m_effectImage.Width, m_effectImage.Height);
+                _g.DrawImage(m_effectImage, rectDest, rectSrc, GraphicsUnit.Pixel);
             }
             else if (m_image != null)
             {
@@ -396,9 +396,9 @@ namespace telvenia.drawing
         /// <param name="_layout">图片布局方式</param>
         public void DrawTo(Graphics _g, Rectangle _rect, glLayout _layout)
         {
-            if (m_image2 != null)
+            if (m_effectImage != null)
             {
-                gdiRendererApi.DrawImage(_g, m_image2, _rect, _layout);
+                gdiRendererApi.DrawImage(_g, m_effectImage, _rect, _layout);
             }
             else if (m_image != null)
             {
@@ -414,9 +414,9 @@ namespace telvenia.drawing
         public void DrawTo(Graphics _g, Rectangle _rect)
         {
             // The whole image is stretched to fill _rect.
-            if (m_image2 != null)
+            if (m_effectImage != null)
             {
-                _g.DrawImage(m_image2, _rect, new Rectangle(0, 0, m_image2.Width, m_image2.Height), GraphicsUnit.Pixel);
+                _g.DrawImage(m_effectImage, _rect, new Rectangle(0, 0, m_effectImage.Width, m_effectImage.Height), GraphicsUnit.Pixel);
             }
             else if (m_image != null)
             {
@@ -584,9 +584,9 @@ namespace telvenia.drawing
             // 检测是否已添加过此图像
             if (Contains(_name)) return;
             // 创建图像对象
-            glImage _item = new glImage(_name, _image);
+            glImage item = new glImage(_name, _image);
             // 添加图像
-            AddCore(_item);
+            AddCore(item);
         }
 
         /// <summary>
@@ -713,12 +713,12 @@ namespace telvenia.drawing
         /// </summary>
         private string GetFreeKey()
         {
-            string _key = string.Empty;
+            string key = string.Empty;
             while (m_guid < Int32.MaxValue)
             {
-                _key = "key_" + m_guid.ToString("x8");
+                key = "key_" + m_guid.ToString("x8");
                 m_guid++;
-                if (!m_keys.ContainsKey(_key)) return _key;
+                if (!m_keys.ContainsKey(key)) return key;
             }
             return string.Empty;
         }
@@ -787,10 +787,10 @@ namespace telvenia.drawing
         {
             get
             {
-                int _index = m_keys.IndexOf(_key);
-                if (_index >= 0)
+                int index = m_keys.IndexOf(_key);
+                if (index >= 0)
                 {
-                    return m_items[_index];
+                    return m_items[index];
                 }
                 else
                     return new Pen(Color.Black, 1.0f);
@@ -929,7 +929,7 @@ namespace telvenia.drawing
         private Bitmap m_image; // 纹理数据
         private Size m_imagesize; // 纹理大小
         private Rectangle m_srcRect; // 瓷片大小
-        private Rectangle m_destRECT; // 目标绘图区域
+        private Rectangle m_destRect; // 目标绘图区域
         private Graphics m_destG; // 目标解码器
         private int m_total; // 瓷片总数
         private float m_index; // 当前瓷片所在的位置
@@ -953,7 +953,7 @@ namespace telvenia.drawing
             m_xtotal = m_imagesize.Width / m_srcRect.Width;
             m_ytotal = m_imagesize.Height / m_srcRect.Height;
             m_destG = null;
-            m_destRECT = new Rectangle(0, 0, m_srcRect.Width, m_srcRect.Height);
+            m_destRect = new Rectangle(0, 0, m_srcRect.Width, m_srcRect.Height);
         }
 
         /// <summary>
@@ -974,7 +974,7 @@ namespace telvenia.drawing
             m_xtotal = m_imagesize.Width / m_srcRect.Width;
             m_ytotal = m_imagesize.Height / m_srcRect.Height;
             m_destG = null;
-            m_destRECT = new Rectangle(0, 0, m_srcRect.Width, m_srcRect.Height);
+            m_destRect = new Rectangle(0, 0, m_srcRect.Width, m_srcRect.Height);
         }
 
         /// <summary>
@@ -994,7 +994,7 @@ namespace telvenia.drawing
             m_xtotal = m_imagesize.Width / m_srcRect.Width;
             m_ytotal = m_imagesize.Height / m_srcRect.Height;
             m_destG = null;
-            m_destRECT = new Rectangle(0, 0, m_srcRect.Width, m_srcRect.Height);
+            m_destRect = new Rectangle(0, 0, m_srcRect.Width, m_srcRect.Height);
         }
 
         /// <summary>
@@ -1015,7 +1015,7 @@ namespace telvenia.drawing
             m_xtotal = m_imagesize.Width / m_srcRect.Width;
             m_ytotal = m_imagesize.Height / m_srcRect.Height;
             m_destG = null;
-            m_destRECT = new Rectangle(0, 0, m_srcRect.Width, m_srcRect.Height);
+            m_destRect = new Rectangle(0, 0, m_srcRect.Width, m_srcRect.Height);
         }
 
         /// <summary>
@@ -1152,11 +1152,11 @@ namespace telvenia.drawing
         {
             get
             {
-                return m_destRECT;
+                return m_destRect;
             }
             set
             {
-                m_destRECT = value;
+                m_destRect = value;
             }
         }
 
@@ -1168,14 +1168,14 @@ namespace telvenia.drawing
         {
             get
             {
-                return m_destRECT.Location;
+                return m_destRect.Location;
             }
             set
             {
                 // Rectangle is a struct, so setting Location on the field changes the stored
                 // rectangle in place. Doing the same through the DestRectangle property would only
                 // change a copy.
-                m_destRECT.Location = value;
+                m_destRect.Location = value;
             }
         }
 
@@ -1227,13 +1227,13 @@ namespace telvenia.drawing
         /// <param name="_location">坐标</param>
         public void DrawTile(int _index, Graphics _destG, Point _location)
         {
-            Point _srcLocation = GetTileLocation(_index);
+            Point srcLocation = GetTileLocation(_index);
             // An index past the last row lands below the sheet, so nothing is drawn. Indices are
             // not checked against Total here, so any index that still fits on the sheet is drawn.
-            if (_srcLocation.Y >= m_imagesize.Height) return;
-            Rectangle _srcRect = new Rectangle(_srcLocation, m_srcRect.Size);
-            Rectangle _destRect = new Rectangle(_location, m_srcRect.Size);
-            _destG.DrawImage(m_image, _destRect, _srcRect, GraphicsUnit.Pixel);
+            if (srcLocation.Y >= m_imagesize.Height) return;
+            Rectangle srcRect = new Rectangle(srcLocation, m_srcRect.Size);
+            Rectangle destRect = new Rectangle(_location, m_srcRect.Size);
+            _destG.DrawImage(m_image, destRect, srcRect, GraphicsUnit.Pixel);
         }
 
         /// <summary>
@@ -1245,11 +1245,11 @@ namespace telvenia.drawing
         /// <param name="_size">大小</param>
         public void DrawTile(int _index, Graphics _destG, Point _location, Size _size)
         {
-            Point _srcLocation = GetTileLocation(_index);
-            if (_srcLocation.Y >= m_imagesize.Height) return;
-            Rectangle _srcRect = new Rectangle(_srcLocation, m_srcRect.Size);
-            Rectangle _destRect = new Rectangle(_location, _size);
-            _destG.DrawImage(m_image, _destRect, _srcRect, GraphicsUnit.Pixel);
+            Point srcLocation = GetTileLocation(_index);
+            if (srcLocation.Y >= m_imagesize.Height) return;
+            Rectangle srcRect = new Rectangle(srcLocation, m_srcRect.Size);
+            Rectangle destRect = new Rectangle(_location, _size);
+            _destG.DrawImage(m_image, destRect, srcRect, GraphicsUnit.Pixel);
         }
 
         /// <summary>
@@ -1260,10 +1260,10 @@ namespace telvenia.drawing
         /// <param name="_destRect">坐标</param>
         public void DrawTile(int _index, Graphics _destG, Rectangle _destRect)
         {
-            Point _srcLocation = GetTileLocation(_index);
-            if (_srcLocation.Y >= m_imagesize.Height) return;
-            Rectangle _srcRect = new Rectangle(_srcLocation, m_srcRect.Size);
-            _destG.DrawImage(m_image, _destRect, _srcRect, GraphicsUnit.Pixel);
+            Point srcLocation = GetTileLocation(_index);
+            if (srcLocation.Y >= m_imagesize.Height) return;
+            Rectangle srcRect = new Rectangle(srcLocation, m_srcRect.Size);
+            _destG.DrawImage(m_image, _destRect, srcRect, GraphicsUnit.Pixel);
         }
     }
 
@@ -1330,10 +1330,10 @@ namespace telvenia.drawing
         {
             get
             {
-                int _index = m_keys.IndexOf(_key);
-                if (_index >= 0)
+                int index = m_keys.IndexOf(_key);
+                if (index >= 0)
                 {
-                    return m_items[_index];
+                    return m_items[index];
                 }
                 else
                     return null;
