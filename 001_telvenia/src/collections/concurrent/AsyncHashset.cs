@@ -10,7 +10,7 @@ namespace telvenia.collections.concurrent
     public class AsyncHashset<T>
     {
         private HashSet<T> m_items;
-        private object LockObj1 = new object();
+        private object m_syncObj = new object();
 
         public AsyncHashset()
         {
@@ -23,7 +23,7 @@ namespace telvenia.collections.concurrent
 
         public bool Add(T _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (!m_items.Contains(_value))
                 {
@@ -46,7 +46,7 @@ namespace telvenia.collections.concurrent
         }
         public T[] ToArray()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (m_items.Count == 0)
                 {
@@ -69,21 +69,21 @@ namespace telvenia.collections.concurrent
                 return -1;
             }
 
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 return m_items.RemoveWhere(_match);
             }
         }
         public void Remove(T _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 m_items.Remove(_value);
             }
         }
         public void RemoveAll()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 m_items.Clear();
             }
@@ -98,7 +98,7 @@ namespace telvenia.collections.concurrent
             {
                 return;
             }
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 m_items.ExceptWith(_values);
             }
@@ -108,7 +108,7 @@ namespace telvenia.collections.concurrent
         {
             get
             {
-                lock (LockObj1)
+                lock (m_syncObj)
                 {
                     return this.m_items.Count;
                 }
@@ -116,7 +116,7 @@ namespace telvenia.collections.concurrent
         }
         public bool Contains(T _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 return m_items.Contains(_value);
             }
@@ -131,7 +131,7 @@ namespace telvenia.collections.concurrent
             {
                 return false;
             }
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 return m_items.Overlaps(_values);
             }

@@ -9,7 +9,7 @@ namespace telvenia.collections.concurrent
     public class AsyncKeyValue<TKey, TValue>
     {
         private Dictionary<TKey, TValue> m_keys;
-        private object LockObj1 = new object();
+        private object m_syncObj = new object();
         public AsyncKeyValue()
         {
             m_keys = new Dictionary<TKey, TValue>();
@@ -23,7 +23,7 @@ namespace telvenia.collections.concurrent
         {
             get
             {
-                lock (LockObj1)
+                lock (m_syncObj)
                 {
                     return m_keys.Count;
                 }
@@ -36,7 +36,7 @@ namespace telvenia.collections.concurrent
 
         public bool Add(TKey _key, TValue _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (!m_keys.ContainsKey(_key))
                 {
@@ -48,7 +48,7 @@ namespace telvenia.collections.concurrent
         }
         public void Update(TKey _key, TValue _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (m_keys.ContainsKey(_key))
                 {
@@ -62,7 +62,7 @@ namespace telvenia.collections.concurrent
         }
         public bool GetByKey(TKey _key, out TValue _item)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (m_keys.ContainsKey(_key))
                 {
@@ -75,7 +75,7 @@ namespace telvenia.collections.concurrent
         }
         public TValue[] GetItems()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (m_keys.Count == 0)
                 {
@@ -95,7 +95,7 @@ namespace telvenia.collections.concurrent
         }
         public void RemoveByKey(TKey _key)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (m_keys.ContainsKey(_key))
                 {
@@ -105,14 +105,14 @@ namespace telvenia.collections.concurrent
         }
         public void RemoveAll()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 m_keys.Clear();
             }
         }
         public bool ContainsKey(TKey _key)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 return m_keys.ContainsKey(_key);
             }

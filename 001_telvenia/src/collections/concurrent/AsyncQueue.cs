@@ -10,7 +10,7 @@ namespace telvenia.collections.concurrent
     {
         private Queue<T> m_queue;
 
-        private object LockObj1 = new object();
+        private object m_syncObj = new object();
 
         public AsyncQueue()
         {
@@ -18,7 +18,7 @@ namespace telvenia.collections.concurrent
         }
         public void Dispose()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 m_queue.Clear();
             }
@@ -28,7 +28,7 @@ namespace telvenia.collections.concurrent
         {
             get
             {
-                lock (LockObj1)
+                lock (m_syncObj)
                 {
                     return m_queue.Count;
                 }
@@ -40,7 +40,7 @@ namespace telvenia.collections.concurrent
             if (_items == null || _items.Length == 0) {
                 return;
             }
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 foreach (T item in _items)
                 {
@@ -54,7 +54,7 @@ namespace telvenia.collections.concurrent
         /// </summary>
         public T[] Dequeue(int _maxCount)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 int n = Math.Max(0, Math.Min(_maxCount, m_queue.Count));
                 T[] items = new T[n];

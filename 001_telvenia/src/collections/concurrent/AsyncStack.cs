@@ -10,7 +10,7 @@ namespace telvenia.collections.concurrent
     {
         private List<T> m_queue;
 
-        private object LockObj1 = new object();
+        private object m_syncObj = new object();
 
         public AsyncStack()
         {
@@ -28,7 +28,7 @@ namespace telvenia.collections.concurrent
         {
             get
             {
-                lock (LockObj1)
+                lock (m_syncObj)
                 {
                     return m_queue.Count;
                 }
@@ -40,7 +40,7 @@ namespace telvenia.collections.concurrent
         }
         public void RemoveAll()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 m_queue.Clear();
             }
@@ -48,7 +48,7 @@ namespace telvenia.collections.concurrent
 
         public void Add(T _item)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 m_queue.Add(_item);
             }
@@ -71,7 +71,7 @@ namespace telvenia.collections.concurrent
             if (_count == 0) {
                 return;
             }
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 for (int i = _index; i < _index + _count; i++) {
                     m_queue.Add(_items[i]);
@@ -81,7 +81,7 @@ namespace telvenia.collections.concurrent
 
         public bool TryPop(out T _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (m_queue.Count > 0)
                 {
@@ -96,7 +96,7 @@ namespace telvenia.collections.concurrent
         }
         public bool TryPeek(out T _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 if (m_queue.Count > 0)
                 {

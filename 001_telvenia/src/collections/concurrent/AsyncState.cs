@@ -10,18 +10,18 @@ namespace telvenia.collections.concurrent
     {
         private telvenia.util.State m_state;
 
-        private Object m_obj1;
+        private Object m_syncObj;
 
         public AsyncState()
         {
             // New instances start in State.None; IsRunning and IsStopped are false until a Set.
             m_state = telvenia.util.State.None;
-            m_obj1 = new Object();
+            m_syncObj = new Object();
         }
 
         public telvenia.util.State Get()
         {
-            lock (m_obj1)
+            lock (m_syncObj)
             {
                 return m_state;
             }
@@ -31,7 +31,7 @@ namespace telvenia.collections.concurrent
 
         public bool Set(telvenia.util.State _newState)
         {
-            lock (m_obj1)
+            lock (m_syncObj)
             {
                 m_state = _newState;
             }
@@ -43,7 +43,7 @@ namespace telvenia.collections.concurrent
         public bool SetWhenEqual(telvenia.util.State _newState, telvenia.util.State _equalState)
         {
             bool res = false;
-            lock (m_obj1)
+            lock (m_syncObj)
             {
                 if (m_state == _equalState)
                 {
@@ -68,7 +68,7 @@ namespace telvenia.collections.concurrent
             }
 
             bool res = false;
-            lock (m_obj1)
+            lock (m_syncObj)
             {
                 bool isok = false;
                 foreach (var tmpState in _values)
@@ -97,7 +97,7 @@ namespace telvenia.collections.concurrent
             }
 
             bool res = false;
-            lock (m_obj1)
+            lock (m_syncObj)
             {
                 bool isok = false;
                 foreach (var tmpState in _values)
@@ -121,7 +121,7 @@ namespace telvenia.collections.concurrent
         public bool CheckEqual(telvenia.util.State _state)
         {
             bool res = false;
-            lock (m_obj1)
+            lock (m_syncObj)
             {
                 res = (m_state == _state);
             }
@@ -134,7 +134,7 @@ namespace telvenia.collections.concurrent
         public bool Check(telvenia.util.State _state)
         {
             bool res = false;
-            lock (m_obj1)
+            lock (m_syncObj)
             {
                 res = (m_state == _state);
             }
@@ -150,7 +150,7 @@ namespace telvenia.collections.concurrent
             }
 
             bool res = false;
-            lock (m_obj1)
+            lock (m_syncObj)
             {
                 foreach (var tmpState in _values)
                 {

@@ -12,7 +12,7 @@ namespace telvenia.collections.concurrent
         private int m_buffSize;
         private int m_buffCount;
 
-        private Object obj1 = new Object();
+        private Object m_syncObj = new Object();
 
         /// <summary>
         /// Default capacity is 8192 bytes.
@@ -23,7 +23,7 @@ namespace telvenia.collections.concurrent
 
         public void Dispose()
         {
-            lock (obj1)
+            lock (m_syncObj)
             {
                 // After Dispose, Capacity is 0 and AppendBytes always fails; reads return null
                 // because Length is 0.
@@ -48,7 +48,7 @@ namespace telvenia.collections.concurrent
         {
             get
             {
-                lock (obj1)
+                lock (m_syncObj)
                 {
                     return m_buffSize;
                 }
@@ -59,7 +59,7 @@ namespace telvenia.collections.concurrent
             }
         }
 
-        public int Length { get { lock (obj1) { return m_buffCount; } } }
+        public int Length { get { lock (m_syncObj) { return m_buffCount; } } }
 
         /// <summary>
         /// Resizes only when the new size is at least 32, at least Length and different from the
@@ -67,7 +67,7 @@ namespace telvenia.collections.concurrent
         /// </summary>
         private void InitBuff(int _size)
         {
-            lock (obj1)
+            lock (m_syncObj)
             {
                 if (_size < 32 || _size < m_buffCount || _size == m_buffSize)
                 {
@@ -92,7 +92,7 @@ namespace telvenia.collections.concurrent
             {
                 return null;
             }
-            lock (obj1)
+            lock (m_syncObj)
             {
                 if (m_buffCount <= 0)
                 {
@@ -120,7 +120,7 @@ namespace telvenia.collections.concurrent
             {
                 return null;
             }
-            lock (obj1)
+            lock (m_syncObj)
             {
                 if (m_buffCount <= 0)
                 {
@@ -175,7 +175,7 @@ namespace telvenia.collections.concurrent
             {
                 len = _count;
             }
-            lock (obj1)
+            lock (m_syncObj)
             {
                 // All or nothing: if the data does not fit in the free space, nothing is appended
                 // and false is returned; the buffer never grows by itself.
@@ -198,7 +198,7 @@ namespace telvenia.collections.concurrent
             {
                 return 0;
             }
-            lock (obj1)
+            lock (m_syncObj)
             {
                 if (_count >= m_buffCount)
                 {
@@ -216,7 +216,7 @@ namespace telvenia.collections.concurrent
         }
         public int RemoveAll()
         {
-            lock(obj1)
+            lock(m_syncObj)
             {
                 int tmpLen = m_buffCount;
                 m_buffCount = 0;
@@ -237,7 +237,7 @@ namespace telvenia.collections.concurrent
             {
                 return -1;
             }
-            lock (obj1)
+            lock (m_syncObj)
             {
                 int pos = -1;
                 var tmpSize = _values.Length;

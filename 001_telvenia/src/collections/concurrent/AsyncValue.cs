@@ -8,7 +8,7 @@ namespace telvenia.collections.concurrent
     public class AsyncValue<T>
     {
         private T m_value;
-        private Object obj1 = new Object();
+        private Object m_syncObj = new Object();
         public AsyncValue(T _value)
         {
             m_value = _value;
@@ -16,14 +16,14 @@ namespace telvenia.collections.concurrent
         
         public T Read()
         {
-            lock(obj1)
+            lock(m_syncObj)
             {
                 return m_value;
             }
         }
         public T Get()
         {
-            lock (obj1)
+            lock (m_syncObj)
             {
                 return m_value;
             }
@@ -34,7 +34,7 @@ namespace telvenia.collections.concurrent
         }
         public void Write(T _value)
         {
-            lock (obj1)
+            lock (m_syncObj)
             {
                 m_value = _value;
             }
@@ -46,7 +46,7 @@ namespace telvenia.collections.concurrent
         /// </summary>
         public void SetWithEqual(T _value, T _condition)
         {
-            lock(obj1)
+            lock(m_syncObj)
             {
                 if (m_value.Equals(_condition))
                 {
@@ -56,7 +56,7 @@ namespace telvenia.collections.concurrent
         }
         public void SetWithNotEqual(T _value, T _condition)
         {
-            lock(obj1)
+            lock(m_syncObj)
             {
                 if (!m_value.Equals(_condition))
                 {
@@ -66,7 +66,7 @@ namespace telvenia.collections.concurrent
         }
         public bool Check(T _value)
         {
-            lock (obj1)
+            lock (m_syncObj)
             {
                 return (m_value.Equals(_value));
             }
@@ -77,7 +77,7 @@ namespace telvenia.collections.concurrent
         /// </summary>
         public bool CheckOr(params T[] _values)
         {
-            lock (obj1)
+            lock (m_syncObj)
             {
                 bool isok = false;
                 foreach (var val in _values)
