@@ -8,11 +8,11 @@ namespace telvenia.collections.concurrent
     /// </summary>
     public class AsyncKeyValue<TKey, TValue>
     {
-        private Dictionary<TKey, TValue> m_keys;
+        private Dictionary<TKey, TValue> m_items;
         private object m_syncObj = new object();
         public AsyncKeyValue()
         {
-            m_keys = new Dictionary<TKey, TValue>();
+            m_items = new Dictionary<TKey, TValue>();
         }
         public void Dispose()
         {
@@ -25,7 +25,7 @@ namespace telvenia.collections.concurrent
             {
                 lock (m_syncObj)
                 {
-                    return m_keys.Count;
+                    return m_items.Count;
                 }
             }
         }
@@ -38,9 +38,9 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                if (!m_keys.ContainsKey(_key))
+                if (!m_items.ContainsKey(_key))
                 {
-                    m_keys.Add(_key, _value);
+                    m_items.Add(_key, _value);
                     return true;
                 }
                 return false;
@@ -50,13 +50,13 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                if (m_keys.ContainsKey(_key))
+                if (m_items.ContainsKey(_key))
                 {
-                    m_keys[_key] = _value;
+                    m_items[_key] = _value;
                 }
                 else
                 {
-                    m_keys.Add(_key, _value);
+                    m_items.Add(_key, _value);
                 }
             }
         }
@@ -64,9 +64,9 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                if (m_keys.ContainsKey(_key))
+                if (m_items.ContainsKey(_key))
                 {
-                    _item = m_keys[_key];
+                    _item = m_items[_key];
                     return true;
                 }
                 _item = default(TValue);
@@ -77,15 +77,15 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                if (m_keys.Count == 0)
+                if (m_items.Count == 0)
                 {
                     return new TValue[0];
                 }
-                TValue[] ret = new TValue[m_keys.Count];
+                TValue[] ret = new TValue[m_items.Count];
                 int i = 0;
                 // The order of the returned values follows the dictionary's enumeration order,
                 // which is not guaranteed.
-                foreach (var item in m_keys)
+                foreach (var item in m_items)
                 {
                     ret[i] = item.Value;
                     i++;
@@ -97,9 +97,9 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                if (m_keys.ContainsKey(_key))
+                if (m_items.ContainsKey(_key))
                 {
-                    m_keys.Remove(_key);
+                    m_items.Remove(_key);
                 }
             }
         }
@@ -107,14 +107,14 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                m_keys.Clear();
+                m_items.Clear();
             }
         }
         public bool ContainsKey(TKey _key)
         {
             lock (m_syncObj)
             {
-                return m_keys.ContainsKey(_key);
+                return m_items.ContainsKey(_key);
             }
         }
     }

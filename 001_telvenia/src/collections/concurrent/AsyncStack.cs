@@ -8,16 +8,16 @@ namespace telvenia.collections.concurrent
     /// </summary>
     public class AsyncStack<T> : IDisposable
     {
-        private List<T> m_queue;
+        private List<T> m_items;
 
         private object m_syncObj = new object();
 
         public AsyncStack()
         {
-            m_queue = new List<T>();
+            m_items = new List<T>();
         }
         public AsyncStack(int _capacity) {
-            m_queue = new List<T>(_capacity);
+            m_items = new List<T>(_capacity);
         }
         public void Dispose()
         {
@@ -30,7 +30,7 @@ namespace telvenia.collections.concurrent
             {
                 lock (m_syncObj)
                 {
-                    return m_queue.Count;
+                    return m_items.Count;
                 }
             }
         }
@@ -42,7 +42,7 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                m_queue.Clear();
+                m_items.Clear();
             }
         }
 
@@ -50,7 +50,7 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                m_queue.Add(_item);
+                m_items.Add(_item);
             }
         }
         public void AddRange(T[] _items, int _index, int _count) {
@@ -74,7 +74,7 @@ namespace telvenia.collections.concurrent
             lock (m_syncObj)
             {
                 for (int i = _index; i < _index + _count; i++) {
-                    m_queue.Add(_items[i]);
+                    m_items.Add(_items[i]);
                 }
             }
         }
@@ -83,11 +83,11 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                if (m_queue.Count > 0)
+                if (m_items.Count > 0)
                 {
-                    int index = m_queue.Count - 1;
-                    _value = m_queue[index];
-                    m_queue.RemoveAt(index);
+                    int index = m_items.Count - 1;
+                    _value = m_items[index];
+                    m_items.RemoveAt(index);
                     return true;
                 }
                 _value = default(T);
@@ -98,10 +98,10 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                if (m_queue.Count > 0)
+                if (m_items.Count > 0)
                 {
-                    int index = m_queue.Count - 1;
-                    _value = m_queue[index];
+                    int index = m_items.Count - 1;
+                    _value = m_items[index];
                     return true;
                 }
                 _value = default(T);

@@ -55,7 +55,7 @@ namespace telvenia.collections.concurrent
             }
             set
             {
-                InitBuff(value);
+                ResizeBuff(value);
             }
         }
 
@@ -65,7 +65,7 @@ namespace telvenia.collections.concurrent
         /// Resizes only when the new size is at least 32, at least Length and different from the
         /// current size; otherwise the request is silently ignored.
         /// </summary>
-        private void InitBuff(int _size)
+        private void ResizeBuff(int _size)
         {
             lock (m_syncObj)
             {
