@@ -70,16 +70,16 @@ namespace telvenia.collections.concurrent
             bool res = false;
             lock (m_syncObj)
             {
-                bool isok = false;
-                foreach (var tmpState in _values)
+                bool matched = false;
+                foreach (var state in _values)
                 {
-                    if (m_state == tmpState)
+                    if (m_state == state)
                     {
-                        isok = true;
+                        matched = true;
                         break;
                     }
                 }
-                if (isok)
+                if (matched)
                 {
                     m_state = _newState;
                     res = true;
@@ -99,17 +99,17 @@ namespace telvenia.collections.concurrent
             bool res = false;
             lock (m_syncObj)
             {
-                bool isok = false;
-                foreach (var tmpState in _values)
+                bool matched = false;
+                foreach (var state in _values)
                 {
-                    if (m_state == tmpState)
+                    if (m_state == state)
                     {
-                        isok = true;
+                        matched = true;
                         break;
                     }
                 }
                 // Writes only when the current state matches none of the listed values.
-                if (!isok)
+                if (!matched)
                 {
                     m_state = _newState;
                     res = true;
@@ -152,9 +152,9 @@ namespace telvenia.collections.concurrent
             bool res = false;
             lock (m_syncObj)
             {
-                foreach (var tmpState in _values)
+                foreach (var state in _values)
                 {
-                    if (m_state == tmpState)
+                    if (m_state == state)
                     {
                         res = true;
                         break;

@@ -74,10 +74,10 @@ namespace telvenia.collections.concurrent
                     return;
                 }
 
-                var tmpData = new byte[_size];
+                var newBuff = new byte[_size];
                 // Only the used bytes are copied, so content survives both growing and shrinking.
-                Buffer.BlockCopy(m_buff, 0, tmpData, 0, m_buffCount);
-                m_buff = tmpData;
+                Buffer.BlockCopy(m_buff, 0, newBuff, 0, m_buffCount);
+                m_buff = newBuff;
                 m_buffSize = _size;
             }
         }
@@ -102,9 +102,9 @@ namespace telvenia.collections.concurrent
                 {
                     _count = m_buffCount;
                 }
-                var tmp = new byte[_count];
-                Buffer.BlockCopy(m_buff, 0, tmp, 0, _count);
-                return tmp;
+                var bytes = new byte[_count];
+                Buffer.BlockCopy(m_buff, 0, bytes, 0, _count);
+                return bytes;
             }
         }
         public byte[] ReadAll()
@@ -130,21 +130,21 @@ namespace telvenia.collections.concurrent
                 {
                     _count = m_buffCount;
                 }
-                var tmp = new byte[_count];
-                Buffer.BlockCopy(m_buff, 0, tmp, 0, _count);
+                var bytes = new byte[_count];
+                Buffer.BlockCopy(m_buff, 0, bytes, 0, _count);
                 if (_count == m_buffCount)
                 {
                     m_buffCount = 0;
                 }
                 else
                 {
-                    var tmpLen = m_buffCount - _count;
+                    var remaining = m_buffCount - _count;
                     // Shifts the remaining bytes to index 0 to keep the buffer packed; with Length
                     // 10 and count 4, bytes 4..9 move to 0..5 and Length becomes 6.
-                    Buffer.BlockCopy(m_buff, _count, m_buff, 0, tmpLen);
-                    m_buffCount = tmpLen;
+                    Buffer.BlockCopy(m_buff, _count, m_buff, 0, remaining);
+                    m_buffCount = remaining;
                 }
-                return tmp;
+                return bytes;
             }
         }
         public byte[] PopupAll()
@@ -207,9 +207,9 @@ namespace telvenia.collections.concurrent
                 }
                 else
                 {
-                    var tmpLen = m_buffCount - _count;
-                    Buffer.BlockCopy(m_buff, _count, m_buff, 0, tmpLen);
-                    m_buffCount = tmpLen;
+                    var remaining = m_buffCount - _count;
+                    Buffer.BlockCopy(m_buff, _count, m_buff, 0, remaining);
+                    m_buffCount = remaining;
                 }
                 return _count;
             }
@@ -218,9 +218,9 @@ namespace telvenia.collections.concurrent
         {
             lock(m_syncObj)
             {
-                int tmpLen = m_buffCount;
+                int removed = m_buffCount;
                 m_buffCount = 0;
-                return tmpLen;
+                return removed;
             }
         }
 
@@ -240,32 +240,32 @@ namespace telvenia.collections.concurrent
             lock (m_syncObj)
             {
                 int pos = -1;
-                var tmpSize = _values.Length;
+                var patternLength = _values.Length;
                 // Only start positions whose match would end within Length are tried; with Length
                 // 10 and a 3-byte pattern, starts run from 0 to 7.
-                var tmpCount = m_buffCount - tmpSize + 1;
-                bool bisok = false;
-                if (tmpCount <= 0)
+                var startCount = m_buffCount - patternLength + 1;
+                bool matched = false;
+                if (startCount <= 0)
                 {
                     return -1;
                 }
 
-                for (var i =0;i<tmpCount;i++)
+                for (var i =0;i<startCount;i++)
                 {
                     if (m_buff[i] == _values[0])
                     {
-                        bisok = true;
+                        matched = true;
                         pos = i;
-                        for (var j=1; j< tmpSize; j++)
+                        for (var j=1; j< patternLength; j++)
                         {
                             if (m_buff[pos+j] != _values[j])
                             {
-                                bisok = false;
+                                matched = false;
                                 pos = -1;
                                 break;
                             }
                         }
-                        if (bisok)
+                        if (matched)
                         {
                             break;
                         }

@@ -79,16 +79,16 @@ namespace telvenia.collections.concurrent
         {
             lock (m_syncObj)
             {
-                bool isok = false;
+                bool matched = false;
                 foreach (var val in _values)
                 {
                     if (m_value.Equals(val))
                     {
-                        isok = true;
+                        matched = true;
                         break;
                     }
                 }
-                return isok;
+                return matched;
             }
         }
     }
