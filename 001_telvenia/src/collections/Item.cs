@@ -102,13 +102,13 @@ namespace telvenia.collections {
 
                 Item item = obj as Item;
 
-                int bReturn = String.Compare( this.Text, item.Text, false );
+                int result = String.Compare( this.Text, item.Text, false );
 
                 if (this.SortMode == SortMode.Descending) {
-                    bReturn *= -1;
+                    result *= -1;
                 }
 
-                return bReturn;
+                return result;
             }
 
         #endregion

@@ -425,10 +425,10 @@ namespace telvenia.collections {
                 if (m_items.Count >= 1) {
 
                     Dictionary<string, object>.KeyCollection keys = m_items.Keys;
-                    string[] bKeys = new string[m_items.Count];
-                    keys.CopyTo( bKeys, 0 );
+                    string[] result = new string[m_items.Count];
+                    keys.CopyTo( result, 0 );
 
-                    return bKeys;
+                    return result;
                 }
                 else {
                     return new string[0];

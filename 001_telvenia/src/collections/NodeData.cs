@@ -97,7 +97,7 @@ namespace telvenia.collections
             }
 
             int i, j;
-            Node root = this;
+            Node node = this;
             j = pathNodes.Length;
             i = 0;
             // The first segment may name this root or be "."; anything else is looked up as a
@@ -112,21 +112,21 @@ namespace telvenia.collections
                 {
                     // Going above the root gives a null Parent, so the loop ends and null is
                     // returned.
-                    root = root.Parent;
+                    node = node.Parent;
                 }
                 else if (pathNodes[i] != ".")
                 {
                     // Each segment is matched case-insensitively against direct children only, so
                     // "a\b" does not find a b nested deeper under a.
-                    root = root.FindNodeByName(pathNodes[i],false);
+                    node = node.FindNodeByName(pathNodes[i],false);
                 }
                 i++;
-                if (root == null)
+                if (node == null)
                 {
                     break;
                 }
             }
-            return root;
+            return node;
         }
         /// <summary>
         /// 创建新节点
@@ -193,8 +193,8 @@ namespace telvenia.collections
                 //将旧的文件保存起来；
                 if (System.IO.File.Exists(_file))
                 {
-                    string tag = _file + ".备份" + DateTime.Now.Ticks.ToString();
-                    System.IO.File.Move(_file, tag);
+                    string backupFile = _file + ".备份" + DateTime.Now.Ticks.ToString();
+                    System.IO.File.Move(_file, backupFile);
                 }
                 return false;
             }
@@ -221,8 +221,8 @@ namespace telvenia.collections
             }
             // The new data is written to a side file first, and the old file is replaced only
             // after that write has finished, so a failed create keeps the old data.
-            string tmp = _file + ".tmp";
-            io.FileStream fs = io.FileHelper.CreateFileStream(tmp, FILE_CODE, FILE_VERSION);
+            string tempFile = _file + ".tmp";
+            io.FileStream fs = io.FileHelper.CreateFileStream(tempFile, FILE_CODE, FILE_VERSION);
             if (fs == null)
             {
                 return;
@@ -238,7 +238,7 @@ namespace telvenia.collections
             {
                 System.IO.File.Delete(_file);
             }
-            System.IO.File.Move(tmp, _file);
+            System.IO.File.Move(tempFile, _file);
         }
 
     }
