@@ -23,7 +23,7 @@ namespace telvenia.collections
             Nodes = new NodeCollection(this);
             // Identity for Equals, GetHashCode and FindNodeByGuid comes from this call, not from
             // Name or Text, so two nodes with equal content are still different nodes.
-            m_guid = telvenia.collections.Guid.GetValue(21, 2147483647L);
+            m_guid = telvenia.collections.Guid.GetValue(telvenia.collections.Guid.GUID_NODEBASE, int.MaxValue);
         }
 
         #region ----------事件定义----------
