@@ -218,8 +218,7 @@ namespace telvenia.collections {
             }
 
             public void Add( int _id, string _key, string _text ) {
-                Group item = new Group( _id, _key, _text );
-                AddCore( item );
+                AddCore( new Group( _id, _key, _text ) );
             }
 
             public void AddRange( string[] _values ) {
@@ -251,13 +250,11 @@ namespace telvenia.collections {
             }
 
             public void Insert( int _index, int _id, string _key, string _text ) {
-                Group item = new Group( _id, _key, _text );
-                InsertCore( _index, item );
+                InsertCore( _index, new Group( _id, _key, _text ) );
             }
 
             public void Insert( int _index, string _text ) {
-                Group item = new Group( 0, "0", _text );
-                InsertCore( _index, item );
+                InsertCore( _index, new Group( 0, "0", _text ) );
             }
 
         #endregion

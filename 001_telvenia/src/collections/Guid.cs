@@ -73,13 +73,11 @@ namespace telvenia.collections {
             }
 
             public static int GetInt32( int _key ) {
-                long guid = GetInt64( _key );
-                return (int)guid;
+                return (int)GetInt64( _key );
             }
 
             public static int GetInt32() {
-                long guid = GetValue( GUID_APPLICATION );
-                return (int)guid;
+                return (int)GetValue( GUID_APPLICATION );
             }
 
         #endregion

@@ -386,8 +386,7 @@ namespace telvenia.collections {
             }
 
             public void Add( int _id, string _key, string _text ) {
-                Item item = new Item( _id, _key, _text );
-                AddCore( item );
+                AddCore( new Item( _id, _key, _text ) );
             }
 
             /// <summary>
@@ -436,13 +435,11 @@ namespace telvenia.collections {
             }
 
             public void Insert( int _index, int _id, string _key, string _text ) {
-                Item item = new Item( _id, _key, _text );
-                InsertCore( _index, item );
+                InsertCore( _index, new Item( _id, _key, _text ) );
             }
 
             public void Insert( int _index, string _text ) {
-                Item item = new Item( 0, "", _text );
-                InsertCore( _index, item );
+                InsertCore( _index, new Item( 0, "", _text ) );
             }
 
         #endregion

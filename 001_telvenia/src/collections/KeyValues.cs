@@ -96,8 +96,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    bool value = Convert.ToBoolean( obj );
-                    return value;
+                    return Convert.ToBoolean( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -121,8 +120,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    byte value = Convert.ToByte( obj );
-                    return value;
+                    return Convert.ToByte( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -146,8 +144,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    short value = Convert.ToInt16( obj );
-                    return value;
+                    return Convert.ToInt16( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -171,8 +168,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    ushort value = Convert.ToUInt16( obj );
-                    return value;
+                    return Convert.ToUInt16( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -196,8 +192,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    int value = Convert.ToInt32( obj );
-                    return value;
+                    return Convert.ToInt32( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -221,8 +216,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    uint value = Convert.ToUInt32( obj );
-                    return value;
+                    return Convert.ToUInt32( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -246,8 +240,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    long value = Convert.ToInt64( obj );
-                    return value;
+                    return Convert.ToInt64( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -271,8 +264,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    ulong value = Convert.ToUInt64( obj );
-                    return value;
+                    return Convert.ToUInt64( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -296,8 +288,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    float value = Convert.ToSingle( obj );
-                    return value;
+                    return Convert.ToSingle( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -321,8 +312,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    double value = Convert.ToDouble( obj );
-                    return value;
+                    return Convert.ToDouble( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -346,8 +336,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    decimal value = Convert.ToDecimal( obj );
-                    return value;
+                    return Convert.ToDecimal( obj );
                 }
                 catch {
                     return _defaultValue;
@@ -371,8 +360,7 @@ namespace telvenia.collections {
                 }
 
                 try {
-                    DateTime value = Convert.ToDateTime( obj );
-                    return value;
+                    return Convert.ToDateTime( obj );
                 }
                 catch {
                     return _defaultValue;

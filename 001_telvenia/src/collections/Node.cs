@@ -284,13 +284,12 @@ namespace telvenia.collections
         /// </summary>
         protected virtual Node NewNodeProtected(string _text, object _value, string _name)
         {
-            Node n = new Node()
+            return new Node()
             {
                 Name = _name,
                 Value = _value,
                 Text = _text,
             };
-            return n;
         }
 
         /// <summary>
@@ -557,8 +556,7 @@ namespace telvenia.collections
         /// </summary>
         protected virtual Node LoadChildNode(io.FileStream _fs)
         {
-            Node n = new Node();
-            return n;
+            return new Node();
         }
     }
 
@@ -903,9 +901,7 @@ namespace telvenia.collections
         /// <param name="_key">关键字名称</param>
         public void Add(string _key)
         {
-            Data item = new Data(_key);
-            m_items.Add(item);
-            item = null;
+            m_items.Add(new Data(_key));
         }
         /// <summary>
         /// 插入关键字对象

@@ -141,8 +141,7 @@ namespace telvenia.collections
         }
         public Node NewNode(string _text, object _value, string _name)
         {
-            Node n = NewNodeProtected(_text, _value, _name);
-            return n;
+            return NewNodeProtected(_text, _value, _name);
         }
 
         public virtual Node FindNode(object _value)
