@@ -23,7 +23,7 @@ namespace telvenia.collections
             Nodes = new NodeCollection(this);
             // Identity for Equals, GetHashCode and FindNodeByGuid comes from this call, not from
             // Name or Text, so two nodes with equal content are still different nodes.
-            m_guid = telvenia.collections.Guid.GetValue(21, 2147483647L);
+            m_guid = telvenia.collections.Guid.GetValue(telvenia.collections.Guid.GUID_NODEBASE, int.MaxValue);
         }
 
         #region ----------事件定义----------
@@ -284,13 +284,12 @@ namespace telvenia.collections
         /// </summary>
         protected virtual Node NewNodeProtected(string _text, object _value, string _name)
         {
-            Node n = new Node()
+            return new Node()
             {
                 Name = _name,
                 Value = _value,
                 Text = _text,
             };
-            return n;
         }
 
         /// <summary>
@@ -557,8 +556,7 @@ namespace telvenia.collections
         /// </summary>
         protected virtual Node LoadChildNode(io.FileStream _fs)
         {
-            Node n = new Node();
-            return n;
+            return new Node();
         }
     }
 
@@ -903,9 +901,7 @@ namespace telvenia.collections
         /// <param name="_key">关键字名称</param>
         public void Add(string _key)
         {
-            Data item = new Data(_key);
-            m_items.Add(item);
-            item = null;
+            m_items.Add(new Data(_key));
         }
         /// <summary>
         /// 插入关键字对象

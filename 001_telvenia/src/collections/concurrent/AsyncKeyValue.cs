@@ -8,11 +8,11 @@ namespace telvenia.collections.concurrent
     /// </summary>
     public class AsyncKeyValue<TKey, TValue>
     {
-        private Dictionary<TKey, TValue> m_keys;
-        private object LockObj1 = new object();
+        private Dictionary<TKey, TValue> m_items;
+        private object m_syncObj = new object();
         public AsyncKeyValue()
         {
-            m_keys = new Dictionary<TKey, TValue>();
+            m_items = new Dictionary<TKey, TValue>();
         }
         public void Dispose()
         {
@@ -23,9 +23,9 @@ namespace telvenia.collections.concurrent
         {
             get
             {
-                lock (LockObj1)
+                lock (m_syncObj)
                 {
-                    return m_keys.Count;
+                    return m_items.Count;
                 }
             }
         }
@@ -36,11 +36,11 @@ namespace telvenia.collections.concurrent
 
         public bool Add(TKey _key, TValue _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                if (!m_keys.ContainsKey(_key))
+                if (!m_items.ContainsKey(_key))
                 {
-                    m_keys.Add(_key, _value);
+                    m_items.Add(_key, _value);
                     return true;
                 }
                 return false;
@@ -48,25 +48,25 @@ namespace telvenia.collections.concurrent
         }
         public void Update(TKey _key, TValue _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                if (m_keys.ContainsKey(_key))
+                if (m_items.ContainsKey(_key))
                 {
-                    m_keys[_key] = _value;
+                    m_items[_key] = _value;
                 }
                 else
                 {
-                    m_keys.Add(_key, _value);
+                    m_items.Add(_key, _value);
                 }
             }
         }
         public bool GetByKey(TKey _key, out TValue _item)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                if (m_keys.ContainsKey(_key))
+                if (m_items.ContainsKey(_key))
                 {
-                    _item = m_keys[_key];
+                    _item = m_items[_key];
                     return true;
                 }
                 _item = default(TValue);
@@ -75,17 +75,17 @@ namespace telvenia.collections.concurrent
         }
         public TValue[] GetItems()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                if (m_keys.Count == 0)
+                if (m_items.Count == 0)
                 {
                     return new TValue[0];
                 }
-                TValue[] ret = new TValue[m_keys.Count];
+                TValue[] ret = new TValue[m_items.Count];
                 int i = 0;
                 // The order of the returned values follows the dictionary's enumeration order,
                 // which is not guaranteed.
-                foreach (var item in m_keys)
+                foreach (var item in m_items)
                 {
                     ret[i] = item.Value;
                     i++;
@@ -95,26 +95,26 @@ namespace telvenia.collections.concurrent
         }
         public void RemoveByKey(TKey _key)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                if (m_keys.ContainsKey(_key))
+                if (m_items.ContainsKey(_key))
                 {
-                    m_keys.Remove(_key);
+                    m_items.Remove(_key);
                 }
             }
         }
         public void RemoveAll()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                m_keys.Clear();
+                m_items.Clear();
             }
         }
         public bool ContainsKey(TKey _key)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                return m_keys.ContainsKey(_key);
+                return m_items.ContainsKey(_key);
             }
         }
     }

@@ -8,16 +8,16 @@ namespace telvenia.collections.concurrent
     /// </summary>
     public class AsyncStack<T> : IDisposable
     {
-        private List<T> m_queue;
+        private List<T> m_items;
 
-        private object LockObj1 = new object();
+        private object m_syncObj = new object();
 
         public AsyncStack()
         {
-            m_queue = new List<T>();
+            m_items = new List<T>();
         }
         public AsyncStack(int _capacity) {
-            m_queue = new List<T>(_capacity);
+            m_items = new List<T>(_capacity);
         }
         public void Dispose()
         {
@@ -28,9 +28,9 @@ namespace telvenia.collections.concurrent
         {
             get
             {
-                lock (LockObj1)
+                lock (m_syncObj)
                 {
-                    return m_queue.Count;
+                    return m_items.Count;
                 }
             }
         }
@@ -40,17 +40,17 @@ namespace telvenia.collections.concurrent
         }
         public void RemoveAll()
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                m_queue.Clear();
+                m_items.Clear();
             }
         }
 
         public void Add(T _item)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                m_queue.Add(_item);
+                m_items.Add(_item);
             }
         }
         public void AddRange(T[] _items, int _index, int _count) {
@@ -71,23 +71,23 @@ namespace telvenia.collections.concurrent
             if (_count == 0) {
                 return;
             }
-            lock (LockObj1)
+            lock (m_syncObj)
             {
                 for (int i = _index; i < _index + _count; i++) {
-                    m_queue.Add(_items[i]);
+                    m_items.Add(_items[i]);
                 }
             }
         }
 
         public bool TryPop(out T _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                if (m_queue.Count > 0)
+                if (m_items.Count > 0)
                 {
-                    int index = m_queue.Count - 1;
-                    _value = m_queue[index];
-                    m_queue.RemoveAt(index);
+                    int index = m_items.Count - 1;
+                    _value = m_items[index];
+                    m_items.RemoveAt(index);
                     return true;
                 }
                 _value = default(T);
@@ -96,12 +96,12 @@ namespace telvenia.collections.concurrent
         }
         public bool TryPeek(out T _value)
         {
-            lock (LockObj1)
+            lock (m_syncObj)
             {
-                if (m_queue.Count > 0)
+                if (m_items.Count > 0)
                 {
-                    int index = m_queue.Count - 1;
-                    _value = m_queue[index];
+                    int index = m_items.Count - 1;
+                    _value = m_items[index];
                     return true;
                 }
                 _value = default(T);
