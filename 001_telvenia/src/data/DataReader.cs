@@ -21,7 +21,7 @@ namespace telvenia.data
 		{
 			// The cursor starts at -1, before the first row, so the first Read() moves it to row
 			// 0.
-			m_tab2 = new Tables(this);
+			m_dataTables = new Tables(this);
 			m_fields = new List<string>();
 			m_rowIndex = -1;
             m_tabs = new List<System.Data.DataTable>();
@@ -36,7 +36,7 @@ namespace telvenia.data
 		public DataReader(DataSet _dataset)
 		{
 			// If the data set holds tables, AddTable selects its first table as the current one.
-			m_tab2 = new Tables(this);
+			m_dataTables = new Tables(this);
 			m_fields = new List<string>();
 			m_rowIndex = -1;
             m_tabs = new List<System.Data.DataTable>();
@@ -52,7 +52,7 @@ namespace telvenia.data
 		/// <param name="_datatable">数据表</param>
 		public DataReader(DataTable _datatable)
 		{
-			m_tab2 = new Tables(this);
+			m_dataTables = new Tables(this);
 			m_fields = new List<string>();
 			m_rowIndex = -1;
             m_tabs = new List<System.Data.DataTable>();
@@ -170,7 +170,7 @@ namespace telvenia.data
 		{
 			get
 			{
-				return m_tab2;
+				return m_dataTables;
 			}
 		}
 
@@ -870,11 +870,11 @@ namespace telvenia.data
         {
             if (_row == null)
                 return false;
-            string fn;
+            string fieldName;
             for (int i = 0; i < _row.Table.Columns.Count; i++)
             {
-                fn = _row.Table.Columns[i].ColumnName;
-                _row[fn] = GetValue(fn);
+                fieldName = _row.Table.Columns[i].ColumnName;
+                _row[fieldName] = GetValue(fieldName);
             }
             return true;
         }
@@ -908,13 +908,13 @@ namespace telvenia.data
         {
 			if (_item == null)
 				return false;
-			Type tt = _item.GetType();
-			if (!tt.IsClass)
+			Type itemType = _item.GetType();
+			if (!itemType.IsClass)
 				return false;
-			PropertyInfo[] prs = tt.GetProperties();
-			if (prs == null || prs.Length == 0)
+			PropertyInfo[] props = itemType.GetProperties();
+			if (props == null || props.Length == 0)
 				return true;
-			foreach (var item in prs)
+			foreach (var item in props)
 			{
 				ReadCore(_item, item);
 			}
@@ -933,8 +933,8 @@ namespace telvenia.data
             if (util.Reflection.CheckPropAttribEqual(_prop, typeof(IXmlChildsAttribute)))
             {
                 object childObj = _prop.GetValue(_item);
-                PropertyInfo[] cprs = _prop.PropertyType.GetProperties();
-                foreach (var p in cprs)
+                PropertyInfo[] childProps = _prop.PropertyType.GetProperties();
+                foreach (var p in childProps)
                 {
                     ReadCore(childObj, p);
                 }
@@ -947,8 +947,8 @@ namespace telvenia.data
                 string fieldName;
                 // The property may name several candidate columns. The first one present in the
                 // table is used.
-                string[] rfns = util.Reflection.GetPropReadFieldNames(_prop);
-                fieldName = CheckFieldName(rfns);
+                string[] readFieldNames = util.Reflection.GetPropReadFieldNames(_prop);
+                fieldName = CheckFieldName(readFieldNames);
                 if (string.IsNullOrEmpty(fieldName))
                     return;
                 // Any conversion or set failure is swallowed, so that property keeps its prior
@@ -1081,7 +1081,7 @@ namespace telvenia.data
 		/// -1 means before the first row.
 		/// </summary>
 		private int m_rowIndex = -1;
-		private Tables m_tab2;//用于数据源里的数据表属性的实体
+		private Tables m_dataTables;//用于数据源里的数据表属性的实体
 
 		#endregion
 
@@ -1091,11 +1091,11 @@ namespace telvenia.data
 		[System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public class Tables
 		{
-			DataReader dr1;
+			DataReader m_reader;
 
 			internal Tables(DataReader _dr)
 			{
-				this.dr1 = _dr;
+				this.m_reader = _dr;
 			}
 
 			/// <summary>
@@ -1103,7 +1103,7 @@ namespace telvenia.data
 			/// </summary>
 			public int Count
 			{
-				get { return dr1.TableCount; }
+				get { return m_reader.TableCount; }
 			}
 
 			/// <summary>
@@ -1113,7 +1113,7 @@ namespace telvenia.data
 			/// <returns>数据表</returns>
             public DataTable this[int _index]
 			{
-				get { return dr1.GetDataTableInternal(_index); }
+				get { return m_reader.GetDataTableInternal(_index); }
 			}
 
 			/// <summary>
@@ -1121,7 +1121,7 @@ namespace telvenia.data
 			/// </summary>
 			public void Clear()
 			{
-				dr1.RemoveAll();
+				m_reader.RemoveAll();
 			}
 
 			/// <summary>
@@ -1130,7 +1130,7 @@ namespace telvenia.data
 			/// <param name="_dataTable">数据表</param>
 			public void Add(DataTable _dataTable)
 			{
-				dr1.AddTable(_dataTable);
+				m_reader.AddTable(_dataTable);
 			}
 
 			/// <summary>
@@ -1139,7 +1139,7 @@ namespace telvenia.data
 			/// <param name="_dataSet">数据集</param>
 			public void Add(System.Data.DataSet _dataSet)
 			{
-				dr1.AddTable(_dataSet);
+				m_reader.AddTable(_dataSet);
 			}
 		}
 	}

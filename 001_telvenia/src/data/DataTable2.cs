@@ -206,22 +206,22 @@ namespace telvenia.data
 			// For an empty sequence the collection's own type is used.
 			if (this.Columns.Count == 0)
 			{
-				object d2 = _data;
+				object sample = _data;
 				if (_data is System.Collections.IEnumerable)
 				{
-					System.Collections.IEnumerable eo = (System.Collections.IEnumerable)_data;
-					foreach (var item in eo)
+					System.Collections.IEnumerable sequence = (System.Collections.IEnumerable)_data;
+					foreach (var item in sequence)
 					{
-						d2 = item;
+						sample = item;
 						break;
 					}
 				}
-				ImportColumnInfo(d2.GetType());
+				ImportColumnInfo(sample.GetType());
 			}
 			if (_data is System.Collections.IEnumerable)
 			{
-				System.Collections.IEnumerable eo = (System.Collections.IEnumerable)_data;
-				foreach (var item in eo)
+				System.Collections.IEnumerable sequence = (System.Collections.IEnumerable)_data;
+				foreach (var item in sequence)
 				{
 					DataRow row = NewRow();
 					ImportValue(item, row);
@@ -241,7 +241,7 @@ namespace telvenia.data
 			// Child-holder properties are flattened into the same row. Properties with no matching
 			// column are skipped.
 			System.Reflection.PropertyInfo[] props = _item.GetType().GetProperties();
-			string cn;
+			string columnName;
 			foreach (var item in props)
 			{
 				if (telvenia.util.Reflection.CheckPropAttribEqual(item, typeof(IXmlChildsAttribute)))
@@ -252,9 +252,9 @@ namespace telvenia.data
 						ImportValue(child, _row);
 					continue;
 				}
-				cn = telvenia.util.Reflection.GetPropWriteFieldName(item);
-				if (Columns.Contains(cn))
-					_row[cn] = item.GetValue(_item, null) ?? DBNull.Value;
+				columnName = telvenia.util.Reflection.GetPropWriteFieldName(item);
+				if (Columns.Contains(columnName))
+					_row[columnName] = item.GetValue(_item, null) ?? DBNull.Value;
 			}
 		}
 
@@ -262,31 +262,31 @@ namespace telvenia.data
 		/// Child types are handled after the type's own properties, so on a name clash the parent's
 		/// column and type are kept.
 		/// </summary>
-		private void ImportColumnInfo(Type _type1)
+		private void ImportColumnInfo(Type _type)
 		{
-			System.Reflection.PropertyInfo[] prs = _type1.GetProperties();
-			List<Type> chts = new List<Type>();
-			string cn;
-			foreach (var item in prs)
+			System.Reflection.PropertyInfo[] props = _type.GetProperties();
+			List<Type> childTypes = new List<Type>();
+			string columnName;
+			foreach (var item in props)
 			{
 				if (telvenia.util.Reflection.CheckPropAttribEqual(item, typeof(IXmlChildsAttribute)))
 				{
-					chts.Add(item.PropertyType);
+					childTypes.Add(item.PropertyType);
 					continue;
 				}
 				if (!(item.GetMethod != null && item.GetMethod.IsPublic) || !item.CanRead)
 					continue;
-				cn = telvenia.util.Reflection.GetPropWriteFieldName(item);
-				if (!Columns.Contains(cn))
-					Columns.Add(cn, Nullable.GetUnderlyingType(item.PropertyType) ?? item.PropertyType);
+				columnName = telvenia.util.Reflection.GetPropWriteFieldName(item);
+				if (!Columns.Contains(columnName))
+					Columns.Add(columnName, Nullable.GetUnderlyingType(item.PropertyType) ?? item.PropertyType);
 			}
-			foreach (var item in chts)
+			foreach (var item in childTypes)
 			{
 				ImportColumnInfo(item);
 			}
 
-			chts.Clear();
-			chts = null;
+			childTypes.Clear();
+			childTypes = null;
 		}
 
 		#endregion

@@ -58,12 +58,12 @@ namespace telvenia.data {
                 }
             }
             //设置属性
-            XmlAttribute atttemp;
+            XmlAttribute attribute;
             // Children are not appended here; the caller has to add child elements itself.
             for (int i = 0; i < m_atts.Count; i++) {
-                atttemp = _doc.CreateAttribute(m_atts[i].Key);
-                atttemp.Value = m_atts[i].Text;
-                element.Attributes.Append(atttemp);
+                attribute = _doc.CreateAttribute(m_atts[i].Key);
+                attribute.Value = m_atts[i].Text;
+                element.Attributes.Append(attribute);
             }
             return element;
         }
