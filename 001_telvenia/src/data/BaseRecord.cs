@@ -53,8 +53,7 @@ namespace telvenia.data {
                 return false;
             }
             string tblName = this.GetType().Name;
-            string exp = string.Format("select * from {0} where {1}", tblName, _condition);
-            return ReadSqlByExpression(exp);
+            return ReadSqlByExpression(string.Format("select * from {0} where {1}", tblName, _condition));
         }
         /// <summary>
         /// 获取单个实体类对象
@@ -84,8 +83,7 @@ namespace telvenia.data {
         /// </summary>
         /// <returns>成功返回true</returns>
         public virtual bool SaveSql() {
-            string tblName = this.GetType().Name;
-            return SaveSql(tblName);
+            return SaveSql(this.GetType().Name);
         }
         /// <summary>
         /// 将当前实体类的属性保存到数据库
@@ -107,8 +105,7 @@ namespace telvenia.data {
         /// </summary>
         /// <returns>删除成功返回true</returns>
         public virtual bool DeleteSql() {
-            string tblName = this.GetType().Name;
-            return DeleteSql(tblName);
+            return DeleteSql(this.GetType().Name);
         }
         /// <summary>
         /// 将当前实体类对应的记录删除

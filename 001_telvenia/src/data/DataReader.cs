@@ -413,8 +413,7 @@ namespace telvenia.data
         /// <returns>值数组</returns>
         public object[] ReadValues(string _fieldName)
         {
-            int index = m_fields.IndexOf(_fieldName);
-            return ReadValues(index);
+            return ReadValues(m_fields.IndexOf(_fieldName));
         }
 
         /// <summary>
@@ -962,16 +961,14 @@ namespace telvenia.data
                     {
                         if (CheckFieldType(fieldName, typeof(int), typeof(short), typeof(byte)))
                         {
-                            int intVal = GetInt32(fieldName);
-                            _prop.SetValue(_item, intVal, null);
+                            _prop.SetValue(_item, GetInt32(fieldName), null);
                         }
                         else
                         {
                             string strVal = GetString(fieldName);
                             if (_prop.PropertyType.IsEnumDefined(strVal))
                             {
-                                object obj = Enum.Parse(_prop.PropertyType, strVal);
-                                _prop.SetValue(_item, obj, null);
+                                _prop.SetValue(_item, Enum.Parse(_prop.PropertyType, strVal), null);
                             }
                         }
                     }
@@ -997,8 +994,7 @@ namespace telvenia.data
                         _prop.SetValue(_item, GetString(fieldName), null);
                     else if (_prop.PropertyType.Equals(typeof(byte[])))
                     {
-                        byte[] val = GetBytes(fieldName);
-                        _prop.SetValue(_item, val, null);
+                        _prop.SetValue(_item, GetBytes(fieldName), null);
                     }
                 }
                 catch { }

@@ -623,8 +623,7 @@ namespace telvenia.data
 			// its getter returns the default.
 			try
 			{
-				DateTime zw_Date = Convert.ToDateTime( _value );
-				Add( _key, zw_Date );
+				Add( _key, Convert.ToDateTime( _value ) );
 			}
 			catch
 			{
@@ -635,8 +634,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				bool zw_Value = Convert.ToBoolean( _value );
-				Add( _key, zw_Value );
+				Add( _key, Convert.ToBoolean( _value ) );
 			}
 			catch
 			{
@@ -647,8 +645,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				byte zb_Value = Convert.ToByte( _value );
-				Add( _key, zb_Value );
+				Add( _key, Convert.ToByte( _value ) );
 			}
 			catch
 			{
@@ -659,8 +656,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				byte[] zb_Value = util.Bits.GetHex( _value );
-				Add( _key, zb_Value );
+				Add( _key, util.Bits.GetHex( _value ) );
 			}
 			catch
 			{
@@ -671,8 +667,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				short zs_Value = Convert.ToInt16( _value );
-				Add( _key, zs_Value );
+				Add( _key, Convert.ToInt16( _value ) );
 			}
 			catch
 			{
@@ -683,8 +678,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				ushort zs_Value = Convert.ToUInt16( _value );
-				Add( _key, zs_Value );
+				Add( _key, Convert.ToUInt16( _value ) );
 			}
 			catch
 			{
@@ -695,8 +689,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				Int32 zi_Value = Convert.ToInt32( _value );
-				Add( _key, zi_Value );
+				Add( _key, Convert.ToInt32( _value ) );
 			}
 			catch
 			{
@@ -707,8 +700,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				UInt32 zi_Value = Convert.ToUInt32( _value );
-				Add( _key, zi_Value );
+				Add( _key, Convert.ToUInt32( _value ) );
 			}
 			catch
 			{
@@ -719,8 +711,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				Int64 zl_Value = Convert.ToInt64( _value );
-				Add( _key, zl_Value );
+				Add( _key, Convert.ToInt64( _value ) );
 			}
 			catch
 			{
@@ -731,8 +722,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				UInt64 zl_Value = Convert.ToUInt64( _value );
-				Add( _key, zl_Value );
+				Add( _key, Convert.ToUInt64( _value ) );
 			}
 			catch
 			{
@@ -743,8 +733,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				float zf_Value = Convert.ToSingle( _value );
-				Add( _key, zf_Value );
+				Add( _key, Convert.ToSingle( _value ) );
 			}
 			catch
 			{
@@ -755,8 +744,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				double zf_Value = Convert.ToDouble( _value );
-				Add( _key, zf_Value );
+				Add( _key, Convert.ToDouble( _value ) );
 			}
 			catch
 			{
@@ -767,8 +755,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				decimal zd_Value = Convert.ToDecimal( _value );
-				Add( _key, zd_Value );
+				Add( _key, Convert.ToDecimal( _value ) );
 			}
 			catch
 			{
@@ -779,8 +766,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				DateTime zd_Value = Convert.ToDateTime( _value );
-				Add( _key, zd_Value );
+				Add( _key, Convert.ToDateTime( _value ) );
 			}
 			catch
 			{
@@ -890,9 +876,7 @@ namespace telvenia.data
 				zi_Style = Convert.ToInt32( zsa_Item[ 2 ] );
 				zi_Unit = Convert.ToInt32( zsa_Item[ 3 ] );
 
-				Font zf_Font = new Font( zs_Name, zf_Size, (FontStyle)zi_Style, (GraphicsUnit)zi_Unit );
-
-				Add( _key, zf_Font );
+				Add( _key, new Font( zs_Name, zf_Size, (FontStyle)zi_Style, (GraphicsUnit)zi_Unit ) );
 			}
 			catch
 			{
@@ -915,9 +899,7 @@ namespace telvenia.data
 				zi_X = Convert.ToInt32( zsa_Item[ 0 ] );
 				zi_Y = Convert.ToInt32( zsa_Item[ 1 ] );
 
-				Point zp_Point = new Point( zi_X, zi_Y );
-
-				Add( _key, zp_Point );
+				Add( _key, new Point( zi_X, zi_Y ) );
 			}
 			catch
 			{
@@ -940,9 +922,7 @@ namespace telvenia.data
 				zf_X = Convert.ToSingle( zsa_Item[ 0 ], CultureInfo.InvariantCulture );
 				zf_Y = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
 
-				PointF zp_Point = new PointF( zf_X, zf_Y );
-
-				Add( _key, zp_Point );
+				Add( _key, new PointF( zf_X, zf_Y ) );
 			}
 			catch
 			{
@@ -965,9 +945,7 @@ namespace telvenia.data
 				zf_W = Convert.ToSingle( zsa_Item[ 0 ], CultureInfo.InvariantCulture );
 				zf_H = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
 
-				SizeF zp_Sz = new SizeF( zf_W, zf_H );
-
-				Add( _key, zp_Sz );
+				Add( _key, new SizeF( zf_W, zf_H ) );
 			}
 			catch
 			{
@@ -990,9 +968,7 @@ namespace telvenia.data
 				zi_W = Convert.ToInt32( zsa_Item[ 0 ] );
 				zi_H = Convert.ToInt32( zsa_Item[ 1 ] );
 
-				Size zp_Sz = new Size( zi_W, zi_H );
-
-				Add( _key, zp_Sz );
+				Add( _key, new Size( zi_W, zi_H ) );
 			}
 			catch
 			{
@@ -1019,9 +995,7 @@ namespace telvenia.data
 				zi_W = Convert.ToInt32( zsa_Item[ 2 ] );
 				zi_H = Convert.ToInt32( zsa_Item[ 3 ] );
 
-				Rectangle zp_R = new Rectangle( zi_X, zi_Y, zi_W, zi_H );
-
-				Add( _key, zp_R );
+				Add( _key, new Rectangle( zi_X, zi_Y, zi_W, zi_H ) );
 			}
 			catch
 			{
@@ -1048,9 +1022,7 @@ namespace telvenia.data
 				zf_W = Convert.ToSingle( zsa_Item[ 2 ], CultureInfo.InvariantCulture );
 				zf_H = Convert.ToSingle( zsa_Item[ 3 ], CultureInfo.InvariantCulture );
 
-				RectangleF zp_RF = new RectangleF( zf_X, zf_Y, zf_W, zf_H );
-
-				Add( _key, zp_RF );
+				Add( _key, new RectangleF( zf_X, zf_Y, zf_W, zf_H ) );
 			}
 			catch
 			{
@@ -1061,8 +1033,7 @@ namespace telvenia.data
 		{
 			try
 			{
-				IPAddress zi_IP = IPAddress.Parse( _value );
-				Add( _key, zi_IP );
+				Add( _key, IPAddress.Parse( _value ) );
 			}
 			catch
 			{
@@ -1251,8 +1222,7 @@ namespace telvenia.data
         
 		private string GetByteArrayCore( object _obj )
 		{
-			string zsh = util.Bits.GetHexString( (byte[])_obj );
-			return zsh;
+			return util.Bits.GetHexString( (byte[])_obj );
 		}
 
 		private string GetPointCore( object _obj )

@@ -35,8 +35,7 @@ namespace telvenia.data
             if (string.IsNullOrEmpty(_path)) return null;
             string[] ss = _path.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
             if (ss == null || ss.Length == 0) return null;
-            IXmlNode _node = ReadNodeCore(this, ss, 0);
-            return _node;
+            return ReadNodeCore(this, ss, 0);
         }
 
         private IXmlNode ReadNodeCore(IXmlNode _parent, string[] _paths, int _pathIndex)
@@ -379,20 +378,17 @@ namespace telvenia.data
 
         public void Write(string _path, bool _value)
         {
-            string _valueString = _value.ToString();
-            Write(_path, _valueString);
+            Write(_path, _value.ToString());
         }
 
         public void Write(string _path, byte _value)
         {
-            string _valueString = _value.ToString();
-            Write(_path, _valueString);
+            Write(_path, _value.ToString());
         }
 
         public void Write(string _path, int _value)
         {
-            string _valueString = _value.ToString();
-            Write(_path, _valueString);
+            Write(_path, _value.ToString());
         }
 
         /// <summary>
@@ -401,26 +397,22 @@ namespace telvenia.data
         /// </summary>
         public void Write(string _path, float _value)
         {
-            string _valueString = _value.ToString();
-            Write(_path, _valueString);
+            Write(_path, _value.ToString());
         }
 
         public void Write(string _path, decimal _value)
         {
-            string _valueString = _value.ToString();
-            Write(_path, _valueString);
+            Write(_path, _value.ToString());
         }
 
         public void Write(string _path, double _value)
         {
-            string _valueString = _value.ToString();
-            Write(_path, _valueString);
+            Write(_path, _value.ToString());
         }
 
         public void Write(string _path, DateTime _value)
         {
-            string _valueString = _value.ToString("yyyy-MM-dd HH:mm:ss");
-            Write(_path, _valueString);
+            Write(_path, _value.ToString("yyyy-MM-dd HH:mm:ss"));
         }
 
         public void Write(string _path, byte[] _value)
@@ -431,8 +423,7 @@ namespace telvenia.data
             }
             else
             {
-                string _base64String = System.Convert.ToBase64String(_value);
-                Write(_path, _base64String);
+                Write(_path, System.Convert.ToBase64String(_value));
             }
         }
 
@@ -734,8 +725,7 @@ namespace telvenia.data
                 {
                     // A hex value above 7FFFFFFF wraps to a negative int, which FromArgb takes as
                     // the same bit pattern.
-                    int _argbCode = Convert.ToInt32(_argbString, 16);
-                    return Color.FromArgb(_argbCode);
+                    return Color.FromArgb(Convert.ToInt32(_argbString, 16));
                 }
                 catch
                 {
@@ -925,8 +915,7 @@ namespace telvenia.data
                 {
                     return null;
                 }
-                IPEndPoint ep = new IPEndPoint(ipadd, port);
-                return ep;
+                return new IPEndPoint(ipadd, port);
             }
             catch
             {
@@ -957,8 +946,7 @@ namespace telvenia.data
             {
                 _value = new string((char)26, 16);
             }
-            string _finalStr = Rsa.EncryptString(_value);
-            this.Write(_path, _finalStr);
+            this.Write(_path, Rsa.EncryptString(_value));
         }
         public string ReadStringRSA(string _path)
         {

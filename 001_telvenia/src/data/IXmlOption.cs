@@ -78,8 +78,7 @@ namespace telvenia.data
             m_fileExt = 0;
             if (!File.Exists(_file)) { return; }
 
-            Type type = _obj1.GetType();
-            PropertyInfo[] props = type.GetProperties();
+            PropertyInfo[] props = _obj1.GetType().GetProperties();
 
             IXmlData xmlDoc = new IXmlData();
             xmlDoc.Load(m_file);
@@ -124,8 +123,7 @@ namespace telvenia.data
                 {
                     return;
                 }
-                string value = item.Text;
-                PutPropItemValueOfString(_prop, _obj, value);
+                PutPropItemValueOfString(_prop, _obj, item.Text);
             }
         }
 
@@ -181,8 +179,7 @@ namespace telvenia.data
                     // value.
                     if (_propItem.PropertyType.IsEnumDefined(_value))
                     {
-                        object valueEnum = Enum.Parse(_propItem.PropertyType, _value);
-                        _propItem.SetValue(_obj, valueEnum);
+                        _propItem.SetValue(_obj, Enum.Parse(_propItem.PropertyType, _value));
                     }
                 }
                 else if (_propItem.PropertyType.Equals(typeof(DateTime)))
@@ -232,8 +229,7 @@ namespace telvenia.data
         {
             try
             {
-                DateTime val = Convert.ToDateTime(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToDateTime(_value));
             }
             catch { }
         }
@@ -241,8 +237,7 @@ namespace telvenia.data
         {
             try
             {
-                bool val = Convert.ToBoolean(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToBoolean(_value));
             }
             catch { }
         }
@@ -250,8 +245,7 @@ namespace telvenia.data
         {
             try
             {
-                byte val = Convert.ToByte(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToByte(_value));
             }
             catch { }
         }
@@ -259,8 +253,7 @@ namespace telvenia.data
         {
             try
             {
-                byte[] val = Bits.GetHex(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Bits.GetHex(_value));
             }
             catch { }
         }
@@ -268,8 +261,7 @@ namespace telvenia.data
         {
             try
             {
-                Int16 val = Convert.ToInt16(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToInt16(_value));
             }
             catch { }
         }
@@ -277,8 +269,7 @@ namespace telvenia.data
         {
             try
             {
-                UInt16 val = Convert.ToUInt16(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToUInt16(_value));
             }
             catch { }
         }
@@ -286,8 +277,7 @@ namespace telvenia.data
         {
             try
             {
-                Int32 val = Convert.ToInt32(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToInt32(_value));
             }
             catch { }
         }
@@ -295,8 +285,7 @@ namespace telvenia.data
         {
             try
             {
-                UInt32 val = Convert.ToUInt32(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToUInt32(_value));
             }
             catch { }
         }
@@ -304,8 +293,7 @@ namespace telvenia.data
         {
             try
             {
-                Int64 val = Convert.ToInt64(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToInt64(_value));
             }
             catch { }
         }
@@ -313,8 +301,7 @@ namespace telvenia.data
         {
             try
             {
-                UInt64 val = Convert.ToUInt64(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToUInt64(_value));
             }
             catch { }
         }
@@ -322,8 +309,7 @@ namespace telvenia.data
         {
             try
             {
-                Single val = Convert.ToSingle(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToSingle(_value));
             }
             catch { }
         }
@@ -331,8 +317,7 @@ namespace telvenia.data
         {
             try
             {
-                Double val = Convert.ToDouble(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToDouble(_value));
             }
             catch { }
         }
@@ -340,8 +325,7 @@ namespace telvenia.data
         {
             try
             {
-                Decimal val = Convert.ToDecimal(_value);
-                _prop.SetValue(_obj, val);
+                _prop.SetValue(_obj, Convert.ToDecimal(_value));
             }
             catch { }
         }
@@ -429,8 +413,7 @@ namespace telvenia.data
                 float fSize = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
                 int fStyle = Convert.ToInt32(values[2]);
                 int fUnit = Convert.ToInt32(values[3]);
-                Font font = new Font(fName, fSize, (FontStyle)fStyle, (GraphicsUnit)fUnit);
-                _prop.SetValue(_obj, font);
+                _prop.SetValue(_obj, new Font(fName, fSize, (FontStyle)fStyle, (GraphicsUnit)fUnit));
             }
             catch { }
         }
@@ -445,8 +428,7 @@ namespace telvenia.data
                 }
                 int x = Convert.ToInt32(values[0]);
                 int y = Convert.ToInt32(values[1]);
-                Point obj = new Point(x, y);
-                _prop.SetValue(_obj, obj);
+                _prop.SetValue(_obj, new Point(x, y));
             }
             catch { }
         }
@@ -461,8 +443,7 @@ namespace telvenia.data
                 }
                 float x = Convert.ToSingle(values[0], CultureInfo.InvariantCulture);
                 float y = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
-                PointF obj = new PointF(x, y);
-                _prop.SetValue(_obj, obj);
+                _prop.SetValue(_obj, new PointF(x, y));
             }
             catch { }
         }
@@ -477,8 +458,7 @@ namespace telvenia.data
                 }
                 float x = Convert.ToSingle(values[0], CultureInfo.InvariantCulture);
                 float y = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
-                SizeF obj = new SizeF(x, y);
-                _prop.SetValue(_obj, obj);
+                _prop.SetValue(_obj, new SizeF(x, y));
             }
             catch { }
         }
@@ -493,8 +473,7 @@ namespace telvenia.data
                 }
                 int w = Convert.ToInt32(values[0]);
                 int h = Convert.ToInt32(values[1]);
-                Size obj = new Size(w, h);
-                _prop.SetValue(_obj, obj);
+                _prop.SetValue(_obj, new Size(w, h));
             }
             catch { }
         }
@@ -511,8 +490,7 @@ namespace telvenia.data
                 int y = Convert.ToInt32(values[1]);
                 int w = Convert.ToInt32(values[2]);
                 int h = Convert.ToInt32(values[3]);
-                Rectangle rect = new Rectangle(x, y, w, h);
-                _prop.SetValue(_obj, rect);
+                _prop.SetValue(_obj, new Rectangle(x, y, w, h));
             }
             catch { }
         }
@@ -529,8 +507,7 @@ namespace telvenia.data
                 float y = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
                 float w = Convert.ToSingle(values[2], CultureInfo.InvariantCulture);
                 float h = Convert.ToSingle(values[3], CultureInfo.InvariantCulture);
-                RectangleF rect = new RectangleF(x, y, w, h);
-                _prop.SetValue(_obj, rect);
+                _prop.SetValue(_obj, new RectangleF(x, y, w, h));
             }
             catch { }
         }
@@ -538,8 +515,7 @@ namespace telvenia.data
         {
             try
             {
-                IPAddress ip = IPAddress.Parse(_value);
-                _prop.SetValue(_obj, ip);
+                _prop.SetValue(_obj, IPAddress.Parse(_value));
             }
             catch { }
         }
@@ -592,8 +568,7 @@ namespace telvenia.data
             m_file = _file;
             m_fileExt = 0;
 
-            Type type = obj1.GetType();
-            PropertyInfo[] props = type.GetProperties();
+            PropertyInfo[] props = obj1.GetType().GetProperties();
 
             IXmlData xmlDoc = new IXmlData();
             // Root element name of the written document.
@@ -638,8 +613,7 @@ namespace telvenia.data
                 {
                     return;//判断是否属性
                 }
-                string value = GetPropItemValueOfString(_prop, _obj);
-                _node.Items.Add(_prop.Name, value);
+                _node.Items.Add(_prop.Name, GetPropItemValueOfString(_prop, _obj));
             }
         }
         private string GetPropItemValueOfString(PropertyInfo _propItem, object _obj)
@@ -941,8 +915,7 @@ namespace telvenia.data
                 File.Delete(_file);
             }
 
-            Type type = _obj1.GetType();
-            PropertyInfo[] props = type.GetProperties();
+            PropertyInfo[] props = _obj1.GetType().GetProperties();
             // This is the project's own FileStream, not System.IO.FileStream, as the using alias
             // at the top of the file shows.
             FileStream fs = new FileStream();

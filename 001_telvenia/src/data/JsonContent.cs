@@ -165,12 +165,11 @@ namespace telvenia.data
         /// </summary>
         public void AddObject(string _key, object _value)
         {
-            string key = _key;
             string text = _value != null ? (_value is DateTime ? _value.ToString() : Convert.ToString(_value, CultureInfo.InvariantCulture)) : null;
             if (text == null) text = "";
             if (_value is bool) text = text.ToLowerInvariant();
             text = EscapeText(text);
-            AddItemCore(key, text, _value);
+            AddItemCore(_key, text, _value);
         }
 
         /// <summary>
@@ -374,8 +373,7 @@ namespace telvenia.data
         /// <returns></returns>
         public string ToJson()
         {
-            string _json = GetJson();
-            return _json;
+            return GetJson();
         }
 
         /// <summary>
@@ -425,8 +423,7 @@ namespace telvenia.data
                 // The array is indented past the key: with key "rows", 1 + 4 + 2 = 7 spaces. Width
                 // is counted in GB2312 bytes, so a Chinese character counts as two.
                 _indentCount += util.StringHelper.GB2312.GetByteCount(_childKey) + 2;
-                string _json = GetArrayJson(_indentCount);
-                sb.Append(_json);
+                sb.Append(GetArrayJson(_indentCount));
             }
             if (this.NewLineAfterField || m_groups.Count > 0)
             {
@@ -609,8 +606,7 @@ namespace telvenia.data
             {
                 return string.Format("\"{0}\"", _value);
             }
-            string str = string.Format("\"{0}\"", _value);
-            return GetNewStr(str, _len);
+            return GetNewStr(string.Format("\"{0}\"", _value), _len);
         }
 
         /// <summary>
