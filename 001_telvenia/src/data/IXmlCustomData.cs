@@ -469,7 +469,7 @@ namespace telvenia.data
 			LoadXmlCore( _file, this );
 		}
 
-		private void LoadXmlCore( string _file, object _obj1 )
+		private void LoadXmlCore( string _file, object _target )
 		{
 			// An empty path returns before anything is cleared, which leaves m_file unset; Save
 			// then returns without writing anything.
@@ -505,108 +505,108 @@ namespace telvenia.data
 			ReadValueCore( _node.Key, _node.Text, type );
 		}
 
-		private void ReadValueCore( string _key, string _value, string _type1 )
+		private void ReadValueCore( string _key, string _value, string _typeName )
 		{
 			// Type names are compared with the FullName strings that GetValueCore writes, so the
 			// two lists have to stay in step. An unknown or missing type attribute stores the raw
 			// text as a string.
-			if( _type1 == typeof( DateTime ).FullName )
+			if( _typeName == typeof( DateTime ).FullName )
 			{
 				PutDateCore( _key, _value );
 			}
-			else if( _type1 == typeof( byte ).FullName )
+			else if( _typeName == typeof( byte ).FullName )
 			{
 				PutByteCore( _key, _value );
 			}
-			else if( _type1 == typeof( bool ).FullName )
+			else if( _typeName == typeof( bool ).FullName )
 			{
 				PutBooleanCore( _key, _value );
 			}
-			else if( _type1 == typeof( byte[] ).FullName )
+			else if( _typeName == typeof( byte[] ).FullName )
 			{
 				PutBytesCore( _key, _value );
 			}
-			else if( _type1 == typeof( short ).FullName )
+			else if( _typeName == typeof( short ).FullName )
 			{
 				PutInt16Core( _key, _value );
 			}
-			else if( _type1 == typeof( ushort ).FullName )
+			else if( _typeName == typeof( ushort ).FullName )
 			{
 				PutUInt16Core( _key, _value );
 			}
-			else if( _type1 == typeof( int ).FullName )
+			else if( _typeName == typeof( int ).FullName )
 			{
 				PutInt32Core( _key, _value );
 			}
-			else if( _type1 == typeof( uint ).FullName )
+			else if( _typeName == typeof( uint ).FullName )
 			{
 				PutUInt32Core( _key, _value );
 			}
-			else if( _type1 == typeof( long ).FullName )
+			else if( _typeName == typeof( long ).FullName )
 			{
 				PutInt64Core( _key, _value );
 			}
-			else if( _type1 == typeof( ulong ).FullName )
+			else if( _typeName == typeof( ulong ).FullName )
 			{
 				PutUInt64Core( _key, _value );
 			}
-			else if( _type1 == typeof( float ).FullName )
+			else if( _typeName == typeof( float ).FullName )
 			{
 				PutSingleCore( _key, _value );
 			}
-			else if( _type1 == typeof( double ).FullName )
+			else if( _typeName == typeof( double ).FullName )
 			{
 				PutDoubleCore( _key, _value );
 			}
-			else if( _type1 == typeof( decimal ).FullName )
+			else if( _typeName == typeof( decimal ).FullName )
 			{
 				PutDecimalCore( _key, _value );
 			}
-			else if( _type1 == typeof( Point ).FullName )
+			else if( _typeName == typeof( Point ).FullName )
 			{
 				PutPointCore( _key, _value );
 			}
-			else if( _type1 == typeof( PointF ).FullName )
+			else if( _typeName == typeof( PointF ).FullName )
 			{
 				PutPointFCore( _key, _value );
 			}
-			else if( _type1 == typeof( Size ).FullName )
+			else if( _typeName == typeof( Size ).FullName )
 			{
 				PutSizeCore( _key, _value );
 			}
-			else if( _type1 == typeof( SizeF ).FullName )
+			else if( _typeName == typeof( SizeF ).FullName )
 			{
 				PutSizeFCore( _key, _value );
 			}
-			else if( _type1 == typeof( Rectangle ).FullName )
+			else if( _typeName == typeof( Rectangle ).FullName )
 			{
 				PutRectCore( _key, _value );
 			}
-			else if( _type1 == typeof( RectangleF ).FullName )
+			else if( _typeName == typeof( RectangleF ).FullName )
 			{
 				PutRectFCore( _key, _value );
 			}
-			else if( _type1 == typeof( Font ).FullName )
+			else if( _typeName == typeof( Font ).FullName )
 			{
 				PutFontCore( _key, _value );
 			}
-			else if( _type1 == typeof( Color ).FullName )
+			else if( _typeName == typeof( Color ).FullName )
 			{
 				PutColorCore( _key, _value );
 			}
-			else if( _type1 == typeof( SolidBrush ).FullName )
+			else if( _typeName == typeof( SolidBrush ).FullName )
 			{
 				PutSolidBrushCore( _key, _value );
 			}
-			else if( _type1 == typeof( Pen ).FullName )
+			else if( _typeName == typeof( Pen ).FullName )
 			{
 				PutPenCore( _key, _value );
 			}
-			else if( _type1 == typeof( IPAddress ).FullName )
+			else if( _typeName == typeof( IPAddress ).FullName )
 			{
 				PutIPCore( _key, _value );
 			}
-			else if( _type1 == typeof( IPEndPoint ).FullName )
+			else if( _typeName == typeof( IPEndPoint ).FullName )
 			{
 				PutIPEndCore( _key, _value );
 			}
@@ -777,20 +777,20 @@ namespace telvenia.data
 		{
 			try
 			{
-				Int32 zi_ARGB;
+				Int32 argb;
 				// A colour is either "#" followed by hex or a decimal ARGB value. "#ff0000ff"
 				// parses through Int32 as an overflowing negative value that still keeps all four
 				// bytes, giving opaque blue.
 				if( _value.StartsWith( "#" ) )
 				{
-					zi_ARGB = Convert.ToInt32( _value.Substring( 1 ), 16 );
+					argb = Convert.ToInt32( _value.Substring( 1 ), 16 );
 				}
 				else
 				{
-					zi_ARGB = Convert.ToInt32( _value );
+					argb = Convert.ToInt32( _value );
 				}
 
-				Add( _key, Color.FromArgb( zi_ARGB ) );
+				Add( _key, Color.FromArgb( argb ) );
 			}
 			catch
 			{
@@ -801,17 +801,17 @@ namespace telvenia.data
 		{
 			try
 			{
-				Int32 zi_ARGB;
+				Int32 argb;
 				if( _value.StartsWith( "#" ) )
 				{
-					zi_ARGB = Convert.ToInt32( _value.Substring( 1 ), 16 );
+					argb = Convert.ToInt32( _value.Substring( 1 ), 16 );
 				}
 				else
 				{
-					zi_ARGB = Convert.ToInt32( _value );
+					argb = Convert.ToInt32( _value );
 				}
 
-				Add( _key, new SolidBrush( Color.FromArgb( zi_ARGB ) ) );
+				Add( _key, new SolidBrush( Color.FromArgb( argb ) ) );
 			}
 			catch
 			{
@@ -824,30 +824,30 @@ namespace telvenia.data
 			{
 				// Exactly two comma-separated parts are needed, "#aarrggbb,width". The width uses
 				// a decimal point in any culture, so it never adds a part.
-				string[] zsa_Item = _value.Split( new char[] { ',' } );
-				if( zsa_Item == null || zsa_Item.Length != 2 )
+				string[] parts = _value.Split( new char[] { ',' } );
+				if( parts == null || parts.Length != 2 )
 				{
 					return;
 				}
 
-				Color zc_Color;
-				float zf_W;
+				Color color;
+				float width;
 
-				Int32 zi_ARGB;
-				if( zsa_Item[ 0 ].StartsWith( "#" ) )
+				Int32 argb;
+				if( parts[ 0 ].StartsWith( "#" ) )
 				{
-					zsa_Item[ 0 ] = zsa_Item[ 0 ].Substring( 1 );
-					zi_ARGB = Convert.ToInt32( zsa_Item[ 0 ], 16 );
+					parts[ 0 ] = parts[ 0 ].Substring( 1 );
+					argb = Convert.ToInt32( parts[ 0 ], 16 );
 				}
 				else
 				{
-					zi_ARGB = Convert.ToInt32( zsa_Item[ 0 ] );
+					argb = Convert.ToInt32( parts[ 0 ] );
 				}
-				zc_Color = Color.FromArgb( zi_ARGB );
+				color = Color.FromArgb( argb );
 
-				zf_W = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
+				width = Convert.ToSingle( parts[ 1 ], CultureInfo.InvariantCulture );
 
-				Add( _key, new Pen( new SolidBrush( zc_Color ), zf_W ) );
+				Add( _key, new Pen( new SolidBrush( color ), width ) );
 			}
 			catch
 			{
@@ -858,25 +858,25 @@ namespace telvenia.data
 		{
 			try
 			{
-				string[] zsa_Item = _value.Split( new char[] { ',' } );
+				string[] parts = _value.Split( new char[] { ',' } );
 				// Font text is "name,size,style,unit". A font name that contains a comma moves the
 				// later fields and the parse fails.
-				if( zsa_Item == null || zsa_Item.Length < 4 )
+				if( parts == null || parts.Length < 4 )
 				{
 					return;
 				}
 
-				string zs_Name;
-				float zf_Size;
-				int zi_Style;
-				int zi_Unit;
+				string name;
+				float size;
+				int style;
+				int unit;
 
-				zs_Name = zsa_Item[ 0 ];
-				zf_Size = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
-				zi_Style = Convert.ToInt32( zsa_Item[ 2 ] );
-				zi_Unit = Convert.ToInt32( zsa_Item[ 3 ] );
+				name = parts[ 0 ];
+				size = Convert.ToSingle( parts[ 1 ], CultureInfo.InvariantCulture );
+				style = Convert.ToInt32( parts[ 2 ] );
+				unit = Convert.ToInt32( parts[ 3 ] );
 
-				Add( _key, new Font( zs_Name, zf_Size, (FontStyle)zi_Style, (GraphicsUnit)zi_Unit ) );
+				Add( _key, new Font( name, size, (FontStyle)style, (GraphicsUnit)unit ) );
 			}
 			catch
 			{
@@ -887,19 +887,19 @@ namespace telvenia.data
 		{
 			try
 			{
-				string[] zsa_Item = _value.Split( new char[] { ',' } );
-				if( zsa_Item == null || zsa_Item.Length < 2 )
+				string[] parts = _value.Split( new char[] { ',' } );
+				if( parts == null || parts.Length < 2 )
 				{
 					return;
 				}
 
-				int zi_X;
-				int zi_Y;
+				int x;
+				int y;
 
-				zi_X = Convert.ToInt32( zsa_Item[ 0 ] );
-				zi_Y = Convert.ToInt32( zsa_Item[ 1 ] );
+				x = Convert.ToInt32( parts[ 0 ] );
+				y = Convert.ToInt32( parts[ 1 ] );
 
-				Add( _key, new Point( zi_X, zi_Y ) );
+				Add( _key, new Point( x, y ) );
 			}
 			catch
 			{
@@ -910,19 +910,19 @@ namespace telvenia.data
 		{
 			try
 			{
-				string[] zsa_Item = _value.Split( new char[] { ',' } );
-				if( zsa_Item == null || zsa_Item.Length < 2 )
+				string[] parts = _value.Split( new char[] { ',' } );
+				if( parts == null || parts.Length < 2 )
 				{
 					return;
 				}
 
-				float zf_X;
-				float zf_Y;
+				float x;
+				float y;
 
-				zf_X = Convert.ToSingle( zsa_Item[ 0 ], CultureInfo.InvariantCulture );
-				zf_Y = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
+				x = Convert.ToSingle( parts[ 0 ], CultureInfo.InvariantCulture );
+				y = Convert.ToSingle( parts[ 1 ], CultureInfo.InvariantCulture );
 
-				Add( _key, new PointF( zf_X, zf_Y ) );
+				Add( _key, new PointF( x, y ) );
 			}
 			catch
 			{
@@ -933,19 +933,19 @@ namespace telvenia.data
 		{
 			try
 			{
-				string[] zsa_Item = _value.Split( new char[] { ',' } );
-				if( zsa_Item == null || zsa_Item.Length < 2 )
+				string[] parts = _value.Split( new char[] { ',' } );
+				if( parts == null || parts.Length < 2 )
 				{
 					return;
 				}
 
-				float zf_W;
-				float zf_H;
+				float width;
+				float height;
 
-				zf_W = Convert.ToSingle( zsa_Item[ 0 ], CultureInfo.InvariantCulture );
-				zf_H = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
+				width = Convert.ToSingle( parts[ 0 ], CultureInfo.InvariantCulture );
+				height = Convert.ToSingle( parts[ 1 ], CultureInfo.InvariantCulture );
 
-				Add( _key, new SizeF( zf_W, zf_H ) );
+				Add( _key, new SizeF( width, height ) );
 			}
 			catch
 			{
@@ -956,19 +956,19 @@ namespace telvenia.data
 		{
 			try
 			{
-				string[] zsa_Item = _value.Split( new char[] { ',' } );
-				if( zsa_Item == null || zsa_Item.Length < 2 )
+				string[] parts = _value.Split( new char[] { ',' } );
+				if( parts == null || parts.Length < 2 )
 				{
 					return;
 				}
 
-				int zi_W;
-				int zi_H;
+				int width;
+				int height;
 
-				zi_W = Convert.ToInt32( zsa_Item[ 0 ] );
-				zi_H = Convert.ToInt32( zsa_Item[ 1 ] );
+				width = Convert.ToInt32( parts[ 0 ] );
+				height = Convert.ToInt32( parts[ 1 ] );
 
-				Add( _key, new Size( zi_W, zi_H ) );
+				Add( _key, new Size( width, height ) );
 			}
 			catch
 			{
@@ -979,23 +979,23 @@ namespace telvenia.data
 		{
 			try
 			{
-				string[] zsa_Item = _value.Split( new char[] { ',' } );
-				if( zsa_Item == null || zsa_Item.Length < 4 )
+				string[] parts = _value.Split( new char[] { ',' } );
+				if( parts == null || parts.Length < 4 )
 				{
 					return;
 				}
 
-				int zi_X;
-				int zi_Y;
-				int zi_W;
-				int zi_H;
+				int x;
+				int y;
+				int width;
+				int height;
 
-				zi_X = Convert.ToInt32( zsa_Item[ 0 ] );
-				zi_Y = Convert.ToInt32( zsa_Item[ 1 ] );
-				zi_W = Convert.ToInt32( zsa_Item[ 2 ] );
-				zi_H = Convert.ToInt32( zsa_Item[ 3 ] );
+				x = Convert.ToInt32( parts[ 0 ] );
+				y = Convert.ToInt32( parts[ 1 ] );
+				width = Convert.ToInt32( parts[ 2 ] );
+				height = Convert.ToInt32( parts[ 3 ] );
 
-				Add( _key, new Rectangle( zi_X, zi_Y, zi_W, zi_H ) );
+				Add( _key, new Rectangle( x, y, width, height ) );
 			}
 			catch
 			{
@@ -1006,23 +1006,23 @@ namespace telvenia.data
 		{
 			try
 			{
-				string[] zsa_Item = _value.Split( new char[] { ',' } );
-				if( zsa_Item == null || zsa_Item.Length < 4 )
+				string[] parts = _value.Split( new char[] { ',' } );
+				if( parts == null || parts.Length < 4 )
 				{
 					return;
 				}
 
-				float zf_X;
-				float zf_Y;
-				float zf_W;
-				float zf_H;
+				float x;
+				float y;
+				float width;
+				float height;
 
-				zf_X = Convert.ToSingle( zsa_Item[ 0 ], CultureInfo.InvariantCulture );
-				zf_Y = Convert.ToSingle( zsa_Item[ 1 ], CultureInfo.InvariantCulture );
-				zf_W = Convert.ToSingle( zsa_Item[ 2 ], CultureInfo.InvariantCulture );
-				zf_H = Convert.ToSingle( zsa_Item[ 3 ], CultureInfo.InvariantCulture );
+				x = Convert.ToSingle( parts[ 0 ], CultureInfo.InvariantCulture );
+				y = Convert.ToSingle( parts[ 1 ], CultureInfo.InvariantCulture );
+				width = Convert.ToSingle( parts[ 2 ], CultureInfo.InvariantCulture );
+				height = Convert.ToSingle( parts[ 3 ], CultureInfo.InvariantCulture );
 
-				Add( _key, new RectangleF( zf_X, zf_Y, zf_W, zf_H ) );
+				Add( _key, new RectangleF( x, y, width, height ) );
 			}
 			catch
 			{
@@ -1044,16 +1044,16 @@ namespace telvenia.data
 		{
 			try
 			{
-				string[] zsa_Item = _value.Split( new char[] { ':' } );
-				if( zsa_Item == null || zsa_Item.Length < 2 )
+				string[] parts = _value.Split( new char[] { ':' } );
+				if( parts == null || parts.Length < 2 )
 				{
 					return;
 				}
 
-				IPAddress zi_IP = IPAddress.Parse( zsa_Item[ 0 ] );
-				int zi_Port = Convert.ToInt32( zsa_Item[ 1 ] );
+				IPAddress address = IPAddress.Parse( parts[ 0 ] );
+				int port = Convert.ToInt32( parts[ 1 ] );
 
-				Add( _key, new IPEndPoint( zi_IP, zi_Port ) );
+				Add( _key, new IPEndPoint( address, port ) );
 			}
 			catch
 			{
@@ -1128,77 +1128,77 @@ namespace telvenia.data
 				return new IXmlVal();
 			}
 
-			Type type1;
+			Type valueType;
 			string value;
 
 			if( _value is DateTime )
 			{
-				type1 = typeof( DateTime );
+				valueType = typeof( DateTime );
 				value = GetDateCore( _value );
 			}
 			else if( _value is Point )
 			{
-				type1 = typeof( Point );
+				valueType = typeof( Point );
 				value = GetPointCore( _value );
 			}
 			else if( _value is PointF )
 			{
-				type1 = typeof( PointF );
+				valueType = typeof( PointF );
 				value = GetPointFCore( _value );
 			}
 			else if( _value is Size )
 			{
-				type1 = typeof( Size );
+				valueType = typeof( Size );
 				value = GetSizeCore( _value );
 			}
 			else if( _value is SizeF )
 			{
-				type1 = typeof( SizeF );
+				valueType = typeof( SizeF );
 				value = GetSizeFCore( _value );
 			}
 			else if( _value is Rectangle )
 			{
-				type1 = typeof( Rectangle );
+				valueType = typeof( Rectangle );
 				value = GetRectCore( _value );
 			}
 			else if( _value is RectangleF )
 			{
-				type1 = typeof( RectangleF );
+				valueType = typeof( RectangleF );
 				value = GetRectFCore( _value );
 			}
 			else if( _value is Font )
 			{
-				type1 = typeof( Font );
+				valueType = typeof( Font );
 				value = GetFontCore( _value );
 			}
 			else if( _value is Color )
 			{
-				type1 = typeof( Color );
+				valueType = typeof( Color );
 				value = GetColorCore( _value );
 			}
 			else if( _value is Pen )
 			{
-				type1 = typeof( Pen );
+				valueType = typeof( Pen );
 				value = GetPenCore( _value );
 			}
 			else if( _value is SolidBrush )
 			{
-				type1 = typeof( SolidBrush );
+				valueType = typeof( SolidBrush );
 				value = GetSolidBrushCore( _value );
 			}
 			else if( _value is IPAddress )
 			{
-				type1 = typeof( IPAddress );
+				valueType = typeof( IPAddress );
 				value = GetIPCore( _value );
 			}
 			else if( _value is IPEndPoint )
 			{
-				type1 = typeof( IPEndPoint );
+				valueType = typeof( IPEndPoint );
 				value = GetIPEndCore( _value );
 			}
 			else if( _value is byte[] )
 			{
-				type1 = typeof( byte[] );
+				valueType = typeof( byte[] );
 				value = GetByteArrayCore( _value );
 			}
 			else
@@ -1206,10 +1206,10 @@ namespace telvenia.data
 				// Any other type falls back to ToString with its own FullName. Only the primitive
 				// types listed in ReadValueCore load back as typed values; anything else comes
 				// back as a string.
-				type1 = _value.GetType();
+				valueType = _value.GetType();
 				value = _value.ToString();
 			}
-			return new IXmlVal() { ValueType = type1.FullName, Value = value };
+			return new IXmlVal() { ValueType = valueType.FullName, Value = value };
 		}
 
 
@@ -1227,84 +1227,84 @@ namespace telvenia.data
 
 		private string GetPointCore( object _obj )
 		{
-			Point zp_Point = (Point)_obj;
+			Point point = (Point)_obj;
 			// The float forms below are formatted with the invariant culture, so a decimal comma
 			// never clashes with the comma between the fields.
-			return String.Format( "{0},{1}", zp_Point.X, zp_Point.Y );
+			return String.Format( "{0},{1}", point.X, point.Y );
 		}
 
 		private string GetPointFCore( object _obj )
 		{
-			PointF zp_Point = (PointF)_obj;
-			return String.Format( CultureInfo.InvariantCulture, "{0},{1}", zp_Point.X, zp_Point.Y );
+			PointF point = (PointF)_obj;
+			return String.Format( CultureInfo.InvariantCulture, "{0},{1}", point.X, point.Y );
 		}
 
 		private string GetSizeCore( object _obj )
 		{
-			Size zps_Sz = (Size)_obj;
-			return String.Format( "{0},{1}", zps_Sz.Width, zps_Sz.Height );
+			Size size = (Size)_obj;
+			return String.Format( "{0},{1}", size.Width, size.Height );
 		}
 
 		private string GetSizeFCore( object _obj )
 		{
-			SizeF zps_Sz = (SizeF)_obj;
-			return String.Format( CultureInfo.InvariantCulture, "{0},{1}", zps_Sz.Width, zps_Sz.Height );
+			SizeF size = (SizeF)_obj;
+			return String.Format( CultureInfo.InvariantCulture, "{0},{1}", size.Width, size.Height );
 		}
 
 		private string GetRectCore( object _obj )
 		{
-			Rectangle zp_Rt = (Rectangle)_obj;
-			return String.Format( "{0},{1},{2},{3}", zp_Rt.X, zp_Rt.Y,
-				zp_Rt.Width, zp_Rt.Height );
+			Rectangle rect = (Rectangle)_obj;
+			return String.Format( "{0},{1},{2},{3}", rect.X, rect.Y,
+				rect.Width, rect.Height );
 		}
 
 		private string GetRectFCore( object _obj )
 		{
-			RectangleF zp_Rt = (RectangleF)_obj;
-			return String.Format( CultureInfo.InvariantCulture, "{0},{1},{2},{3}", zp_Rt.X, zp_Rt.Y,
-				zp_Rt.Width, zp_Rt.Height );
+			RectangleF rect = (RectangleF)_obj;
+			return String.Format( CultureInfo.InvariantCulture, "{0},{1},{2},{3}", rect.X, rect.Y,
+				rect.Width, rect.Height );
 		}
 
 		private string GetColorCore( object _obj )
 		{
-			Color zc_Sz = (Color)_obj;
+			Color color = (Color)_obj;
 			// "x8" writes all four ARGB bytes with padding, e.g. opaque red becomes "#ffff0000",
 			// which PutColorCore reads back.
-			return "#" + zc_Sz.ToArgb().ToString( "x8" );
+			return "#" + color.ToArgb().ToString( "x8" );
 		}
 
 		private string GetPenCore( object _obj )
 		{
-			Pen zc_P = (Pen)_obj;
+			Pen pen = (Pen)_obj;
 			// With the "#.##" format, a width of 0 gives an empty string, and that later fails in
 			// Convert.ToSingle. Widths are also rounded to two decimals.
-			return "#" + zc_P.Color.ToArgb().ToString( "x8" )
-				+ "," + zc_P.Width.ToString( "#.##", CultureInfo.InvariantCulture );
+			return "#" + pen.Color.ToArgb().ToString( "x8" )
+				+ "," + pen.Width.ToString( "#.##", CultureInfo.InvariantCulture );
 		}
 
 		private string GetSolidBrushCore( object _obj )
 		{
-			SolidBrush zc_B = (SolidBrush)_obj;
-			return "#" + zc_B.Color.ToArgb().ToString( "x8" );
+			SolidBrush brush = (SolidBrush)_obj;
+			return "#" + brush.Color.ToArgb().ToString( "x8" );
 		}
 
 		private string GetFontCore( object _obj )
 		{
-			Font zf_F = (Font)_obj;
-			return String.Format( CultureInfo.InvariantCulture, "{0},{1},{2},{3}", zf_F.Name, zf_F.Size,
-				(int)zf_F.Style, (int)zf_F.Unit );
+			Font font = (Font)_obj;
+			return String.Format( CultureInfo.InvariantCulture, "{0},{1},{2},{3}", font.Name, font.Size,
+				(int)font.Style, (int)font.Unit );
 		}
 
 		private string GetIPCore( object _obj )
 		{
-			IPAddress zi_IP = (IPAddress)_obj;
-			return zi_IP.ToString();
+			IPAddress address = (IPAddress)_obj;
+			return address.ToString();
 		}
 
 		private string GetIPEndCore( object _obj )
 		{
-			IPEndPoint zi_IPEnd = (IPEndPoint)_obj;
-			return zi_IPEnd.ToString();
+			IPEndPoint endPoint = (IPEndPoint)_obj;
+			return endPoint.ToString();
 		}
 
 
@@ -1313,9 +1313,9 @@ namespace telvenia.data
 			LoadFileCore( _file, this );
 		}
 		
-		protected void LoadFileCore( string _file, object _obj1 )
+		protected void LoadFileCore( string _file, object _target )
 		{
-			if( _obj1 == null || string.IsNullOrEmpty( _file ) )
+			if( _target == null || string.IsNullOrEmpty( _file ) )
 			{
 				return;
 			}
@@ -1325,21 +1325,21 @@ namespace telvenia.data
 
 			// Reads back what SaveFileCore writes; a missing file or one of another code adds
 			// nothing.
-			FileStream zts_File = new FileStream();
-			if( zts_File.Open( _file, false ) && zts_File.ReadFileVersion( FileCode.OPTIONSTRESM ) == 1 )
+			FileStream stream = new FileStream();
+			if( stream.Open( _file, false ) && stream.ReadFileVersion( FileCode.OPTIONSTRESM ) == 1 )
 			{
-				zts_File.Position = 512;
-				int count = zts_File.ReadInt32();
+				stream.Position = 512;
+				int count = stream.ReadInt32();
 				for( int i = 0; i < count; i ++ )
 				{
-					string key = zts_File.ReadString();
-					string type = zts_File.ReadString();
-					ReadValueCore( key, EncipherV2.Decrypt( util.Bits.GetHex( zts_File.ReadString() ) ), type );
+					string key = stream.ReadString();
+					string type = stream.ReadString();
+					ReadValueCore( key, EncipherV2.Decrypt( util.Bits.GetHex( stream.ReadString() ) ), type );
 				}
 			}
-			zts_File.Close();
-			zts_File.Dispose();
-			zts_File = null;
+			stream.Close();
+			stream.Dispose();
+			stream = null;
 		}
 
 		/// <summary>
@@ -1364,22 +1364,22 @@ namespace telvenia.data
 				System.IO.File.Delete(_file);
 			}
 
-			FileStream zts_File = new FileStream();
-			zts_File.Open( _file, true );
-			zts_File.WriteFileVersion( FileCode.OPTIONSTRESM, 1 );
+			FileStream stream = new FileStream();
+			stream.Open( _file, true );
+			stream.WriteFileVersion( FileCode.OPTIONSTRESM, 1 );
 			// Entries start at a fixed offset of 512, after the version header written just
 			// before; a reader has to seek to the same offset before reading the count.
-			zts_File.Position = 512;
+			stream.Position = 512;
 			// The entry count is written before the entries, so m_items must not change during the
 			// loop or the count and the entries will not match.
-			zts_File.Write( m_items.Count );
+			stream.Write( m_items.Count );
 			foreach( KeyValuePair<string, object> item in m_items )
 			{
-				WriteStream( item.Key, item.Value, zts_File );
+				WriteStream( item.Key, item.Value, stream );
 			}
-			zts_File.Close();
-			zts_File.Dispose();
-			zts_File = null;
+			stream.Close();
+			stream.Dispose();
+			stream = null;
 		}
 
 		private void WriteStream( string _key, object _value, FileStream _stream )
