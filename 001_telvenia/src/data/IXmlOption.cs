@@ -68,7 +68,7 @@ namespace telvenia.data
         /// Sets the file and format before checking that the file exists. A later Save therefore
         /// writes to this path even when nothing was loaded.
         /// </summary>
-        private void LoadXmlCore(string _file, object _obj1)
+        private void LoadXmlCore(string _file, object _target)
         {
             if (string.IsNullOrEmpty(_file))
             {
@@ -78,14 +78,14 @@ namespace telvenia.data
             m_fileExt = 0;
             if (!File.Exists(_file)) { return; }
 
-            PropertyInfo[] props = _obj1.GetType().GetProperties();
+            PropertyInfo[] props = _target.GetType().GetProperties();
 
             IXmlData xmlDoc = new IXmlData();
             xmlDoc.Load(m_file);
             // Properties absent from the file keep their current values.
             foreach (var item in props)
             {
-                ReadXml(item, _obj1, xmlDoc);
+                ReadXml(item, _target, xmlDoc);
             }
             xmlDoc.Dispose();
             xmlDoc = null;
@@ -107,12 +107,12 @@ namespace telvenia.data
             // a non-null value.
             if (util.Reflection.CheckPropAttribEqual(_prop, typeof(IXmlChildsAttribute)))
             {
-                object otherObj = _prop.GetValue(_obj);
+                object childObj = _prop.GetValue(_obj);
 
-                PropertyInfo[] otherProps = _prop.PropertyType.GetProperties();
-                foreach (var optherItem in otherProps)
+                PropertyInfo[] childProps = _prop.PropertyType.GetProperties();
+                foreach (var childProp in childProps)
                 {
-                    ReadXml(optherItem, otherObj, item);
+                    ReadXml(childProp, childObj, item);
                 }
             }
             else
@@ -456,9 +456,9 @@ namespace telvenia.data
                 {
                     return;
                 }
-                float x = Convert.ToSingle(values[0], CultureInfo.InvariantCulture);
-                float y = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
-                _prop.SetValue(_obj, new SizeF(x, y));
+                float w = Convert.ToSingle(values[0], CultureInfo.InvariantCulture);
+                float h = Convert.ToSingle(values[1], CultureInfo.InvariantCulture);
+                _prop.SetValue(_obj, new SizeF(w, h));
             }
             catch { }
         }
@@ -559,23 +559,23 @@ namespace telvenia.data
         {
             SaveXmlCore(_file, this);
         }
-        private void SaveXmlCore(string _file, object obj1)
+        private void SaveXmlCore(string _file, object _target)
         {
-            if (obj1 == null || string.IsNullOrEmpty(_file))
+            if (_target == null || string.IsNullOrEmpty(_file))
             {
                 return;
             }
             m_file = _file;
             m_fileExt = 0;
 
-            PropertyInfo[] props = obj1.GetType().GetProperties();
+            PropertyInfo[] props = _target.GetType().GetProperties();
 
             IXmlData xmlDoc = new IXmlData();
             // Root element name of the written document.
             xmlDoc.Text = "Option";
             foreach (var item in props)
             {
-                WriteXml(item, obj1, xmlDoc);
+                WriteXml(item, _target, xmlDoc);
             }
             // The old file is deleted only after every value has been read, so a getter that
             // throws leaves it as it was.
@@ -595,13 +595,13 @@ namespace telvenia.data
             }
             if (util.Reflection.CheckPropAttribEqual(_prop, typeof(IXmlChildsAttribute)))
             {
-                object otherObj = _prop.GetValue(_obj);
+                object childObj = _prop.GetValue(_obj);
 
-                PropertyInfo[] otherProps = _prop.PropertyType.GetProperties();
+                PropertyInfo[] childProps = _prop.PropertyType.GetProperties();
                 IXmlNode newNode = _node.Items.Add(_prop.Name, "");
-                foreach (var optherItem in otherProps)
+                foreach (var childProp in childProps)
                 {
-                    WriteXml(optherItem, otherObj, newNode);
+                    WriteXml(childProp, childObj, newNode);
                 }
             }
             else
@@ -675,9 +675,9 @@ namespace telvenia.data
             return aimValue;
         }
         #region Common Type
-        private string GetValue(PropertyInfo _field, object _obj)
+        private string GetValue(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             // A null value is written as "". On reading, that leaves non-string properties
             // unchanged and sets string properties to "".
             string valStr = val == null ? null : val.ToString();
@@ -687,9 +687,9 @@ namespace telvenia.data
             }
             return valStr;
         }
-        private string GetDate(PropertyInfo _field, object _obj)
+        private string GetDate(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
                 DateTime d = (DateTime)val;
@@ -699,9 +699,9 @@ namespace telvenia.data
             }
             return "";
         }
-        private string GetPoint(PropertyInfo _field, object _obj)
+        private string GetPoint(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
                 Point p = (Point)val;
@@ -709,9 +709,9 @@ namespace telvenia.data
             }
             return "";
         }
-        private string GetPointF(PropertyInfo _field, object _obj)
+        private string GetPointF(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
                 PointF p = (PointF)val;
@@ -719,29 +719,29 @@ namespace telvenia.data
             }
             return "";
         }
-        private string GetSize(PropertyInfo _field, object _obj)
+        private string GetSize(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
-                Size p = (Size)val;
-                return string.Format("{0},{1}", p.Width, p.Height);
+                Size size = (Size)val;
+                return string.Format("{0},{1}", size.Width, size.Height);
             }
             return "";
         }
-        private string GetSizeF(PropertyInfo _field, object _obj)
+        private string GetSizeF(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
-                SizeF p = (SizeF)val;
-                return string.Format(CultureInfo.InvariantCulture, "{0},{1}", p.Width, p.Height);
+                SizeF size = (SizeF)val;
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1}", size.Width, size.Height);
             }
             return "";
         }
-        private string GetRect(PropertyInfo _field, object _obj)
+        private string GetRect(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
                 Rectangle rect = (Rectangle)val;
@@ -749,9 +749,9 @@ namespace telvenia.data
             }
             return "";
         }
-        private string GetRectF(PropertyInfo _field, object _obj)
+        private string GetRectF(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
                 RectangleF rect = (RectangleF)val;
@@ -759,43 +759,43 @@ namespace telvenia.data
             }
             return "";
         }
-        private string GetColor(PropertyInfo _field, object _obj)
+        private string GetColor(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
-                Color cr = (Color)val;
+                Color color = (Color)val;
                 // x8 always gives eight lowercase hex digits in ARGB order. For example Color.Red
                 // becomes "#ffff0000".
-                return "#" + cr.ToArgb().ToString("x8");
+                return "#" + color.ToArgb().ToString("x8");
             }
             return "";
         }
-        private string GetPen(PropertyInfo _field, object _obj)
+        private string GetPen(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
-                Pen p = (Pen)val;
+                Pen pen = (Pen)val;
                 // "#.##" rounds the width to two decimals, so 2.345 is written as "2.35" and 1.5
                 // as "1.5".
-                return "#" + p.Color.ToArgb().ToString("x8") + "," + p.Width.ToString("#.##", CultureInfo.InvariantCulture);
+                return "#" + pen.Color.ToArgb().ToString("x8") + "," + pen.Width.ToString("#.##", CultureInfo.InvariantCulture);
             }
             return "";
         }
-        private string GetSolidBrush(PropertyInfo _field, object _obj)
+        private string GetSolidBrush(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
-                SolidBrush p = (SolidBrush)val;
-                return "#" + p.Color.ToArgb().ToString("x8");
+                SolidBrush brush = (SolidBrush)val;
+                return "#" + brush.Color.ToArgb().ToString("x8");
             }
             return "";
         }
-        private string GetFont(PropertyInfo _field, object _obj)
+        private string GetFont(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
                 Font font = (Font)val;
@@ -805,9 +805,9 @@ namespace telvenia.data
             }
             return "";
         }
-        private string GetIP(PropertyInfo _field, object _obj)
+        private string GetIP(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
                 IPAddress ip = (IPAddress)val;
@@ -815,14 +815,14 @@ namespace telvenia.data
             }
             return "";
         }
-        private string GetIPEnd(PropertyInfo _field, object _obj)
+        private string GetIPEnd(PropertyInfo _prop, object _obj)
         {
-            object val = _field.GetValue(_obj);
+            object val = _prop.GetValue(_obj);
             if (val != null)
             {
-                IPEndPoint iep = (IPEndPoint)val;
+                IPEndPoint endPoint = (IPEndPoint)val;
                 // For IPv4 this gives "a.b.c.d:port", which PutIPEnd splits on ':'.
-                return iep.ToString();
+                return endPoint.ToString();
             }
             return "";
         }
@@ -836,9 +836,9 @@ namespace telvenia.data
         {
             LoadFileCore(_file, this);
         }
-        protected void LoadFileCore(string _file, object _obj1)
+        protected void LoadFileCore(string _file, object _target)
         {
-            if (_obj1 == null || string.IsNullOrEmpty(_file))
+            if (_target == null || string.IsNullOrEmpty(_file))
             {
                 return;
             }
@@ -851,9 +851,9 @@ namespace telvenia.data
             if (fs.Open(_file, false) && fs.ReadFileVersion(FileCode.OPTIONSTRESM) == 1)
             {
                 fs.Position = 512;
-                foreach (var item in _obj1.GetType().GetProperties())
+                foreach (var item in _target.GetType().GetProperties())
                 {
-                    ReadStream(item, _obj1, fs);
+                    ReadStream(item, _target, fs);
                 }
             }
             fs.Close();
@@ -869,13 +869,13 @@ namespace telvenia.data
             }
             if (util.Reflection.CheckPropAttribEqual(_prop, typeof(IXmlChildsAttribute)))
             {
-                object otherObj = _prop.GetValue(_obj);
+                object childObj = _prop.GetValue(_obj);
 
-                PropertyInfo[] otherProps = _prop.PropertyType.GetProperties();
+                PropertyInfo[] childProps = _prop.PropertyType.GetProperties();
                 int count = _stream.ReadInt32();
-                for (int i = 0; i < count && i < otherProps.Length; i++)
+                for (int i = 0; i < count && i < childProps.Length; i++)
                 {
-                    ReadStream(otherProps[i], otherObj, _stream);
+                    ReadStream(childProps[i], childObj, _stream);
                     // Skips the four random bytes that follow each child entry.
                     _stream.Skip(4);
                 }
@@ -901,9 +901,9 @@ namespace telvenia.data
         {
             SaveFileCore(_file, this);
         }
-        private void SaveFileCore(string _file, object _obj1)
+        private void SaveFileCore(string _file, object _target)
         {
-            if (_obj1 == null || string.IsNullOrEmpty(_file))
+            if (_target == null || string.IsNullOrEmpty(_file))
             {
                 return;
             }
@@ -915,7 +915,7 @@ namespace telvenia.data
                 File.Delete(_file);
             }
 
-            PropertyInfo[] props = _obj1.GetType().GetProperties();
+            PropertyInfo[] props = _target.GetType().GetProperties();
             // This is the project's own FileStream, not System.IO.FileStream, as the using alias
             // at the top of the file shows.
             FileStream fs = new FileStream();
@@ -930,7 +930,7 @@ namespace telvenia.data
 
             foreach (var item in props)
             {
-                WriteStream(item, _obj1, "", fs);
+                WriteStream(item, _target, "", fs);
             }
 
             fs.Close();
@@ -945,15 +945,15 @@ namespace telvenia.data
             }
             if (util.Reflection.CheckPropAttribEqual(_prop, typeof(IXmlChildsAttribute)))
             {
-                object otherObj = _prop.GetValue(_obj);
+                object childObj = _prop.GetValue(_obj);
 
-                PropertyInfo[] otherProps = _prop.PropertyType.GetProperties();
+                PropertyInfo[] childProps = _prop.PropertyType.GetProperties();
                 // The property count is written ahead of the child values so that a reader can
                 // tell how many entries follow.
-                _stream.Write(otherProps.Length);
-                foreach (var optherItem in otherProps)
+                _stream.Write(childProps.Length);
+                foreach (var childProp in childProps)
                 {
-                    WriteStream(optherItem, otherObj, _path + _prop.Name + "\\", _stream);
+                    WriteStream(childProp, childObj, _path + _prop.Name + "\\", _stream);
                     // Four random bytes follow each child entry, so a reader must skip them
                     // between entries.
                     _stream.WriteRandom(4);
@@ -976,40 +976,40 @@ namespace telvenia.data
         /// 保存XML类型的配置文件
         /// </summary>
         /// <param name="_file"></param>
-        /// <param name="_obj1"></param>
-        public static void SaveXmlObj(string _file, object _obj1)
+        /// <param name="_target"></param>
+        public static void SaveXmlObj(string _file, object _target)
         {
-            // A throwaway instance does the work, and _obj1, not the helper, is the object whose
+            // A throwaway instance does the work, and _target, not the helper, is the object whose
             // properties are read and written.
             IXmlOption option = new IXmlOption();
-            option.SaveXmlCore(_file, _obj1);
+            option.SaveXmlCore(_file, _target);
             option = null;
         }
         /// <summary>
         /// 保存二进制类型的配置文件
         /// </summary>
-        public static void SaveBinaryObj(string _file, object _obj1)
+        public static void SaveBinaryObj(string _file, object _target)
         {
             IXmlOption option = new IXmlOption();
-            option.SaveFileCore(_file, _obj1);
+            option.SaveFileCore(_file, _target);
             option = null;
         }
         /// <summary>
         /// 读取XML文件的配置
         /// </summary>
-        public static void LoadXmlObj(string _file, object _obj1)
+        public static void LoadXmlObj(string _file, object _target)
         {
             IXmlOption option = new IXmlOption();
-            option.LoadXmlCore(_file, _obj1);
+            option.LoadXmlCore(_file, _target);
             option = null;
         }
         /// <summary>
         /// 读取文件的配置
         /// </summary>
-        public static void LoadBinaryObj(string _file, object _obj1)
+        public static void LoadBinaryObj(string _file, object _target)
         {
             IXmlOption option = new IXmlOption();
-            option.LoadFileCore(_file, _obj1);
+            option.LoadFileCore(_file, _target);
             option = null;
         }
         #endregion
