@@ -33,9 +33,9 @@ namespace telvenia.data
         public IXmlItem Read(string _path)
         {
             if (string.IsNullOrEmpty(_path)) return null;
-            string[] ss = _path.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
-            if (ss == null || ss.Length == 0) return null;
-            return ReadNodeCore(this, ss, 0);
+            string[] segments = _path.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (segments == null || segments.Length == 0) return null;
+            return ReadNodeCore(this, segments, 0);
         }
 
         private IXmlNode ReadNodeCore(IXmlNode _parent, string[] _paths, int _pathIndex)
@@ -343,15 +343,15 @@ namespace telvenia.data
         public void Write(string _path, string _value, bool _toBase64)
         {
             if (string.IsNullOrEmpty(_path)) return;
-            string[] ss = _path.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
-            if (ss == null || ss.Length == 0) return;
+            string[] segments = _path.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (segments == null || segments.Length == 0) return;
             if (_toBase64)
             {
-                WriteNodeCore(ss, 0, telvenia.security.Base64.EncryptString(_value), this);
+                WriteNodeCore(segments, 0, telvenia.security.Base64.EncryptString(_value), this);
             }
             else
             {
-                WriteNodeCore(ss, 0, _value, this);
+                WriteNodeCore(segments, 0, _value, this);
             }
         }
 
@@ -589,20 +589,20 @@ namespace telvenia.data
             if (string.IsNullOrEmpty(_valueString)) return new int[0];
             // Entries that fail to parse are skipped, not zeroed, so later values shift left:
             // "1,x,3" reads as {1, 3}.
-            string[] _ss = _valueString.Split(new char[] { ',' });
-            List<int> _ia = new List<int>();
-            foreach (string _s in _ss)
+            string[] _parts = _valueString.Split(new char[] { ',' });
+            List<int> _numbers = new List<int>();
+            foreach (string _part in _parts)
             {
                 try
                 {
-                    _ia.Add(Convert.ToInt32(_s));
+                    _numbers.Add(Convert.ToInt32(_part));
                 }
                 catch
                 {
                     continue;
                 }
             }
-            return _ia.ToArray();
+            return _numbers.ToArray();
         }
 
         /// <summary>
@@ -614,20 +614,20 @@ namespace telvenia.data
         {
             string _valueString = ReadString(_path);
             if (string.IsNullOrEmpty(_valueString)) return new float[0];
-            string[] _ss = _valueString.Split(new char[] { ',' });
-            List<float> _ia = new List<float>();
-            foreach (string _s in _ss)
+            string[] _parts = _valueString.Split(new char[] { ',' });
+            List<float> _numbers = new List<float>();
+            foreach (string _part in _parts)
             {
                 try
                 {
-                    _ia.Add(Convert.ToSingle(_s, CultureInfo.InvariantCulture));
+                    _numbers.Add(Convert.ToSingle(_part, CultureInfo.InvariantCulture));
                 }
                 catch
                 {
                     continue;
                 }
             }
-            return _ia.ToArray();
+            return _numbers.ToArray();
         }
 
         public Point ReadPoint(string _path)
@@ -903,14 +903,14 @@ namespace telvenia.data
         public IPEndPoint ReadIPv4(string _path)
         {
             string _ipstr = ReadString(_path);
-            string[] _strs = _ipstr.Split(new char[] { ':' });
-            if (_strs.Length < 2) return null;
+            string[] _parts = _ipstr.Split(new char[] { ':' });
+            if (_parts.Length < 2) return null;
             try
             {
                 IPAddress ipadd;
-                IPAddress.TryParse(_strs[0], out ipadd);
+                IPAddress.TryParse(_parts[0], out ipadd);
                 int port;
-                Int32.TryParse(_strs[1], out port);
+                Int32.TryParse(_parts[1], out port);
                 if (port < 1 || port > 65535)
                 {
                     return null;

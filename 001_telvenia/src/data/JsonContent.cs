@@ -444,19 +444,19 @@ namespace telvenia.data
             StringBuilder sb = new StringBuilder();
             int _itemIndex;
             int _len = 0;
-            string _itemSpan = ",";
+            string _itemSeparator = ",";
             if (this.NewLineAfterField)
             {
                 if (this.NeatlyValue)
                 {
                     // When aligning, keys are padded to the longest key plus two, so the colons
                     // line up.
-                    _len = GetMaxinumKeywordLen();
+                    _len = GetMaximumKeywordLen();
                 }
             }
             else
             {
-                _itemSpan = ", ";
+                _itemSeparator = ", ";
             }
             _itemIndex = 0;
             for (int i = 0; i < this.m_items.Count; i++)
@@ -466,7 +466,7 @@ namespace telvenia.data
                 if (this.m_items[i].Value == null && this.IgnoreNullValue) continue;
                 if (_itemIndex > 0)
                 {
-                    sb.Append(_itemSpan);
+                    sb.Append(_itemSeparator);
                     if (NewLineAfterField)
                     {
                         sb.Append(this.NewLineChar);
@@ -488,7 +488,7 @@ namespace telvenia.data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("[");
-            string _json = GetArrayJson2();
+            string _json = GetArrayItemsJson();
             if (this.NewLineAfterField || this.NewLineAfterRow)
             {
                 sb.Append(this.NewLineChar);
@@ -508,22 +508,22 @@ namespace telvenia.data
         /// Joins each child's own JSON with separators; each child is indented one more space when
         /// line breaks are on.
         /// </summary>
-        private string GetArrayJson2()
+        private string GetArrayItemsJson()
         {
-            string _sqe = ",";
+            string _separator = ",";
             string _indentChar = " ";
             StringBuilder sb = new StringBuilder();
             if (!NewLineAfterField && !NewLineAfterRow)
             {
-                _sqe = ", ";
+                _separator = ", ";
             }
-            int s = 0;
+            int _itemIndex = 0;
             for (int i = 0; i < this.m_groups.Count; i++)
             {
                 string _json = ((JsonContent)this.m_groups[i]).ToJson();
-                if (s > 0)
+                if (_itemIndex > 0)
                 {
-                    sb.Append(_sqe);
+                    sb.Append(_separator);
                     sb.Append(this.NewLineChar + _indentChar);
                 }
                 if (NewLineAfterField || NewLineAfterRow)
@@ -531,7 +531,7 @@ namespace telvenia.data
                     _json = this.GetIndentStr(_json, 1);
                 }
                 sb.Append(_json);
-                s++;
+                _itemIndex++;
             }
             return sb.ToString();
         }
@@ -546,17 +546,17 @@ namespace telvenia.data
         {
             if (string.IsNullOrEmpty(_str)) return "";
             string _indentChars = new string(' ', _indentCharCount);
-            string[] s;
+            string[] _lines;
             StringBuilder sb = new StringBuilder();
-            s = _str.Split(new string[] { this.NewLineChar }, StringSplitOptions.None);
+            _lines = _str.Split(new string[] { this.NewLineChar }, StringSplitOptions.None);
             int _index = 0;
-            foreach (string _s in s)
+            foreach (string _line in _lines)
             {
                 if (_index > 0)
                 {
                     sb.Append(this.NewLineChar);
                 }
-                sb.Append(_indentChars + _s);
+                sb.Append(_indentChars + _line);
                 _index++;
             }
             return sb.ToString();
@@ -566,7 +566,7 @@ namespace telvenia.data
         /// Longest key in GB2312 bytes, plus 2 for the quotes GetKeyStr adds. Example: keys "id"
         /// and "name" give 6.
         /// </summary>
-        private int GetMaxinumKeywordLen()
+        private int GetMaximumKeywordLen()
         {
             int _maxLen = 0;
             int _len = 0;
@@ -585,7 +585,7 @@ namespace telvenia.data
         /// <summary>
         /// Pads with spaces to _len bytes; text already at or beyond _len is returned unchanged.
         /// </summary>
-        private string GetNewStr(string _value, int _len)
+        private string GetPaddedStr(string _value, int _len)
         {
             if (_len <= 0) return _value;
             int _raLen = util.StringHelper.GB2312.GetByteCount(_value);
@@ -597,7 +597,7 @@ namespace telvenia.data
             return _value;
         }
         /// <summary>
-        /// A _len of 0 passes through GetNewStr with no padding; negative values skip padding too.
+        /// A _len of 0 passes through GetPaddedStr with no padding; negative values skip padding too.
         /// </summary>
         private string GetKeyStr(string _value, int _len)
         {
@@ -606,7 +606,7 @@ namespace telvenia.data
             {
                 return string.Format("\"{0}\"", _value);
             }
-            return GetNewStr(string.Format("\"{0}\"", _value), _len);
+            return GetPaddedStr(string.Format("\"{0}\"", _value), _len);
         }
 
         /// <summary>
@@ -642,15 +642,15 @@ namespace telvenia.data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("[");
-            JsonContent jsc;
+            JsonContent rowContent;
             for (int i = 0; i < _data.Rows.Count; i++)
             {
-                jsc = new JsonContent();
-                jsc.NewLineAfterField = this.NewLineAfterField;
-                jsc.NewLineChar = this.NewLineChar;
-                jsc.NewLineAfterRow = this.NewLineAfterRow;
-                jsc.NeatlyValue = this.NeatlyValue;
-                jsc.AddItem(_data.Rows[i]);
+                rowContent = new JsonContent();
+                rowContent.NewLineAfterField = this.NewLineAfterField;
+                rowContent.NewLineChar = this.NewLineChar;
+                rowContent.NewLineAfterRow = this.NewLineAfterRow;
+                rowContent.NeatlyValue = this.NeatlyValue;
+                rowContent.AddItem(_data.Rows[i]);
                 if (i > 0)
                 {
                     sb.Append(",");
@@ -659,9 +659,9 @@ namespace telvenia.data
                         sb.Append(this.NewLineChar);
                     }
                 }
-                sb.Append(jsc.ToJson());
-                jsc.Dispose();
-                jsc = null;
+                sb.Append(rowContent.ToJson());
+                rowContent.Dispose();
+                rowContent = null;
             }
             sb.Append("]");
             return sb.ToString();
