@@ -911,7 +911,7 @@ namespace telvenia.data
                 IPAddress.TryParse(_parts[0], out ipadd);
                 int port;
                 Int32.TryParse(_parts[1], out port);
-                if (port < 1 || port > 65535)
+                if (port < 1 || port > IPEndPoint.MaxPort)
                 {
                     return null;
                 }
