@@ -65,12 +65,12 @@ namespace telvenia.io {
             // value, then the 4-byte file code, then the 4-byte version, so the version occupies
             // bytes 136 to 139.
             _stream.Position = 128;
-            int code = _stream.ReadInt32();
-            int fc = _stream.ReadInt32();
+            int magic = _stream.ReadInt32();
+            int fileCode = _stream.ReadInt32();
             int version = 0;
             // The version is read only when both the magic value and the caller's file code match;
             // any mismatch gives -4, so a file written for another code is treated as foreign.
-            if ( code == 0x1A1B1A1B && fc == _fileCode ) {
+            if ( magic == 0x1A1B1A1B && fileCode == _fileCode ) {
                 version = _stream.ReadInt32();
             } else {
                 version = -4;
@@ -693,11 +693,11 @@ namespace telvenia.io {
                         // receive; Replace and Split on it give the same pieces again, so
                         // subfolders are matched the same way.
                         _pattern = _pattern.Replace( "*", "" );
-                        string[] ps = _pattern.Split( new char[] { ';', '|' }, StringSplitOptions.RemoveEmptyEntries );
-                        foreach ( var f in ps ) {
-                            var var = fs.Where( _f1 => _f1.EndsWith( f, StringComparison.CurrentCultureIgnoreCase ) );
-                            _items.AddRange( var );
-                            var = null;
+                        string[] suffixes = _pattern.Split( new char[] { ';', '|' }, StringSplitOptions.RemoveEmptyEntries );
+                        foreach ( var suffix in suffixes ) {
+                            var matches = fs.Where( _file => _file.EndsWith( suffix, StringComparison.CurrentCultureIgnoreCase ) );
+                            _items.AddRange( matches );
+                            matches = null;
                         }
                     }
                 }
@@ -1016,9 +1016,9 @@ namespace telvenia.io {
 
         // 获取驱动器的路径
         public static string GetDriver( System.IO.DriveType _type ) {
-            string[] drivers = System.IO.Directory.GetLogicalDrives();
+            string[] drives = System.IO.Directory.GetLogicalDrives();
             System.IO.DriveInfo drive;
-            foreach ( var d in drivers ) {
+            foreach ( var d in drives ) {
                 drive = new System.IO.DriveInfo( d );
                 // The first logical drive of the requested type is returned, for example "D:\\".
                 // Null means there is no drive of that type.

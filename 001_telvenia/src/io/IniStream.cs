@@ -13,7 +13,7 @@ namespace telvenia.io
     /// </summary>
     public class IniStream : IDisposable
     {
-        private Encoding m_encodine;
+        private Encoding m_encoding;
         private string m_file;
         private GroupCollection m_groups;
         private LineFeed m_lineFeed;
@@ -23,7 +23,7 @@ namespace telvenia.io
         {
             m_file = null;
             m_groups = new GroupCollection();
-            m_encodine = Encoding.Unicode;
+            m_encoding = Encoding.Unicode;
             m_spacePadding = true;
             m_lineFeed = LineFeed.Default;
             this.AllowEscape = true;
@@ -35,7 +35,7 @@ namespace telvenia.io
             {
                 m_groups.Dispose();
                 m_groups = null;
-                m_encodine = null;
+                m_encoding = null;
             }
         }
 
@@ -54,11 +54,11 @@ namespace telvenia.io
         {
             get
             {
-                return m_encodine;
+                return m_encoding;
             }
             set
             {
-                m_encodine = value;
+                m_encoding = value;
             }
         }
 
@@ -66,11 +66,11 @@ namespace telvenia.io
         {
             get
             {
-                return m_encodine.CodePage;
+                return m_encoding.CodePage;
             }
             set
             {
-                m_encodine = Encoding.GetEncoding(value);
+                m_encoding = Encoding.GetEncoding(value);
             }
         }
 
@@ -310,22 +310,22 @@ namespace telvenia.io
             }
             // Padding width is the widest key measured in GB2312 bytes, so a Chinese character
             // counts as two columns. For example, keys "id" and "端口" give a width of 4.
-            int strl = 0, lenl = 0;
+            int keyLength = 0, maxKeyLength = 0;
             for (int i = 0; i < m_groups.Count; i++)
             {
                 for (int j = 0; j < m_groups[i].Items.Count; j++)
                 {
-                    strl = StringHelper.GB2312.GetByteCount(m_groups[i].Items[j].Key);
-                    if (lenl < strl)
+                    keyLength = StringHelper.GB2312.GetByteCount(m_groups[i].Items[j].Key);
+                    if (maxKeyLength < keyLength)
                     {
-                        lenl = strl;
+                        maxKeyLength = keyLength;
                     }
                 }
             }
             StreamWriter fsw;
             try
             {
-                fsw = new StreamWriter(_file, true, m_encodine);
+                fsw = new StreamWriter(_file, true, m_encoding);
             }
             catch
             {
@@ -353,7 +353,7 @@ namespace telvenia.io
                 fsw.WriteLine("[" + m_groups[i].Key + "]");
                 for (int j = 0; j < m_groups[i].Items.Count; j++)
                 {
-                    fsw.WriteLine(GetLineStr(m_groups[i].Items[j], lenl));
+                    fsw.WriteLine(GetLineStr(m_groups[i].Items[j], maxKeyLength));
                 }
             }
             fsw.Close();
@@ -476,19 +476,19 @@ namespace telvenia.io
             {
                 return;
             }
-            string temp;
+            string line;
             int cgIndex = -1;
             while (!sr.EndOfStream)
             {
-                temp = sr.ReadLine();
+                line = sr.ReadLine();
                 // Blank or whitespace-only lines are skipped.
-                if (System.Text.RegularExpressions.Regex.IsMatch(temp, @"^\s*$"))
+                if (System.Text.RegularExpressions.Regex.IsMatch(line, @"^\s*$"))
                 {
                     continue;
                 }
-                else if (System.Text.RegularExpressions.Regex.IsMatch(temp, @"^\s*\[[\w\d\-_. ]+\]\s*$"))
+                else if (System.Text.RegularExpressions.Regex.IsMatch(line, @"^\s*\[[\w\d\-_. ]+\]\s*$"))
                 {
-                    cgIndex = this.ReadGroup(temp);
+                    cgIndex = this.ReadGroup(line);
                     continue;
                 }
                 // Lines that come before the first header have no group and are dropped.
@@ -496,13 +496,13 @@ namespace telvenia.io
                 {
                     continue;
                 }
-                this.ReadItem(cgIndex, temp);
+                this.ReadItem(cgIndex, line);
             }
             // The encoding the reader actually used is kept, so Save writes the file back in the
             // encoding it was read with.
-            if (m_encodine == null || (sr.CurrentEncoding != null && m_encodine.CodePage != sr.CurrentEncoding.CodePage))
+            if (m_encoding == null || (sr.CurrentEncoding != null && m_encoding.CodePage != sr.CurrentEncoding.CodePage))
             {
-                m_encodine = sr.CurrentEncoding;
+                m_encoding = sr.CurrentEncoding;
             }
             sr.Close();
             sr.Dispose();
@@ -510,48 +510,48 @@ namespace telvenia.io
         }
 
 
-        private int ReadGroup(string _s)
+        private int ReadGroup(string _line)
         {
-            string gs = _s.Trim();
+            string groupKey = _line.Trim();
             // Strips the surrounding '[' and ']'. The header regex guarantees both are present
             // after trimming.
-            gs = gs.Substring(1, gs.Length - 2);
-            int g = m_groups.IndexOfKey(gs);
+            groupKey = groupKey.Substring(1, groupKey.Length - 2);
+            int groupIndex = m_groups.IndexOfKey(groupKey);
             // A repeated header merges into the existing group instead of creating a second one.
-            if (g < 0)
+            if (groupIndex < 0)
             {
-                m_groups.Add(0, gs, gs);
-                g = m_groups.Count - 1;
+                m_groups.Add(0, groupKey, groupKey);
+                groupIndex = m_groups.Count - 1;
             }
-            return g;
+            return groupIndex;
         }
 
-        private void ReadItem(int _gindex, string _s)
+        private void ReadItem(int _groupIndex, string _line)
         {
-            if (String.IsNullOrEmpty(_s))
+            if (String.IsNullOrEmpty(_line))
             {
                 return;
             }
             // The key must be word characters, '-', '.' or spaces. Lines not shaped like key=value,
             // such as comments, are ignored.
-            if (!System.Text.RegularExpressions.Regex.IsMatch(_s, @"^\s*[\w\d\-_. ]+\s*=\s*.*$"))
+            if (!System.Text.RegularExpressions.Regex.IsMatch(_line, @"^\s*[\w\d\-_. ]+\s*=\s*.*$"))
             {
                 return;
             }
-            string a, b;
+            string key, value;
             // The split is at the first '=', so the value itself may contain '='. For example, "a
             // = b=c" gives key "a" and value "b=c".
-            int i = _s.IndexOf('=');
-            a = _s.Substring(0, i).Trim();
+            int i = _line.IndexOf('=');
+            key = _line.Substring(0, i).Trim();
             i++;
-            b = _s.Substring(i, _s.Length - i).Trim();
+            value = _line.Substring(i, _line.Length - i).Trim();
             if (this.AllowEscape)
             {
-                b = StringHelper.GetUnescapeString(b);
+                value = StringHelper.GetUnescapeString(value);
             }
             // There is no duplicate check here, so a key repeated in the file is stored twice and
             // lookups return whichever IndexOfKey finds.
-            m_groups[_gindex].Items.Add(0, a, b);
+            m_groups[_groupIndex].Items.Add(0, key, value);
         }
     }
 }
