@@ -16,7 +16,7 @@ namespace telvenia.io
             {
                 // All members forward to one shared LogStream instance, so settings and errors are
                 // process-wide.
-                return log1.ErrorCode;
+                return m_log.ErrorCode;
             }
         }
         /// <summary>
@@ -26,7 +26,7 @@ namespace telvenia.io
         {
             get
             {
-                return log1.ErrorMessage;
+                return m_log.ErrorMessage;
             }
         }
         /// <summary>
@@ -36,12 +36,12 @@ namespace telvenia.io
         {
             get
             {
-                return log1.TimeFormat;
+                return m_log.TimeFormat;
             }
             set
             {
                 // Changes the format of timestamps for every caller in the process.
-                log1.TimeFormat = value;
+                m_log.TimeFormat = value;
             }
         }
         /// <summary>
@@ -51,12 +51,12 @@ namespace telvenia.io
         {
             get
             {
-                return log1.Encoding;
+                return m_log.Encoding;
             }
             set
             {
                 // Changes the encoding for every caller in the process.
-                log1.Encoding = value;
+                m_log.Encoding = value;
             }
         }
         /// <summary>
@@ -68,13 +68,13 @@ namespace telvenia.io
         {
             get
             {
-                return log1.LogFileName;
+                return m_log.LogFileName;
             }
             set
             {
                 // Per its documentation, the file is opened on the next write when no log is open:
                 // appended to if it exists, created otherwise.
-                log1.LogFileName = value;
+                m_log.LogFileName = value;
             }
         }
         /// <summary>
@@ -84,13 +84,13 @@ namespace telvenia.io
         {
             get
             {
-                return log1.Enable;
+                return m_log.Enable;
             }
             set
             {
                 // Per its documentation, logging needs an existing log file or a LogFileName set
                 // beforehand.
-                log1.Enable = value;
+                m_log.Enable = value;
             }
         }
         /// <summary>
@@ -99,11 +99,11 @@ namespace telvenia.io
         /// <param name="_message"></param>
         public static void WriteLog(string _message)
         {
-            log1.WriteLog(_message);
+            m_log.WriteLog(_message);
         }
         public static void WriteLog(string[] _lines)
         {
-            log1.WriteLog(_lines);
+            m_log.WriteLog(_lines);
         }
 
         #region private field
@@ -111,7 +111,7 @@ namespace telvenia.io
         /// <summary>
         /// log流。
         /// </summary>
-        static LogStream log1 = new LogStream();
+        static LogStream m_log = new LogStream();
         #endregion
     }
 }

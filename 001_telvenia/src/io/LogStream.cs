@@ -13,7 +13,7 @@ namespace telvenia.io
     public class LogStream
     {
 
-        private object LogObj1 = new object();
+        private object m_writeLock = new object();
         private int LogWriteErrors = 0;
         private DateTime m_currDay = DateTime.Now.Date;
 
@@ -21,9 +21,9 @@ namespace telvenia.io
         private bool m_enable = true;
         private string m_logFile;
         private string m_timeFormat;
-        private string m_timeFormat2;
+        private string m_compositeTimeFormat;
         private Encoding m_encoding;
-        private Thread th1;
+        private Thread m_writerThread;
 
         public int ErrorCode { get; private set; }
         public string ErrorMessage { get; private set; }
@@ -58,12 +58,12 @@ namespace telvenia.io
             set { 
                 if(String.IsNullOrEmpty(value)) {
                     m_timeFormat = null;
-                    m_timeFormat2 = null;
+                    m_compositeTimeFormat = null;
                 }
                 else {
                     m_timeFormat = value;
                     // The composite format is built once, for example "HH:mm" becomes "{0:HH:mm}".
-                    m_timeFormat2 = "{0:" + value + "}";
+                    m_compositeTimeFormat = "{0:" + value + "}";
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace telvenia.io
             this.m_enable = true;
             this.m_currDay = DateTime.Now.Date;
             this.m_timeFormat = "HH:mm:ss";
-            m_timeFormat2 = "{0:HH:mm:ss}";
+            m_compositeTimeFormat = "{0:HH:mm:ss}";
             this.m_logFile = "";
             m_encoding = Encoding.Default;
             this.ErrorCode = 0;
@@ -113,24 +113,24 @@ namespace telvenia.io
                 this.AppendQueue(new string[] { "" });
                 return;
             }
-            string[] sa = _message.Split(new string[] { "\r\n", "\n", "\r" }, StringSplitOptions.None);
-            if (!String.IsNullOrEmpty(m_timeFormat2))
+            string[] lines = _message.Split(new string[] { "\r\n", "\n", "\r" }, StringSplitOptions.None);
+            if (!String.IsNullOrEmpty(m_compositeTimeFormat))
             {
-                string ts = String.Format(m_timeFormat2, DateTime.Now);
+                string prefix = String.Format(m_compositeTimeFormat, DateTime.Now);
                 // Continuation lines are indented by the stamp length plus one, for example 9
                 // spaces for "12:00:00 ", so they line up under the text.
-                int lt = ts.Length + 1;
-                sa[0] = ts + " " + sa[0];
-                ts = new string(' ', lt);
-                for (int i = 1; i < sa.Length; i++)
+                int indentWidth = prefix.Length + 1;
+                lines[0] = prefix + " " + lines[0];
+                prefix = new string(' ', indentWidth);
+                for (int i = 1; i < lines.Length; i++)
                 {
-                    if (!String.IsNullOrWhiteSpace(sa[i]))
+                    if (!String.IsNullOrWhiteSpace(lines[i]))
                     {
-                        sa[i] = ts + sa[i];
+                        lines[i] = prefix + lines[i];
                     }
                 }
             }
-            this.AppendQueue(sa);
+            this.AppendQueue(lines);
 
         }
 
@@ -144,7 +144,7 @@ namespace telvenia.io
             {
                 return;
             }
-            if (!String.IsNullOrEmpty(m_timeFormat2))
+            if (!String.IsNullOrEmpty(m_compositeTimeFormat))
             {
                 for (int i = 0; i < _lines.Length; i++)
                 {
@@ -152,7 +152,7 @@ namespace telvenia.io
                     {
                         // This rewrites the caller's array in place. Each non-blank line gets its
                         // own stamp.
-                        _lines[i] = String.Format(m_timeFormat2, DateTime.Now) + " " + _lines[i];
+                        _lines[i] = String.Format(m_compositeTimeFormat, DateTime.Now) + " " + _lines[i];
                     }
                 }
             }
@@ -176,10 +176,10 @@ namespace telvenia.io
             m_list.EnqueueRange(_lines);
             // A writer thread is started only when none is running. The running one picks up the
             // newly queued lines.
-            if (th1 == null || !th1.IsAlive)
+            if (m_writerThread == null || !m_writerThread.IsAlive)
             {
-                this.th1 = new Thread(this.WriteToFile) { IsBackground = true };
-                th1.Start();
+                this.m_writerThread = new Thread(this.WriteToFile) { IsBackground = true };
+                m_writerThread.Start();
             }
         }
 
@@ -189,15 +189,15 @@ namespace telvenia.io
             // file until the thread exits and a new one starts.
             string file = String.Format(m_logFile, dt);
             
-            lock (LogObj1)
+            lock (m_writeLock)
             {
                 try
                 {
                     while (true)
                     {
                         // Writes at most 1024 lines per append.
-                        string[] langs = m_list.Dequeue(1024);
-                        File.AppendAllLines(file, langs, m_encoding);
+                        string[] lines = m_list.Dequeue(1024);
+                        File.AppendAllLines(file, lines, m_encoding);
                         if (m_list.Count == 0)
                         {
                             // Waits 2 seconds for more lines before the thread exits, so bursts
