@@ -37,16 +37,16 @@ namespace telvenia.io
 
         public bool Open(string _file, int _pageCode)
         {
-            Encoding e = null;
+            Encoding encoding = null;
             try
             {
-                e = Encoding.GetEncoding(_pageCode);
+                encoding = Encoding.GetEncoding(_pageCode);
             }
             catch
             {
-                e = null;
+                encoding = null;
             }
-            return this.Open(_file, e);
+            return this.Open(_file, encoding);
         }
 
         public bool Open(string _file, Encoding _encode)

@@ -107,14 +107,14 @@ namespace telvenia.io
         {
             // The new object's constructor queries the system port list before the fields are
             // overwritten.
-            hwPortConfig _port = new hwPortConfig();
-            _port.m_port = m_port;
-            _port.m_rate = m_rate;
-            _port.m_parity = m_parity;
-            _port.m_databits = m_databits;
-            _port.m_stopbits = m_stopbits;
+            hwPortConfig copy = new hwPortConfig();
+            copy.m_port = m_port;
+            copy.m_rate = m_rate;
+            copy.m_parity = m_parity;
+            copy.m_databits = m_databits;
+            copy.m_stopbits = m_stopbits;
 
-            return _port;
+            return copy;
         }
         /// <summary>
         /// 将此对象的数据设置到另一对象中;
@@ -191,18 +191,18 @@ namespace telvenia.io
         [EditorBrowsable(EditorBrowsableState.Advanced), Browsable(false)]
         public void Save(string _filename)
         {
-            IniStream fine = new IniStream();
-            fine.Write("port", "name", m_port);
-            fine.Write("port", "rate", m_rate.ToString());
+            IniStream ini = new IniStream();
+            ini.Write("port", "name", m_port);
+            ini.Write("port", "rate", m_rate.ToString());
             // Enums are stored as their integer values, and Load validates them with
             // Enum.IsDefined.
-            fine.Write("port", "parity", ((int)m_parity).ToString("d"));
-            fine.Write("port", "databits", m_databits.ToString());
-            fine.Write("port", "stopbits", ((int)m_stopbits).ToString("d"));
+            ini.Write("port", "parity", ((int)m_parity).ToString("d"));
+            ini.Write("port", "databits", m_databits.ToString());
+            ini.Write("port", "stopbits", ((int)m_stopbits).ToString("d"));
 
-            fine.Save(_filename);
-            fine.Dispose();
-            fine = null;
+            ini.Save(_filename);
+            ini.Dispose();
+            ini = null;
         }
         /// <summary>
         /// 从路径 apppath/option/myport.ini 所表示的文件中读取数据并设置此对象;
@@ -227,17 +227,17 @@ namespace telvenia.io
             int parity;
             int databits;
             int stopbits;
-            IniStream fine = new IniStream();
-            fine.Open(_filename);
-            port = fine.Read("port", "name");
+            IniStream ini = new IniStream();
+            ini.Open(_filename);
+            port = ini.Read("port", "name");
             // Missing keys fall back to 19200 baud, no parity, 8 data bits and one stop bit, the
             // same as the constructor defaults.
-            rate = fine.ReadInt32("port", "rate", 19200);
-            parity = fine.ReadInt32("port", "parity", 0);
-            databits = fine.ReadInt32("port", "databits", 8);
-            stopbits = fine.ReadInt32("port", "stopbits", 1);
-            fine.Dispose();
-            fine = null;
+            rate = ini.ReadInt32("port", "rate", 19200);
+            parity = ini.ReadInt32("port", "parity", 0);
+            databits = ini.ReadInt32("port", "databits", 8);
+            stopbits = ini.ReadInt32("port", "stopbits", 1);
+            ini.Dispose();
+            ini = null;
 
             m_port = port;
             // An empty or missing name falls back to the first system port, not to the previous
@@ -729,11 +729,11 @@ namespace telvenia.io
         /// <summary>
         /// 打开端口的核心;
         /// </summary>
-        private bool OpenCore(hwPortConfig _port)
+        private bool OpenCore(hwPortConfig _config)
         {
             // A name missing from the system list fails without setting ErrorCode or ErrorMessage.
             // Only exceptions from opening are recorded.
-            if (!PortIsExist(_port.PortName))
+            if (!PortIsExist(_config.PortName))
             {
                 return false;
             }
@@ -743,11 +743,11 @@ namespace telvenia.io
             m_excep.Clear();
             try
             {
-                m_port.PortName = _port.PortName;
-                m_port.BaudRate = _port.Rate;
-                m_port.Parity = _port.Parity;
-                m_port.DataBits = _port.DataBits;
-                m_port.StopBits = _port.StopBits;
+                m_port.PortName = _config.PortName;
+                m_port.BaudRate = _config.Rate;
+                m_port.Parity = _config.Parity;
+                m_port.DataBits = _config.DataBits;
+                m_port.StopBits = _config.StopBits;
                 m_port.Open();
                 if (PortStateChanged != null)
                 {
@@ -977,10 +977,10 @@ namespace telvenia.io
                     // interval of 100 ms and a last send 30 ms ago, it sleeps 70 ms. The timestamp
                     // is taken after the write, so the interval measures from the end of one write
                     // to the start of the next.
-                    int sendTime = SendInterval - Convert.ToInt32((DateTime.Now - m_lastSendTime).TotalMilliseconds);
-                    if (sendTime > 0)
+                    int waitTime = SendInterval - Convert.ToInt32((DateTime.Now - m_lastSendTime).TotalMilliseconds);
+                    if (waitTime > 0)
                     {
-                        System.Threading.Thread.Sleep(sendTime);
+                        System.Threading.Thread.Sleep(waitTime);
                     }
                 }
 
@@ -1063,12 +1063,12 @@ namespace telvenia.io
             // ms, so the wait can overrun by up to one interval. Filling the buffer relies on the
             // DataReceived handler, because this loop itself never reads.
             int tick = TimeAssist.GetElapseTicks(0);
-            int readtimes = 0;
+            int elapsedTicks = 0;
 
-            while (readtimes < _times && m_bsread.Count < _count)
+            while (elapsedTicks < _times && m_bsread.Count < _count)
             {
                 System.Threading.Thread.Sleep(30);
-                readtimes = TimeAssist.GetElapseTicks(tick);
+                elapsedTicks = TimeAssist.GetElapseTicks(tick);
             }
         }
     }

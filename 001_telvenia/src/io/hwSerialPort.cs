@@ -29,8 +29,8 @@ namespace telvenia.io {
         /// </summary>
         protected virtual void OnReceiveData() {
             if (ReceiveData != null){
-                byte[] receDat = ReceiveBytes();
-                hwPortReceiveDataEventArgs respondDat = new hwPortReceiveDataEventArgs(receDat);
+                byte[] receivedData = ReceiveBytes();
+                hwPortReceiveDataEventArgs respondDat = new hwPortReceiveDataEventArgs(receivedData);
                 ReceiveData(respondDat);
             } else {
                 m_dev.DiscardInBuffer();//若无操作,则放弃
@@ -55,7 +55,7 @@ namespace telvenia.io {
         /// </summary>
         public hwSerialPort() {
             m_dev = new System.IO.Ports.SerialPort();
-            m_dev.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(port1_DataReceived);
+            m_dev.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(m_dev_DataReceived);
             m_comp = new BitCompiler();
             m_comp.Endian = Endian.Little;
             m_endian = Endian.Little;
@@ -66,7 +66,7 @@ namespace telvenia.io {
             m_buffNum = 0;
             DataProcessMode = hwPortDataProcessMode.Default;
         }
-        private void port1_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e) {
+        private void m_dev_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e) {
             if (DataProcessMode == hwPortDataProcessMode.Default) {
                 OnReceiveData();
             }
@@ -315,7 +315,7 @@ namespace telvenia.io {
             if (cnt > _count) {
                 cnt = _count;
             }
-            SendTh2(_data, _index, cnt);
+            SendBytesCore(_data, _index, cnt);
             return true;
         }
         /// <summary>
@@ -379,7 +379,7 @@ namespace telvenia.io {
             if (cnt > _count) {
                 cnt = _count;
             }
-            byte[] buf = SendTh3(_data, _index, cnt, _receiveByteLength,ReceiveTimeOut);
+            byte[] buf = SendAndReceiveCore(_data, _index, cnt, _receiveByteLength,ReceiveTimeOut);
             return buf;
         }
         /// <summary>
@@ -454,7 +454,7 @@ namespace telvenia.io {
         /// <param name="_data">要发送的数据</param>
         /// <returns>已开始发送返回true</returns>
         public bool AsyncSend(byte[] _data) {
-            return AsyncSendCore2(_data , 0 , _data.Length);
+            return AsyncSendBytesCore(_data , 0 , _data.Length);
         }
         /// <summary>
         /// 异步发送数据
@@ -464,7 +464,7 @@ namespace telvenia.io {
         /// <param name="_count">要发送的数据的长度</param>
         /// <returns>已开始发送返回true</returns>
         public bool AsyncSend(byte[] _data , int _index , int _count) {
-            return AsyncSendCore2(_data , _index , _count);
+            return AsyncSendBytesCore(_data , _index , _count);
         }
         /// <summary>
         /// 异步发送数据
@@ -476,7 +476,7 @@ namespace telvenia.io {
                 return false;
             }
             byte[] cmdBytes = m_comp.GetBytes(_expression);
-            return AsyncSendCore2(cmdBytes , 0 , cmdBytes == null ? 0 : cmdBytes.Length);
+            return AsyncSendBytesCore(cmdBytes , 0 , cmdBytes == null ? 0 : cmdBytes.Length);
         }
         /// <summary>
         /// 异步发送字符串
@@ -488,7 +488,7 @@ namespace telvenia.io {
                 return false;
             }
             byte[] cmd = StringHelper.GB18030.GetBytes(_content);
-            return AsyncSendCore2(cmd , 0 , cmd.Length); 
+            return AsyncSendBytesCore(cmd , 0 , cmd.Length); 
         }
         /// <summary>
         /// 异步发送数据并接收响应
@@ -605,15 +605,15 @@ namespace telvenia.io {
                 return false;
             }
             Thread th = new Thread(new ThreadStart(() => {
-                SendTh1(_command, _callbackFunc);
+                SendCommandCore(_command, _callbackFunc);
             }));
             th.IsBackground = true;
             th.Start();
             return true;
         }
-        private void SendTh1(hwPortCommand _command , hwPortReceivedDataEventHandler _callbackFunc) {
+        private void SendCommandCore(hwPortCommand _command , hwPortReceivedDataEventHandler _callbackFunc) {
             lock (m_lockObj) {
-                Sleep1();
+                WaitSendInterval();
                 if (m_dev == null || !m_dev.IsOpen)
                     return;
                 if (_command.ReceiveByteLength > 0) {
@@ -643,20 +643,20 @@ namespace telvenia.io {
                 }
                 ReceiveToBuff();
                 
-                byte[] receDat = GetBuff();
+                byte[] receivedData = GetBuff();
                 if (_callbackFunc != null) {
                     _callbackFunc(new hwPortReceiveDataEventArgs(
-                        receDat,
+                        receivedData,
                         Environment.TickCount - start,
                         _command.Data
                     ));
                 } else {//如果没有注册回调函数，那么执行有参数的事件(以提供更多的内部参数，如发送参数和接收时间)
-                    OnReceiveData(receDat , Environment.TickCount - start , _command);
+                    OnReceiveData(receivedData , Environment.TickCount - start , _command);
                 }
                 DataProcessMode = hwPortDataProcessMode.Default;
             }
         }
-        private bool AsyncSendCore2(byte[] _data , int _index , int _count) {
+        private bool AsyncSendBytesCore(byte[] _data , int _index , int _count) {
             if (_data == null || _data.Length == 0) {
                 return false;
             }
@@ -675,7 +675,7 @@ namespace telvenia.io {
             }
             Thread th = new Thread(new ThreadStart(() => {
                 try {
-                    SendTh2(_data, _index, cnt);
+                    SendBytesCore(_data, _index, cnt);
                 } catch {//写入失败(如端口已关闭或超时)，放弃本次发送
                 }
             }));
@@ -683,18 +683,18 @@ namespace telvenia.io {
             th.Start();
             return true;
         }
-        private void SendTh2(byte[] _data , int _index , int _count) {
+        private void SendBytesCore(byte[] _data , int _index , int _count) {
             lock (m_lockObj) {
-                Sleep1();
+                WaitSendInterval();
                 if (m_dev == null || !m_dev.IsOpen)
                     return;
                 m_dev.Write(_data, _index, _count);
             }
         }
-        private byte[] SendTh3(byte[] _data , int _index , int _count , 
+        private byte[] SendAndReceiveCore(byte[] _data , int _index , int _count , 
             int _receiveByteLength, int _timeOut) {
             lock (m_lockObj) {
-                Sleep1();
+                WaitSendInterval();
                 if (m_dev == null || !m_dev.IsOpen)
                     return null;
                 byte[] buff;
@@ -744,7 +744,7 @@ namespace telvenia.io {
             m_buffNum = 0;
             return buf;
         }
-        private void Sleep1() {
+        private void WaitSendInterval() {
             if (m_sendInterval <= 0)
                 return;
             uint tick = 0;
