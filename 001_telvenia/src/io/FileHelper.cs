@@ -259,8 +259,7 @@ namespace telvenia.io {
                 return -1;
             if ( !System.IO.File.Exists( _file ) )
                 return 0;
-            System.IO.FileInfo fi = new System.IO.FileInfo( _file );
-            return fi.Length;
+            return new System.IO.FileInfo( _file ).Length;
         }
 
         /// <summary>
@@ -530,8 +529,7 @@ namespace telvenia.io {
                     }
                 }
                 // The stream is opened with the access asked for.
-                System.IO.FileStream fs = new System.IO.FileStream( _file, _mode, _access, _share );
-                return fs;
+                return new System.IO.FileStream( _file, _mode, _access, _share );
             } catch ( Exception ) {
                 return null;
             }
@@ -813,8 +811,7 @@ namespace telvenia.io {
                 // The memory stream is not disposed here because Image.FromStream needs its stream
                 // to stay open for as long as the image is used.
                 System.IO.MemoryStream ms = new System.IO.MemoryStream( bs );
-                System.Drawing.Image img = System.Drawing.Image.FromStream( ms );
-                return img;
+                return System.Drawing.Image.FromStream( ms );
             } catch ( Exception ) {
                 return null;
             }

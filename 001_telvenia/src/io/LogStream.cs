@@ -184,10 +184,9 @@ namespace telvenia.io
         }
 
         private void WriteToFile() {
-            DateTime dt = DateTime.Now;
             // The file name is fixed when the thread starts, so lines keep going to the same day's
             // file until the thread exits and a new one starts.
-            string file = String.Format(m_logFile, dt);
+            string file = String.Format(m_logFile, DateTime.Now);
             
             lock (m_writeLock)
             {

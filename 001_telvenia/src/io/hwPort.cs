@@ -325,8 +325,7 @@ namespace telvenia.io
         public bool Check(int _tran)
         {
             // An empty stack reads as 0, so Check(0) is also true when no command is pending.
-            int value = Peek();
-            if( value == _tran )
+            if( Peek() == _tran )
             {
                 return true;
             }
@@ -702,8 +701,7 @@ namespace telvenia.io
             m_portconfig.Parity = _parity;
             m_portconfig.DataBits = 8;
             m_portconfig.StopBits = StopBits.One;
-            bool _result = OpenCore(m_portconfig);
-            return _result;
+            return OpenCore(m_portconfig);
         }
         /// <summary>
         /// 打开端口;
@@ -722,8 +720,7 @@ namespace telvenia.io
             m_portconfig.Parity = _parity;
             m_portconfig.DataBits = _databits;
             m_portconfig.StopBits = _stopbits;
-            bool _result = OpenCore(m_portconfig);
-            return _result;
+            return OpenCore(m_portconfig);
         }
 
         /// <summary>

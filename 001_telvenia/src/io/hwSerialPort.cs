@@ -30,8 +30,7 @@ namespace telvenia.io {
         protected virtual void OnReceiveData() {
             if (ReceiveData != null){
                 byte[] receivedData = ReceiveBytes();
-                hwPortReceiveDataEventArgs respondDat = new hwPortReceiveDataEventArgs(receivedData);
-                ReceiveData(respondDat);
+                ReceiveData(new hwPortReceiveDataEventArgs(receivedData));
             } else {
                 m_dev.DiscardInBuffer();//若无操作,则放弃
             }
@@ -42,8 +41,7 @@ namespace telvenia.io {
         /// </summary>
         protected virtual void OnReceiveData(byte[] _receData , int _replyTimeOut , hwPortCommand _sendCmd) {
             if (ReceiveData != null) {
-                hwPortReceiveDataEventArgs respondDat = new hwPortReceiveDataEventArgs(_receData,_replyTimeOut,_sendCmd.Data);
-                ReceiveData(respondDat);
+                ReceiveData(new hwPortReceiveDataEventArgs(_receData,_replyTimeOut,_sendCmd.Data));
             }
         }
 
@@ -327,8 +325,7 @@ namespace telvenia.io {
             if (string.IsNullOrEmpty(_expression)) {
                 return false;
             }
-            byte[] cmd = m_comp.GetBytes(_expression);
-            return this.Send(cmd);
+            return this.Send(m_comp.GetBytes(_expression));
         }
         /// <summary>
         /// 将字符串发送到端口
@@ -379,8 +376,7 @@ namespace telvenia.io {
             if (cnt > _count) {
                 cnt = _count;
             }
-            byte[] buf = SendAndReceiveCore(_data, _index, cnt, _receiveByteLength,ReceiveTimeOut);
-            return buf;
+            return SendAndReceiveCore(_data, _index, cnt, _receiveByteLength,ReceiveTimeOut);
         }
         /// <summary>
         /// 发送字节到端口并接收指定长度的字节
@@ -392,8 +388,7 @@ namespace telvenia.io {
             if (string.IsNullOrEmpty(_expression)) {
                 return null;
             }
-            byte[] cmd = m_comp.GetBytes(_expression);
-            return this.SendAndReceive(cmd, _receiveByteLength);
+            return this.SendAndReceive(m_comp.GetBytes(_expression), _receiveByteLength);
         }
         /// <summary>
         /// 发送字符串到端口并接收指定长度的字节
@@ -433,7 +428,6 @@ namespace telvenia.io {
         private byte[] ReadCore(int _byteLength , int _timeOut) {
             if (!m_dev.IsOpen)
                 return null;
-            byte[] buff = null;
             while (_timeOut > 0) {
                 if (!m_dev.IsOpen)
                     break;
@@ -444,8 +438,7 @@ namespace telvenia.io {
                 Thread.Sleep(50);
             }
             ReceiveToBuff();
-            buff = GetBuff();
-            return buff;
+            return GetBuff();
         }
 
         /// <summary>
