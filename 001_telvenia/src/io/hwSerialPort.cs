@@ -753,7 +753,7 @@ namespace telvenia.io {
             } else {
                 delay = (int)tick;
             }
-            delay = m_sendInterval - (int)delay;
+            delay = m_sendInterval - delay;
             if (delay > 0) {
                 Thread.Sleep(delay);
             }
