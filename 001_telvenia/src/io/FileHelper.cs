@@ -451,11 +451,11 @@ namespace telvenia.io {
             // Every other file of at least 3 bytes, including one without a mark, is given code
             // page 936.
             if ( bs[0] == 0xff && bs[1] == 0xfe ) {
-                return 1200;// unicode
+                return (int)telvenia.util.CodePage.UNICODE;// unicode
             } else if ( bs[0] == 0xef && bs[1] == 0xbb && bs[2] == 0xbf ) {
-                return 65001;// utf-8
+                return (int)telvenia.util.CodePage.UTF8;// utf-8
             } else {
-                return 936;// default window encoding page code.
+                return (int)telvenia.util.CodePage.GB2312;// default window encoding page code.
             }
         }
 
@@ -551,7 +551,7 @@ namespace telvenia.io {
             int pageCode = ReadFileEncodingPageCode( stream );
             // A 0 result only comes from a file under 3 bytes; it is mapped to 936 so that
             // Encoding.GetEncoding receives a real code page.
-            if ( pageCode == 0 ) pageCode = 936;
+            if ( pageCode == 0 ) pageCode = (int)telvenia.util.CodePage.GB2312;
             System.Text.Encoding encoding = System.Text.Encoding.GetEncoding( pageCode );
             System.IO.StreamReader sread = new System.IO.StreamReader( stream, encoding );
             encoding = null;

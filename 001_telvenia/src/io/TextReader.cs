@@ -118,9 +118,9 @@ namespace telvenia.io
                 // UInt16. It selects code page 1200, and anything else is treated as 936.
                 if (flag == 65279)
                 {
-                    return 1200;
+                    return (int)CodePage.UNICODE;
                 }
-                return 936;
+                return (int)CodePage.GB2312;
             }
             catch
             {
