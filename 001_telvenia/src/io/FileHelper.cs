@@ -65,12 +65,12 @@ namespace telvenia.io {
             // value, then the 4-byte file code, then the 4-byte version, so the version occupies
             // bytes 136 to 139.
             _stream.Position = 128;
-            int code = _stream.ReadInt32();
-            int fc = _stream.ReadInt32();
+            int magic = _stream.ReadInt32();
+            int fileCode = _stream.ReadInt32();
             int version = 0;
             // The version is read only when both the magic value and the caller's file code match;
             // any mismatch gives -4, so a file written for another code is treated as foreign.
-            if ( code == 0x1A1B1A1B && fc == _fileCode ) {
+            if ( magic == 0x1A1B1A1B && fileCode == _fileCode ) {
                 version = _stream.ReadInt32();
             } else {
                 version = -4;
@@ -259,8 +259,7 @@ namespace telvenia.io {
                 return -1;
             if ( !System.IO.File.Exists( _file ) )
                 return 0;
-            System.IO.FileInfo fi = new System.IO.FileInfo( _file );
-            return fi.Length;
+            return new System.IO.FileInfo( _file ).Length;
         }
 
         /// <summary>
@@ -452,11 +451,11 @@ namespace telvenia.io {
             // Every other file of at least 3 bytes, including one without a mark, is given code
             // page 936.
             if ( bs[0] == 0xff && bs[1] == 0xfe ) {
-                return 1200;// unicode
+                return (int)telvenia.util.CodePage.UNICODE;// unicode
             } else if ( bs[0] == 0xef && bs[1] == 0xbb && bs[2] == 0xbf ) {
-                return 65001;// utf-8
+                return (int)telvenia.util.CodePage.UTF8;// utf-8
             } else {
-                return 936;// default window encoding page code.
+                return (int)telvenia.util.CodePage.GB2312;// default window encoding page code.
             }
         }
 
@@ -530,8 +529,7 @@ namespace telvenia.io {
                     }
                 }
                 // The stream is opened with the access asked for.
-                System.IO.FileStream fs = new System.IO.FileStream( _file, _mode, _access, _share );
-                return fs;
+                return new System.IO.FileStream( _file, _mode, _access, _share );
             } catch ( Exception ) {
                 return null;
             }
@@ -553,7 +551,7 @@ namespace telvenia.io {
             int pageCode = ReadFileEncodingPageCode( stream );
             // A 0 result only comes from a file under 3 bytes; it is mapped to 936 so that
             // Encoding.GetEncoding receives a real code page.
-            if ( pageCode == 0 ) pageCode = 936;
+            if ( pageCode == 0 ) pageCode = (int)telvenia.util.CodePage.GB2312;
             System.Text.Encoding encoding = System.Text.Encoding.GetEncoding( pageCode );
             System.IO.StreamReader sread = new System.IO.StreamReader( stream, encoding );
             encoding = null;
@@ -693,11 +691,11 @@ namespace telvenia.io {
                         // receive; Replace and Split on it give the same pieces again, so
                         // subfolders are matched the same way.
                         _pattern = _pattern.Replace( "*", "" );
-                        string[] ps = _pattern.Split( new char[] { ';', '|' }, StringSplitOptions.RemoveEmptyEntries );
-                        foreach ( var f in ps ) {
-                            var var = fs.Where( _f1 => _f1.EndsWith( f, StringComparison.CurrentCultureIgnoreCase ) );
-                            _items.AddRange( var );
-                            var = null;
+                        string[] suffixes = _pattern.Split( new char[] { ';', '|' }, StringSplitOptions.RemoveEmptyEntries );
+                        foreach ( var suffix in suffixes ) {
+                            var matches = fs.Where( _file => _file.EndsWith( suffix, StringComparison.CurrentCultureIgnoreCase ) );
+                            _items.AddRange( matches );
+                            matches = null;
                         }
                     }
                 }
@@ -813,8 +811,7 @@ namespace telvenia.io {
                 // The memory stream is not disposed here because Image.FromStream needs its stream
                 // to stay open for as long as the image is used.
                 System.IO.MemoryStream ms = new System.IO.MemoryStream( bs );
-                System.Drawing.Image img = System.Drawing.Image.FromStream( ms );
-                return img;
+                return System.Drawing.Image.FromStream( ms );
             } catch ( Exception ) {
                 return null;
             }
@@ -1016,9 +1013,9 @@ namespace telvenia.io {
 
         // 获取驱动器的路径
         public static string GetDriver( System.IO.DriveType _type ) {
-            string[] drivers = System.IO.Directory.GetLogicalDrives();
+            string[] drives = System.IO.Directory.GetLogicalDrives();
             System.IO.DriveInfo drive;
-            foreach ( var d in drivers ) {
+            foreach ( var d in drives ) {
                 drive = new System.IO.DriveInfo( d );
                 // The first logical drive of the requested type is returned, for example "D:\\".
                 // Null means there is no drive of that type.

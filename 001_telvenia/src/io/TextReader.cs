@@ -37,16 +37,16 @@ namespace telvenia.io
 
         public bool Open(string _file, int _pageCode)
         {
-            Encoding e = null;
+            Encoding encoding = null;
             try
             {
-                e = Encoding.GetEncoding(_pageCode);
+                encoding = Encoding.GetEncoding(_pageCode);
             }
             catch
             {
-                e = null;
+                encoding = null;
             }
-            return this.Open(_file, e);
+            return this.Open(_file, encoding);
         }
 
         public bool Open(string _file, Encoding _encode)
@@ -118,9 +118,9 @@ namespace telvenia.io
                 // UInt16. It selects code page 1200, and anything else is treated as 936.
                 if (flag == 65279)
                 {
-                    return 1200;
+                    return (int)CodePage.UNICODE;
                 }
-                return 936;
+                return (int)CodePage.GB2312;
             }
             catch
             {
