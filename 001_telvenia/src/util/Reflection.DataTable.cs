@@ -39,7 +39,7 @@ namespace telvenia.util {
 
             //子对象
             List<object> childs = new List<object>();
-            string key1;
+            string columnName;
             foreach (PropertyInfo prop in props) {
                 //子节点
                 if (Reflection.CheckPropAttribEqual(prop, typeof(IXmlChildsAttribute))) {
@@ -53,18 +53,18 @@ namespace telvenia.util {
                 string[] fieldnames = Reflection.GetPropReadFieldNames(prop);
                 //读取属性字段名和值
                 if (fieldnames == null || fieldnames.Length == 0) {
-                    key1 = prop.Name;
+                    columnName = prop.Name;
                 } else {
                     // Only the first read field name becomes the column; the property name itself
                     // comes first in that list.
-                    key1 = fieldnames[0];
+                    columnName = fieldnames[0];
                 }
 
                 //如果没有添加列名时，才添加
-                if (!_data.Columns.Contains(key1)) {
+                if (!_data.Columns.Contains(columnName)) {
                     // A nullable property gets a column of its value type, since DataTable
                     // rejects Nullable<> columns.
-                    _data.Columns.Add(key1, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
+                    _data.Columns.Add(columnName, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
                     //至少添加一行
                     if (_data.Rows.Count == 0) {
                         // The table always holds a single row; all values go into row 0.
@@ -72,7 +72,7 @@ namespace telvenia.util {
                     }
                     // A null property value is stored as DBNull, since DataTable needs DBNull for
                     // missing values.
-                    _data.Rows[0][key1] = prop.GetValue(_item) ?? DBNull.Value;
+                    _data.Rows[0][columnName] = prop.GetValue(_item) ?? DBNull.Value;
                 }//if-end
             }//loop-end
 

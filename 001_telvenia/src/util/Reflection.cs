@@ -11,23 +11,23 @@ namespace telvenia.util {
     /// </summary>
     public static partial class Reflection {
         //保存XML文件对象
-        public static void SaveXmlObj(string _file ,object _obj1) {
-            IXmlOption.SaveXmlObj(_file, _obj1);
+        public static void SaveXmlObj(string _file ,object _obj) {
+            IXmlOption.SaveXmlObj(_file, _obj);
         }
 
         //保存二进制对象
-        public static void SaveBinaryObj(string _file, object _obj1) {
-            IXmlOption.SaveBinaryObj(_file, _obj1);
+        public static void SaveBinaryObj(string _file, object _obj) {
+            IXmlOption.SaveBinaryObj(_file, _obj);
         }
 
         //加载XML文件对象
-        public static void LoadXmlObj(string _file, object _obj1) {
-            IXmlOption.LoadXmlObj(_file, _obj1);
+        public static void LoadXmlObj(string _file, object _obj) {
+            IXmlOption.LoadXmlObj(_file, _obj);
         }
 
         //加载二进制对象
-        public static void LoadBinaryObj(string _file, object _obj1) {
-            IXmlOption.LoadBinaryObj(_file, _obj1);
+        public static void LoadBinaryObj(string _file, object _obj) {
+            IXmlOption.LoadBinaryObj(_file, _obj);
         }
 
         ///<summary>
@@ -38,30 +38,30 @@ namespace telvenia.util {
             // objects.
             if (_src == null || _dst == null) { return; }
 
-            Type type1 = _src.GetType();
-            Type type2 = _dst.GetType();
+            Type srcType = _src.GetType();
+            Type dstType = _dst.GetType();
             // Child objects are only copied when both sides have the exact same runtime type.
-            bool equals1 = type1.Equals(type2);
+            bool sameType = srcType.Equals(dstType);
             //复制数据
             //源对象属性集合
-            PropertyInfo[] props1 = type1.GetProperties();
-            object val1;
-            PropertyInfo prop_obj2;
+            PropertyInfo[] srcProps = srcType.GetProperties();
+            object value;
+            PropertyInfo dstProp;
             //依次处理源对象属性
-            foreach (PropertyInfo prop in props1) {
+            foreach (PropertyInfo prop in srcProps) {
                 //跳过不可读或私有对象
                 if (!prop.CanRead || prop.GetMethod == null || !prop.GetMethod.IsPublic) { continue; }
 
                 //判断对象的类型是否已经配置为支持子属性的功能，此功能已经实现，子对象可以作为属性
                 if (CheckPropAttribEqual(prop, typeof(IXmlChildsAttribute))) {
                     //子对象
-                    if (equals1) {
+                    if (sameType) {
                         //值
-                        object val2 = prop.GetValue(_src);
-                        object val3 = prop.GetValue(_dst);
+                        object srcChild = prop.GetValue(_src);
+                        object dstChild = prop.GetValue(_dst);
                         // Child objects are copied into the existing destination instance; a null
                         // destination child is skipped by the null check above.
-                        Copy(val2, val3);
+                        Copy(srcChild, dstChild);
                     }
 
                     //获取到子对象后，跳过处理，认为子对象已经拷贝完毕
@@ -74,21 +74,21 @@ namespace telvenia.util {
                 //对象可读可写
                 if (!prop.CanWrite || !prop.CanRead) { continue; }
                 //获取值
-                val1 = prop.GetValue(_src);
+                value = prop.GetValue(_src);
                 //开始赋值
-                prop_obj2 = type2.GetProperty(prop.Name);
+                dstProp = dstType.GetProperty(prop.Name);
                 // Properties are matched by name only; a same-named property of another type makes
                 // SetValue throw.
-                if (prop_obj2 == null) { continue; }
+                if (dstProp == null) { continue; }
                 //如果成员配置写入操作被忽略，将会跳过拷贝，特别是合并的时候，不拷贝
-                if (CheckPropAttribEqual(prop_obj2, typeof(IXmlIgnoreAttribute))) { continue; }
+                if (CheckPropAttribEqual(dstProp, typeof(IXmlIgnoreAttribute))) { continue; }
                 //必须可以写入
-                if (!prop_obj2.CanWrite || prop_obj2.SetMethod == null || !prop_obj2.SetMethod.IsPublic) {
+                if (!dstProp.CanWrite || dstProp.SetMethod == null || !dstProp.SetMethod.IsPublic) {
                     continue;
                 }
 
                 //属性赋值
-                prop_obj2.SetValue(_dst, val1);
+                dstProp.SetValue(_dst, value);
             }
         }
 
