@@ -27,9 +27,9 @@ namespace telvenia.util
 
             // '\0' means "no fixed separator", and the character-scanning parser is used instead.
             if (_separatorChar == '\0')
-                return SpliteHex1(_hex);
+                return SplitHexByDigitPairs(_hex);
 
-            return SpliteHex2(_hex, _separatorChar);
+            return SplitHexBySeparator(_hex, _separatorChar);
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace telvenia.util
         /// fail to parse, such as "1FF", are skipped without error. For example, "0A,,FF" with ','
         /// gives 0x0A, 0xFF.
         /// </summary>
-        private static byte[] SpliteHex2(string _hex, char _separatorChar)
+        private static byte[] SplitHexBySeparator(string _hex, char _separatorChar)
         {
             string[] strs = _hex.Split(_separatorChar);
             List<byte> list = new List<byte>();
@@ -60,7 +60,7 @@ namespace telvenia.util
         /// that lone digit becomes a byte of its own. For example, "A 1B" gives 0x0A, 0x1B. A lone
         /// digit still pending when the text ends is not added.
         /// </summary>
-        private static byte[] SpliteHex1(string _hex)
+        private static byte[] SplitHexByDigitPairs(string _hex)
         {
             List<byte> list = new List<byte>();
             int HexLen;
@@ -267,8 +267,8 @@ namespace telvenia.util
         }
 
         /// <summary>
-        /// Digits are paired like SpliteHex1, and a non-hex character closes a pending single
-        /// digit. For example, "A 1B" gives 0x0A, 0x1B. Unlike SpliteHex1, a lone trailing digit is
+        /// Digits are paired like SplitHexByDigitPairs, and a non-hex character closes a pending single
+        /// digit. For example, "A 1B" gives 0x0A, 0x1B. Unlike SplitHexByDigitPairs, a lone trailing digit is
         /// kept, so "1B3" gives 0x1B, 0x03.
         /// </summary>
         public static byte[] GetHex(string _hexstring)
@@ -283,40 +283,40 @@ namespace telvenia.util
             buffer = new byte[buffcount];
             buffcount = 0;
 
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
+            int digitCount = 0;
+            int byteValue = 0;
+            int digit = 0;
             foreach (char ch in _hexstring)
             {
-                num4 = GetHexByte(ch);
-                if (num4 >= 0)
+                digit = GetHexByte(ch);
+                if (digit >= 0)
                 {
-                    num3 = num3 << 4;
-                    num3 = num3 + num4;
-                    num2 += 1;
+                    byteValue = byteValue << 4;
+                    byteValue = byteValue + digit;
+                    digitCount += 1;
                 }
                 else
                 {
                     // Counting a separator as a second digit lets the check below emit the single
-                    // digit already gathered. The separator itself adds no value to num3.
-                    if (num2 > 0)
-                        num2++;
+                    // digit already gathered. The separator itself adds no value to byteValue.
+                    if (digitCount > 0)
+                        digitCount++;
                 }
-                if (num2 == 2)
+                if (digitCount == 2)
                 {
-                    buffer[buffcount] = (byte)num3;
-                    num3 = 0;
+                    buffer[buffcount] = (byte)byteValue;
+                    byteValue = 0;
                     buffcount++;
-                    num2 = 0;
+                    digitCount = 0;
                 }
             }
 
-            if (num2 > 0)
+            if (digitCount > 0)
             {
-                buffer[buffcount] = (byte)num3;
-                num3 = 0;
+                buffer[buffcount] = (byte)byteValue;
+                byteValue = 0;
                 buffcount++;
-                num2 = 0;
+                digitCount = 0;
             }
             if (buffcount < buffer.Length)
                 Array.Resize(ref buffer, buffcount);
@@ -541,11 +541,11 @@ namespace telvenia.util
         internal static uint GetHAdd32(byte[] _data, int _index, int _count)
         {
             uint retVal = 0;
-            uint abcvalue;
+            uint byteValue;
             for (int i = 0; i < _count; i++)
             {
-                abcvalue = (uint)_data[i + _index];
-                retVal += (uint)Math.Floor(abcvalue / 16.00);
+                byteValue = (uint)_data[i + _index];
+                retVal += (uint)Math.Floor(byteValue / 16.00);
             }
 
             return retVal;
@@ -557,11 +557,11 @@ namespace telvenia.util
         internal static uint GetLAdd32(byte[] _data, int _index, int _count)
         {
             uint retVal = 0;
-            uint abcvalue;
+            uint byteValue;
             for (int i = 0; i < _count; i++)
             {
-                abcvalue = _data[i + _index];
-                retVal += abcvalue % 16;
+                byteValue = _data[i + _index];
+                retVal += byteValue % 16;
             }
 
             return retVal;
@@ -573,15 +573,15 @@ namespace telvenia.util
         /// </summary>
         internal static uint GetHLAdd(byte[] _data, int _index, int _count)
         {
-            uint high, low, abcvalue;
+            uint high, low, byteValue;
             uint retVal = 0;
 
             high = 0; low = 0;
             for (int i = 0; i < _count; i++)
             {
-                abcvalue = _data[i + _index];
-                high += (uint)(Math.Floor(abcvalue / 16.00));
-                low += abcvalue % 16;
+                byteValue = _data[i + _index];
+                high += (uint)(Math.Floor(byteValue / 16.00));
+                low += byteValue % 16;
             }
 
             retVal = high % 16;
@@ -595,15 +595,15 @@ namespace telvenia.util
         /// </summary>
         internal static uint GetHLAdd16(byte[] _data, int _index, int _count)
         {
-            uint high, low, abcvalue;
+            uint high, low, byteValue;
             uint retVal = 0;
 
             high = 0; low = 0;
             for (int i = 0; i < _count; i++)
             {
-                abcvalue = _data[i + _index];
-                high += (uint)(Math.Floor(abcvalue / 16.00));
-                low += abcvalue % 16;
+                byteValue = _data[i + _index];
+                high += (uint)(Math.Floor(byteValue / 16.00));
+                low += byteValue % 16;
             }
 
             retVal = high % 256;
@@ -619,15 +619,15 @@ namespace telvenia.util
         /// </summary>
         internal static uint GetHLAdd32(byte[] _data, int _index, int _count)
         {
-            uint high, low, abcvalue;
+            uint high, low, byteValue;
             uint retVal = 0;
 
             high = 0; low = 0;
             for (int i = 0; i < _count; i++)
             {
-                abcvalue = _data[i + _index];
-                high += (uint)(Math.Floor(abcvalue / 16.00));
-                low += abcvalue % 16;
+                byteValue = _data[i + _index];
+                high += (uint)(Math.Floor(byteValue / 16.00));
+                low += byteValue % 16;
             }
 
             retVal = high % 65536;
@@ -646,14 +646,14 @@ namespace telvenia.util
             // The int 0xAABB is laid out low byte first on a little-endian machine, so its first
             // byte is 0xBB there.
             byte[] bytes = BitConverter.GetBytes(0xAABB);
-            Endian en;
+            Endian machineEndian;
             if (bytes[0] == 0xBB)
-                en = Endian.Little;
+                machineEndian = Endian.Little;
             else
-                en = Endian.Big;
+                machineEndian = Endian.Big;
             bytes = null;
 
-            return _value == en;
+            return _value == machineEndian;
         }
 
         #endregion
