@@ -361,25 +361,25 @@ namespace telvenia.util
         /// <summary>
         /// 取商值
         /// </summary>
-        /// <param name="_num1">被除</param>
-        /// <param name="_num2">除</param>
+        /// <param name="_dividend">被除</param>
+        /// <param name="_divisor">除</param>
         /// <returns></returns>
-        public static int DivisionCeiling(int _num1, int _num2)
+        public static int DivisionCeiling(int _dividend, int _divisor)
         {
             int iResult;
-            int iModules;
+            int iRemainder;
 
             // Integer division truncates toward zero, and the remainder takes the sign of the
             // dividend. The quotient needs raising when the remainder has the divisor's sign. For
             // example, 7/2 gives 3 with remainder 1, so the result is 4. For -7/2 the result is -3
             // with remainder -1, and it stays -3; 7/-2 also stays -3. A zero divisor throws
             // DivideByZeroException.
-            iResult = (_num1 / _num2);
-            iModules = (_num1 % _num2);
+            iResult = (_dividend / _divisor);
+            iRemainder = (_dividend % _divisor);
 
-            if (iModules != 0)
+            if (iRemainder != 0)
             {
-                if ((iModules > 0) == (_num2 > 0))
+                if ((iRemainder > 0) == (_divisor > 0))
                     iResult++;
             }
 
@@ -389,21 +389,21 @@ namespace telvenia.util
         /// <summary>
         /// 取商值
         /// </summary>
-        /// <param name="_num1">被除</param>
-        /// <param name="_num2">除</param>
+        /// <param name="_dividend">被除</param>
+        /// <param name="_divisor">除</param>
         /// <returns></returns>
-        public static long DivisionCeiling(long _num1, long _num2)
+        public static long DivisionCeiling(long _dividend, long _divisor)
         {
             long iResult;
-            long iModules;
+            long iRemainder;
 
             // This follows the same truncation rule as the int version. A zero divisor throws.
-            iResult = (_num1 / _num2);
-            iModules = (_num1 % _num2);
+            iResult = (_dividend / _divisor);
+            iRemainder = (_dividend % _divisor);
 
-            if (iModules != 0)
+            if (iRemainder != 0)
             {
-                if ((iModules > 0) == (_num2 > 0))
+                if ((iRemainder > 0) == (_divisor > 0))
                     iResult++;
             }
 
@@ -414,23 +414,23 @@ namespace telvenia.util
         /// <summary>
         /// 取商值
         /// </summary>
-        /// <param name="_num1">被除</param>
-        /// <param name="_num2">除</param>
+        /// <param name="_dividend">被除</param>
+        /// <param name="_divisor">除</param>
         /// <returns></returns>
-        public static int DivisionFloor(int _num1, int _num2)
+        public static int DivisionFloor(int _dividend, int _divisor)
         {
             int iResult;
-            int iModules;
+            int iRemainder;
 
             // A remainder whose sign differs from the divisor's means truncation rounded up, so one
             // is subtracted. For example, -7/2 gives -3 with remainder -1, so the result is -4, and
             // 7/-2 also gives -4. For 7/2 it stays 3. A zero divisor throws.
-            iResult = (_num1 / _num2);
-            iModules = (_num1 % _num2);
+            iResult = (_dividend / _divisor);
+            iRemainder = (_dividend % _divisor);
 
-            if (iModules != 0)
+            if (iRemainder != 0)
             {
-                if ((iModules < 0) == (_num2 > 0))
+                if ((iRemainder < 0) == (_divisor > 0))
                     iResult--;
             }
 
@@ -441,21 +441,21 @@ namespace telvenia.util
         /// <summary>
         /// 取商值
         /// </summary>
-        /// <param name="_num1">被除</param>
-        /// <param name="_num2">除</param>
+        /// <param name="_dividend">被除</param>
+        /// <param name="_divisor">除</param>
         /// <returns></returns>
-        public static long DivisionFloor(long _num1, long _num2)
+        public static long DivisionFloor(long _dividend, long _divisor)
         {
             long iResult;
-            long iModules;
+            long iRemainder;
 
             // This follows the same rule as the int version. A zero divisor throws.
-            iResult = (_num1 / _num2);
-            iModules = (_num1 % _num2);
+            iResult = (_dividend / _divisor);
+            iRemainder = (_dividend % _divisor);
 
-            if (iModules != 0)
+            if (iRemainder != 0)
             {
-                if ((iModules < 0) == (_num2 > 0))
+                if ((iRemainder < 0) == (_divisor > 0))
                     iResult--;
             }
 
