@@ -186,10 +186,10 @@ namespace telvenia.util
             len = bb.Length;
             if (len < _length)
             {
-                byte[] temp = new byte[_length];
-                System.Array.Copy(bb, 0, temp, 0, len);
-                bb = temp;
-                temp = null;
+                byte[] padded = new byte[_length];
+                System.Array.Copy(bb, 0, padded, 0, len);
+                bb = padded;
+                padded = null;
 
                 int start = len;
 
@@ -241,10 +241,10 @@ namespace telvenia.util
             if (len < _length)
             {
                 // 补全位数
-                byte[] temp = new byte[_length];
-                System.Array.Copy(bb, 0, temp, _length - len, len);
-                bb = temp;
-                temp = null;
+                byte[] padded = new byte[_length];
+                System.Array.Copy(bb, 0, padded, _length - len, len);
+                bb = padded;
+                padded = null;
 
                 int count = _length - len;
                 for (int i = 0; i < count; i++)
@@ -456,7 +456,7 @@ namespace telvenia.util
             StringBuilder sb = new StringBuilder();
             int count = _s.Length;
             int i = 0;
-            string temp;
+            string hexDigits;
             short char_code;
             while (i < count)
             {
@@ -466,12 +466,12 @@ namespace telvenia.util
                     // or "%4" is copied through unchanged.
                     if (count - i >= 3)
                     {
-                        temp = _s.Substring(i + 1, 2);
+                        hexDigits = _s.Substring(i + 1, 2);
                         // Both upper and lower case hex are accepted, though GetEscapeString
                         // always writes lower case.
-                        if (Regex.IsMatch(temp, @"^[\da-f]{2}$", RegexOptions.IgnoreCase)) // 测试是否为转义字符串
+                        if (Regex.IsMatch(hexDigits, @"^[\da-f]{2}$", RegexOptions.IgnoreCase)) // 测试是否为转义字符串
                         {
-                            char_code = System.Convert.ToInt16(temp, 16);
+                            char_code = System.Convert.ToInt16(hexDigits, 16);
                             sb.Append((char)char_code);
                             i += 3;
                             continue;
@@ -498,19 +498,19 @@ namespace telvenia.util
             // 临时保存一行数据
             List<char> ccs = new List<char>();
 
-            int temp_char;
+            int char_code;
             int chrw;
             // 单行宽度
             int width = 0;
             for (int i = 0; i < _s.Length; i++)
             {
-                temp_char = _s[i];
+                char_code = _s[i];
                 // \r is dropped, so \r\n and \n both end a line exactly once.
-                if (temp_char == '\r')
+                if (char_code == '\r')
                 {
                     continue;
                 }
-                if (temp_char == '\n')
+                if (char_code == '\n')
                 {
                     // A \n always emits a line, so consecutive newlines produce empty lines.
                     if (width == 0)
@@ -526,7 +526,7 @@ namespace telvenia.util
                     continue;
                 }
                 // 实际宽度
-                if (temp_char >= 0 && temp_char < 128)
+                if (char_code >= 0 && char_code < 128)
                 {
                     chrw = 1;
                 }
@@ -568,21 +568,21 @@ namespace telvenia.util
 
             List<char> ccs = new List<char>();
 
-            int temp_char;
+            int char_code;
             int chrw;
             // 单行宽度
             int width = 0;
             for (int i = 0; i < _s.Length; i++)
             {
-                temp_char = _s[i];
+                char_code = _s[i];
                 // Line breaks are skipped and count as no width, so the result is taken from one
                 // joined line.
-                if (temp_char == '\n' || temp_char == '\r')
+                if (char_code == '\n' || char_code == '\r')
                 {
                     continue;
                 }
                 // 实际宽度
-                if (temp_char >= 0 && temp_char < 128)
+                if (char_code >= 0 && char_code < 128)
                 {
                     chrw = 1;
                 }
@@ -849,16 +849,16 @@ namespace telvenia.util
         {
             if (string.IsNullOrEmpty(_pwd))
                 return _allowEmpty;
-            int temp;
-            temp = _pwd.Length;
-            if (temp < _minLength || temp > _maxLength)
+            int length;
+            length = _pwd.Length;
+            if (length < _minLength || length > _maxLength)
                 return false;
 
-            int c1 = 0;  // 符号
-            int c2 = 0;  // 小写字母
-            int c3 = 0;  // 大写字母
-            int c4 = 0;  // 数字
-            int c7 = 0;  // 空白
+            int symbolCount = 0;  // 符号
+            int lowerCount = 0;  // 小写字母
+            int upperCount = 0;  // 大写字母
+            int digitCount = 0;  // 数字
+            int whiteSpaceCount = 0;  // 空白
 
             char[] cc = _pwd.ToCharArray();
             foreach (char c in cc)
@@ -867,38 +867,38 @@ namespace telvenia.util
                 // symbols are counted before letters, and punctuation counts as a symbol. Chinese
                 // ideographs are neither lower nor upper case, so they match no counter.
                 if (char.IsDigit(c))
-                    c4++;
+                    digitCount++;
                 else if (char.IsNumber(c))
-                    c4++;
+                    digitCount++;
                 else if (char.IsSymbol(c))
-                    c1++;
+                    symbolCount++;
                 else if (char.IsLower(c))
-                    c2++;
+                    lowerCount++;
                 else if (char.IsUpper(c))
-                    c3++;
+                    upperCount++;
                 else if (char.IsWhiteSpace(c))
-                    c7++;
+                    whiteSpaceCount++;
                 else if (char.IsPunctuation(c))
-                    c1++;
+                    symbolCount++;
             }
 
             // 不接受空白字符
             bool result = true;
             if (!_allowWhiteSpace)
             {
-                if (c7 > 0)
+                if (whiteSpaceCount > 0)
                     result = false;
             }
-            if (_mustDigit && c4 == 0)
+            if (_mustDigit && digitCount == 0)
                 result = false;
-            if (_mustSymbol && c1 == 0)
+            if (_mustSymbol && symbolCount == 0)
                 result = false;
-            if (_mustLowLetter && c2 == 0)
+            if (_mustLowLetter && lowerCount == 0)
                 result = false;
-            if (_mustUpperLetter && c3 == 0)
+            if (_mustUpperLetter && upperCount == 0)
                 result = false;
             // Either lower or upper case satisfies _mustLetter.
-            if (_mustLetter && (c2 + c3) == 0)
+            if (_mustLetter && (lowerCount + upperCount) == 0)
                 result = false;
 
             return result;
