@@ -64,7 +64,7 @@ namespace telvenia.util {
         [Browsable(true), DefaultValue(false)]
         public bool InvokeUI { get; set; }
         //线程锁定对象
-        private object m_lockObj1 = new Object();
+        private object m_lockObj = new Object();
         //重设计时器
         public void ResetTimer() {
             m_runState.SetWithEqual(TimerRunState.Reset, TimerRunState.Running);
@@ -75,7 +75,7 @@ namespace telvenia.util {
             if (!m_runState.Check(TimerRunState.None)) { return; }
             m_runState.Set(TimerRunState.Running);
             //启动线程
-            Thread thd = new Thread(new ThreadStart(this.RunMode1));
+            Thread thd = new Thread(new ThreadStart(this.RunUnbounded));
             thd.IsBackground = true;
             thd.Start();
         }//func-end
@@ -86,7 +86,7 @@ namespace telvenia.util {
             if (_millseconds <= 0) { Start(); return; }
             m_runState.Set(TimerRunState.Running);
             //启动线程
-            Thread thd = new Thread(new ThreadStart(() => { RunMode2(_millseconds); }));
+            Thread thd = new Thread(new ThreadStart(() => { RunCountingDown(_millseconds); }));
             thd.IsBackground = true;
             thd.Start();
         }//func-end
@@ -117,21 +117,21 @@ namespace telvenia.util {
                 if (Process.GetCurrentProcess().MainWindowHandle.ToInt32() == 0) {
                     _elapsed(this, _arg);
                 } else {
-                    Control p1;
+                    Control uiControl;
                     if (m_owner != null) {
-                        p1 = m_owner;
+                        uiControl = m_owner;
                     } else {
-                        p1 = GetP();
+                        uiControl = GetCreatedForm();
                     }
                     // With no usable control the event runs on the timer thread, so handlers must
                     // cope with either thread.
-                    if (p1 == null || !p1.Created || p1.IsDisposed || p1.Disposing) {
+                    if (uiControl == null || !uiControl.Created || uiControl.IsDisposed || uiControl.Disposing) {
                         _elapsed(this, _arg); return;
                     } else {
                         try {
                             // BeginInvoke does not wait, so the timer loop keeps running while the
                             // UI handles the event.
-                            p1.BeginInvoke(new System.Action(() => {
+                            uiControl.BeginInvoke(new System.Action(() => {
                                 // A Dispose while this call was queued has cleared the event.
                                 ElapsedEventHandler _queued = Elapsed;
                                 if (_queued != null) { _queued(this, _arg); }
@@ -139,37 +139,37 @@ namespace telvenia.util {
                         } catch {
                         }
                     }
-                    p1 = null;
+                    uiControl = null;
                 }//cont-end
             } else {
                 _elapsed(this, _arg);
             }
         }//func-end
         //获取一个已经创建的窗体
-        private Control GetP() {
+        private Control GetCreatedForm() {
             // Falls back to the first live open form when no owner was given.
-            FormCollection ps = System.Windows.Forms.Application.OpenForms;
-            if (ps == null || ps.Count == 0) { return null; }
-            Control p1;
-            foreach (object p in ps) {
-                if (p is Control) {
-                    p1 = (Control)p;
-                    if (p1.Created && !p1.IsDisposed && !p1.Disposing) {
-                        return p1;
+            FormCollection openForms = System.Windows.Forms.Application.OpenForms;
+            if (openForms == null || openForms.Count == 0) { return null; }
+            Control control;
+            foreach (object form in openForms) {
+                if (form is Control) {
+                    control = (Control)form;
+                    if (control.Created && !control.IsDisposed && !control.Disposing) {
+                        return control;
                     }
                 }
             }
             return null;
         }//func-end
         //无界限，不停的计时
-        private void RunMode1() {
-            int t1 = System.Environment.TickCount;
-            int t2 = 0;
+        private void RunUnbounded() {
+            int stepStart = System.Environment.TickCount;
+            int stepTicks = 0;
             int _total = 0;
             //计算当前的_timeElapsedSeconds对应了第几次触发
-            int _times1 = 0;
+            int _intervalsPassed = 0;
             //上一次触发, _totals/Interval
-            int _times2 = 0;
+            int _intervalsFired = 0;
             //暂停事件触发标志
             bool pauseEventTriggered = false;
 
@@ -188,7 +188,7 @@ namespace telvenia.util {
                     }
                     Thread.Sleep(100);
                     // The start point is moved each pause poll, so paused time is never counted.
-                    t1 = System.Environment.TickCount;
+                    stepStart = System.Environment.TickCount;
                     continue;
                 }//func-end
 
@@ -201,20 +201,20 @@ namespace telvenia.util {
                 if (m_runState.Check(TimerRunState.Reset)) {
                     // Reset clears the total and the fired count so the next event fires after a
                     // full Interval.
-                    _times2 = 0; _total = 0; m_runState.Set(TimerRunState.Running);
+                    _intervalsFired = 0; _total = 0; m_runState.Set(TimerRunState.Running);
                 }//cnt-end
 
                 //计算实际消耗时间
-                t2 = TimeAssist.GetElapseTicks(t1);
-                t1 = System.Environment.TickCount;
-                _total += t2;//按照毫秒块计时
+                stepTicks = TimeAssist.GetElapseTicks(stepStart);
+                stepStart = System.Environment.TickCount;
+                _total += stepTicks;//按照毫秒块计时
 
                 //启动触发事件
                 if (Interval > 0) {
                     //当前计时和间隔满足触发
-                    _times1 = _total / this.Interval;
-                    if (_times1 > _times2) {
-                        _times2 = _times1;
+                    _intervalsPassed = _total / this.Interval;
+                    if (_intervalsPassed > _intervalsFired) {
+                        _intervalsFired = _intervalsPassed;
                         OnElapse(_total, 0, 0, m_runState.Get());
                     }
                 }//cnt-end
@@ -226,14 +226,14 @@ namespace telvenia.util {
             m_runState.Set(TimerRunState.None);
         }//func-end
         //有界限，倒计时
-        private void RunMode2(int _totalMillseconds) {
-            int t1 = System.Environment.TickCount;
-            int t2 = 0;
+        private void RunCountingDown(int _totalMillseconds) {
+            int stepStart = System.Environment.TickCount;
+            int stepTicks = 0;
             int _elapsed = 0;
             //计算当前的_timeElapsedSeconds对应了第几次触发
-            int _times1 = 0;
+            int _intervalsPassed = 0;
             //上一次触发, _totals/Interval
-            int _times2 = 0;
+            int _intervalsFired = 0;
             //暂停事件触发标志
             bool pauseEventTriggered = false;
 
@@ -253,7 +253,7 @@ namespace telvenia.util {
                         pauseEventTriggered = true;
                     }
                     Thread.Sleep(100);
-                    t1 = System.Environment.TickCount;
+                    stepStart = System.Environment.TickCount;
                     continue;
                 }
 
@@ -264,20 +264,20 @@ namespace telvenia.util {
 
                 //重设计时器
                 if (m_runState.Check(TimerRunState.Reset)) {
-                    _elapsed = 0; _times2 = 0; m_runState.Set(TimerRunState.Running);
+                    _elapsed = 0; _intervalsFired = 0; m_runState.Set(TimerRunState.Running);
                 }//cnt-end
 
                 //计算实际消耗时间
-                t2 = TimeAssist.GetElapseTicks(t1);
-                t1 = System.Environment.TickCount;
-                _elapsed += t2;//按照毫秒块计时
+                stepTicks = TimeAssist.GetElapseTicks(stepStart);
+                stepStart = System.Environment.TickCount;
+                _elapsed += stepTicks;//按照毫秒块计时
 
                 //启动触发事件
                 if (Interval > 0) {
                     //当前计时和间隔满足触发
-                    _times1 = (int)_elapsed / this.Interval;
-                    if (_times1 > _times2) {
-                        _times2 = _times1;
+                    _intervalsPassed = (int)_elapsed / this.Interval;
+                    if (_intervalsPassed > _intervalsFired) {
+                        _intervalsFired = _intervalsPassed;
                         OnElapse(_elapsed, _totalMillseconds - _elapsed, _totalMillseconds, m_runState.Get());
                     }
                 }//cnt-end
