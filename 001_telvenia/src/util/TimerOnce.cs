@@ -11,9 +11,9 @@ namespace telvenia.util {
     /// </summary>
     public class TimerOnce : IDisposable {
         //当前进程对象
-        private Process p1;
+        private Process m_process;
         //定时执行器
-        private BackgroundWorker bw1;
+        private BackgroundWorker m_worker;
         //计时器状态
         private AsyncState m_state;
         //间隔时间，毫秒计时
@@ -27,7 +27,7 @@ namespace telvenia.util {
         public event EventHandler TimerAborted;
 
         //线程锁定
-        private object m_lockobj1 = new object();
+        private object m_lockobj = new object();
 
         //构造
         public TimerOnce() {
@@ -35,11 +35,11 @@ namespace telvenia.util {
             m_interval = 1000;
             m_state = new AsyncState();
             //初始化任务
-            bw1 = new BackgroundWorker();
-            bw1.DoWork += new DoWorkEventHandler(bw1_DoWork);
-            bw1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw1_RunWorkerCompleted);
+            m_worker = new BackgroundWorker();
+            m_worker.DoWork += new DoWorkEventHandler(worker_DoWork);
+            m_worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             //当前进程
-            p1 = Process.GetCurrentProcess();
+            m_process = Process.GetCurrentProcess();
         }//func-end
 
         //释放
@@ -49,9 +49,9 @@ namespace telvenia.util {
             if (!m_state.Check(State.None)) {
                 m_state.SetWhenEqual(State.ExitRequest, State.Running, State.Any);
             } else {
-                bw1.Dispose();
-                bw1 = null;
-                p1 = null;
+                m_worker.Dispose();
+                m_worker = null;
+                m_process = null;
             }
         }//func-end
 
@@ -59,14 +59,14 @@ namespace telvenia.util {
         public int Interval {
             get { return m_interval; }
             set {
-                lock (m_lockobj1) {
+                lock (m_lockobj) {
                     if (value > 0) { m_interval = value; }
                 }
             }
         }//func-end
 
         //工作完成事件，异步事件
-        void bw1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+        void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             // A Stop that arrives after the wait has ended ends the run as a stop does.
             if (m_state.Check(State.ExitRequest)) {
                 //恢复状态
@@ -103,23 +103,23 @@ namespace telvenia.util {
         }//func-end
 
         //工作正式执行
-        void bw1_DoWork(object sender, DoWorkEventArgs e) {
+        void worker_DoWork(object sender, DoWorkEventArgs e) {
             object[] args = (object[])e.Argument;
             int delayMilliseconds = (int)args[0];
 
             //开始时间
-            int _tickcount_starts = System.Environment.TickCount;
+            int _tickcount_now = System.Environment.TickCount;
             //计时起点
-            int _tickcount_ends = _tickcount_starts;
+            int _tickcount_origin = _tickcount_now;
 
             //执行等待，精确到某1毫秒
-            int _val1 = _tickcount_starts - _tickcount_ends;
+            int _elapsed = _tickcount_now - _tickcount_origin;
             //循环
             //不要超过最大值
-            while (_val1 < delayMilliseconds) {
+            while (_elapsed < delayMilliseconds) {
                 //作废判断，在事件触发动作时，如果已经失去父进程或计时器进入作废状态
-                if (p1.HasExited || m_state.Check(State.ExitRequest)) {
-                    _val1 = -1;//重复置为-1，为了退出循环
+                if (m_process.HasExited || m_state.Check(State.ExitRequest)) {
+                    _elapsed = -1;//重复置为-1，为了退出循环
                     args[1] = null;//清空
                     //外部操作
                     e.Cancel = true; break;
@@ -129,22 +129,22 @@ namespace telvenia.util {
                 if (m_state.SetWhenEqual(State.Running, State.Any)) {
                     // Any marks a restart: the start point is reset so the full delay counts
                     // again. Test and write are one step, so a Stop in between is not lost.
-                    _tickcount_ends = System.Environment.TickCount;//重设计时起点
+                    _tickcount_origin = System.Environment.TickCount;//重设计时起点
                     //工作间隔
                     Thread.Sleep(30);
                     continue;
                 }//func-end
 
                 //统计时间
-                _tickcount_starts = System.Environment.TickCount;
+                _tickcount_now = System.Environment.TickCount;
                 //计算实际时间，处理过最大值
-                if (_tickcount_starts >= _tickcount_ends) {
-                    _val1 = (int)(_tickcount_starts - _tickcount_ends);
+                if (_tickcount_now >= _tickcount_origin) {
+                    _elapsed = (int)(_tickcount_now - _tickcount_origin);
                 } else {
                     // Handles TickCount wrapping from int.MaxValue to int.MinValue, so the span
                     // stays positive.
-                    _val1 = (int.MaxValue - _tickcount_ends)
-                            + (_tickcount_starts - int.MinValue);
+                    _elapsed = (int.MaxValue - _tickcount_origin)
+                            + (_tickcount_now - int.MinValue);
                 }
                 //工作间隔
                 Thread.Sleep(30);
@@ -173,18 +173,18 @@ namespace telvenia.util {
         /// <param name="_method"></param>
         public void Start(int _delayMilliseconds, CallBackMethodHandler _method) {
             // Repeated Start calls while running or stopping are ignored.
-            if (p1.HasExited || !m_state.Check(State.None)) { return; }
+            if (m_process.HasExited || !m_state.Check(State.None)) { return; }
             m_state.Set(State.Running);
             m_delay = _delayMilliseconds;
             //传递的参数
             object[] args = new object[] { _delayMilliseconds, _method };
             //执行异步计时任务
-            bw1.RunWorkerAsync(args);
+            m_worker.RunWorkerAsync(args);
         }//func-end
         //重新计时，启动
         //可防止多重启动隐患
         public void Restart() {
-            if (p1.HasExited) { return; }
+            if (m_process.HasExited) { return; }
             if (m_state.Check(State.Running)) {
                 // A restart is handled by the worker, which avoids a second background job.
                 m_state.SetWhenEqual(State.Any, State.Running);
