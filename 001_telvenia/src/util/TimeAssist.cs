@@ -214,7 +214,7 @@ namespace telvenia.util
             {
                 _format = _format.ToLower();
             }
-            uint tmpvalue = (uint)_seconds;
+            uint remainingSeconds = (uint)_seconds;
             uint m, h, d;
             m = 0;
             h = 0;
@@ -224,19 +224,19 @@ namespace telvenia.util
             // The d of "second" is no day token.
             if (_format.Contains("dd") || Regex.IsMatch(_format, "(?<!secon)d") || _format.Contains("day"))
             {
-                d = tmpvalue / 86400;
-                tmpvalue = tmpvalue % 86400;
+                d = remainingSeconds / 86400;
+                remainingSeconds = remainingSeconds % 86400;
             }
             
             if (_format.Contains("hh")||_format.Contains("hour")||_format.Contains("h"))
             {
-                h = tmpvalue / 3600;
-                tmpvalue = tmpvalue % 3600;
+                h = remainingSeconds / 3600;
+                remainingSeconds = remainingSeconds % 3600;
             }
             if (_format.Contains("minute") || _format.Contains("mm") || _format.Contains("m"))
             {
-                m = tmpvalue / 60;
-                tmpvalue = tmpvalue % 60;
+                m = remainingSeconds / 60;
+                remainingSeconds = remainingSeconds % 60;
             }
             // Longer tokens are replaced before shorter ones so that "day" is not broken up by the
             // "d" pass, and the "d" pass skips the d of "second". Digits already inserted have no
@@ -279,15 +279,15 @@ namespace telvenia.util
             }
             if (_format.Contains("second"))
             {
-                _format = _format.Replace("second", tmpvalue.ToString());
+                _format = _format.Replace("second", remainingSeconds.ToString());
             }
             if (_format.Contains("ss"))
             {
-                _format = _format.Replace("ss", tmpvalue.ToString("00"));
+                _format = _format.Replace("ss", remainingSeconds.ToString("00"));
             }
             if (_format.Contains("s"))
             {
-                _format = _format.Replace("s", tmpvalue.ToString());
+                _format = _format.Replace("s", remainingSeconds.ToString());
             }
             return _format;
         }
