@@ -329,7 +329,7 @@ namespace telvenia.util
         internal static char GetHexChar(int _value)
         {
             if (_value >= 10)
-                _value = _value + (int)('A' - 10);
+                _value = _value + ('A' - 10);
             else
                 _value += (int)'0';
             return (char)_value;

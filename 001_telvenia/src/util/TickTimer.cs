@@ -275,7 +275,7 @@ namespace telvenia.util {
                 //启动触发事件
                 if (Interval > 0) {
                     //当前计时和间隔满足触发
-                    _intervalsPassed = (int)_elapsed / this.Interval;
+                    _intervalsPassed = _elapsed / this.Interval;
                     if (_intervalsPassed > _intervalsFired) {
                         _intervalsFired = _intervalsPassed;
                         OnElapse(_elapsed, _totalMillseconds - _elapsed, _totalMillseconds, m_runState.Get());

@@ -139,7 +139,7 @@ namespace telvenia.util {
                 _tickcount_now = System.Environment.TickCount;
                 //计算实际时间，处理过最大值
                 if (_tickcount_now >= _tickcount_origin) {
-                    _elapsed = (int)(_tickcount_now - _tickcount_origin);
+                    _elapsed = _tickcount_now - _tickcount_origin;
                 } else {
                     // Handles TickCount wrapping from int.MaxValue to int.MinValue, so the span
                     // stays positive.
