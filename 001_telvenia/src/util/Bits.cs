@@ -41,13 +41,11 @@ namespace telvenia.util
         {
             string[] strs = _hex.Split(_separatorChar);
             List<byte> list = new List<byte>();
-            byte value;
             foreach (string s in strs)
             {
                 try
                 {
-                    value = byte.Parse(s, System.Globalization.NumberStyles.HexNumber);
-                    list.Add(value);
+                    list.Add(byte.Parse(s, System.Globalization.NumberStyles.HexNumber));
                 }
                 catch { }
             }
@@ -66,7 +64,6 @@ namespace telvenia.util
             int HexLen;
             string HexValue = "";
             HexLen = 0;
-            byte value;
             foreach (char c in _hex)
             {
                 if ((c >= '0' && c <= '9') ||
@@ -88,8 +85,7 @@ namespace telvenia.util
                 // this test is >= rather than ==.
                 if (HexLen >= 2)
                 {
-                    value = byte.Parse(HexValue, System.Globalization.NumberStyles.HexNumber);
-                    list.Add(value);
+                    list.Add(byte.Parse(HexValue, System.Globalization.NumberStyles.HexNumber));
 
                     HexLen = 0;
                     HexValue = "";
@@ -115,8 +111,7 @@ namespace telvenia.util
                 encode = Encoding.Unicode;
             }
 
-            byte[] bytes = encode.GetBytes(_value);
-            return bytes;
+            return encode.GetBytes(_value);
         }
 
         public static byte[] GetBytes(char[] _value, Encoding _encode)
@@ -124,8 +119,7 @@ namespace telvenia.util
             if (_value == null || _value.Length == 0)
                 return null;
 
-            byte[] bytes = _encode.GetBytes(_value);
-            return bytes;
+            return _encode.GetBytes(_value);
         }
 
         public static byte[] GetBytes(string _value, int _codepage)
@@ -142,8 +136,7 @@ namespace telvenia.util
             {
                 encode = Encoding.Unicode;
             }
-            byte[] bytes = encode.GetBytes(_value);
-            return bytes;
+            return encode.GetBytes(_value);
         }
 
         public static byte[] GetBytes(string _value, Encoding _encode)
@@ -151,8 +144,7 @@ namespace telvenia.util
             if (_value == null || _value.Length == 0)
                 return null;
 
-            byte[] bytes = _encode.GetBytes(_value);
-            return bytes;
+            return _encode.GetBytes(_value);
         }
 
         /// <summary>
@@ -424,8 +416,7 @@ namespace telvenia.util
             if (_data == null)
                 return 0;
 
-            uint retVal = GetBcc(_data, 0, _data.Length, BccMode.Xor);
-            return retVal;
+            return GetBcc(_data, 0, _data.Length, BccMode.Xor);
         }
 
         public static uint GetBcc(byte[] _data, BccMode _bcc)
@@ -433,8 +424,7 @@ namespace telvenia.util
             if (_data == null)
                 return 0;
 
-            uint retVal = GetBcc(_data, 0, _data.Length, _bcc);
-            return retVal;
+            return GetBcc(_data, 0, _data.Length, _bcc);
         }
 
         /// <summary>

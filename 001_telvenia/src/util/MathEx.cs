@@ -120,8 +120,7 @@ namespace telvenia.util
         {
             double num1 = _x - _x2;
             double num2 = _y - _y2;
-            num1 = Math.Sqrt(num1 * num1 + num2 * num2);
-            return num1;
+            return Math.Sqrt(num1 * num1 + num2 * num2);
         }
 
         /// <summary>
@@ -136,8 +135,7 @@ namespace telvenia.util
         {
             double num1 = _x - _x2;
             double num2 = _y - _y2;
-            num1 = Math.Sqrt(num1 * num1 + num2 * num2);
-            return num1;
+            return Math.Sqrt(num1 * num1 + num2 * num2);
         }
 
         /// <summary>
@@ -234,9 +232,7 @@ namespace telvenia.util
             // p≈10.831, the area s=15 and the height 2·15/10=3.
             double p = (c + b + a) / 2; // 半周长
             double s = Math.Sqrt(p * (p - c) * (p - b) * (p - a)); // 海伦公式求面积
-            c = 2 * s / c; // 返回点到线的距离（利用三角形面积公式求高）
-
-            return c;
+            return 2 * s / c; // 返回点到线的距离（利用三角形面积公式求高）
         }
 
 

@@ -200,8 +200,7 @@ namespace telvenia.util {
 
             List<object> args = new List<object>();
             //匹配标志
-            IEnumerable<CustomAttributeData> _atts2 = _item.CustomAttributes;
-            foreach (CustomAttributeData att in _atts2) {
+            foreach (CustomAttributeData att in _item.CustomAttributes) {
                 if (!att.AttributeType.Equals(_targetAttrib)) { continue; }
                 //指定名称
                 if (string.IsNullOrEmpty(_argName)) {
@@ -244,8 +243,7 @@ namespace telvenia.util {
                 }
             }
             //分割字段名
-            string[] fieldnames = names.Split(new string[] { " ", ";", ",", "|", "，", "、", "；" }, StringSplitOptions.RemoveEmptyEntries);
-            return fieldnames;
+            return names.Split(new string[] { " ", ";", ",", "|", "，", "、", "；" }, StringSplitOptions.RemoveEmptyEntries);
         }//func-end
 
         /// <summary>

@@ -115,8 +115,7 @@ namespace telvenia.util
                 // "ab", "cd", "e".
                 if (len < _length)
                     _length = len;
-                string temp = _s.Substring(startIndex, _length);
-                ss.Add(temp);
+                ss.Add(_s.Substring(startIndex, _length));
                 startIndex += _length;
                 len -= _length;
             }
@@ -191,9 +190,7 @@ namespace telvenia.util
                 bb = padded;
                 padded = null;
 
-                int start = len;
-
-                for (int i = start; i < _length; i++)
+                for (int i = len; i < _length; i++)
                 {
                     bb[i] = _paddingByte;
                 }
@@ -387,8 +384,7 @@ namespace telvenia.util
             {
                 // GetEncoding throws for unknown or unsupported code pages. Any failure yields an
                 // empty array, the same result as empty input.
-                Encoding encoding = Encoding.GetEncoding(_codePage);
-                return encoding.GetBytes(_value);
+                return Encoding.GetEncoding(_codePage).GetBytes(_value);
             }
             catch
             {

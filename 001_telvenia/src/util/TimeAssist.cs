@@ -348,8 +348,7 @@ namespace telvenia.util
         }
         static long GetDiffMonths(DateTime _d1, DateTime _d2)
         {
-            long diff = (_d2.Year - _d1.Year) * 12 + (_d2.Month - _d1.Month);
-            return diff;
+            return (_d2.Year - _d1.Year) * 12 + (_d2.Month - _d1.Month);
         }
         static long GetDiffDays(DateTime _d1, DateTime _d2)
         {
@@ -387,8 +386,7 @@ namespace telvenia.util
         }
         public static long GetNowSeconds()
         {
-            DateTime now = DateTime.Now;
-            return GetSeconds(now);
+            return GetSeconds(DateTime.Now);
         }
         /// <summary>
         /// Builds the digits yyyyMMddHHmmss as a number, not a count of seconds: 2024-03-05

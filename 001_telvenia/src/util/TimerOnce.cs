@@ -94,8 +94,7 @@ namespace telvenia.util {
                 m_state.Set(State.None);
                 // A callback passed to Start replaces the Elapsed event for that run.
                 if (e.Result != null && e.Result is CallBackMethodHandler) {
-                    CallBackMethodHandler _call = (CallBackMethodHandler)e.Result;
-                    _call();
+                    ((CallBackMethodHandler)e.Result)();
                 } else {
                     if (Elapsed != null) { Elapsed(this, new EventArgs()); }
                 }
