@@ -118,9 +118,9 @@ namespace telvenia.util
         /// <returns></returns>
         public static double P2PDistance(float _x, float _y, float _x2, float _y2)
         {
-            double num1 = _x - _x2;
-            double num2 = _y - _y2;
-            return Math.Sqrt(num1 * num1 + num2 * num2);
+            double dx = _x - _x2;
+            double dy = _y - _y2;
+            return Math.Sqrt(dx * dx + dy * dy);
         }
 
         /// <summary>
@@ -133,9 +133,9 @@ namespace telvenia.util
         /// <returns></returns>
         public static double P2PDistance(double _x, double _y, double _x2, double _y2)
         {
-            double num1 = _x - _x2;
-            double num2 = _y - _y2;
-            return Math.Sqrt(num1 * num1 + num2 * num2);
+            double dx = _x - _x2;
+            double dy = _y - _y2;
+            return Math.Sqrt(dx * dx + dy * dy);
         }
 
         /// <summary>
