@@ -315,7 +315,7 @@ namespace telvenia.util
         {
             // Code page 936 is the Windows GBK superset of GB2312. Each access fetches the
             // encoding again.
-            get { return Encoding.GetEncoding(936); }
+            get { return Encoding.GetEncoding((int)CodePage.GB2312); }
         }
 
 
@@ -336,7 +336,7 @@ namespace telvenia.util
         /// <summary> UTF-8编码 </summary>
         public static Encoding UTF8
         {
-            get { return Encoding.GetEncoding(65001); }
+            get { return Encoding.GetEncoding((int)CodePage.UTF8); }
         }
 
 
@@ -350,7 +350,7 @@ namespace telvenia.util
         /// <summary> UTF16编码 </summary>
         public static Encoding UTF16
         {
-            get { return Encoding.GetEncoding(1200); }
+            get { return Encoding.GetEncoding((int)CodePage.UNICODE); }
         }
 
 
