@@ -158,23 +158,23 @@ namespace telvenia.util
                 return string.Empty;
             }
             bool first = _trimLeft;
-            byte ch;
+            byte bcdByte;
             string value = string.Empty;
             for(int i = _index; i < _index + _count; i++)
             {
-                ch = _data[i];
+                bcdByte = _data[i];
                 // Only whole zero bytes are skipped, so 0x05 still yields "05". Trimming works per
                 // byte, not per digit.
-                if (ch == 0 && _trimLeft)
+                if (bcdByte == 0 && _trimLeft)
                 {
                     if (first)
                     {
                         continue;
                     }
                 }
-                if (ch >> 4 <= 9 && (ch %16) <= 9)
+                if (bcdByte >> 4 <= 9 && (bcdByte %16) <= 9)
                 {
-                    value += ch.ToString("X2");
+                    value += bcdByte.ToString("X2");
                     first = false;
                 }
                 else
