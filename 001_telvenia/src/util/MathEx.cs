@@ -118,10 +118,9 @@ namespace telvenia.util
         /// <returns></returns>
         public static double P2PDistance(float _x, float _y, float _x2, float _y2)
         {
-            double num1 = _x - _x2;
-            double num2 = _y - _y2;
-            num1 = Math.Sqrt(num1 * num1 + num2 * num2);
-            return num1;
+            double dx = _x - _x2;
+            double dy = _y - _y2;
+            return Math.Sqrt(dx * dx + dy * dy);
         }
 
         /// <summary>
@@ -134,10 +133,9 @@ namespace telvenia.util
         /// <returns></returns>
         public static double P2PDistance(double _x, double _y, double _x2, double _y2)
         {
-            double num1 = _x - _x2;
-            double num2 = _y - _y2;
-            num1 = Math.Sqrt(num1 * num1 + num2 * num2);
-            return num1;
+            double dx = _x - _x2;
+            double dy = _y - _y2;
+            return Math.Sqrt(dx * dx + dy * dy);
         }
 
         /// <summary>
@@ -234,9 +232,7 @@ namespace telvenia.util
             // p≈10.831, the area s=15 and the height 2·15/10=3.
             double p = (c + b + a) / 2; // 半周长
             double s = Math.Sqrt(p * (p - c) * (p - b) * (p - a)); // 海伦公式求面积
-            c = 2 * s / c; // 返回点到线的距离（利用三角形面积公式求高）
-
-            return c;
+            return 2 * s / c; // 返回点到线的距离（利用三角形面积公式求高）
         }
 
 
@@ -361,25 +357,25 @@ namespace telvenia.util
         /// <summary>
         /// 取商值
         /// </summary>
-        /// <param name="_num1">被除</param>
-        /// <param name="_num2">除</param>
+        /// <param name="_dividend">被除</param>
+        /// <param name="_divisor">除</param>
         /// <returns></returns>
-        public static int DivisionCeiling(int _num1, int _num2)
+        public static int DivisionCeiling(int _dividend, int _divisor)
         {
             int iResult;
-            int iModules;
+            int iRemainder;
 
             // Integer division truncates toward zero, and the remainder takes the sign of the
             // dividend. The quotient needs raising when the remainder has the divisor's sign. For
             // example, 7/2 gives 3 with remainder 1, so the result is 4. For -7/2 the result is -3
             // with remainder -1, and it stays -3; 7/-2 also stays -3. A zero divisor throws
             // DivideByZeroException.
-            iResult = (_num1 / _num2);
-            iModules = (_num1 % _num2);
+            iResult = (_dividend / _divisor);
+            iRemainder = (_dividend % _divisor);
 
-            if (iModules != 0)
+            if (iRemainder != 0)
             {
-                if ((iModules > 0) == (_num2 > 0))
+                if ((iRemainder > 0) == (_divisor > 0))
                     iResult++;
             }
 
@@ -389,21 +385,21 @@ namespace telvenia.util
         /// <summary>
         /// 取商值
         /// </summary>
-        /// <param name="_num1">被除</param>
-        /// <param name="_num2">除</param>
+        /// <param name="_dividend">被除</param>
+        /// <param name="_divisor">除</param>
         /// <returns></returns>
-        public static long DivisionCeiling(long _num1, long _num2)
+        public static long DivisionCeiling(long _dividend, long _divisor)
         {
             long iResult;
-            long iModules;
+            long iRemainder;
 
             // This follows the same truncation rule as the int version. A zero divisor throws.
-            iResult = (_num1 / _num2);
-            iModules = (_num1 % _num2);
+            iResult = (_dividend / _divisor);
+            iRemainder = (_dividend % _divisor);
 
-            if (iModules != 0)
+            if (iRemainder != 0)
             {
-                if ((iModules > 0) == (_num2 > 0))
+                if ((iRemainder > 0) == (_divisor > 0))
                     iResult++;
             }
 
@@ -414,23 +410,23 @@ namespace telvenia.util
         /// <summary>
         /// 取商值
         /// </summary>
-        /// <param name="_num1">被除</param>
-        /// <param name="_num2">除</param>
+        /// <param name="_dividend">被除</param>
+        /// <param name="_divisor">除</param>
         /// <returns></returns>
-        public static int DivisionFloor(int _num1, int _num2)
+        public static int DivisionFloor(int _dividend, int _divisor)
         {
             int iResult;
-            int iModules;
+            int iRemainder;
 
             // A remainder whose sign differs from the divisor's means truncation rounded up, so one
             // is subtracted. For example, -7/2 gives -3 with remainder -1, so the result is -4, and
             // 7/-2 also gives -4. For 7/2 it stays 3. A zero divisor throws.
-            iResult = (_num1 / _num2);
-            iModules = (_num1 % _num2);
+            iResult = (_dividend / _divisor);
+            iRemainder = (_dividend % _divisor);
 
-            if (iModules != 0)
+            if (iRemainder != 0)
             {
-                if ((iModules < 0) == (_num2 > 0))
+                if ((iRemainder < 0) == (_divisor > 0))
                     iResult--;
             }
 
@@ -441,21 +437,21 @@ namespace telvenia.util
         /// <summary>
         /// 取商值
         /// </summary>
-        /// <param name="_num1">被除</param>
-        /// <param name="_num2">除</param>
+        /// <param name="_dividend">被除</param>
+        /// <param name="_divisor">除</param>
         /// <returns></returns>
-        public static long DivisionFloor(long _num1, long _num2)
+        public static long DivisionFloor(long _dividend, long _divisor)
         {
             long iResult;
-            long iModules;
+            long iRemainder;
 
             // This follows the same rule as the int version. A zero divisor throws.
-            iResult = (_num1 / _num2);
-            iModules = (_num1 % _num2);
+            iResult = (_dividend / _divisor);
+            iRemainder = (_dividend % _divisor);
 
-            if (iModules != 0)
+            if (iRemainder != 0)
             {
-                if ((iModules < 0) == (_num2 > 0))
+                if ((iRemainder < 0) == (_divisor > 0))
                     iResult--;
             }
 
