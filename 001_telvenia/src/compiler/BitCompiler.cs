@@ -55,7 +55,7 @@ namespace telvenia.compiler {
             else if(_bufferSize > 32768)
                 _bufferSize = 32768;
 
-            byte[] _bs = this.GetBytes1(_expression, _bufferSize);
+            byte[] _bs = this.CompileTokens(_expression, _bufferSize);
             // When no token produced bytes, an expression longer than two characters is handed to
             // Bits.SpliteHex as a plain hex string.
             if(_bs == null || _bs.Length == 0) {
@@ -65,7 +65,7 @@ namespace telvenia.compiler {
             return _bs;
         }
 
-        internal byte[] GetBytes1(string _expression, int _bufferSize) {
+        internal byte[] CompileTokens(string _expression, int _bufferSize) {
             if(string.IsNullOrEmpty(_expression))
                 return null;
 
@@ -82,25 +82,25 @@ namespace telvenia.compiler {
                 // silently.
                 switch(this.GetFormat(_item)) {
                     case 1:
-                        _len = this.CompileA(_item, _buffer, _index);
+                        _len = this.CompileHexByte(_item, _buffer, _index);
                         break;
                     case 2:
-                        _len = this.CompileA2(_item, _buffer, _index);
+                        _len = this.CompileHexValue(_item, _buffer, _index);
                         break;
                     case 5:
-                        _len = this.CompileA5(_item, _buffer, _index);
+                        _len = this.CompileDecimalLiteral(_item, _buffer, _index);
                         break;
                     case 20:
-                        _len = this.CompileB(_item, _buffer, _index);
+                        _len = this.CompileDecimalInteger(_item, _buffer, _index);
                         break;
                     case 30:
-                        _len = this.CompileC(_item, _buffer, _index);
+                        _len = this.CompileText(_item, _buffer, _index);
                         break;
                     case 32:
-                        _len = this.CompileC2(_item, _buffer, _index);
+                        _len = this.CompileBcd(_item, _buffer, _index);
                         break;
                     case 40:
-                        _len = this.CompileD(_item, _buffer, _index);
+                        _len = this.CompilePlaceholder(_item, _buffer, _index);
                         break;
                 }
                 // A negative length means the token would not fit. Everything compiled so far is
@@ -286,7 +286,7 @@ namespace telvenia.compiler {
             return 0;
         }
 
-        private int CompileA(string s, byte[] _buffer, int _index) {
+        private int CompileHexByte(string s, byte[] _buffer, int _index) {
             if(_index >= _buffer.Length)
                 return -1;
 
@@ -300,7 +300,7 @@ namespace telvenia.compiler {
         /// Hex value with an optional byte length in parentheses, for example "1F(4)". With no
         /// length, the smallest length from GetByteLength is used.
         /// </summary>
-        private int CompileA2(string s, byte[] _buffer, int _index) {
+        private int CompileHexValue(string s, byte[] _buffer, int _index) {
             if(_index >= _buffer.Length)
                 return -1;
 
@@ -346,7 +346,7 @@ namespace telvenia.compiler {
         /// with 'm' the bytes from Bits.GetBytes for a decimal. When UseIEEE is false, the float
         /// and double bytes are reversed, independently of Endian.
         /// </summary>
-        private int CompileA5(string s, byte[] _buffer, int _index) {
+        private int CompileDecimalLiteral(string s, byte[] _buffer, int _index) {
             int _mode = 0;
             Match _m = Regex.Match(s, "\\d+(\\.\\d*)*");
             if(_m.Value.Length < s.Length) {
@@ -383,7 +383,7 @@ namespace telvenia.compiler {
         /// Decimal integer ending in 'r' with an optional length, for example "300r(2)". Only 1 to
         /// 18 digits are accepted, which keeps the value inside a long.
         /// </summary>
-        private int CompileB(string s, byte[] _buffer, int _index) {
+        private int CompileDecimalInteger(string s, byte[] _buffer, int _index) {
             MatchCollection _ms = Regex.Matches(s, "\\d+");
             long _value = Convert.ToInt64(_ms[0].Value);
             byte[] _bs = BitConverter.GetBytes(_value);
@@ -425,7 +425,7 @@ namespace telvenia.compiler {
         /// and a trailing hex byte of one or two digits sets the padding. For example, {AB}(u8 20)
         /// gives 4 text bytes followed by four 0x20 bytes.
         /// </summary>
-        private int CompileC(string s, byte[] _buffer, int _index) {
+        private int CompileText(string s, byte[] _buffer, int _index) {
             Match _m = Regex.Match(s, "^\\{.+\\}");
             string _text = _m.Value.Substring(1, _m.Length - 2);
             // Whatever follows the closing brace is kept in s for the modifier parsing below.
@@ -491,7 +491,7 @@ namespace telvenia.compiler {
         /// BCD digits in brackets with an optional length, for example "[1234]" giving 2 bytes.
         /// Without a length, an odd digit count rounds up, so 5 digits take 3 bytes.
         /// </summary>
-        private int CompileC2(string s, byte[] _buffer, int _index) {
+        private int CompileBcd(string s, byte[] _buffer, int _index) {
             Match _m = Regex.Match(s, "^\\[\\d+\\]");
             string _digits = _m.Value.Substring(1, _m.Length - 2);
             s = s.Remove(0, _digits.Length + 2);
@@ -524,9 +524,9 @@ namespace telvenia.compiler {
         /// from offset 0, so where they sit in the expression decides what they protect. Time
         /// fields read DateTime.Now separately for each placeholder and each part.
         /// </summary>
-        private int CompileD(string s, byte[] _buffer, int _index) {
+        private int CompilePlaceholder(string s, byte[] _buffer, int _index) {
             if(s.StartsWith("%rnd") || s.StartsWith("%incr") || s.StartsWith("%decr"))
-                return this.CompileD2(s, _buffer, _index);
+                return this.CompileRandom(s, _buffer, _index);
 
             uint _value = 0;
             byte[] _bs = null;
@@ -801,7 +801,7 @@ namespace telvenia.compiler {
         /// whole.fraction. Anything else is a byte length for an int, and an empty kind, "*" or "?"
         /// sizes the int from max.
         /// </summary>
-        private int CompileD2(string s, byte[] _buffer, int _index) {
+        private int CompileRandom(string s, byte[] _buffer, int _index) {
             string[] _ss = Regex.Split(s, "[\\(|\\)\\(|\\)|,]+");
             // Separators merge, so "%rnd(1,5,)%" and "%rnd(1,5)%" both split into four parts; the
             // missing kind is the empty one.
@@ -814,18 +814,18 @@ namespace telvenia.compiler {
                 return 0;
 
             if(_ss[3] == "f")
-                return this.CompileD2Float(_ss, _buffer, _index);
+                return this.CompileRandomFloat(_ss, _buffer, _index);
             if(_ss[3] == "d")
-                return this.CompileD2Double(_ss, _buffer, _index);
+                return this.CompileRandomDouble(_ss, _buffer, _index);
             if(_ss[3] == "t")
-                return this.CompileD2TinyDec(_ss, _buffer, _index);
-            return this.CompileD2Int(_ss, _buffer, _index);
+                return this.CompileRandomTinyDec(_ss, _buffer, _index);
+            return this.CompileRandomInt(_ss, _buffer, _index);
         }
 
         /// <summary>
         /// Any exception yields 0, so a bad token writes nothing and does not stop compilation.
         /// </summary>
-        private int CompileD2Int(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomInt(string[] _ss, byte[] _buffer, int _index) {
             try {
                 int _min = Convert.ToInt32(_ss[1]);
                 int _max = Convert.ToInt32(_ss[2]);
@@ -851,7 +851,7 @@ namespace telvenia.compiler {
             }
         }
 
-        private int CompileD2Float(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomFloat(string[] _ss, byte[] _buffer, int _index) {
             try {
                 // Bounds are parsed as integers even for float output, so "1.5" throws and the
                 // token writes nothing.
@@ -867,7 +867,7 @@ namespace telvenia.compiler {
             }
         }
 
-        private int CompileD2Double(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomDouble(string[] _ss, byte[] _buffer, int _index) {
             try {
                 double _min = Convert.ToInt32(_ss[1]);
                 double _max = Convert.ToInt32(_ss[2]);
@@ -884,7 +884,7 @@ namespace telvenia.compiler {
         /// The whole part is limited to 0..255 and the fraction to 0..99. For example, bounds 300
         /// and 20 become 44 and 20.
         /// </summary>
-        private int CompileD2TinyDec(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomTinyDec(string[] _ss, byte[] _buffer, int _index) {
             try {
                 int _min = Convert.ToInt32(_ss[1]) & 255;
                 int _max = Convert.ToInt32(_ss[2]) & 255;

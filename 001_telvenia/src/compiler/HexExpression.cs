@@ -260,7 +260,7 @@ namespace telvenia.compiler
         private byte[] GetQuoteBytes(HexBase _quote)
         {
             int count = m_stream.Length;
-            byte[] all = m_compiler.GetBytes1(m_stream.ToHexString() + " " + _quote.Expression, count + 512);
+            byte[] all = m_compiler.CompileTokens(m_stream.ToHexString() + " " + _quote.Expression, count + 512);
             if (all == null || all.Length <= count) { return null; }
             byte[] tmp = new byte[all.Length - count];
             Array.Copy(all, count, tmp, 0, tmp.Length);
