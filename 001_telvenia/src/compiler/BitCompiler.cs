@@ -320,9 +320,9 @@ namespace telvenia.compiler {
                 int _offset = 0;
                 if(!BitConverter.IsLittleEndian)
                     _offset = _len - _bs.Length;
-                byte[] _tmp = new byte[_len];
-                Array.Copy(_bs, 0, _tmp, _offset, _bs.Length);
-                _bs = _tmp;
+                byte[] _padded = new byte[_len];
+                Array.Copy(_bs, 0, _padded, _offset, _bs.Length);
+                _bs = _padded;
             }
 
             if(_len > _buffer.Length - _index)
@@ -397,9 +397,9 @@ namespace telvenia.compiler {
                 int _offset = 0;
                 if(!BitConverter.IsLittleEndian)
                     _offset = _len - _bs.Length;
-                byte[] _tmp = new byte[_len];
-                Array.Copy(_bs, 0, _tmp, _offset, _bs.Length);
-                _bs = _tmp;
+                byte[] _padded = new byte[_len];
+                Array.Copy(_bs, 0, _padded, _offset, _bs.Length);
+                _bs = _padded;
             }
 
             if(_index + _bs.Length >= _buffer.Length)
@@ -471,11 +471,11 @@ namespace telvenia.compiler {
                 return -1;
 
             if(_len > _bs.Length) {
-                byte[] _tmp = new byte[_len];
-                Array.Copy(_bs, 0, _tmp, 0, _bs.Length);
+                byte[] _padded = new byte[_len];
+                Array.Copy(_bs, 0, _padded, 0, _bs.Length);
                 for(int i = _bs.Length; i < _len; i++)
-                    _tmp[i] = _fill;
-                _bs = _tmp;
+                    _padded[i] = _fill;
+                _bs = _padded;
             }
 
             // A fixed length shorter than the encoded text truncates it, and the remaining buffer
@@ -802,40 +802,40 @@ namespace telvenia.compiler {
         /// sizes the int from max.
         /// </summary>
         private int CompileRandom(string s, byte[] _buffer, int _index) {
-            string[] _ss = Regex.Split(s, "[\\(|\\)\\(|\\)|,]+");
+            string[] _parts = Regex.Split(s, "[\\(|\\)\\(|\\)|,]+");
             // Separators merge, so "%rnd(1,5,)%" and "%rnd(1,5)%" both split into four parts; the
             // missing kind is the empty one.
-            if(_ss != null && _ss.Length == 4 && _ss[3] == "%")
-                _ss = new string[] { _ss[0], _ss[1], _ss[2], "", _ss[3] };
-            if(_ss == null || _ss.Length != 5)
+            if(_parts != null && _parts.Length == 4 && _parts[3] == "%")
+                _parts = new string[] { _parts[0], _parts[1], _parts[2], "", _parts[3] };
+            if(_parts == null || _parts.Length != 5)
                 return 0;
 
-            if(_ss[0] != "%rnd")
+            if(_parts[0] != "%rnd")
                 return 0;
 
-            if(_ss[3] == "f")
-                return this.CompileRandomFloat(_ss, _buffer, _index);
-            if(_ss[3] == "d")
-                return this.CompileRandomDouble(_ss, _buffer, _index);
-            if(_ss[3] == "t")
-                return this.CompileRandomTinyDec(_ss, _buffer, _index);
-            return this.CompileRandomInt(_ss, _buffer, _index);
+            if(_parts[3] == "f")
+                return this.CompileRandomFloat(_parts, _buffer, _index);
+            if(_parts[3] == "d")
+                return this.CompileRandomDouble(_parts, _buffer, _index);
+            if(_parts[3] == "t")
+                return this.CompileRandomTinyDec(_parts, _buffer, _index);
+            return this.CompileRandomInt(_parts, _buffer, _index);
         }
 
         /// <summary>
         /// Any exception yields 0, so a bad token writes nothing and does not stop compilation.
         /// </summary>
-        private int CompileRandomInt(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomInt(string[] _parts, byte[] _buffer, int _index) {
             try {
-                int _min = Convert.ToInt32(_ss[1]);
-                int _max = Convert.ToInt32(_ss[2]);
+                int _min = Convert.ToInt32(_parts[1]);
+                int _max = Convert.ToInt32(_parts[2]);
                 int _value = RandomAssist.GetInt32(_min, _max);
                 byte[] _bs = BitConverter.GetBytes(_value);
                 int _len;
-                if(string.IsNullOrEmpty(_ss[3]) || _ss[3] == "*" || _ss[3] == "?")
+                if(string.IsNullOrEmpty(_parts[3]) || _parts[3] == "*" || _parts[3] == "?")
                     _len = this.GetByteLength(_max);
                 else
-                    _len = Convert.ToInt32(_ss[3]);
+                    _len = Convert.ToInt32(_parts[3]);
 
                 if(m_reverse)
                     Array.Reverse(_bs);
@@ -851,12 +851,12 @@ namespace telvenia.compiler {
             }
         }
 
-        private int CompileRandomFloat(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomFloat(string[] _parts, byte[] _buffer, int _index) {
             try {
                 // Bounds are parsed as integers even for float output, so "1.5" throws and the
                 // token writes nothing.
-                float _min = Convert.ToInt32(_ss[1]);
-                float _max = Convert.ToInt32(_ss[2]);
+                float _min = Convert.ToInt32(_parts[1]);
+                float _max = Convert.ToInt32(_parts[2]);
                 float _value = Convert.ToSingle(RandomAssist.GetDouble(_min, _max));
                 byte[] _bs = BitConverter.GetBytes(_value);
                 // Float and double are copied in machine byte order, and Endian is not applied.
@@ -867,10 +867,10 @@ namespace telvenia.compiler {
             }
         }
 
-        private int CompileRandomDouble(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomDouble(string[] _parts, byte[] _buffer, int _index) {
             try {
-                double _min = Convert.ToInt32(_ss[1]);
-                double _max = Convert.ToInt32(_ss[2]);
+                double _min = Convert.ToInt32(_parts[1]);
+                double _max = Convert.ToInt32(_parts[2]);
                 double _value = RandomAssist.GetDouble(_min, _max);
                 byte[] _bs = BitConverter.GetBytes(_value);
                 Buffer.BlockCopy(_bs, 0, _buffer, _index, 8);
@@ -884,10 +884,10 @@ namespace telvenia.compiler {
         /// The whole part is limited to 0..255 and the fraction to 0..99. For example, bounds 300
         /// and 20 become 44 and 20.
         /// </summary>
-        private int CompileRandomTinyDec(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomTinyDec(string[] _parts, byte[] _buffer, int _index) {
             try {
-                int _min = Convert.ToInt32(_ss[1]) & 255;
-                int _max = Convert.ToInt32(_ss[2]) & 255;
+                int _min = Convert.ToInt32(_parts[1]) & 255;
+                int _max = Convert.ToInt32(_parts[2]) & 255;
                 int _whole = RandomAssist.GetInt32(_min, _max);
                 int _fraction = RandomAssist.GetInt32(0, 99);
                 _buffer[_index] = (byte)_whole;

@@ -73,7 +73,7 @@ namespace telvenia.compiler
         {
             // Recompiling every block makes each cached block result follow the new byte order;
             // counters also advance one step here.
-            m_items.ForEach(v1 => v1.Compile());
+            m_items.ForEach(item => item.Compile());
         }
 
         private void SplitString(string _expression)
@@ -235,18 +235,18 @@ namespace telvenia.compiler
 
         public byte[] GetBytes()
         {
-            byte[] tmp;
+            byte[] itemBytes;
 
             // The shared stream is reused, so each call overwrites the previous result.
             m_stream.Clear();
 
             m_items.ForEach(value =>
             {
-                tmp = value is HexQuote ? GetQuoteBytes(value) : value.GetBytes();
+                itemBytes = value is HexQuote ? GetQuoteBytes(value) : value.GetBytes();
                 // A block that failed to parse returns null and adds nothing to the output.
-                if (tmp != null)
+                if (itemBytes != null)
                 {
-                    m_stream.Write(tmp);
+                    m_stream.Write(itemBytes);
                 }
             });
 
@@ -262,24 +262,24 @@ namespace telvenia.compiler
             int count = m_stream.Length;
             byte[] all = m_compiler.CompileTokens(m_stream.ToHexString() + " " + _quote.Expression, count + 512);
             if (all == null || all.Length <= count) { return null; }
-            byte[] tmp = new byte[all.Length - count];
-            Array.Copy(all, count, tmp, 0, tmp.Length);
-            return tmp;
+            byte[] quoteBytes = new byte[all.Length - count];
+            Array.Copy(all, count, quoteBytes, 0, quoteBytes.Length);
+            return quoteBytes;
         }
 
         public string GetHexString()
         {
-            byte[] tmp;
+            byte[] itemBytes;
 
             m_stream.Clear();
 
             m_items.ForEach(value =>
             {
-                tmp = value is HexQuote ? GetQuoteBytes(value) : value.GetBytes();
+                itemBytes = value is HexQuote ? GetQuoteBytes(value) : value.GetBytes();
 
-                if (tmp != null)
+                if (itemBytes != null)
                 {
-                    m_stream.Write(tmp);
+                    m_stream.Write(itemBytes);
                 }
             });
 

@@ -125,9 +125,9 @@ namespace telvenia.compiler
                 int value = RandomAssist.GetInt32(Convert.ToInt32(m_minValue), Convert.ToInt32(m_maxValue));
                 buff = BitConverter.GetBytes(value);
                 int intLength = m_dataType - '0';
-                byte[] tmp = new byte[intLength];
-                Array.Copy(buff, 0, tmp, 0, intLength);
-                buff = tmp;
+                byte[] lowBytes = new byte[intLength];
+                Array.Copy(buff, 0, lowBytes, 0, intLength);
+                buff = lowBytes;
                 if (Endian == Endian.Big)
                 {
                     Array.Reverse(buff);
