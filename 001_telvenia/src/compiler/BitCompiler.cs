@@ -291,8 +291,7 @@ namespace telvenia.compiler {
                 return -1;
 
             // A token of one or two hex digits always fits in a byte.
-            int _value = Convert.ToInt32(s, 16);
-            _buffer[_index] = (byte)_value;
+            _buffer[_index] = (byte)Convert.ToInt32(s, 16);
             return 1;
         }
 
@@ -829,8 +828,7 @@ namespace telvenia.compiler {
             try {
                 int _min = Convert.ToInt32(_parts[1]);
                 int _max = Convert.ToInt32(_parts[2]);
-                int _value = RandomAssist.GetInt32(_min, _max);
-                byte[] _bs = BitConverter.GetBytes(_value);
+                byte[] _bs = BitConverter.GetBytes(RandomAssist.GetInt32(_min, _max));
                 int _len;
                 if(string.IsNullOrEmpty(_parts[3]) || _parts[3] == "*" || _parts[3] == "?")
                     _len = this.GetByteLength(_max);
@@ -857,8 +855,7 @@ namespace telvenia.compiler {
                 // token writes nothing.
                 float _min = Convert.ToInt32(_parts[1]);
                 float _max = Convert.ToInt32(_parts[2]);
-                float _value = Convert.ToSingle(RandomAssist.GetDouble(_min, _max));
-                byte[] _bs = BitConverter.GetBytes(_value);
+                byte[] _bs = BitConverter.GetBytes(Convert.ToSingle(RandomAssist.GetDouble(_min, _max)));
                 // Float and double are copied in machine byte order, and Endian is not applied.
                 Buffer.BlockCopy(_bs, 0, _buffer, _index, 4);
                 return 4;
@@ -871,8 +868,7 @@ namespace telvenia.compiler {
             try {
                 double _min = Convert.ToInt32(_parts[1]);
                 double _max = Convert.ToInt32(_parts[2]);
-                double _value = RandomAssist.GetDouble(_min, _max);
-                byte[] _bs = BitConverter.GetBytes(_value);
+                byte[] _bs = BitConverter.GetBytes(RandomAssist.GetDouble(_min, _max));
                 Buffer.BlockCopy(_bs, 0, _buffer, _index, 8);
                 return 8;
             } catch {

@@ -104,9 +104,7 @@ namespace telvenia.compiler
 
                     if (index >= 1)
                     {
-                        string newValue = new string(charArray, 0, index);
-
-                        AddHexItem(newValue);
+                        AddHexItem(new string(charArray, 0, index));
                         index = 0;
                     }
                     continue;
@@ -120,9 +118,7 @@ namespace telvenia.compiler
                 {
                     if (index >= 1)
                     {
-                        string newValue = new string(charArray, 0, index);
-
-                        AddHexItem(newValue);
+                        AddHexItem(new string(charArray, 0, index));
                         index = 0;
                     }
                     continue;
@@ -161,9 +157,7 @@ namespace telvenia.compiler
 
                     if (index >= 1)
                     {
-                        string newValue = new string(charArray, 0, index);
-
-                        AddHexItem(newValue);
+                        AddHexItem(new string(charArray, 0, index));
                         index = 0;
                     }
                 }
@@ -175,9 +169,7 @@ namespace telvenia.compiler
 
                     if (commentFlag == 2 && index >= 1)
                     {
-                        string newValue = new string(charArray, 0, index);
-
-                        AddHexItem(newValue);
+                        AddHexItem(new string(charArray, 0, index));
                         index = 0;
                     }
                 }
@@ -191,9 +183,7 @@ namespace telvenia.compiler
             // The last token needs no trailing separator.
             if (index >= 1)
             {
-                string newValue = new string(charArray, 0, index);
-
-                AddHexItem(newValue);
+                AddHexItem(new string(charArray, 0, index));
                 index = 0;
             }
         }

@@ -147,8 +147,7 @@ namespace telvenia.compiler
             {
                 // Convert.ToInt32 rounds a fractional counter to the nearest even integer, so 2.5
                 // becomes 2.
-                int value = Convert.ToInt32(m_value);
-                buff = BitConverter.GetBytes(value);
+                buff = BitConverter.GetBytes(Convert.ToInt32(m_value));
                 int intLength = m_dataType - '0';
                 byte[] lowBytes = new byte[intLength];
                 Array.Copy(buff, 0, lowBytes, 0, intLength);

@@ -122,8 +122,7 @@ namespace telvenia.compiler
             {
                 // Integer types take the low N bytes of the little-endian Int32, then reverse them
                 // for big-endian output.
-                int value = RandomAssist.GetInt32(Convert.ToInt32(m_minValue), Convert.ToInt32(m_maxValue));
-                buff = BitConverter.GetBytes(value);
+                buff = BitConverter.GetBytes(RandomAssist.GetInt32(Convert.ToInt32(m_minValue), Convert.ToInt32(m_maxValue)));
                 int intLength = m_dataType - '0';
                 byte[] lowBytes = new byte[intLength];
                 Array.Copy(buff, 0, lowBytes, 0, intLength);
@@ -136,13 +135,11 @@ namespace telvenia.compiler
             else if (m_dataType == 'f')
             {
                 // Float and double bytes follow BitConverter's machine order and ignore Endian.
-                double num = RandomAssist.GetDouble(m_minValue, m_maxValue);
-                buff = BitConverter.GetBytes(Convert.ToSingle(num));
+                buff = BitConverter.GetBytes(Convert.ToSingle(RandomAssist.GetDouble(m_minValue, m_maxValue)));
             }
             else if (m_dataType == 'd')
             {
-                double num = RandomAssist.GetDouble(m_minValue, m_maxValue);
-                buff = BitConverter.GetBytes(num);
+                buff = BitConverter.GetBytes(RandomAssist.GetDouble(m_minValue, m_maxValue));
             }
             else if (m_dataType == 't')
             {
