@@ -7,7 +7,7 @@ using System.IO;
 namespace telvenia.compression
 {
     //内部使用胶囊对象
-    internal enum Action1 
+    internal enum JobAction 
     {
         None,
         AddFileList,
@@ -144,8 +144,8 @@ namespace telvenia.compression
             if (this.IsBusy) return;
             if (!IsOpen) return;
             IsBusy = true;
-            Tran1 tran = new Tran1AddFiles(new string[] { _file });
-            m_work1.RunWorkerAsync(tran);
+            WorkerJob job = new AddFilesJob(new string[] { _file });
+            m_work1.RunWorkerAsync(job);
         }
         /// <summary>添加多个文件到压缩包</summary>
         public void AddFiles(string[] _files) 
@@ -161,8 +161,8 @@ namespace telvenia.compression
             if (this.IsBusy) return;
             if (!IsOpen) return;
             IsBusy = true;
-            Tran1 tran = new Tran1AddFiles(_files, _saveFolderName, _containsChildFolders);
-            m_work1.RunWorkerAsync(tran);
+            WorkerJob job = new AddFilesJob(_files, _saveFolderName, _containsChildFolders);
+            m_work1.RunWorkerAsync(job);
         }
         /// <summary> 添加文件夹下的所有文件到压缩包（含子文件夹） </summary>
         /// <param name="_folder">添加的目标文件目录</param>
@@ -180,8 +180,8 @@ namespace telvenia.compression
             if (this.IsBusy) return;
             if (!IsOpen) return;
             IsBusy = true;
-            Tran1 tran = new Tran1AddFiles(new string[] { _folder }, _saveFolderName, _containsChildFolders);
-            m_work1.RunWorkerAsync(tran);
+            WorkerJob job = new AddFilesJob(new string[] { _folder }, _saveFolderName, _containsChildFolders);
+            m_work1.RunWorkerAsync(job);
         }
         /// <summary> 压缩文件 </summary>
         public void Compress()
@@ -199,8 +199,8 @@ namespace telvenia.compression
                 return;
             }
             IsBusy = true;
-            Tran1 tran = new Tran1Packaging(null);
-            m_work1.RunWorkerAsync(tran);
+            WorkerJob job = new PackagingJob(null);
+            m_work1.RunWorkerAsync(job);
         }
         /// <summary>
         /// 压缩文件到目标文件
@@ -285,16 +285,16 @@ namespace telvenia.compression
         }
         private void work1_DoWork(object sender, DoWorkEventArgs e)
         {
-            Tran1 tran = (Tran1)e.Argument;
+            WorkerJob job = (WorkerJob)e.Argument;
             ProcessFileEventArgs arg = null;
             IsBusy = true;
             m_st1 = telvenia.util.State.Running;
-            if (tran.Action == Action1.AddFileList)
-                arg = AsyncAddFileList((Tran1AddFiles)tran);
-            else if (tran.Action == Action1.Packaging)
+            if (job.Action == JobAction.AddFileList)
+                arg = AsyncAddFileList((AddFilesJob)job);
+            else if (job.Action == JobAction.Packaging)
                 arg = AsyncCompressFiles();
-            else if (tran.Action == Action1.Extract)
-                arg = AsyncExtractFiles((Tran1Extract)tran);
+            else if (job.Action == JobAction.Extract)
+                arg = AsyncExtractFiles((ExtractJob)job);
             else
                 m_st1 = telvenia.util.State.None;
             if (arg != null) arg.SetState(m_st1);
@@ -313,16 +313,16 @@ namespace telvenia.compression
             return m_st1 == telvenia.util.State.Aborted;
         }
         #region 添加文件列表
-        private ProcessFileEventArgs AsyncAddFileList(Tran1AddFiles _tran)
+        private ProcessFileEventArgs AsyncAddFileList(AddFilesJob _job)
         {
             this.m_eventTime = DateTime.Now.AddDays(-1);
-            System.IO.SearchOption so = _tran.ContainsChildFolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
+            System.IO.SearchOption so = _job.ContainsChildFolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
             string folderPath;
             string[] subFiles;
             AddFileEventArgs arg= new AddFileEventArgs("",0,0,0,0);
             folderPath = "";
             DateTime allowTime = DateTime.Now;
-            int subFilesCount = _tran.Files.Length;
+            int subFilesCount = _job.Files.Length;
             int fileCount = 0,oldCount = m_srcFiles.Count;
             arg.Count = subFilesCount;
             arg.ListCount = subFilesCount;
@@ -335,7 +335,7 @@ namespace telvenia.compression
                     System.Threading.Thread.Sleep(1000);continue;
                 }
                 if (IsAbort()) break;
-                file = _tran.Files[k];
+                file = _job.Files[k];
                 arg.Index = k+1;
                 arg.ListIndex = k+1;
                 if (System.IO.File.Exists(file))
@@ -346,7 +346,7 @@ namespace telvenia.compression
                 }
                 else if (System.IO.Directory.Exists(file))
                 {
-                    if (_tran.SaveFolderName)
+                    if (_job.SaveFolderName)
                         folderPath = telvenia.io.FileHelper.GetFilePath(file);
                     subFiles = System.IO.Directory.GetFiles(file, "*.*", so);
                     int sfile1 = 0;
@@ -397,10 +397,10 @@ namespace telvenia.compression
         }
         #endregion
         #region 解包文件列表
-        private ProcessFileEventArgs AsyncExtractFiles(Tran1Extract _tran)
+        private ProcessFileEventArgs AsyncExtractFiles(ExtractJob _job)
         {
             ExtractFileEventArgs arg = new ExtractFileEventArgs();
-            List<GZipFile> files = GetExtractFileList(_tran);
+            List<GZipFile> files = GetExtractFileList(_job);
             if (files == null || files.Count == 0)
             {
                 m_st1 = telvenia.util.State.Completed;
@@ -411,7 +411,7 @@ namespace telvenia.compression
             string path, dest;
             bool result;
             int errorCount = 0;
-            path = _tran.Path;
+            path = _job.Path;
             if (!path.EndsWith("\\")) path = path + "\\";
             arg.ListCount = files.Count;
             while (k < files.Count)
@@ -431,7 +431,7 @@ namespace telvenia.compression
                 arg.File = dest;
                 arg.ListIndex = k + 1;
                 ThrowEventCore(arg);
-                result = ReadFileCore(file, dest, _tran.Replace, arg);
+                result = ReadFileCore(file, dest, _job.Replace, arg);
                 if (result)
                 {
                     k++; errorCount = 0;
@@ -472,11 +472,11 @@ namespace telvenia.compression
             if (!root.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) root += System.IO.Path.DirectorySeparatorChar;
             return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
-        private List<GZipFile> GetExtractFileList(Tran1Extract _tran)
+        private List<GZipFile> GetExtractFileList(ExtractJob _job)
         {
-            if (_tran.Files == null || _tran.Files.Length == 0) return m_files;
+            if (_job.Files == null || _job.Files.Length == 0) return m_files;
             List<GZipFile> lst = new List<GZipFile>();
-            foreach (string f in _tran.Files)
+            foreach (string f in _job.Files)
             {
                 int k = FindFile(f);
                 if (k >= 0) lst.Add(m_files[k]);
@@ -562,10 +562,10 @@ namespace telvenia.compression
             if (m_files.Count == 0) return;
             if (!telvenia.io.FileHelper.CreateFolder(_destFolder)) return;
             m_err.Add();
-            Tran1Extract tran = new Tran1Extract(_destFolder, _replace, null);
+            ExtractJob job = new ExtractJob(_destFolder, _replace, null);
             m_st1 = telvenia.util.State.Running;
             IsBusy = true;
-            m_work1.RunWorkerAsync(tran);
+            m_work1.RunWorkerAsync(job);
         }
         public void ExtractFile(string _file, string _destFolder)
         {
@@ -583,9 +583,9 @@ namespace telvenia.compression
         {
             if (m_files.Count == 0) return;
             if (!telvenia.io.FileHelper.CreateFolder(_destFolder)) return;
-            Tran1Extract tran = new Tran1Extract(_destFolder, _replace, _files);
+            ExtractJob job = new ExtractJob(_destFolder, _replace, _files);
             IsBusy = true;
-            m_work1.RunWorkerAsync(tran);
+            m_work1.RunWorkerAsync(job);
         }
         public void Close() 
         {

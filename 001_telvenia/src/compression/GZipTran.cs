@@ -7,38 +7,38 @@ using telvenia.util;
 
 namespace telvenia.compression
 {
-    internal class Tran1 {
-        public Action1 Action { get; private set; }
+    internal class WorkerJob {
+        public JobAction Action { get; private set; }
         public virtual object Data { get; protected set; }
 
-        protected Tran1(Action1 _act, object _data) {
+        protected WorkerJob(JobAction _act, object _data) {
             this.Action = _act;
             this.Data = _data;
         }
     }
 
-    internal class Tran1AddFiles : Tran1 {
+    internal class AddFilesJob : WorkerJob {
         internal string[] Files { get; private set; }
         internal bool SaveFolderName { get; private set; }
         internal bool ContainsChildFolders { get; private set; }
-        internal Tran1AddFiles(string _file) : this(new string[]{_file}, true, true){}
-        internal Tran1AddFiles(string[] _files) : this(_files, true, true){}
-        internal Tran1AddFiles(string[] _files, bool _saveFolderName, bool _containsChildFolders) : base(Action1.AddFileList, _files) {
+        internal AddFilesJob(string _file) : this(new string[]{_file}, true, true){}
+        internal AddFilesJob(string[] _files) : this(_files, true, true){}
+        internal AddFilesJob(string[] _files, bool _saveFolderName, bool _containsChildFolders) : base(JobAction.AddFileList, _files) {
             this.Files = _files;
             this.SaveFolderName = _saveFolderName;
             this.ContainsChildFolders = _containsChildFolders;
         }
     }
 
-    internal class Tran1Packaging : Tran1 {
-        internal Tran1Packaging(object _data) : base(Action1.Packaging, _data){}
+    internal class PackagingJob : WorkerJob {
+        internal PackagingJob(object _data) : base(JobAction.Packaging, _data){}
     }
 
-    internal class Tran1Extract : Tran1 {
+    internal class ExtractJob : WorkerJob {
         internal string[] Files { get; private set; }
         internal string Path { get; private set; }
         internal bool Replace { get; private set; }
-        internal Tran1Extract(string _path, bool _replace, string[] _files) : base(Action1.Extract, null) {
+        internal ExtractJob(string _path, bool _replace, string[] _files) : base(JobAction.Extract, null) {
             this.Files = _files;
             this.Path = _path;
             this.Replace = _replace;
