@@ -22,7 +22,7 @@ namespace telvenia.compression
     public class GZip2
     {
         private telvenia.util.Exception2 m_err;
-        private BackgroundWorker m_work1 = null;
+        private BackgroundWorker m_worker = null;
         private List<GZipFile> m_srcFiles;
         private List<GZipFile> m_files;
         private string m_zipFile;
@@ -56,11 +56,11 @@ namespace telvenia.compression
         #region 构造函数
         public GZip2()
         {
-            m_work1 = new BackgroundWorker();
-            m_work1.WorkerReportsProgress = true;
-            m_work1.DoWork +=new DoWorkEventHandler(work1_DoWork);
-            m_work1.ProgressChanged +=new ProgressChangedEventHandler(work1_ProgressChanged);
-            m_work1.RunWorkerCompleted +=new RunWorkerCompletedEventHandler(work1_RunWorkerCompleted);
+            m_worker = new BackgroundWorker();
+            m_worker.WorkerReportsProgress = true;
+            m_worker.DoWork +=new DoWorkEventHandler(worker_DoWork);
+            m_worker.ProgressChanged +=new ProgressChangedEventHandler(worker_ProgressChanged);
+            m_worker.RunWorkerCompleted +=new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             m_srcFiles = new List<GZipFile>();
             m_files = new List<GZipFile>();
             m_zipStream = new telvenia.io.FileStream();
@@ -113,22 +113,22 @@ namespace telvenia.compression
         }
         private bool ThrowEventCore(ProcessFileEventArgs _arg)
         {
-            _arg.State = m_st1;
+            _arg.State = m_state;
             if (AllowThrowEvent(m_eventTime))
             {
                 m_eventTime = DateTime.Now;
-                m_work1.ReportProgress(0, _arg.Clone());
+                m_worker.ReportProgress(0, _arg.Clone());
                 return true;
             }
             return false;
         }
         private bool ThrowEventCore(ProcessFileEventArgs _arg, DateTime _time)
         {
-            _arg.State = m_st1;
+            _arg.State = m_state;
             if (AllowThrowEvent(_time))
             {
                 m_eventTime = DateTime.Now;
-                m_work1.ReportProgress(0, _arg.Clone());
+                m_worker.ReportProgress(0, _arg.Clone());
                 return true;
             }
             return false;
@@ -145,7 +145,7 @@ namespace telvenia.compression
             if (!IsOpen) return;
             IsBusy = true;
             WorkerJob job = new AddFilesJob(new string[] { _file });
-            m_work1.RunWorkerAsync(job);
+            m_worker.RunWorkerAsync(job);
         }
         /// <summary>添加多个文件到压缩包</summary>
         public void AddFiles(string[] _files) 
@@ -162,7 +162,7 @@ namespace telvenia.compression
             if (!IsOpen) return;
             IsBusy = true;
             WorkerJob job = new AddFilesJob(_files, _saveFolderName, _containsChildFolders);
-            m_work1.RunWorkerAsync(job);
+            m_worker.RunWorkerAsync(job);
         }
         /// <summary> 添加文件夹下的所有文件到压缩包（含子文件夹） </summary>
         /// <param name="_folder">添加的目标文件目录</param>
@@ -181,7 +181,7 @@ namespace telvenia.compression
             if (!IsOpen) return;
             IsBusy = true;
             WorkerJob job = new AddFilesJob(new string[] { _folder }, _saveFolderName, _containsChildFolders);
-            m_work1.RunWorkerAsync(job);
+            m_worker.RunWorkerAsync(job);
         }
         /// <summary> 压缩文件 </summary>
         public void Compress()
@@ -200,7 +200,7 @@ namespace telvenia.compression
             }
             IsBusy = true;
             WorkerJob job = new PackagingJob(null);
-            m_work1.RunWorkerAsync(job);
+            m_worker.RunWorkerAsync(job);
         }
         /// <summary>
         /// 压缩文件到目标文件
@@ -229,8 +229,8 @@ namespace telvenia.compression
             Compress();
         }
         #endregion
-        #region m_work1处理
-        private void work1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        #region m_worker处理
+        private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             IsBusy = false;
             if (e.Error != null)
@@ -261,14 +261,14 @@ namespace telvenia.compression
                 }
             }
         }
-        private void work1_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             if (e.UserState != null)
             {
                 if (e.UserState is ProcessFileEventArgs)
                 {
                     ProcessFileEventArgs arg = (ProcessFileEventArgs)e.UserState;
-                    arg.SetState(m_st1);
+                    arg.SetState(m_state);
                     if (arg is AddFileEventArgs)
                         this.OnReportingAddFileProgress((AddFileEventArgs)arg);
                     else if (arg is CompressFileEventArgs)
@@ -283,12 +283,12 @@ namespace telvenia.compression
                 }
             }
         }
-        private void work1_DoWork(object sender, DoWorkEventArgs e)
+        private void worker_DoWork(object sender, DoWorkEventArgs e)
         {
             WorkerJob job = (WorkerJob)e.Argument;
             ProcessFileEventArgs arg = null;
             IsBusy = true;
-            m_st1 = telvenia.util.State.Running;
+            m_state = telvenia.util.State.Running;
             if (job.Action == JobAction.AddFileList)
                 arg = AsyncAddFileList((AddFilesJob)job);
             else if (job.Action == JobAction.Packaging)
@@ -296,21 +296,21 @@ namespace telvenia.compression
             else if (job.Action == JobAction.Extract)
                 arg = AsyncExtractFiles((ExtractJob)job);
             else
-                m_st1 = telvenia.util.State.None;
-            if (arg != null) arg.SetState(m_st1);
-            m_st1 = telvenia.util.State.None;
+                m_state = telvenia.util.State.None;
+            if (arg != null) arg.SetState(m_state);
+            m_state = telvenia.util.State.None;
             e.Result = arg;
         }
         private bool IsPaused()
         {
-            if (m_st1 == telvenia.util.State.PauseRequest) m_st1 = telvenia.util.State.Paused;
-            return m_st1 == telvenia.util.State.Paused;
+            if (m_state == telvenia.util.State.PauseRequest) m_state = telvenia.util.State.Paused;
+            return m_state == telvenia.util.State.Paused;
         }
         private bool IsAbort()
         {
-            if (m_st1 == telvenia.util.State.AbortRequest || m_st1 == telvenia.util.State.StopRequest)
-                m_st1 = telvenia.util.State.Aborted;
-            return m_st1 == telvenia.util.State.Aborted;
+            if (m_state == telvenia.util.State.AbortRequest || m_state == telvenia.util.State.StopRequest)
+                m_state = telvenia.util.State.Aborted;
+            return m_state == telvenia.util.State.Aborted;
         }
         #region 添加文件列表
         private ProcessFileEventArgs AsyncAddFileList(AddFilesJob _job)
@@ -365,7 +365,7 @@ namespace telvenia.compression
                 }
                 k++;
             }
-            if (m_st1 == telvenia.util.State.Running) m_st1 = telvenia.util.State.Completed; 
+            if (m_state == telvenia.util.State.Running) m_state = telvenia.util.State.Completed; 
             return arg;
         }
         #endregion
@@ -392,7 +392,7 @@ namespace telvenia.compression
                 k++;
             }
             m_srcFiles.RemoveRange(0, k);
-            if (m_st1 == telvenia.util.State.Running) m_st1 = telvenia.util.State.Completed; 
+            if (m_state == telvenia.util.State.Running) m_state = telvenia.util.State.Completed; 
             return arg;
         }
         #endregion
@@ -403,7 +403,7 @@ namespace telvenia.compression
             List<GZipFile> files = GetExtractFileList(_job);
             if (files == null || files.Count == 0)
             {
-                m_st1 = telvenia.util.State.Completed;
+                m_state = telvenia.util.State.Completed;
                 return arg;
             }
             int k=0;
@@ -446,18 +446,18 @@ namespace telvenia.compression
                     }
                     else if (m_operateOnError == Operate.Pause)
                     {
-                        m_st1 = telvenia.util.State.Paused; errorCount = 0;
+                        m_state = telvenia.util.State.Paused; errorCount = 0;
                         ThrowExtractError(this.ErrorMessage, file.FullName);
                     }
                     else if (m_operateOnError == Operate.Abort)
                     {
-                        m_st1 = telvenia.util.State.Aborted; errorCount = 0;
+                        m_state = telvenia.util.State.Aborted; errorCount = 0;
                         break;
                     }
                 }
 
             }
-            if (m_st1 == telvenia.util.State.Running) m_st1 = telvenia.util.State.Completed;
+            if (m_state == telvenia.util.State.Running) m_state = telvenia.util.State.Completed;
             return arg;
         }
         private static bool IsInsideFolder(string _folder, string _file)
@@ -489,13 +489,13 @@ namespace telvenia.compression
             if (AllowThrowEvent(this.m_eventTime))
             {
                 m_eventTime = DateTime.Now;
-                m_work1.ReportProgress(0, _arg.Clone());
+                m_worker.ReportProgress(0, _arg.Clone());
             }
         }
         private void ThrowExtractError(string _message, string _file)
         {
             ProcessFileErrorEventArgs arg = new ProcessFileErrorEventArgs(_message, _file);
-            m_work1.ReportProgress(0, arg);
+            m_worker.ReportProgress(0, arg);
         }
         #endregion
         #region 公共函数
@@ -540,18 +540,18 @@ namespace telvenia.compression
         public long FileCompressedLength { get { return m_filesZipLength; } }
         public void Pause()
         {
-            if (m_st1 == telvenia.util.State.Running)
-                m_st1 = telvenia.util.State.PauseRequest;
+            if (m_state == telvenia.util.State.Running)
+                m_state = telvenia.util.State.PauseRequest;
         }
         public void Resume()
         {
-            if (m_st1 == telvenia.util.State.PauseRequest || m_st1 == telvenia.util.State.Paused)
-                m_st1 = telvenia.util.State.Running;
+            if (m_state == telvenia.util.State.PauseRequest || m_state == telvenia.util.State.Paused)
+                m_state = telvenia.util.State.Running;
         }
         public void Stop()
         {
-            if (m_st1 == telvenia.util.State.Running || m_st1 == telvenia.util.State.PauseRequest || m_st1 == telvenia.util.State.Paused)
-                m_st1 = telvenia.util.State.AbortRequest;
+            if (m_state == telvenia.util.State.Running || m_state == telvenia.util.State.PauseRequest || m_state == telvenia.util.State.Paused)
+                m_state = telvenia.util.State.AbortRequest;
         }
         public void ExtractAll(string _destFolder)
         {
@@ -563,9 +563,9 @@ namespace telvenia.compression
             if (!telvenia.io.FileHelper.CreateFolder(_destFolder)) return;
             m_err.Add();
             ExtractJob job = new ExtractJob(_destFolder, _replace, null);
-            m_st1 = telvenia.util.State.Running;
+            m_state = telvenia.util.State.Running;
             IsBusy = true;
-            m_work1.RunWorkerAsync(job);
+            m_worker.RunWorkerAsync(job);
         }
         public void ExtractFile(string _file, string _destFolder)
         {
@@ -585,7 +585,7 @@ namespace telvenia.compression
             if (!telvenia.io.FileHelper.CreateFolder(_destFolder)) return;
             ExtractJob job = new ExtractJob(_destFolder, _replace, _files);
             IsBusy = true;
-            m_work1.RunWorkerAsync(job);
+            m_worker.RunWorkerAsync(job);
         }
         public void Close() 
         {
@@ -869,7 +869,7 @@ namespace telvenia.compression
         private const int FILEMAXIMUMCOUNT = 10000;
         private const int PACKETLENGTH = 8 * 1024 * 1024;
         private byte[] m_baseBuff, m_zipBuff;
-        private telvenia.util.State m_st1;
+        private telvenia.util.State m_state;
         DateTime m_eventTime;
     }
 }
