@@ -105,10 +105,10 @@ namespace telvenia.compression
         }
         public bool IsBusy { get; private set; }
         public int ReportingProgressInternal { get; set; }
-        private bool AllowThrowEvent(DateTime _now)
+        private bool AllowThrowEvent(DateTime _lastEventTime)
         {
             if (ReportingProgressInternal <= 0) return true;
-            if ((DateTime.Now - _now).TotalSeconds >= ReportingProgressInternal) return true;
+            if ((DateTime.Now - _lastEventTime).TotalSeconds >= ReportingProgressInternal) return true;
             return false;
         }
         private bool ThrowEventCore(ProcessFileEventArgs _arg)
@@ -316,19 +316,19 @@ namespace telvenia.compression
         private ProcessFileEventArgs AsyncAddFileList(AddFilesJob _job)
         {
             this.m_eventTime = DateTime.Now.AddDays(-1);
-            System.IO.SearchOption so = _job.ContainsChildFolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
+            System.IO.SearchOption searchOption = _job.ContainsChildFolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
             string folderPath;
             string[] subFiles;
             AddFileEventArgs arg= new AddFileEventArgs("",0,0,0,0);
             folderPath = "";
             DateTime allowTime = DateTime.Now;
-            int subFilesCount = _job.Files.Length;
+            int listCount = _job.Files.Length;
             int fileCount = 0,oldCount = m_srcFiles.Count;
-            arg.Count = subFilesCount;
-            arg.ListCount = subFilesCount;
+            arg.Count = listCount;
+            arg.ListCount = listCount;
             string file = null;
             int k = 0;
-            while (k < subFilesCount)
+            while (k < listCount)
             {
                 if (IsPaused())
                 {
@@ -348,19 +348,19 @@ namespace telvenia.compression
                 {
                     if (_job.SaveFolderName)
                         folderPath = telvenia.io.FileHelper.GetFilePath(file);
-                    subFiles = System.IO.Directory.GetFiles(file, "*.*", so);
-                    int sfile1 = 0;
+                    subFiles = System.IO.Directory.GetFiles(file, "*.*", searchOption);
+                    int subFileIndex = 0;
                     fileCount = (subFiles != null) ? subFiles.Length : 0;
-                    while (sfile1 < fileCount)
+                    while (subFileIndex < fileCount)
                     {
                         if (IsPaused()) { System.Threading.Thread.Sleep(500); continue; }
                         if (IsAbort()) break;
-                        file = subFiles[sfile1];
+                        file = subFiles[subFileIndex];
                         AddFileCore(file, folderPath);
                         arg.File = file;
                         arg.FileCount = m_srcFiles.Count - oldCount;
                         ThrowEventCore(arg);
-                        sfile1++;
+                        subFileIndex++;
                     }
                 }
                 k++;
@@ -375,7 +375,7 @@ namespace telvenia.compression
             this.m_eventTime = DateTime.Now;
             int fileCount = m_srcFiles.Count;
             int k;
-            GZipFile file, r;
+            GZipFile file, packedFile;
             CompressFileEventArgs arg = new CompressFileEventArgs();
             arg.ListCount = fileCount;
             k = 0;
@@ -387,8 +387,8 @@ namespace telvenia.compression
                 arg.File = file.FullName;
                 arg.ListIndex = k+1;
                 ThrowEventCore(arg);
-                r = WriteFileCore(file, arg);
-                if (r != null) m_files.Add(r);
+                packedFile = WriteFileCore(file, arg);
+                if (packedFile != null) m_files.Add(packedFile);
                 k++;
             }
             m_srcFiles.RemoveRange(0, k);
@@ -634,13 +634,13 @@ namespace telvenia.compression
         #region 打开包文件
         private void ReadFileListV1() 
         {
-            int fileCount, subFileCount;
-            int ppacket, packetLength;
+            int fileCount, packetCount;
+            int packetIndex, packetLength;
             GZipFile info;
 
             m_zipStream.Position = 512;
             fileCount = m_zipStream.ReadInt32();
-            for (int knt = 0; knt < fileCount; knt++)
+            for (int fileIndex = 0; fileIndex < fileCount; fileIndex++)
             {
                 info = new GZipFile();
                 info.Position = m_zipStream.Position;
@@ -652,8 +652,8 @@ namespace telvenia.compression
                 m_zipStream.Skip(8);
                 info.DataPosition = m_zipStream.Position;
                 m_files.Add(info);
-                subFileCount = m_zipStream.ReadInt32();
-                for (ppacket = 0; ppacket < subFileCount; ppacket++)
+                packetCount = m_zipStream.ReadInt32();
+                for (packetIndex = 0; packetIndex < packetCount; packetIndex++)
                 {
                     packetLength = m_zipStream.ReadInt32();
                     packetLength += 1;
@@ -661,19 +661,19 @@ namespace telvenia.compression
                 }
             }
             m_zipFileCount = m_files.Count;
-            for (int k1 = 0; k1 < m_zipFileCount; k1++)
+            for (int i = 0; i < m_zipFileCount; i++)
             {
-                m_filesOriLength += m_files[k1].Length;
-                m_filesZipLength += m_files[k1].CompressedLength;
+                m_filesOriLength += m_files[i].Length;
+                m_filesZipLength += m_files[i].CompressedLength;
             }
         }
         private void ReadFileListV2()
         {
             m_zipStream.Position = 512;
             int fileCount = m_zipStream.ReadInt32();
-            for (int knt = 0; knt < fileCount; knt++)
+            for (int fileIndex = 0; fileIndex < fileCount; fileIndex++)
             {
-                int subFileCount, ppacket, packetLength;
+                int packetCount, packetIndex, packetLength;
                 GZipFile info = new GZipFile();
                 info.Position = m_zipStream.Position;
                 info.Name = m_zipStream.ReadString();
@@ -686,8 +686,8 @@ namespace telvenia.compression
                 m_zipStream.Skip(8);
                 info.DataPosition = m_zipStream.Position;
                 m_files.Add(info);
-                subFileCount = m_zipStream.ReadInt32();
-                for (ppacket = 0; ppacket < subFileCount; ppacket++)
+                packetCount = m_zipStream.ReadInt32();
+                for (packetIndex = 0; packetIndex < packetCount; packetIndex++)
                 {
                     packetLength = m_zipStream.ReadInt32();
                     packetLength += 1;
@@ -695,10 +695,10 @@ namespace telvenia.compression
                 }
             }
             m_zipFileCount = m_files.Count;
-            for (int k1 = 0; k1 < m_zipFileCount; k1++)
+            for (int i = 0; i < m_zipFileCount; i++)
             {
-                m_filesOriLength += m_files[k1].Length;
-                m_filesZipLength += m_files[k1].CompressedLength;
+                m_filesOriLength += m_files[i].Length;
+                m_filesZipLength += m_files[i].CompressedLength;
             }
         }
         #endregion
@@ -727,14 +727,14 @@ namespace telvenia.compression
                 catch (Exception ex) { m_err.Add("写文件失败!\n" + ex.Message); return false; }
             }
             DateTime allowTime = DateTime.Now;
-            int test = 0;
+            int decompressedLength = 0;
             System.IO.FileStream fs;
             try { fs = new System.IO.FileStream(_destFile, System.IO.FileMode.Create); }
             catch (Exception ex) { m_err.Add("写文件失败!\n" + ex.Message); return false; }
             m_zipStream.Position = _info.DataPosition;
-            int fileCount = m_zipStream.ReadInt32();
-            _arg.Count = fileCount;
-            for (int k=0;k<fileCount;k++)
+            int packetCount = m_zipStream.ReadInt32();
+            _arg.Count = packetCount;
+            for (int k=0;k<packetCount;k++)
             {
                 _arg.Index = k;
                 if (k > 0)
@@ -742,21 +742,21 @@ namespace telvenia.compression
                     if (ThrowEventCore(_arg, allowTime)) allowTime = DateTime.Now;
                 }
                 int packetLength = m_zipStream.ReadInt32();
-                bool compress = m_zipStream.ReadBoolean();
+                bool isCompressed = m_zipStream.ReadBoolean();
                 m_zipStream.Read(m_zipBuff, 0, packetLength);
-                if (compress)
+                if (isCompressed)
                 {
-                    test = 0;
-                    GZipInternal.DecompressInternal(m_zipBuff, packetLength, ref m_baseBuff, ref test);
-                    if (test > 0)
+                    decompressedLength = 0;
+                    GZipInternal.DecompressInternal(m_zipBuff, packetLength, ref m_baseBuff, ref decompressedLength);
+                    if (decompressedLength > 0)
                     {
-                        fs.Write(m_baseBuff, 0, test);
+                        fs.Write(m_baseBuff, 0, decompressedLength);
                         fs.Flush();
                     }
                     else
                     {
                         m_err.Add("数据解压缩失败!");
-                        test = -1; break;
+                        decompressedLength = -1; break;
                     }
                 }
                 else
@@ -768,7 +768,7 @@ namespace telvenia.compression
             fs.Close();
             fs.Dispose();
             fs = null;
-            if (test >= 0)
+            if (decompressedLength >= 0)
             {
                 System.IO.FileInfo info = new System.IO.FileInfo(_destFile);
                 info.CreationTime = _info.CreateTime;
@@ -819,12 +819,12 @@ namespace telvenia.compression
             int packetCount = (int)telvenia.util.MathEx.DivisionCeiling(fs.Length, (long)PACKETLENGTH);
             m_zipStream.Write(packetCount);
             _arg.Count = packetCount;
-            int ppacket = 0,outLength;
+            int packetIndex = 0,outLength;
             long sumLength = 0;
-            while (ppacket < packetCount)
+            while (packetIndex < packetCount)
             {
-                _arg.Index = ppacket;
-                if (ppacket > 0)
+                _arg.Index = packetIndex;
+                if (packetIndex > 0)
                 {
                     if (ThrowEventCore(_arg, allowTime)) allowTime = DateTime.Now;
                 }
@@ -844,7 +844,7 @@ namespace telvenia.compression
                     m_zipStream.Write(false);
                     m_zipStream.Write(m_baseBuff, 0, packetLength);
                 }
-                ppacket++;
+                packetIndex++;
             }
             m_zipStream.Position = result.DataPosition;
             m_zipStream.Skip(-16);
