@@ -265,9 +265,9 @@ namespace telvenia.compression
             m_param.RootFolder = null;
             m_param.Files = new string[]{_sourceFile};
             m_state = CompressState.Running;
-            System.Threading.Thread th = new System.Threading.Thread(AddFileTH);
-            th.IsBackground = true;
-            th.Start();
+            System.Threading.Thread thread = new System.Threading.Thread(AsyncAddFiles);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void AddFiles(string[] _sourceFiles) {
@@ -275,9 +275,9 @@ namespace telvenia.compression
             m_param.RootFolder = null;
             m_param.Files = _sourceFiles;
             m_state = CompressState.Running;
-            System.Threading.Thread th = new System.Threading.Thread(AddFileTH);
-            th.IsBackground = true;
-            th.Start();
+            System.Threading.Thread thread = new System.Threading.Thread(AsyncAddFiles);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void AddFolder(string _sourceFolder)
@@ -298,9 +298,9 @@ namespace telvenia.compression
             }
             m_param.Files = Directory.GetFiles(_sourceFolder, "*", _containsChildFolders ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
             m_state = CompressState.Running;
-            System.Threading.Thread th = new System.Threading.Thread(AddFileTH);
-            th.IsBackground = true;
-            th.Start();
+            System.Threading.Thread thread = new System.Threading.Thread(AsyncAddFiles);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void ExtractAll(string _destFolder) {
@@ -312,9 +312,9 @@ namespace telvenia.compression
             m_param.DestFolder = _destFolder;
             m_param.Replace = _replace;
             m_state = CompressState.Running;
-            System.Threading.Thread th = new System.Threading.Thread(AsyncExtractAll);
-            th.IsBackground = true;
-            th.Start();
+            System.Threading.Thread thread = new System.Threading.Thread(AsyncExtractAll);
+            thread.IsBackground = true;
+            thread.Start();
         }
         
         public void ExtractFile(string _file, string _destFolder) {
@@ -326,9 +326,9 @@ namespace telvenia.compression
             m_param.Replace = _replace;
             m_param.DestFolder = _destFolder;
             m_state = CompressState.Running;
-            System.Threading.Thread th = new System.Threading.Thread(AsyncExtractFiles);
-            th.IsBackground = true;
-            th.Start();
+            System.Threading.Thread thread = new System.Threading.Thread(AsyncExtractFiles);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void ExtractFiles(string[] _files, string _destFolder) {
@@ -340,9 +340,9 @@ namespace telvenia.compression
             m_param.DestFolder = _destFolder;
             m_param.Replace = _replace;
             m_state = CompressState.Running;
-            System.Threading.Thread th = new System.Threading.Thread(AsyncExtractFiles);
-            th.IsBackground = true;
-            th.Start();
+            System.Threading.Thread thread = new System.Threading.Thread(AsyncExtractFiles);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void WaitForCompleted() {
@@ -371,15 +371,15 @@ namespace telvenia.compression
             this.Close();
             m_zipStream.Open(_zipFile);
             if(m_zipStream.Length != 0) {
-                int fv = FileHelper.ReadFileVersion(m_zipStream, FILECODE);
-                if(fv < 0) {
+                int version = FileHelper.ReadFileVersion(m_zipStream, FILECODE);
+                if(version < 0) {
                     m_zipStream.Close();
                     return;
                 }
-                if(fv == 1) {
+                if(version == 1) {
                     ReadFileListV1();
                 }
-                else if(fv == 2) {
+                else if(version == 2) {
                     ReadFileListV2();
                 }
                 else {
@@ -401,7 +401,7 @@ namespace telvenia.compression
 
         private void ReadFileListV1()
 		{
-			Int32 fileCount, packetCount, i, x;
+			Int32 fileCount, packetCount, i, packetIndex;
             m_zipStream.Position = 512;
 			fileCount = m_zipStream.ReadInt32();
 			for(i=0; i<fileCount; i++)
@@ -417,7 +417,7 @@ namespace telvenia.compression
                 m_files.Add(info);
                 // read all the packets.
 				packetCount = m_zipStream.ReadInt32();
-				for(x=0; x<packetCount; x++)
+				for(packetIndex=0; packetIndex<packetCount; packetIndex++)
 				{
 					Int32 dataCount = m_zipStream.ReadInt32();
                     dataCount ++;
@@ -426,9 +426,9 @@ namespace telvenia.compression
 			}
 			m_zipFileCount = m_files.Count;
             // length.
-            for (int a = 0; a < m_zipFileCount; a++) {
-                m_filesOriLength += m_files[a].Length;
-                m_filesZipLength += m_files[a].CompressedLength;
+            for (int fileIndex = 0; fileIndex < m_zipFileCount; fileIndex++) {
+                m_filesOriLength += m_files[fileIndex].Length;
+                m_filesZipLength += m_files[fileIndex].CompressedLength;
             }
 		}
 
@@ -451,8 +451,8 @@ namespace telvenia.compression
                 m_files.Add(info);
                 // read all the packets.
                 Int32 packetCount = m_zipStream.ReadInt32();
-                Int32 x = 0;
-                for (; x < packetCount; x++) {
+                Int32 packetIndex = 0;
+                for (; packetIndex < packetCount; packetIndex++) {
                     Int32 dataCount = m_zipStream.ReadInt32();
                     dataCount++;
                     m_zipStream.Skip(dataCount);
@@ -461,15 +461,15 @@ namespace telvenia.compression
             }
             m_zipFileCount = m_files.Count;
             // length.
-            for (int a = 0; a < m_zipFileCount; a++) {
-                m_filesOriLength += m_files[a].Length;
-                m_filesZipLength += m_files[a].CompressedLength;
+            for (int fileIndex = 0; fileIndex < m_zipFileCount; fileIndex++) {
+                m_filesOriLength += m_files[fileIndex].Length;
+                m_filesZipLength += m_files[fileIndex].CompressedLength;
             }
         }
                 
-        private void AddFileTH() {
+        private void AsyncAddFiles() {
             m_state = CompressState.Running;
-            int rootFolderLength = this.m_param.GetRootFolderLengt();
+            int rootFolderLength = this.m_param.GetRootFolderLength();
             int count = m_param.Files.Length;
             m_trans.Count = count;
             m_result.Count = count;
@@ -485,9 +485,9 @@ namespace telvenia.compression
                 m_trans.Index = i;
                 m_trans.Filename = m_param.Files[i];
                 m_trans.Message = null;
-                GZipFile f = InternalWriteFile(m_param.Files[i], rootFolderLength);
-                if(!f.IsEmpty) {
-                    m_files.Add(f);
+                GZipFile packedFile = InternalWriteFile(m_param.Files[i], rootFolderLength);
+                if(!packedFile.IsEmpty) {
+                    m_files.Add(packedFile);
                     m_result.SuccessCount ++;
                 }
                 else {
@@ -520,18 +520,18 @@ namespace telvenia.compression
                     System.Threading.Thread.Sleep(20);
                     continue;
                 }
-                Int32 f = FindFile(m_param.Files[i]);
-                if(f < 0) {
+                Int32 fileIndex = FindFile(m_param.Files[i]);
+                if(fileIndex < 0) {
                     i ++;
                     continue;
                 }
                 m_trans.Index = i;
                 m_trans.Filename = m_param.Files[i];
                 m_trans.Message = null;
-                string desFile = destFolder + this.m_param.Files[i];
+                string destFile = destFolder + this.m_param.Files[i];
                 bool ret;
-                if(IsInsideFolder(destFolder, desFile)) {
-                    ret = InternalReadFile(m_files[f], desFile, this.m_param.Replace);
+                if(IsInsideFolder(destFolder, destFile)) {
+                    ret = InternalReadFile(m_files[fileIndex], destFile, this.m_param.Replace);
                 }
                 else {
                     m_trans.Message = "写文件失败!";
@@ -573,10 +573,10 @@ namespace telvenia.compression
                 m_trans.Index = i;
 				m_trans.Filename = m_files[i].Name;
                 m_trans.Message = null;
-                string desFile = destFolder + this.m_files[i].Name;
+                string destFile = destFolder + this.m_files[i].Name;
                 bool ret;
-                if(IsInsideFolder(destFolder, desFile)) {
-                    ret = InternalReadFile(m_files[i], desFile, this.m_param.Replace);
+                if(IsInsideFolder(destFolder, destFile)) {
+                    ret = InternalReadFile(m_files[i], destFile, this.m_param.Replace);
                 }
                 else {
                     m_trans.Message = "写文件失败!";
@@ -682,21 +682,21 @@ namespace telvenia.compression
             int outCount;
             Int64 readLength = 0;
 			while(i < packetNumbers) {
-                int rn = fileStream.Read(m_baseBuff, 0, PACKETLENGTH);
-                readLength += rn;
+                int readCount = fileStream.Read(m_baseBuff, 0, PACKETLENGTH);
+                readLength += readCount;
                 // 压缩数据.
                 outCount = 0;
-                GZipInternal.CompressInternal(m_baseBuff, rn, ref m_zipBuff, ref outCount);
+                GZipInternal.CompressInternal(m_baseBuff, readCount, ref m_zipBuff, ref outCount);
                 info.CompressedLength += outCount;
                 m_zipStream.Write(outCount); 
         		// 判断压缩后的大小是否要小，如果没有比源文件要小，那么不要占用额外的压缩数据.
-                if(outCount < rn) {
+                if(outCount < readCount) {
                     m_zipStream.Write(true);
                     m_zipStream.Write(m_zipBuff, 0, outCount);
                 }
                 else {
                     m_zipStream.Write(false);
-                    m_zipStream.Write(m_baseBuff, 0, rn);
+                    m_zipStream.Write(m_baseBuff, 0, readCount);
                 }
 				i ++;
 			}
@@ -761,11 +761,11 @@ namespace telvenia.compression
             Int32 i = 0;
             for(; i < packCount; i++) {
                 int inCount = m_zipStream.ReadInt32();
-                bool iscompress = m_zipStream.ReadBoolean();
+                bool isCompressed = m_zipStream.ReadBoolean();
                 // 读取Packet.
                 m_zipStream.Read(m_zipBuff, 0, inCount);
                 // 是否压缩过.
-                if(iscompress) {
+                if(isCompressed) {
                     int outCount = 0;
                     // 解压数据.
                     GZipInternal.DecompressInternal(m_zipBuff, inCount, ref m_baseBuff, ref outCount);

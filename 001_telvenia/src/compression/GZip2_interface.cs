@@ -45,7 +45,7 @@ namespace telvenia.compression
             get { return m_rootFolder; }
             set { m_rootFolder = value; }
         }
-        internal int GetRootFolderLengt() 
+        internal int GetRootFolderLength() 
         {
             if (string.IsNullOrEmpty(m_rootFolder)) return 0;
             if (m_rootFolder.EndsWith("\\")) return m_rootFolder.Length;

@@ -60,11 +60,11 @@ namespace telvenia.compression
             // 解压缩.
             int blockSize = 16384;
             int decompressedCount = 0;
-			int c = 1;
-			while(c > 0) {
+			int readCount = 1;
+			while(readCount > 0) {
 				try {
-					c = compressedzipStream.Read(_outData, decompressedCount, Math.Min(blockSize, _outData.Length - decompressedCount));
-					decompressedCount += c;
+					readCount = compressedzipStream.Read(_outData, decompressedCount, Math.Min(blockSize, _outData.Length - decompressedCount));
+					decompressedCount += readCount;
 					if(decompressedCount >= _outData.Length) break;
 				}
 				catch(Exception err) {
