@@ -625,7 +625,7 @@ namespace telvenia.compression
             {
                 telvenia.io.FileHelper.WriteFileVersion(m_zipStream, FILECODE, 2);
                 m_zipStream.Position = 512;
-                m_zipStream.Write((int)0);
+                m_zipStream.Write(0);
                 m_zipStream.Flush();
                 FileVersion = 2;
             }
