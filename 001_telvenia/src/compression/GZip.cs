@@ -654,8 +654,7 @@ namespace telvenia.compression
                 m_trans.Message = "不能访问该文件!";
                 return info;
             }
-			Int64 streamLength = fileStream.Length;
-			if(streamLength > FILEMAXIMUMLENGTH) {
+			if(fileStream.Length > FILEMAXIMUMLENGTH) {
 				fileStream.Close();
                 fileStream.Dispose();
 				fileStream = null;

@@ -135,8 +135,7 @@ namespace telvenia.compression
         }
         private void AddFileCore(string _file, string _originalPath)
         {
-            GZipFile file = new GZipFile(_file, _originalPath);
-            m_srcFiles.Add(file);
+            m_srcFiles.Add(new GZipFile(_file, _originalPath));
         }
         /// <summary>添加单个文件到压缩包</summary>
         public void AddFile(string _file) 
@@ -256,8 +255,7 @@ namespace telvenia.compression
                 else if (o is IndexOutOfRangeException)
                 {
                     IndexOutOfRangeException ex = (IndexOutOfRangeException)o;
-                    ProcessFileErrorEventArgs arg = new ProcessFileErrorEventArgs(ex.InnerException.Message);
-                    OnExtractError(arg);
+                    OnExtractError(new ProcessFileErrorEventArgs(ex.InnerException.Message));
                 }
             }
         }
@@ -494,8 +492,7 @@ namespace telvenia.compression
         }
         private void ThrowExtractError(string _message, string _file)
         {
-            ProcessFileErrorEventArgs arg = new ProcessFileErrorEventArgs(_message, _file);
-            m_worker.ReportProgress(0, arg);
+            m_worker.ReportProgress(0, new ProcessFileErrorEventArgs(_message, _file));
         }
         #endregion
         #region 公共函数
@@ -803,8 +800,7 @@ namespace telvenia.compression
             System.IO.FileStream fs;
             try { fs = new System.IO.FileStream(_file.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read); }
             catch { fs = null; m_err.Add(string.Format("文件（{0}）不可访问!", _file.FullName)); return null; }
-            long fileLength = fs.Length;
-            if (fileLength > FILEMAXIMUMLENGTH) { fs.Close(); fs.Dispose(); fs = null; m_err.Add("包文件长度超出处理范围!"); return null; }
+            if (fs.Length > FILEMAXIMUMLENGTH) { fs.Close(); fs.Dispose(); fs = null; m_err.Add("包文件长度超出处理范围!"); return null; }
             m_zipStream.Position = m_zipStream.Length;
             result.Length = fs.Length;
             result.Position = m_zipStream.Position;
