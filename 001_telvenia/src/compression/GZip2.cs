@@ -99,7 +99,7 @@ namespace telvenia.compression
         {
             get
             {
-                if (IsOpen) return FileVersion == 2;
+                if (IsOpen) return FileVersion == FILEVERSION;
                 return true;
             }
         }
@@ -191,7 +191,7 @@ namespace telvenia.compression
                 IsBusy = false;
                 return;
             }
-            if (FileVersion != 2)
+            if (FileVersion != FILEVERSION)
             {
                 m_err.Add("不能添加文件到旧版本的压缩包!");
                 IsBusy = false;
@@ -620,11 +620,11 @@ namespace telvenia.compression
             }
             else //空文件情况
             {
-                telvenia.io.FileHelper.WriteFileVersion(m_zipStream, FILECODE, 2);
+                telvenia.io.FileHelper.WriteFileVersion(m_zipStream, FILECODE, FILEVERSION);
                 m_zipStream.Position = 512;
                 m_zipStream.Write(0);
                 m_zipStream.Flush();
-                FileVersion = 2;
+                FileVersion = FILEVERSION;
             }
             m_zipFile = _zipFile;
         }
