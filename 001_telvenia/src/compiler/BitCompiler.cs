@@ -55,7 +55,7 @@ namespace telvenia.compiler {
             else if(_bufferSize > 32768)
                 _bufferSize = 32768;
 
-            byte[] _bs = this.GetBytes1(_expression, _bufferSize);
+            byte[] _bs = this.CompileTokens(_expression, _bufferSize);
             // When no token produced bytes, an expression longer than two characters is handed to
             // Bits.SpliteHex as a plain hex string.
             if(_bs == null || _bs.Length == 0) {
@@ -65,7 +65,7 @@ namespace telvenia.compiler {
             return _bs;
         }
 
-        internal byte[] GetBytes1(string _expression, int _bufferSize) {
+        internal byte[] CompileTokens(string _expression, int _bufferSize) {
             if(string.IsNullOrEmpty(_expression))
                 return null;
 
@@ -82,25 +82,25 @@ namespace telvenia.compiler {
                 // silently.
                 switch(this.GetFormat(_item)) {
                     case 1:
-                        _len = this.CompileA(_item, _buffer, _index);
+                        _len = this.CompileHexByte(_item, _buffer, _index);
                         break;
                     case 2:
-                        _len = this.CompileA2(_item, _buffer, _index);
+                        _len = this.CompileHexValue(_item, _buffer, _index);
                         break;
                     case 5:
-                        _len = this.CompileA5(_item, _buffer, _index);
+                        _len = this.CompileDecimalLiteral(_item, _buffer, _index);
                         break;
                     case 20:
-                        _len = this.CompileB(_item, _buffer, _index);
+                        _len = this.CompileDecimalInteger(_item, _buffer, _index);
                         break;
                     case 30:
-                        _len = this.CompileC(_item, _buffer, _index);
+                        _len = this.CompileText(_item, _buffer, _index);
                         break;
                     case 32:
-                        _len = this.CompileC2(_item, _buffer, _index);
+                        _len = this.CompileBcd(_item, _buffer, _index);
                         break;
                     case 40:
-                        _len = this.CompileD(_item, _buffer, _index);
+                        _len = this.CompilePlaceholder(_item, _buffer, _index);
                         break;
                 }
                 // A negative length means the token would not fit. Everything compiled so far is
@@ -286,13 +286,12 @@ namespace telvenia.compiler {
             return 0;
         }
 
-        private int CompileA(string s, byte[] _buffer, int _index) {
+        private int CompileHexByte(string s, byte[] _buffer, int _index) {
             if(_index >= _buffer.Length)
                 return -1;
 
             // A token of one or two hex digits always fits in a byte.
-            int _value = Convert.ToInt32(s, 16);
-            _buffer[_index] = (byte)_value;
+            _buffer[_index] = (byte)Convert.ToInt32(s, 16);
             return 1;
         }
 
@@ -300,7 +299,7 @@ namespace telvenia.compiler {
         /// Hex value with an optional byte length in parentheses, for example "1F(4)". With no
         /// length, the smallest length from GetByteLength is used.
         /// </summary>
-        private int CompileA2(string s, byte[] _buffer, int _index) {
+        private int CompileHexValue(string s, byte[] _buffer, int _index) {
             if(_index >= _buffer.Length)
                 return -1;
 
@@ -320,9 +319,9 @@ namespace telvenia.compiler {
                 int _offset = 0;
                 if(!BitConverter.IsLittleEndian)
                     _offset = _len - _bs.Length;
-                byte[] _tmp = new byte[_len];
-                Array.Copy(_bs, 0, _tmp, _offset, _bs.Length);
-                _bs = _tmp;
+                byte[] _padded = new byte[_len];
+                Array.Copy(_bs, 0, _padded, _offset, _bs.Length);
+                _bs = _padded;
             }
 
             if(_len > _buffer.Length - _index)
@@ -346,7 +345,7 @@ namespace telvenia.compiler {
         /// with 'm' the bytes from Bits.GetBytes for a decimal. When UseIEEE is false, the float
         /// and double bytes are reversed, independently of Endian.
         /// </summary>
-        private int CompileA5(string s, byte[] _buffer, int _index) {
+        private int CompileDecimalLiteral(string s, byte[] _buffer, int _index) {
             int _mode = 0;
             Match _m = Regex.Match(s, "\\d+(\\.\\d*)*");
             if(_m.Value.Length < s.Length) {
@@ -383,7 +382,7 @@ namespace telvenia.compiler {
         /// Decimal integer ending in 'r' with an optional length, for example "300r(2)". Only 1 to
         /// 18 digits are accepted, which keeps the value inside a long.
         /// </summary>
-        private int CompileB(string s, byte[] _buffer, int _index) {
+        private int CompileDecimalInteger(string s, byte[] _buffer, int _index) {
             MatchCollection _ms = Regex.Matches(s, "\\d+");
             long _value = Convert.ToInt64(_ms[0].Value);
             byte[] _bs = BitConverter.GetBytes(_value);
@@ -397,9 +396,9 @@ namespace telvenia.compiler {
                 int _offset = 0;
                 if(!BitConverter.IsLittleEndian)
                     _offset = _len - _bs.Length;
-                byte[] _tmp = new byte[_len];
-                Array.Copy(_bs, 0, _tmp, _offset, _bs.Length);
-                _bs = _tmp;
+                byte[] _padded = new byte[_len];
+                Array.Copy(_bs, 0, _padded, _offset, _bs.Length);
+                _bs = _padded;
             }
 
             if(_index + _bs.Length >= _buffer.Length)
@@ -425,7 +424,7 @@ namespace telvenia.compiler {
         /// and a trailing hex byte of one or two digits sets the padding. For example, {AB}(u8 20)
         /// gives 4 text bytes followed by four 0x20 bytes.
         /// </summary>
-        private int CompileC(string s, byte[] _buffer, int _index) {
+        private int CompileText(string s, byte[] _buffer, int _index) {
             Match _m = Regex.Match(s, "^\\{.+\\}");
             string _text = _m.Value.Substring(1, _m.Length - 2);
             // Whatever follows the closing brace is kept in s for the modifier parsing below.
@@ -471,11 +470,11 @@ namespace telvenia.compiler {
                 return -1;
 
             if(_len > _bs.Length) {
-                byte[] _tmp = new byte[_len];
-                Array.Copy(_bs, 0, _tmp, 0, _bs.Length);
+                byte[] _padded = new byte[_len];
+                Array.Copy(_bs, 0, _padded, 0, _bs.Length);
                 for(int i = _bs.Length; i < _len; i++)
-                    _tmp[i] = _fill;
-                _bs = _tmp;
+                    _padded[i] = _fill;
+                _bs = _padded;
             }
 
             // A fixed length shorter than the encoded text truncates it, and the remaining buffer
@@ -491,7 +490,7 @@ namespace telvenia.compiler {
         /// BCD digits in brackets with an optional length, for example "[1234]" giving 2 bytes.
         /// Without a length, an odd digit count rounds up, so 5 digits take 3 bytes.
         /// </summary>
-        private int CompileC2(string s, byte[] _buffer, int _index) {
+        private int CompileBcd(string s, byte[] _buffer, int _index) {
             Match _m = Regex.Match(s, "^\\[\\d+\\]");
             string _digits = _m.Value.Substring(1, _m.Length - 2);
             s = s.Remove(0, _digits.Length + 2);
@@ -524,9 +523,9 @@ namespace telvenia.compiler {
         /// from offset 0, so where they sit in the expression decides what they protect. Time
         /// fields read DateTime.Now separately for each placeholder and each part.
         /// </summary>
-        private int CompileD(string s, byte[] _buffer, int _index) {
+        private int CompilePlaceholder(string s, byte[] _buffer, int _index) {
             if(s.StartsWith("%rnd") || s.StartsWith("%incr") || s.StartsWith("%decr"))
-                return this.CompileD2(s, _buffer, _index);
+                return this.CompileRandom(s, _buffer, _index);
 
             uint _value = 0;
             byte[] _bs = null;
@@ -801,41 +800,40 @@ namespace telvenia.compiler {
         /// whole.fraction. Anything else is a byte length for an int, and an empty kind, "*" or "?"
         /// sizes the int from max.
         /// </summary>
-        private int CompileD2(string s, byte[] _buffer, int _index) {
-            string[] _ss = Regex.Split(s, "[\\(|\\)\\(|\\)|,]+");
+        private int CompileRandom(string s, byte[] _buffer, int _index) {
+            string[] _parts = Regex.Split(s, "[\\(|\\)\\(|\\)|,]+");
             // Separators merge, so "%rnd(1,5,)%" and "%rnd(1,5)%" both split into four parts; the
             // missing kind is the empty one.
-            if(_ss != null && _ss.Length == 4 && _ss[3] == "%")
-                _ss = new string[] { _ss[0], _ss[1], _ss[2], "", _ss[3] };
-            if(_ss == null || _ss.Length != 5)
+            if(_parts != null && _parts.Length == 4 && _parts[3] == "%")
+                _parts = new string[] { _parts[0], _parts[1], _parts[2], "", _parts[3] };
+            if(_parts == null || _parts.Length != 5)
                 return 0;
 
-            if(_ss[0] != "%rnd")
+            if(_parts[0] != "%rnd")
                 return 0;
 
-            if(_ss[3] == "f")
-                return this.CompileD2Float(_ss, _buffer, _index);
-            if(_ss[3] == "d")
-                return this.CompileD2Double(_ss, _buffer, _index);
-            if(_ss[3] == "t")
-                return this.CompileD2TinyDec(_ss, _buffer, _index);
-            return this.CompileD2Int(_ss, _buffer, _index);
+            if(_parts[3] == "f")
+                return this.CompileRandomFloat(_parts, _buffer, _index);
+            if(_parts[3] == "d")
+                return this.CompileRandomDouble(_parts, _buffer, _index);
+            if(_parts[3] == "t")
+                return this.CompileRandomTinyDec(_parts, _buffer, _index);
+            return this.CompileRandomInt(_parts, _buffer, _index);
         }
 
         /// <summary>
         /// Any exception yields 0, so a bad token writes nothing and does not stop compilation.
         /// </summary>
-        private int CompileD2Int(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomInt(string[] _parts, byte[] _buffer, int _index) {
             try {
-                int _min = Convert.ToInt32(_ss[1]);
-                int _max = Convert.ToInt32(_ss[2]);
-                int _value = RandomAssist.GetInt32(_min, _max);
-                byte[] _bs = BitConverter.GetBytes(_value);
+                int _min = Convert.ToInt32(_parts[1]);
+                int _max = Convert.ToInt32(_parts[2]);
+                byte[] _bs = BitConverter.GetBytes(RandomAssist.GetInt32(_min, _max));
                 int _len;
-                if(string.IsNullOrEmpty(_ss[3]) || _ss[3] == "*" || _ss[3] == "?")
+                if(string.IsNullOrEmpty(_parts[3]) || _parts[3] == "*" || _parts[3] == "?")
                     _len = this.GetByteLength(_max);
                 else
-                    _len = Convert.ToInt32(_ss[3]);
+                    _len = Convert.ToInt32(_parts[3]);
 
                 if(m_reverse)
                     Array.Reverse(_bs);
@@ -851,14 +849,13 @@ namespace telvenia.compiler {
             }
         }
 
-        private int CompileD2Float(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomFloat(string[] _parts, byte[] _buffer, int _index) {
             try {
                 // Bounds are parsed as integers even for float output, so "1.5" throws and the
                 // token writes nothing.
-                float _min = Convert.ToInt32(_ss[1]);
-                float _max = Convert.ToInt32(_ss[2]);
-                float _value = Convert.ToSingle(RandomAssist.GetDouble(_min, _max));
-                byte[] _bs = BitConverter.GetBytes(_value);
+                float _min = Convert.ToInt32(_parts[1]);
+                float _max = Convert.ToInt32(_parts[2]);
+                byte[] _bs = BitConverter.GetBytes(Convert.ToSingle(RandomAssist.GetDouble(_min, _max)));
                 // Float and double are copied in machine byte order, and Endian is not applied.
                 Buffer.BlockCopy(_bs, 0, _buffer, _index, 4);
                 return 4;
@@ -867,12 +864,11 @@ namespace telvenia.compiler {
             }
         }
 
-        private int CompileD2Double(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomDouble(string[] _parts, byte[] _buffer, int _index) {
             try {
-                double _min = Convert.ToInt32(_ss[1]);
-                double _max = Convert.ToInt32(_ss[2]);
-                double _value = RandomAssist.GetDouble(_min, _max);
-                byte[] _bs = BitConverter.GetBytes(_value);
+                double _min = Convert.ToInt32(_parts[1]);
+                double _max = Convert.ToInt32(_parts[2]);
+                byte[] _bs = BitConverter.GetBytes(RandomAssist.GetDouble(_min, _max));
                 Buffer.BlockCopy(_bs, 0, _buffer, _index, 8);
                 return 8;
             } catch {
@@ -884,10 +880,10 @@ namespace telvenia.compiler {
         /// The whole part is limited to 0..255 and the fraction to 0..99. For example, bounds 300
         /// and 20 become 44 and 20.
         /// </summary>
-        private int CompileD2TinyDec(string[] _ss, byte[] _buffer, int _index) {
+        private int CompileRandomTinyDec(string[] _parts, byte[] _buffer, int _index) {
             try {
-                int _min = Convert.ToInt32(_ss[1]) & 255;
-                int _max = Convert.ToInt32(_ss[2]) & 255;
+                int _min = Convert.ToInt32(_parts[1]) & 255;
+                int _max = Convert.ToInt32(_parts[2]) & 255;
                 int _whole = RandomAssist.GetInt32(_min, _max);
                 int _fraction = RandomAssist.GetInt32(0, 99);
                 _buffer[_index] = (byte)_whole;

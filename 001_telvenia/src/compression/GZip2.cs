@@ -7,7 +7,7 @@ using System.IO;
 namespace telvenia.compression
 {
     //内部使用胶囊对象
-    internal enum Action1 
+    internal enum JobAction 
     {
         None,
         AddFileList,
@@ -22,7 +22,7 @@ namespace telvenia.compression
     public class GZip2
     {
         private telvenia.util.Exception2 m_err;
-        private BackgroundWorker m_work1 = null;
+        private BackgroundWorker m_worker = null;
         private List<GZipFile> m_srcFiles;
         private List<GZipFile> m_files;
         private string m_zipFile;
@@ -56,11 +56,11 @@ namespace telvenia.compression
         #region 构造函数
         public GZip2()
         {
-            m_work1 = new BackgroundWorker();
-            m_work1.WorkerReportsProgress = true;
-            m_work1.DoWork +=new DoWorkEventHandler(work1_DoWork);
-            m_work1.ProgressChanged +=new ProgressChangedEventHandler(work1_ProgressChanged);
-            m_work1.RunWorkerCompleted +=new RunWorkerCompletedEventHandler(work1_RunWorkerCompleted);
+            m_worker = new BackgroundWorker();
+            m_worker.WorkerReportsProgress = true;
+            m_worker.DoWork +=new DoWorkEventHandler(worker_DoWork);
+            m_worker.ProgressChanged +=new ProgressChangedEventHandler(worker_ProgressChanged);
+            m_worker.RunWorkerCompleted +=new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             m_srcFiles = new List<GZipFile>();
             m_files = new List<GZipFile>();
             m_zipStream = new telvenia.io.FileStream();
@@ -99,44 +99,43 @@ namespace telvenia.compression
         {
             get
             {
-                if (IsOpen) return FileVersion == 2;
+                if (IsOpen) return FileVersion == FILEVERSION;
                 return true;
             }
         }
         public bool IsBusy { get; private set; }
         public int ReportingProgressInternal { get; set; }
-        private bool AllowThrowEvent(DateTime _now)
+        private bool AllowThrowEvent(DateTime _lastEventTime)
         {
             if (ReportingProgressInternal <= 0) return true;
-            if ((DateTime.Now - _now).TotalSeconds >= ReportingProgressInternal) return true;
+            if ((DateTime.Now - _lastEventTime).TotalSeconds >= ReportingProgressInternal) return true;
             return false;
         }
         private bool ThrowEventCore(ProcessFileEventArgs _arg)
         {
-            _arg.State = m_st1;
+            _arg.State = m_state;
             if (AllowThrowEvent(m_eventTime))
             {
                 m_eventTime = DateTime.Now;
-                m_work1.ReportProgress(0, _arg.Clone());
+                m_worker.ReportProgress(0, _arg.Clone());
                 return true;
             }
             return false;
         }
         private bool ThrowEventCore(ProcessFileEventArgs _arg, DateTime _time)
         {
-            _arg.State = m_st1;
+            _arg.State = m_state;
             if (AllowThrowEvent(_time))
             {
                 m_eventTime = DateTime.Now;
-                m_work1.ReportProgress(0, _arg.Clone());
+                m_worker.ReportProgress(0, _arg.Clone());
                 return true;
             }
             return false;
         }
         private void AddFileCore(string _file, string _originalPath)
         {
-            GZipFile file = new GZipFile(_file, _originalPath);
-            m_srcFiles.Add(file);
+            m_srcFiles.Add(new GZipFile(_file, _originalPath));
         }
         /// <summary>添加单个文件到压缩包</summary>
         public void AddFile(string _file) 
@@ -144,8 +143,8 @@ namespace telvenia.compression
             if (this.IsBusy) return;
             if (!IsOpen) return;
             IsBusy = true;
-            Tran1 tran = new Tran1AddFiles(new string[] { _file });
-            m_work1.RunWorkerAsync(tran);
+            WorkerJob job = new AddFilesJob(new string[] { _file });
+            m_worker.RunWorkerAsync(job);
         }
         /// <summary>添加多个文件到压缩包</summary>
         public void AddFiles(string[] _files) 
@@ -161,8 +160,8 @@ namespace telvenia.compression
             if (this.IsBusy) return;
             if (!IsOpen) return;
             IsBusy = true;
-            Tran1 tran = new Tran1AddFiles(_files, _saveFolderName, _containsChildFolders);
-            m_work1.RunWorkerAsync(tran);
+            WorkerJob job = new AddFilesJob(_files, _saveFolderName, _containsChildFolders);
+            m_worker.RunWorkerAsync(job);
         }
         /// <summary> 添加文件夹下的所有文件到压缩包（含子文件夹） </summary>
         /// <param name="_folder">添加的目标文件目录</param>
@@ -180,8 +179,8 @@ namespace telvenia.compression
             if (this.IsBusy) return;
             if (!IsOpen) return;
             IsBusy = true;
-            Tran1 tran = new Tran1AddFiles(new string[] { _folder }, _saveFolderName, _containsChildFolders);
-            m_work1.RunWorkerAsync(tran);
+            WorkerJob job = new AddFilesJob(new string[] { _folder }, _saveFolderName, _containsChildFolders);
+            m_worker.RunWorkerAsync(job);
         }
         /// <summary> 压缩文件 </summary>
         public void Compress()
@@ -192,15 +191,15 @@ namespace telvenia.compression
                 IsBusy = false;
                 return;
             }
-            if (FileVersion != 2)
+            if (FileVersion != FILEVERSION)
             {
                 m_err.Add("不能添加文件到旧版本的压缩包!");
                 IsBusy = false;
                 return;
             }
             IsBusy = true;
-            Tran1 tran = new Tran1Packaging(null);
-            m_work1.RunWorkerAsync(tran);
+            WorkerJob job = new PackagingJob(null);
+            m_worker.RunWorkerAsync(job);
         }
         /// <summary>
         /// 压缩文件到目标文件
@@ -229,8 +228,8 @@ namespace telvenia.compression
             Compress();
         }
         #endregion
-        #region m_work1处理
-        private void work1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        #region m_worker处理
+        private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             IsBusy = false;
             if (e.Error != null)
@@ -256,19 +255,18 @@ namespace telvenia.compression
                 else if (o is IndexOutOfRangeException)
                 {
                     IndexOutOfRangeException ex = (IndexOutOfRangeException)o;
-                    ProcessFileErrorEventArgs arg = new ProcessFileErrorEventArgs(ex.InnerException.Message);
-                    OnExtractError(arg);
+                    OnExtractError(new ProcessFileErrorEventArgs(ex.InnerException.Message));
                 }
             }
         }
-        private void work1_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             if (e.UserState != null)
             {
                 if (e.UserState is ProcessFileEventArgs)
                 {
                     ProcessFileEventArgs arg = (ProcessFileEventArgs)e.UserState;
-                    arg.SetState(m_st1);
+                    arg.SetState(m_state);
                     if (arg is AddFileEventArgs)
                         this.OnReportingAddFileProgress((AddFileEventArgs)arg);
                     else if (arg is CompressFileEventArgs)
@@ -283,59 +281,59 @@ namespace telvenia.compression
                 }
             }
         }
-        private void work1_DoWork(object sender, DoWorkEventArgs e)
+        private void worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            Tran1 tran = (Tran1)e.Argument;
+            WorkerJob job = (WorkerJob)e.Argument;
             ProcessFileEventArgs arg = null;
             IsBusy = true;
-            m_st1 = telvenia.util.State.Running;
-            if (tran.Action == Action1.AddFileList)
-                arg = AsyncAddFileList((Tran1AddFiles)tran);
-            else if (tran.Action == Action1.Packaging)
+            m_state = telvenia.util.State.Running;
+            if (job.Action == JobAction.AddFileList)
+                arg = AsyncAddFileList((AddFilesJob)job);
+            else if (job.Action == JobAction.Packaging)
                 arg = AsyncCompressFiles();
-            else if (tran.Action == Action1.Extract)
-                arg = AsyncExtractFiles((Tran1Extract)tran);
+            else if (job.Action == JobAction.Extract)
+                arg = AsyncExtractFiles((ExtractJob)job);
             else
-                m_st1 = telvenia.util.State.None;
-            if (arg != null) arg.SetState(m_st1);
-            m_st1 = telvenia.util.State.None;
+                m_state = telvenia.util.State.None;
+            if (arg != null) arg.SetState(m_state);
+            m_state = telvenia.util.State.None;
             e.Result = arg;
         }
         private bool IsPaused()
         {
-            if (m_st1 == telvenia.util.State.PauseRequest) m_st1 = telvenia.util.State.Paused;
-            return m_st1 == telvenia.util.State.Paused;
+            if (m_state == telvenia.util.State.PauseRequest) m_state = telvenia.util.State.Paused;
+            return m_state == telvenia.util.State.Paused;
         }
         private bool IsAbort()
         {
-            if (m_st1 == telvenia.util.State.AbortRequest || m_st1 == telvenia.util.State.StopRequest)
-                m_st1 = telvenia.util.State.Aborted;
-            return m_st1 == telvenia.util.State.Aborted;
+            if (m_state == telvenia.util.State.AbortRequest || m_state == telvenia.util.State.StopRequest)
+                m_state = telvenia.util.State.Aborted;
+            return m_state == telvenia.util.State.Aborted;
         }
         #region 添加文件列表
-        private ProcessFileEventArgs AsyncAddFileList(Tran1AddFiles _tran)
+        private ProcessFileEventArgs AsyncAddFileList(AddFilesJob _job)
         {
             this.m_eventTime = DateTime.Now.AddDays(-1);
-            System.IO.SearchOption so = _tran.ContainsChildFolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
+            System.IO.SearchOption searchOption = _job.ContainsChildFolders ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
             string folderPath;
             string[] subFiles;
             AddFileEventArgs arg= new AddFileEventArgs("",0,0,0,0);
             folderPath = "";
             DateTime allowTime = DateTime.Now;
-            int subFilesCount = _tran.Files.Length;
+            int listCount = _job.Files.Length;
             int fileCount = 0,oldCount = m_srcFiles.Count;
-            arg.Count = subFilesCount;
-            arg.ListCount = subFilesCount;
+            arg.Count = listCount;
+            arg.ListCount = listCount;
             string file = null;
             int k = 0;
-            while (k < subFilesCount)
+            while (k < listCount)
             {
                 if (IsPaused())
                 {
                     System.Threading.Thread.Sleep(1000);continue;
                 }
                 if (IsAbort()) break;
-                file = _tran.Files[k];
+                file = _job.Files[k];
                 arg.Index = k+1;
                 arg.ListIndex = k+1;
                 if (System.IO.File.Exists(file))
@@ -346,26 +344,26 @@ namespace telvenia.compression
                 }
                 else if (System.IO.Directory.Exists(file))
                 {
-                    if (_tran.SaveFolderName)
+                    if (_job.SaveFolderName)
                         folderPath = telvenia.io.FileHelper.GetFilePath(file);
-                    subFiles = System.IO.Directory.GetFiles(file, "*.*", so);
-                    int sfile1 = 0;
+                    subFiles = System.IO.Directory.GetFiles(file, "*.*", searchOption);
+                    int subFileIndex = 0;
                     fileCount = (subFiles != null) ? subFiles.Length : 0;
-                    while (sfile1 < fileCount)
+                    while (subFileIndex < fileCount)
                     {
                         if (IsPaused()) { System.Threading.Thread.Sleep(500); continue; }
                         if (IsAbort()) break;
-                        file = subFiles[sfile1];
+                        file = subFiles[subFileIndex];
                         AddFileCore(file, folderPath);
                         arg.File = file;
                         arg.FileCount = m_srcFiles.Count - oldCount;
                         ThrowEventCore(arg);
-                        sfile1++;
+                        subFileIndex++;
                     }
                 }
                 k++;
             }
-            if (m_st1 == telvenia.util.State.Running) m_st1 = telvenia.util.State.Completed; 
+            if (m_state == telvenia.util.State.Running) m_state = telvenia.util.State.Completed; 
             return arg;
         }
         #endregion
@@ -375,7 +373,7 @@ namespace telvenia.compression
             this.m_eventTime = DateTime.Now;
             int fileCount = m_srcFiles.Count;
             int k;
-            GZipFile file, r;
+            GZipFile file, packedFile;
             CompressFileEventArgs arg = new CompressFileEventArgs();
             arg.ListCount = fileCount;
             k = 0;
@@ -387,23 +385,23 @@ namespace telvenia.compression
                 arg.File = file.FullName;
                 arg.ListIndex = k+1;
                 ThrowEventCore(arg);
-                r = WriteFileCore(file, arg);
-                if (r != null) m_files.Add(r);
+                packedFile = WriteFileCore(file, arg);
+                if (packedFile != null) m_files.Add(packedFile);
                 k++;
             }
             m_srcFiles.RemoveRange(0, k);
-            if (m_st1 == telvenia.util.State.Running) m_st1 = telvenia.util.State.Completed; 
+            if (m_state == telvenia.util.State.Running) m_state = telvenia.util.State.Completed; 
             return arg;
         }
         #endregion
         #region 解包文件列表
-        private ProcessFileEventArgs AsyncExtractFiles(Tran1Extract _tran)
+        private ProcessFileEventArgs AsyncExtractFiles(ExtractJob _job)
         {
             ExtractFileEventArgs arg = new ExtractFileEventArgs();
-            List<GZipFile> files = GetExtractFileList(_tran);
+            List<GZipFile> files = GetExtractFileList(_job);
             if (files == null || files.Count == 0)
             {
-                m_st1 = telvenia.util.State.Completed;
+                m_state = telvenia.util.State.Completed;
                 return arg;
             }
             int k=0;
@@ -411,7 +409,7 @@ namespace telvenia.compression
             string path, dest;
             bool result;
             int errorCount = 0;
-            path = _tran.Path;
+            path = _job.Path;
             if (!path.EndsWith("\\")) path = path + "\\";
             arg.ListCount = files.Count;
             while (k < files.Count)
@@ -431,7 +429,7 @@ namespace telvenia.compression
                 arg.File = dest;
                 arg.ListIndex = k + 1;
                 ThrowEventCore(arg);
-                result = ReadFileCore(file, dest, _tran.Replace, arg);
+                result = ReadFileCore(file, dest, _job.Replace, arg);
                 if (result)
                 {
                     k++; errorCount = 0;
@@ -446,18 +444,18 @@ namespace telvenia.compression
                     }
                     else if (m_operateOnError == Operate.Pause)
                     {
-                        m_st1 = telvenia.util.State.Paused; errorCount = 0;
+                        m_state = telvenia.util.State.Paused; errorCount = 0;
                         ThrowExtractError(this.ErrorMessage, file.FullName);
                     }
                     else if (m_operateOnError == Operate.Abort)
                     {
-                        m_st1 = telvenia.util.State.Aborted; errorCount = 0;
+                        m_state = telvenia.util.State.Aborted; errorCount = 0;
                         break;
                     }
                 }
 
             }
-            if (m_st1 == telvenia.util.State.Running) m_st1 = telvenia.util.State.Completed;
+            if (m_state == telvenia.util.State.Running) m_state = telvenia.util.State.Completed;
             return arg;
         }
         private static bool IsInsideFolder(string _folder, string _file)
@@ -472,11 +470,11 @@ namespace telvenia.compression
             if (!root.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) root += System.IO.Path.DirectorySeparatorChar;
             return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
         }
-        private List<GZipFile> GetExtractFileList(Tran1Extract _tran)
+        private List<GZipFile> GetExtractFileList(ExtractJob _job)
         {
-            if (_tran.Files == null || _tran.Files.Length == 0) return m_files;
+            if (_job.Files == null || _job.Files.Length == 0) return m_files;
             List<GZipFile> lst = new List<GZipFile>();
-            foreach (string f in _tran.Files)
+            foreach (string f in _job.Files)
             {
                 int k = FindFile(f);
                 if (k >= 0) lst.Add(m_files[k]);
@@ -489,13 +487,12 @@ namespace telvenia.compression
             if (AllowThrowEvent(this.m_eventTime))
             {
                 m_eventTime = DateTime.Now;
-                m_work1.ReportProgress(0, _arg.Clone());
+                m_worker.ReportProgress(0, _arg.Clone());
             }
         }
         private void ThrowExtractError(string _message, string _file)
         {
-            ProcessFileErrorEventArgs arg = new ProcessFileErrorEventArgs(_message, _file);
-            m_work1.ReportProgress(0, arg);
+            m_worker.ReportProgress(0, new ProcessFileErrorEventArgs(_message, _file));
         }
         #endregion
         #region 公共函数
@@ -540,18 +537,18 @@ namespace telvenia.compression
         public long FileCompressedLength { get { return m_filesZipLength; } }
         public void Pause()
         {
-            if (m_st1 == telvenia.util.State.Running)
-                m_st1 = telvenia.util.State.PauseRequest;
+            if (m_state == telvenia.util.State.Running)
+                m_state = telvenia.util.State.PauseRequest;
         }
         public void Resume()
         {
-            if (m_st1 == telvenia.util.State.PauseRequest || m_st1 == telvenia.util.State.Paused)
-                m_st1 = telvenia.util.State.Running;
+            if (m_state == telvenia.util.State.PauseRequest || m_state == telvenia.util.State.Paused)
+                m_state = telvenia.util.State.Running;
         }
         public void Stop()
         {
-            if (m_st1 == telvenia.util.State.Running || m_st1 == telvenia.util.State.PauseRequest || m_st1 == telvenia.util.State.Paused)
-                m_st1 = telvenia.util.State.AbortRequest;
+            if (m_state == telvenia.util.State.Running || m_state == telvenia.util.State.PauseRequest || m_state == telvenia.util.State.Paused)
+                m_state = telvenia.util.State.AbortRequest;
         }
         public void ExtractAll(string _destFolder)
         {
@@ -562,10 +559,10 @@ namespace telvenia.compression
             if (m_files.Count == 0) return;
             if (!telvenia.io.FileHelper.CreateFolder(_destFolder)) return;
             m_err.Add();
-            Tran1Extract tran = new Tran1Extract(_destFolder, _replace, null);
-            m_st1 = telvenia.util.State.Running;
+            ExtractJob job = new ExtractJob(_destFolder, _replace, null);
+            m_state = telvenia.util.State.Running;
             IsBusy = true;
-            m_work1.RunWorkerAsync(tran);
+            m_worker.RunWorkerAsync(job);
         }
         public void ExtractFile(string _file, string _destFolder)
         {
@@ -583,9 +580,9 @@ namespace telvenia.compression
         {
             if (m_files.Count == 0) return;
             if (!telvenia.io.FileHelper.CreateFolder(_destFolder)) return;
-            Tran1Extract tran = new Tran1Extract(_destFolder, _replace, _files);
+            ExtractJob job = new ExtractJob(_destFolder, _replace, _files);
             IsBusy = true;
-            m_work1.RunWorkerAsync(tran);
+            m_worker.RunWorkerAsync(job);
         }
         public void Close() 
         {
@@ -623,24 +620,24 @@ namespace telvenia.compression
             }
             else //空文件情况
             {
-                telvenia.io.FileHelper.WriteFileVersion(m_zipStream, FILECODE, 2);
+                telvenia.io.FileHelper.WriteFileVersion(m_zipStream, FILECODE, FILEVERSION);
                 m_zipStream.Position = 512;
-                m_zipStream.Write((int)0);
+                m_zipStream.Write(0);
                 m_zipStream.Flush();
-                FileVersion = 2;
+                FileVersion = FILEVERSION;
             }
             m_zipFile = _zipFile;
         }
         #region 打开包文件
         private void ReadFileListV1() 
         {
-            int fileCount, subFileCount;
-            int ppacket, packetLength;
+            int fileCount, packetCount;
+            int packetIndex, packetLength;
             GZipFile info;
 
             m_zipStream.Position = 512;
             fileCount = m_zipStream.ReadInt32();
-            for (int knt = 0; knt < fileCount; knt++)
+            for (int fileIndex = 0; fileIndex < fileCount; fileIndex++)
             {
                 info = new GZipFile();
                 info.Position = m_zipStream.Position;
@@ -652,8 +649,8 @@ namespace telvenia.compression
                 m_zipStream.Skip(8);
                 info.DataPosition = m_zipStream.Position;
                 m_files.Add(info);
-                subFileCount = m_zipStream.ReadInt32();
-                for (ppacket = 0; ppacket < subFileCount; ppacket++)
+                packetCount = m_zipStream.ReadInt32();
+                for (packetIndex = 0; packetIndex < packetCount; packetIndex++)
                 {
                     packetLength = m_zipStream.ReadInt32();
                     packetLength += 1;
@@ -661,19 +658,19 @@ namespace telvenia.compression
                 }
             }
             m_zipFileCount = m_files.Count;
-            for (int k1 = 0; k1 < m_zipFileCount; k1++)
+            for (int i = 0; i < m_zipFileCount; i++)
             {
-                m_filesOriLength += m_files[k1].Length;
-                m_filesZipLength += m_files[k1].CompressedLength;
+                m_filesOriLength += m_files[i].Length;
+                m_filesZipLength += m_files[i].CompressedLength;
             }
         }
         private void ReadFileListV2()
         {
             m_zipStream.Position = 512;
             int fileCount = m_zipStream.ReadInt32();
-            for (int knt = 0; knt < fileCount; knt++)
+            for (int fileIndex = 0; fileIndex < fileCount; fileIndex++)
             {
-                int subFileCount, ppacket, packetLength;
+                int packetCount, packetIndex, packetLength;
                 GZipFile info = new GZipFile();
                 info.Position = m_zipStream.Position;
                 info.Name = m_zipStream.ReadString();
@@ -686,8 +683,8 @@ namespace telvenia.compression
                 m_zipStream.Skip(8);
                 info.DataPosition = m_zipStream.Position;
                 m_files.Add(info);
-                subFileCount = m_zipStream.ReadInt32();
-                for (ppacket = 0; ppacket < subFileCount; ppacket++)
+                packetCount = m_zipStream.ReadInt32();
+                for (packetIndex = 0; packetIndex < packetCount; packetIndex++)
                 {
                     packetLength = m_zipStream.ReadInt32();
                     packetLength += 1;
@@ -695,10 +692,10 @@ namespace telvenia.compression
                 }
             }
             m_zipFileCount = m_files.Count;
-            for (int k1 = 0; k1 < m_zipFileCount; k1++)
+            for (int i = 0; i < m_zipFileCount; i++)
             {
-                m_filesOriLength += m_files[k1].Length;
-                m_filesZipLength += m_files[k1].CompressedLength;
+                m_filesOriLength += m_files[i].Length;
+                m_filesZipLength += m_files[i].CompressedLength;
             }
         }
         #endregion
@@ -727,14 +724,14 @@ namespace telvenia.compression
                 catch (Exception ex) { m_err.Add("写文件失败!\n" + ex.Message); return false; }
             }
             DateTime allowTime = DateTime.Now;
-            int test = 0;
+            int decompressedLength = 0;
             System.IO.FileStream fs;
             try { fs = new System.IO.FileStream(_destFile, System.IO.FileMode.Create); }
             catch (Exception ex) { m_err.Add("写文件失败!\n" + ex.Message); return false; }
             m_zipStream.Position = _info.DataPosition;
-            int fileCount = m_zipStream.ReadInt32();
-            _arg.Count = fileCount;
-            for (int k=0;k<fileCount;k++)
+            int packetCount = m_zipStream.ReadInt32();
+            _arg.Count = packetCount;
+            for (int k=0;k<packetCount;k++)
             {
                 _arg.Index = k;
                 if (k > 0)
@@ -742,21 +739,21 @@ namespace telvenia.compression
                     if (ThrowEventCore(_arg, allowTime)) allowTime = DateTime.Now;
                 }
                 int packetLength = m_zipStream.ReadInt32();
-                bool compress = m_zipStream.ReadBoolean();
+                bool isCompressed = m_zipStream.ReadBoolean();
                 m_zipStream.Read(m_zipBuff, 0, packetLength);
-                if (compress)
+                if (isCompressed)
                 {
-                    test = 0;
-                    GZipInternal.DecompressInternal(m_zipBuff, packetLength, ref m_baseBuff, ref test);
-                    if (test > 0)
+                    decompressedLength = 0;
+                    GZipInternal.DecompressInternal(m_zipBuff, packetLength, ref m_baseBuff, ref decompressedLength);
+                    if (decompressedLength > 0)
                     {
-                        fs.Write(m_baseBuff, 0, test);
+                        fs.Write(m_baseBuff, 0, decompressedLength);
                         fs.Flush();
                     }
                     else
                     {
                         m_err.Add("数据解压缩失败!");
-                        test = -1; break;
+                        decompressedLength = -1; break;
                     }
                 }
                 else
@@ -768,7 +765,7 @@ namespace telvenia.compression
             fs.Close();
             fs.Dispose();
             fs = null;
-            if (test >= 0)
+            if (decompressedLength >= 0)
             {
                 System.IO.FileInfo info = new System.IO.FileInfo(_destFile);
                 info.CreationTime = _info.CreateTime;
@@ -803,8 +800,7 @@ namespace telvenia.compression
             System.IO.FileStream fs;
             try { fs = new System.IO.FileStream(_file.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read); }
             catch { fs = null; m_err.Add(string.Format("文件（{0}）不可访问!", _file.FullName)); return null; }
-            long fileLength = fs.Length;
-            if (fileLength > FILEMAXIMUMLENGTH) { fs.Close(); fs.Dispose(); fs = null; m_err.Add("包文件长度超出处理范围!"); return null; }
+            if (fs.Length > FILEMAXIMUMLENGTH) { fs.Close(); fs.Dispose(); fs = null; m_err.Add("包文件长度超出处理范围!"); return null; }
             m_zipStream.Position = m_zipStream.Length;
             result.Length = fs.Length;
             result.Position = m_zipStream.Position;
@@ -819,12 +815,12 @@ namespace telvenia.compression
             int packetCount = (int)telvenia.util.MathEx.DivisionCeiling(fs.Length, (long)PACKETLENGTH);
             m_zipStream.Write(packetCount);
             _arg.Count = packetCount;
-            int ppacket = 0,outLength;
+            int packetIndex = 0,outLength;
             long sumLength = 0;
-            while (ppacket < packetCount)
+            while (packetIndex < packetCount)
             {
-                _arg.Index = ppacket;
-                if (ppacket > 0)
+                _arg.Index = packetIndex;
+                if (packetIndex > 0)
                 {
                     if (ThrowEventCore(_arg, allowTime)) allowTime = DateTime.Now;
                 }
@@ -844,7 +840,7 @@ namespace telvenia.compression
                     m_zipStream.Write(false);
                     m_zipStream.Write(m_baseBuff, 0, packetLength);
                 }
-                ppacket++;
+                packetIndex++;
             }
             m_zipStream.Position = result.DataPosition;
             m_zipStream.Skip(-16);
@@ -869,7 +865,7 @@ namespace telvenia.compression
         private const int FILEMAXIMUMCOUNT = 10000;
         private const int PACKETLENGTH = 8 * 1024 * 1024;
         private byte[] m_baseBuff, m_zipBuff;
-        private telvenia.util.State m_st1;
+        private telvenia.util.State m_state;
         DateTime m_eventTime;
     }
 }
