@@ -35,20 +35,20 @@ namespace telvenia.security
             Init();
 
             int index = RandomAssist.GetInt32(5, 60);
-            char[] chars = GetRandChars(index);
-            byte[] inStr = Encoding.UTF8.GetBytes(_str);
+            char[] chars = GetRotatedChars(index);
+            byte[] inBytes = Encoding.UTF8.GetBytes(_str);
 
             #region -- 校验位的计算 --
-            int iNum = 0;
-            iNum = index;
-            foreach (byte _b in inStr)
+            int checksum = 0;
+            checksum = index;
+            foreach (byte _b in inBytes)
             {
-                iNum ^= _b;
+                checksum ^= _b;
             }
-            byte[] temp = new byte[inStr.Length + 1];
-            Buffer.BlockCopy(inStr, 0, temp, 0, inStr.Length);
-            temp[temp.Length - 1] = (byte)iNum;
-            inStr = temp; temp = null;
+            byte[] temp = new byte[inBytes.Length + 1];
+            Buffer.BlockCopy(inBytes, 0, temp, 0, inBytes.Length);
+            temp[temp.Length - 1] = (byte)checksum;
+            inBytes = temp; temp = null;
             #endregion
 
             List<char> outList = new List<char>();
@@ -59,13 +59,13 @@ namespace telvenia.security
 
             outList.Add(m_chars[index]);	//把随机种子计算器的潜藏的那个头添加到第一个加密字符
 
-            for (int i = 0; i < inStr.Length; i++)
+            for (int i = 0; i < inBytes.Length; i++)
             {
                 if (valb > 0)
                 {
                     val <<= 8;
                 }
-                val += inStr[i];
+                val += inBytes[i];
                 valb += 8;
                 while (valb >= 6)
                 {
@@ -113,8 +113,8 @@ namespace telvenia.security
             Init();
 
             int index = m_chars.FindIndex(value => value == _str[0]);
-            List<char> tempChars = new List<char>();
-            tempChars.AddRange(GetRandChars(index));
+            List<char> rotatedChars = new List<char>();
+            rotatedChars.AddRange(GetRotatedChars(index));
             
             char[] chars = _str.Substring(1).ToCharArray();
             List<byte> outList = new List<byte>();
@@ -122,11 +122,11 @@ namespace telvenia.security
             int val = 0;
             int offset;
             int valb = 0;
-            int len;
+            int decodedByte;
 
-            foreach (char _c1 in chars)
+            foreach (char _char in chars)
             {
-                offset = tempChars.FindIndex(value => value == _c1);
+                offset = rotatedChars.FindIndex(value => value == _char);
                 if (offset < 0) continue;
 
                 if (valb > 0) val <<= 6;
@@ -138,31 +138,31 @@ namespace telvenia.security
                     valb -= 8;
                     if (valb > 0)
                     {
-                        len = val >> valb;
+                        decodedByte = val >> valb;
                         val &= m_mask[valb - 1];
                     }
                     else
                     {
-                        len = val;
+                        decodedByte = val;
                         val = 0;
                     }
 
-                    outList.Add((byte)len);
+                    outList.Add((byte)decodedByte);
                 }
             }
 
-            tempChars.Clear();
-            tempChars = null;
+            rotatedChars.Clear();
+            rotatedChars = null;
 
             if (outList.Count == 0) return string.Empty;
 
-            int iNum = 0;
-            iNum = index;
+            int checksum = 0;
+            checksum = index;
             for (int _i = 0; _i < outList.Count - 1; _i++)
             {
-                iNum ^= outList[_i];
+                checksum ^= outList[_i];
             }
-            if (iNum != outList[outList.Count - 1]) return string.Empty;
+            if (checksum != outList[outList.Count - 1]) return string.Empty;
 
             outList.RemoveAt(outList.Count - 1);
             return Encoding.UTF8.GetString(outList.ToArray());
@@ -194,18 +194,18 @@ namespace telvenia.security
             m_mask = new int[] { 1, 3, 7, 15, 31, 63, 127, 255 };
         }
 
-        private static char[] GetRandChars(int _index)
+        private static char[] GetRotatedChars(int _index)
         {
             if (m_chars == null || m_chars.Count == 0) Init();
 
             if (_index >= m_chars.Count) _index %= m_chars.Count;
             if (_index <= 0) return m_chars.ToArray();
 
-            char[] newC = new char[m_chars.Count];
-            m_chars.CopyTo(_index, newC, 0, m_chars.Count - _index);
-            m_chars.CopyTo(0, newC, m_chars.Count - _index, _index);
+            char[] rotatedChars = new char[m_chars.Count];
+            m_chars.CopyTo(_index, rotatedChars, 0, m_chars.Count - _index);
+            m_chars.CopyTo(0, rotatedChars, m_chars.Count - _index, _index);
 
-            return newC;
+            return rotatedChars;
         }
         #endregion
     }

@@ -55,24 +55,24 @@ namespace telvenia.security
             if (_containCount < 0) return 0;
             if (_count > 0 && _containCount > _count) _containCount = _count;
 
-            ushort cc16 = 0xffff;
+            ushort crc = 0xffff;
 
             int _end = _startIndex + _containCount;
             for (int _i = _startIndex; _i < _end; _i++)
             {
-                cc16 ^= _data[_i];
+                crc ^= _data[_i];
                 for (int _j = 0; _j < 8; _j++)
                 {
-                    if ((cc16 & 1) == 1)
+                    if ((crc & 1) == 1)
                     {
-                        cc16 >>= 1;
-                        cc16 ^= 40961;
+                        crc >>= 1;
+                        crc ^= 40961;
                     }
-                    else cc16 >>= 1;
+                    else crc >>= 1;
                 }
             }
 
-            return cc16;
+            return crc;
         }
 
         /// <summary>
@@ -188,11 +188,11 @@ namespace telvenia.security
             {
                 crc = (uint)0xffff;
                 _stream.Position = 0;
-                byte btTmp;
+                byte currentByte;
                 for (int _i = 0; _i < iLen; _i++)
                 {
-                    btTmp = (byte)_stream.ReadByte();
-                    crc ^= btTmp;
+                    currentByte = (byte)_stream.ReadByte();
+                    crc ^= currentByte;
 
                     for (int _j = 0; _j < 8; _j++)
                     {

@@ -15,8 +15,8 @@ namespace telvenia.security {
                 return string.Empty;
             }
 
-            System.Random rs = new System.Random(Environment.TickCount);
-            int factor = rs.Next(1, 8);
+            System.Random random = new System.Random(Environment.TickCount);
+            int factor = random.Next(1, 8);
 
             var charArray = _value.ToCharArray();
             for (int i = 0; i < charArray.Length; i++) {
@@ -69,17 +69,17 @@ namespace telvenia.security {
             }
 
             _factor *= _factor;
-            int lcode = (int)_value;
+            int charCode = (int)_value;
 
             if (_factor % 2 == 0) {
-                lcode -= _factor;
-                if (lcode < 32) lcode += (126 - 32);
+                charCode -= _factor;
+                if (charCode < 32) charCode += (126 - 32);
             } else {
-                lcode += _factor;
-                if (lcode >= 126) lcode -= (126 - 32);
+                charCode += _factor;
+                if (charCode >= 126) charCode -= (126 - 32);
             }
 
-            return (char)lcode;
+            return (char)charCode;
         }
 
         private static char EncryptCharCore(char _value, int _factor) {
@@ -92,17 +92,17 @@ namespace telvenia.security {
             }
 
             _factor *= _factor;
-            int lcode = (int)_value;
+            int charCode = (int)_value;
 
             if (_factor % 2 == 0) {
-                lcode += _factor;
-                if (lcode >= 126) lcode -= (126 - 32);
+                charCode += _factor;
+                if (charCode >= 126) charCode -= (126 - 32);
             } else {
-                lcode -= _factor;
-                if (lcode < 32) lcode += (126 - 32);
+                charCode -= _factor;
+                if (charCode < 32) charCode += (126 - 32);
             }
 
-            return (char)lcode;
+            return (char)charCode;
         }
 
     }

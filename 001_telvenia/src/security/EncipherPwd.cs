@@ -78,18 +78,18 @@ namespace telvenia.security
             if (_minLength >= 1 && _str.Length < _minLength) return false ;
             if (_maxLength >= 1 && (_maxLength < _minLength || _str.Length > _maxLength)) return false;
 
-            int _w = 0, _u = 0, _l = 0, _s = 0, _n = 0;
+            int _whiteSpaceCount = 0, _upperCount = 0, _lowerCount = 0, _symbolCount = 0, _digitCount = 0;
             foreach (char _item in _str)
             {
-                if (char.IsWhiteSpace(_item)) _w++;
-                else if (char.IsSymbol(_item)) _s++;
-                else if (char.IsLower(_item)) _l++;
-                else if (char.IsUpper(_item)) _u++;
-                else if (char.IsDigit(_item)) _n++;
-                else _s++;
+                if (char.IsWhiteSpace(_item)) _whiteSpaceCount++;
+                else if (char.IsSymbol(_item)) _symbolCount++;
+                else if (char.IsLower(_item)) _lowerCount++;
+                else if (char.IsUpper(_item)) _upperCount++;
+                else if (char.IsDigit(_item)) _digitCount++;
+                else _symbolCount++;
             }
-            if (_w > 0) return false; // 空白字符不允许
-            if (_u == 0 || _l == 0 || _n == 0 || _s == 0) return false; // 至少各有一个大小写字母、符号和数字
+            if (_whiteSpaceCount > 0) return false; // 空白字符不允许
+            if (_upperCount == 0 || _lowerCount == 0 || _digitCount == 0 || _symbolCount == 0) return false; // 至少各有一个大小写字母、符号和数字
 
             return true;
         }

@@ -120,7 +120,7 @@ namespace telvenia.security
         {
             if (_encryptData == null || _encryptData.Length == 0) return "";
 
-            List<byte> outputStr = new List<byte>();
+            List<byte> outputBytes = new List<byte>();
 
             int offset = 0;
             int val, step;
@@ -135,11 +135,11 @@ namespace telvenia.security
                 offset += step;
                 if (offset >= _encryptData.Length) break;
 
-                outputStr.Add(_encryptData[offset]);
+                outputBytes.Add(_encryptData[offset]);
                 offset++;
             }
 
-            return StringHelper.GB2312.GetString(outputStr.ToArray());
+            return StringHelper.GB2312.GetString(outputBytes.ToArray());
         }
     }
 }
