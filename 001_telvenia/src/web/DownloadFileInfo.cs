@@ -35,7 +35,7 @@ namespace telvenia.web
     /// <summary>
     /// 下載中的任務：任務資訊和已開啟的本地檔案
     /// </summary>
-    internal class DownloadFileInfo2 {
+    internal class DownloadTask {
 
         private System.IO.FileStream m_file;
 
@@ -54,7 +54,7 @@ namespace telvenia.web
         /// </summary>
         public Boolean IsOpen { get { return m_file != null; } }
 
-        public DownloadFileInfo2(DownloadFileInfo _info) {
+        public DownloadTask(DownloadFileInfo _info) {
             Code = _info.Code;
             Uri uri;
             Url = Uri.TryCreate(_info.Url, UriKind.Absolute, out uri) ? uri : null;

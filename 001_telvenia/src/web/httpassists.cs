@@ -144,20 +144,20 @@ namespace telvenia.web {
 
             try {
                 Uri uri = new Uri(_url);
-                HttpWebRequest url = (HttpWebRequest)WebRequest.Create(uri);
-                url.Method = "POST";
-                url.ContentType = "application/x-www-form-urlencoded";
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
 
                 if (_data == null || _data.Length == 0) {
-                    url.ContentLength = 0;
+                    request.ContentLength = 0;
                 } else {
-                    url.ContentLength = _data.Length;
-                    Stream rqBody = url.GetRequestStream();
+                    request.ContentLength = _data.Length;
+                    Stream rqBody = request.GetRequestStream();
                     rqBody.Write(_data, 0, _data.Length);
                     rqBody.Close();
                 }
 
-                WebResponse resp = url.GetResponse();
+                WebResponse resp = request.GetResponse();
                 if (resp == null) {
                     return String.Empty;
                 }
@@ -214,7 +214,7 @@ namespace telvenia.web {
 
     /// <summary>
     /// Starts HTTP downloads on BackgroundWorker threads, keyed by an integer code, and reports
-    /// progress and failure through events. m_task is touched from the caller's thread and in
+    /// progress and failure through events. m_tasks is touched from the caller's thread and in
     /// RunWorkerCompleted; both run on the UI thread when started from one.
     /// </summary>
     public class Ant {
@@ -227,9 +227,9 @@ namespace telvenia.web {
         /// <summary>
         /// 下載代碼
         /// </summary>
-        private Int32 m_guid;
+        private Int32 m_lastCode;
 
-        private Dictionary<Int32, DownloadFileInfo2> m_task;
+        private Dictionary<Int32, DownloadTask> m_tasks;
 
         /// <summary>
         /// 讀取串流超時時間
@@ -288,9 +288,9 @@ namespace telvenia.web {
         /// </summary>
         public Ant() {
             m_exc = new Exception2();
-            m_task = new Dictionary<Int32, DownloadFileInfo2>();
+            m_tasks = new Dictionary<Int32, DownloadTask>();
 
-            m_guid = 0;
+            m_lastCode = 0;
         }
 
         /// <summary>
@@ -304,23 +304,23 @@ namespace telvenia.web {
 
             // The code is taken before the task is validated, so a rejected request still consumes
             // a code.
-            m_guid++;
+            m_lastCode++;
 
             ThrowError();
 
-            DownloadFileInfo info = new DownloadFileInfo(m_guid, _url, _path);
-            DownloadFileInfo2 info2 = new DownloadFileInfo2(info);
+            DownloadFileInfo info = new DownloadFileInfo(m_lastCode, _url, _path);
+            DownloadTask task = new DownloadTask(info);
             // IsOpen false means the local file could not be prepared; the caller gets null and
             // can read ErrorCode.
-            if (info2.IsOpen == false) {
+            if (task.IsOpen == false) {
                 return null;
             }
 
             // The scheme must be exactly "http" to be accepted; any other scheme returns null and
             // the task is not registered.
             if (info.UriScheme == "http") {
-                m_task.Add(m_guid, info2);
-                HttpDownload(info2);
+                m_tasks.Add(m_lastCode, task);
+                HttpDownload(task);
                 return info;
 
             }
@@ -336,8 +336,8 @@ namespace telvenia.web {
 
             // Pause only asks. The worker turns PauseRequest into Paused at its next loop pass, so
             // a pause takes effect after the current read finishes.
-            if (m_task.ContainsKey(_code)) {
-                DownloadFileInfo2 info = m_task[_code];
+            if (m_tasks.ContainsKey(_code)) {
+                DownloadTask info = m_tasks[_code];
                 if (info.State == State.Running) {
                     info.State = State.PauseRequest;
                 }
@@ -352,8 +352,8 @@ namespace telvenia.web {
 
             // Only a task already in Paused can resume; a PauseRequest the worker has not yet seen
             // is left alone.
-            if (m_task.ContainsKey(_code)) {
-                DownloadFileInfo2 info = m_task[_code];
+            if (m_tasks.ContainsKey(_code)) {
+                DownloadTask info = m_tasks[_code];
                 if (info.State == State.Paused) {
                     info.State = State.Running;
                 }
@@ -364,8 +364,8 @@ namespace telvenia.web {
 
             // Stop is honoured from Running, PauseRequest or Paused, and the worker ends the loop
             // on its next pass.
-            if (m_task.ContainsKey(_code)) {
-                DownloadFileInfo2 info = m_task[_code];
+            if (m_tasks.ContainsKey(_code)) {
+                DownloadTask info = m_tasks[_code];
                 if (info.State == State.Running || info.State == State.PauseRequest || info.State == State.Paused) {
                     info.State = State.StopRequest;
                 }
@@ -390,13 +390,13 @@ namespace telvenia.web {
 
                 return resp.ContentLength;
 
-            } catch (Exception _exec) {
+            } catch (Exception _exc) {
 
                 if (req != null) {
                     req.Abort();
                 }
 
-                ThrowError(255, _exec.Message);
+                ThrowError(255, _exc.Message);
 
                 return 0;
             }
@@ -408,40 +408,40 @@ namespace telvenia.web {
         /// </summary>
         /// <param name="_info"></param>
         /// <returns></returns>
-        private Int32 HttpDownload(DownloadFileInfo2 _info) {
+        private Int32 HttpDownload(DownloadTask _info) {
 
-            // m_guid is bumped a second time, so consecutive task codes from Download go up by 2.
+            // m_lastCode is bumped a second time, so consecutive task codes from Download go up by 2.
             // The value returned here is not the task's own code.
-            m_guid++;
+            m_lastCode++;
 
-            System.ComponentModel.BackgroundWorker wk1 = new System.ComponentModel.BackgroundWorker();
-            wk1.WorkerReportsProgress = true;
-            wk1.DoWork += new System.ComponentModel.DoWorkEventHandler(wk1_DoWork);
-            wk1.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(wk1_RunWorkerCompleted);
-            wk1.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(wk1_ProgressChanged);
+            System.ComponentModel.BackgroundWorker worker = new System.ComponentModel.BackgroundWorker();
+            worker.WorkerReportsProgress = true;
+            worker.DoWork += new System.ComponentModel.DoWorkEventHandler(worker_DoWork);
+            worker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+            worker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(worker_ProgressChanged);
 
-            // RunWorkerAsync is what starts the download. wk1 is nulled only locally; the running
+            // RunWorkerAsync is what starts the download. worker is nulled only locally; the running
             // worker stays alive through its own thread.
-            wk1.RunWorkerAsync(_info);
+            worker.RunWorkerAsync(_info);
 
-            wk1 = null;
+            worker = null;
 
-            return m_guid;
+            return m_lastCode;
         }
 
-        void wk1_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e) {
-            DownloadFileInfo2 info = (DownloadFileInfo2)e.UserState;
+        void worker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e) {
+            DownloadTask info = (DownloadTask)e.UserState;
             DownloadProgressChanged?.Invoke(this, new DownloadEventArgs(info.Code, info.Position, info.FileLength, info.State));
         }
 
-        void wk1_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {
+        void worker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {
             
             // Removes the task so later Pause/Resume/Stop calls on this code do nothing. Failed
             // raises DownloadFail with the instance's last error, and Completed raises one last
             // progress event with Progress 1.0. Stopped raises nothing here.
-            DownloadFileInfo2 info = (DownloadFileInfo2)e.Result;
-            if(m_task.ContainsKey(info.Code)) {
-                m_task.Remove(info.Code);
+            DownloadTask info = (DownloadTask)e.Result;
+            if(m_tasks.ContainsKey(info.Code)) {
+                m_tasks.Remove(info.Code);
             }
 
             if (info.State == State.Failed) {
@@ -457,11 +457,11 @@ namespace telvenia.web {
         /// Runs on the worker thread. Exceptions from creating the request or getting the response
         /// are caught here and end the task as Failed, so e.Result is always set.
         /// </summary>
-        void wk1_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e) {
+        void worker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e) {
             
-            System.ComponentModel.BackgroundWorker wk1 = (System.ComponentModel.BackgroundWorker)sender;
+            System.ComponentModel.BackgroundWorker worker = (System.ComponentModel.BackgroundWorker)sender;
 
-            DownloadFileInfo2 info = (DownloadFileInfo2)e.Argument;
+            DownloadTask info = (DownloadTask)e.Argument;
             info.State = State.Running;
 
             HttpWebRequest req = null;
@@ -507,26 +507,26 @@ namespace telvenia.web {
             }
 
             Int64 fileSeek = info.Position;
-            System.IO.Stream sm = resp.GetResponseStream();
+            System.IO.Stream responseStream = resp.GetResponseStream();
 
-            DateTime dt = System.DateTime.Now;
+            DateTime lastReportTime = System.DateTime.Now;
             // fileSeek starts at the resume point, so it tracks an absolute offset and the end
             // test below compares against the full file length.
             Byte[] buff = new Byte[DOWNLOAD_DATASIZE]; // 4096
             Int32 len;
-            Int32 timeoutRepeatTime = 0;
+            Int32 timeoutRepeatCount = 0;
 
-            ThrowEvent(wk1, info);
+            ThrowEvent(worker, info);
 
             while(true) {
 
                 // 使用情形非常罕見，所以先這樣進行
                 if (info.State == State.PauseRequest) {
                     info.State = State.Paused;
-                    ThrowEvent(wk1, info);
+                    ThrowEvent(worker, info);
                 } else if (info.State == State.StopRequest) {
                     info.State = State.Stopped;
-                    ThrowEvent(wk1, info);
+                    ThrowEvent(worker, info);
                     break;
                 }
 
@@ -541,7 +541,7 @@ namespace telvenia.web {
 
                     // Read returning 0 means the stream ended before fileLen was reached; that
                     // fails the task through the catch below instead of calling Read forever.
-                    len = sm.Read(buff, 0, DOWNLOAD_DATASIZE);
+                    len = responseStream.Read(buff, 0, DOWNLOAD_DATASIZE);
                     if (len == 0) {
                         throw new EndOfStreamException();
                     }
@@ -551,13 +551,13 @@ namespace telvenia.web {
 
                     // The timeout count resets after each good read, so only 4 timeouts in a row
                     // fail the task; errors more than 3 apart are retried without limit.
-                    timeoutRepeatTime = 0;
+                    timeoutRepeatCount = 0;
 
                     // Progress is reported at most once every 3 seconds, keeping events from
                     // flooding the UI thread.
-                    if ((System.DateTime.Now - dt).TotalSeconds >= 3) {
-                        ThrowEvent(wk1, info);
-                        dt = System.DateTime.Now;
+                    if ((System.DateTime.Now - lastReportTime).TotalSeconds >= 3) {
+                        ThrowEvent(worker, info);
+                        lastReportTime = System.DateTime.Now;
                     }
 
                     if (fileSeek >= fileLen) {
@@ -572,8 +572,8 @@ namespace telvenia.web {
                         // Timeouts are retried: the 4th in a row ends the task with error 200. Any
                         // other error ends it at once with 255.
                         if (excWeb.Status == WebExceptionStatus.Timeout) {
-                            timeoutRepeatTime++;
-                            if (timeoutRepeatTime <= 3) {
+                            timeoutRepeatCount++;
+                            if (timeoutRepeatCount <= 3) {
                                 continue;
                             } else {
                                 info.State = State.Failed;
@@ -593,9 +593,9 @@ namespace telvenia.web {
                 }
             }
 
-            sm.Close();
-            sm.Dispose();
-            sm = null;
+            responseStream.Close();
+            responseStream.Dispose();
+            responseStream = null;
 
             resp.Close();
             resp = null;
@@ -609,7 +609,7 @@ namespace telvenia.web {
             // RunWorkerCompleted.
             if (info.State == State.Running) {
                 info.State = State.Completed;
-                ThrowEvent(wk1, info);
+                ThrowEvent(worker, info);
             }
 
             // 3.執行序結果
@@ -621,12 +621,12 @@ namespace telvenia.web {
         /// example, 2048 of 8192 bytes gives 2500. The event handler ignores this number and
         /// recomputes from info.
         /// </summary>
-        private void ThrowEvent(System.ComponentModel.BackgroundWorker _wk, DownloadFileInfo2 _info) {
-            Double val = _info.Position;
-            val /= _info.FileLength;
-            val *= 10000;
+        private void ThrowEvent(System.ComponentModel.BackgroundWorker _worker, DownloadTask _info) {
+            Double progress = _info.Position;
+            progress /= _info.FileLength;
+            progress *= 10000;
 
-            _wk.ReportProgress((Int32)val, _info);
+            _worker.ReportProgress((Int32)progress, _info);
         }
     }
 
@@ -686,13 +686,13 @@ namespace telvenia.web {
 
             // When the length is 0 or negative, Progress stays 0 instead of dividing by zero.
             // Progress is a fraction from 0 to 1; for example, 512 of 2048 gives 0.25.
-            Double size = 0d;
+            Double progress = 0d;
             if (_length > 0) {
-                size = _pos;
-                size /= _length;
+                progress = _pos;
+                progress /= _length;
             }
 
-            Progress = size;
+            Progress = progress;
 
             State = _state;
         }
