@@ -32,7 +32,7 @@ namespace telvenia.res
         /// These separators split a caption into pieces that are translated one by one. The
         /// separators themselves are kept and pass through untranslated.
         /// </summary>
-        private char[] m_spliteChars = "=:()[]{}".ToCharArray();
+        private char[] m_splitChars = "=:()[]{}".ToCharArray();
         /// <summary>
         /// These characters become '_' when a caption piece is turned into a lookup key.
         /// </summary>
@@ -133,7 +133,7 @@ namespace telvenia.res
             return new string(_chars);
         }
 
-        private string GetLangaugeTextCore(string _key)
+        private string GetLanguageTextCore(string _key)
         {
             if (m_items.ContainsKey(_key))
             {
@@ -209,9 +209,9 @@ namespace telvenia.res
             if (_item is ToolStripDropDownItem)
             {
                 var _dropDown = (ToolStripDropDownItem)_item;
-                foreach (var _item2 in _dropDown.DropDownItems)
+                foreach (var _childItem in _dropDown.DropDownItems)
                 {
-                    HandleToolStripProtected(_item2 as ToolStripItem);
+                    HandleToolStripProtected(_childItem as ToolStripItem);
                 }
             }
         }
@@ -345,29 +345,29 @@ namespace telvenia.res
         /// </summary>
         protected virtual string[] SplitText(string _text)
         {
-            var _stresult = new List<string>();
-            var _cresult = new List<char>();
+            var _pieces = new List<string>();
+            var _pieceChars = new List<char>();
             foreach (var _char in _text)
             {
-                if (m_spliteChars.Contains(_char))
+                if (m_splitChars.Contains(_char))
                 {
-                    if (_cresult.Count > 0)
+                    if (_pieceChars.Count > 0)
                     {
-                        _stresult.Add(new string(_cresult.ToArray()));
-                        _cresult.Clear();
+                        _pieces.Add(new string(_pieceChars.ToArray()));
+                        _pieceChars.Clear();
                     }
-                    _stresult.Add(_char.ToString());
+                    _pieces.Add(_char.ToString());
                     continue;
                 }
-                _cresult.Add(_char);
+                _pieceChars.Add(_char);
             }
 
-            if (_cresult.Count > 0)
+            if (_pieceChars.Count > 0)
             {
-                _stresult.Add(new string(_cresult.ToArray()));
-                _cresult.Clear();
+                _pieces.Add(new string(_pieceChars.ToArray()));
+                _pieceChars.Clear();
             }
-            return _stresult.ToArray();
+            return _pieces.ToArray();
         }
 
         /// <summary>

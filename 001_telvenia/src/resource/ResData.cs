@@ -15,7 +15,7 @@ namespace telvenia.resource
         /// without a usable group key falls back to.
         /// </summary>
         private telvenia.collections.GroupCollection m_groups;
-        private int m_guid;
+        private int m_lastId;
 
         /// <summary>
         /// The constructor puts one default group at index 0 so that AddItem always has a group to
@@ -25,7 +25,7 @@ namespace telvenia.resource
         {
             m_groups = new collections.GroupCollection();
             m_groups.Add(new collections.Group(NextGuid(), "默认"));
-            m_guid = 0;
+            m_lastId = 0;
         }
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace telvenia.resource
         /// </summary>
         protected internal int NextGuid()
         {
-            m_guid += 1;
-            return m_guid;
+            m_lastId += 1;
+            return m_lastId;
         }
 
         #region "Add Item"
@@ -99,7 +99,7 @@ namespace telvenia.resource
         {
             m_groups.Clear();
             m_groups.Add(new collections.Group(NextGuid(), "默认"));
-            m_guid = 0;
+            m_lastId = 0;
         }
     }
 
