@@ -20,7 +20,7 @@ namespace telvenia.security {
 
             var charArray = _value.ToCharArray();
             for (int i = 0; i < charArray.Length; i++) {
-                charArray[i] = (char)EncryptCharCore(charArray[i], factor);
+                charArray[i] = EncryptCharCore(charArray[i], factor);
             }
 
             string str = new string(charArray);
@@ -52,7 +52,7 @@ namespace telvenia.security {
 
             len = charArray.Length - 1;
             for (int i = 0; i < len; i++) {
-                charArray[i] = (char)DecryptCharCore(charArray[i], (int)lcode);
+                charArray[i] = DecryptCharCore(charArray[i], (int)lcode);
             }
 
             string str = new string(charArray, 0, len);
