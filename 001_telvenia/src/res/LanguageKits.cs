@@ -156,8 +156,7 @@ namespace telvenia.res
             _key = _key.ToUpper();
             if (m_items.ContainsKey(_key))
             {
-                string _value = m_items[_key];
-                return _value;
+                return m_items[_key];
             }
             else
             {
@@ -177,8 +176,7 @@ namespace telvenia.res
 
         public void ApplyOpenForms()
         {
-            var forms = System.Windows.Forms.Application.OpenForms;
-            foreach (var _form in forms)
+            foreach (var _form in System.Windows.Forms.Application.OpenForms)
             {
                 ApplyTo(_form as Control);
             }

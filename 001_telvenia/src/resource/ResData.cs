@@ -192,8 +192,7 @@ namespace telvenia.resource
                 MemoryStream _stream = new MemoryStream();
                 _stream.Write(_data, 0, _data.Length);
                 _stream.Position = 0;
-                Image _image = Image.FromStream(_stream);
-                Image = _image;
+                Image = Image.FromStream(_stream);
                 _stream.Dispose();
                 _stream = null;
             }
@@ -212,8 +211,7 @@ namespace telvenia.resource
                 return;
             try
             {
-                Image _img = Image.FromFile(_file);
-                Image = _img;
+                Image = Image.FromFile(_file);
             }
             catch
             {

@@ -80,9 +80,8 @@ namespace telvenia.security
             }
 
             _data = EncryptData(_data);
-            string outStr = Bits.GetHexString(_data);
 
-            return outStr;
+            return Bits.GetHexString(_data);
         }
 
         public static string DecryptString(string _value)

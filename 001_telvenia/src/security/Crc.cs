@@ -83,9 +83,7 @@ namespace telvenia.security
         {
             if (_data == null || _data.Length == 0) return 0;
 
-            ushort crc = CalcCrc16(_data, 0, _data.Length);
-
-            return crc;
+            return CalcCrc16(_data, 0, _data.Length);
         }
 
         /// <summary>
@@ -96,8 +94,7 @@ namespace telvenia.security
         {
             ushort crc = CalcCrc16(_data);
 
-            byte[] buf = System.BitConverter.GetBytes(crc);
-            return buf;
+            return System.BitConverter.GetBytes(crc);
         }
 
         /// <summary>
@@ -110,8 +107,7 @@ namespace telvenia.security
         {
             ushort crc = CalcCrc16(_data, _startIndex, _count);
 
-            byte[] buf = System.BitConverter.GetBytes(crc);
-            return buf;
+            return System.BitConverter.GetBytes(crc);
         }
 
         /// <summary>

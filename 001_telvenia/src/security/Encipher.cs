@@ -55,8 +55,7 @@ namespace telvenia.security {
                 charArray[i] = DecryptCharCore(charArray[i], (int)lcode);
             }
 
-            string str = new string(charArray, 0, len);
-            return str;
+            return new string(charArray, 0, len);
         }
 
         private static char DecryptCharCore(char _value, int _factor) {

@@ -15,9 +15,7 @@ namespace telvenia.security
         /// <param name="_pwd">要加密的原密码. </param>
         public static string Encipher(string _pwd)
         {
-            int _factor = Environment.TickCount;
-
-            return Encipher(_pwd, _factor);
+            return Encipher(_pwd, Environment.TickCount);
         }
 
         /// <summary>
@@ -59,8 +57,7 @@ namespace telvenia.security
                 int _factor = Convert.ToInt32(_hexStr.Substring(2, 2), 16);
                 _factor <<= 8;
                 _factor += Convert.ToInt32(_hexStr.Substring(0, 2), 16);
-                string _sourceStr = Encipher(_pwd, _factor);
-                return _sourceStr == _hexStr;
+                return Encipher(_pwd, _factor) == _hexStr;
             }
             catch
             {

@@ -95,8 +95,7 @@ namespace telvenia.security
         /// <param name="_shrink">加密的字节数组是否紧缩，不紧缩方便解密. true 为紧缩、 false 则相反</param>
         public static string EncryptStr(string _str, int _min, int _max, bool _shrink)
         {
-            byte[] enBytes = Encrypt(_str, _min, _max, _shrink);
-            return Bits.GetHexString(enBytes);
+            return Bits.GetHexString(Encrypt(_str, _min, _max, _shrink));
         }
 
         /// <summary>

@@ -50,9 +50,7 @@ namespace telvenia.security
 
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 
-            byte[] newBytes = md5.ComputeHash(_data);
-
-            return newBytes;
+            return md5.ComputeHash(_data);
         }
 
         /// <summary>

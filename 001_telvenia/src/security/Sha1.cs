@@ -43,9 +43,7 @@ namespace telvenia.security
 
             SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
 
-            byte[] newBytes = sha1.ComputeHash(_data);
-
-            return newBytes;
+            return sha1.ComputeHash(_data);
         }
 
         /// <summary>

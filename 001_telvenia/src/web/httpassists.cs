@@ -143,8 +143,7 @@ namespace telvenia.web {
             String resBody = String.Empty;
 
             try {
-                Uri uri = new Uri(_url);
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(_url));
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
 
