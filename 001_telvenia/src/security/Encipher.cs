@@ -15,12 +15,12 @@ namespace telvenia.security {
                 return string.Empty;
             }
 
-            System.Random rs = new System.Random(Environment.TickCount);
-            int factor = rs.Next(1, 8);
+            System.Random random = new System.Random(Environment.TickCount);
+            int factor = random.Next(1, 8);
 
             var charArray = _value.ToCharArray();
             for (int i = 0; i < charArray.Length; i++) {
-                charArray[i] = (char)EncryptCharCore(charArray[i], factor);
+                charArray[i] = EncryptCharCore(charArray[i], factor);
             }
 
             string str = new string(charArray);
@@ -52,11 +52,10 @@ namespace telvenia.security {
 
             len = charArray.Length - 1;
             for (int i = 0; i < len; i++) {
-                charArray[i] = (char)DecryptCharCore(charArray[i], (int)lcode);
+                charArray[i] = DecryptCharCore(charArray[i], (int)lcode);
             }
 
-            string str = new string(charArray, 0, len);
-            return str;
+            return new string(charArray, 0, len);
         }
 
         private static char DecryptCharCore(char _value, int _factor) {
@@ -69,17 +68,17 @@ namespace telvenia.security {
             }
 
             _factor *= _factor;
-            int lcode = (int)_value;
+            int charCode = (int)_value;
 
             if (_factor % 2 == 0) {
-                lcode -= _factor;
-                if (lcode < 32) lcode += (126 - 32);
+                charCode -= _factor;
+                if (charCode < 32) charCode += (126 - 32);
             } else {
-                lcode += _factor;
-                if (lcode >= 126) lcode -= (126 - 32);
+                charCode += _factor;
+                if (charCode >= 126) charCode -= (126 - 32);
             }
 
-            return (char)lcode;
+            return (char)charCode;
         }
 
         private static char EncryptCharCore(char _value, int _factor) {
@@ -92,17 +91,17 @@ namespace telvenia.security {
             }
 
             _factor *= _factor;
-            int lcode = (int)_value;
+            int charCode = (int)_value;
 
             if (_factor % 2 == 0) {
-                lcode += _factor;
-                if (lcode >= 126) lcode -= (126 - 32);
+                charCode += _factor;
+                if (charCode >= 126) charCode -= (126 - 32);
             } else {
-                lcode -= _factor;
-                if (lcode < 32) lcode += (126 - 32);
+                charCode -= _factor;
+                if (charCode < 32) charCode += (126 - 32);
             }
 
-            return (char)lcode;
+            return (char)charCode;
         }
 
     }

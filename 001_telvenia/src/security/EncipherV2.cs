@@ -95,8 +95,7 @@ namespace telvenia.security
         /// <param name="_shrink">加密的字节数组是否紧缩，不紧缩方便解密. true 为紧缩、 false 则相反</param>
         public static string EncryptStr(string _str, int _min, int _max, bool _shrink)
         {
-            byte[] enBytes = Encrypt(_str, _min, _max, _shrink);
-            return Bits.GetHexString(enBytes);
+            return Bits.GetHexString(Encrypt(_str, _min, _max, _shrink));
         }
 
         /// <summary>
@@ -120,7 +119,7 @@ namespace telvenia.security
         {
             if (_encryptData == null || _encryptData.Length == 0) return "";
 
-            List<byte> outputStr = new List<byte>();
+            List<byte> outputBytes = new List<byte>();
 
             int offset = 0;
             int val, step;
@@ -135,11 +134,11 @@ namespace telvenia.security
                 offset += step;
                 if (offset >= _encryptData.Length) break;
 
-                outputStr.Add(_encryptData[offset]);
+                outputBytes.Add(_encryptData[offset]);
                 offset++;
             }
 
-            return StringHelper.GB2312.GetString(outputStr.ToArray());
+            return StringHelper.GB2312.GetString(outputBytes.ToArray());
         }
     }
 }
