@@ -1326,7 +1326,7 @@ namespace telvenia.data
 			// Reads back what SaveFileCore writes; a missing file or one of another code adds
 			// nothing.
 			FileStream stream = new FileStream();
-			if( stream.Open( _file, false ) && stream.ReadFileVersion( FileCode.OPTIONSTRESM ) == 1 )
+			if( stream.Open( _file, false ) && stream.ReadFileVersion( FileCode.OPTIONSTREAM ) == 1 )
 			{
 				stream.Position = 512;
 				int count = stream.ReadInt32();
@@ -1366,7 +1366,7 @@ namespace telvenia.data
 
 			FileStream stream = new FileStream();
 			stream.Open( _file, true );
-			stream.WriteFileVersion( FileCode.OPTIONSTRESM, 1 );
+			stream.WriteFileVersion( FileCode.OPTIONSTREAM, 1 );
 			// Entries start at a fixed offset of 512, after the version header written just
 			// before; a reader has to seek to the same offset before reading the count.
 			stream.Position = 512;

@@ -848,7 +848,7 @@ namespace telvenia.data
             // Reads back what SaveFileCore writes: the version header, then the values from
             // offset 512. A missing file or one of another code leaves the object as it is.
             FileStream fs = new FileStream();
-            if (fs.Open(_file, false) && fs.ReadFileVersion(FileCode.OPTIONSTRESM) == 1)
+            if (fs.Open(_file, false) && fs.ReadFileVersion(FileCode.OPTIONSTREAM) == 1)
             {
                 fs.Position = 512;
                 foreach (var item in _target.GetType().GetProperties())
@@ -923,7 +923,7 @@ namespace telvenia.data
 
             // A file-type code and version 1 are written first so that readers can recognise the
             // file.
-            fs.WriteFileVersion(FileCode.OPTIONSTRESM, 1);
+            fs.WriteFileVersion(FileCode.OPTIONSTREAM, 1);
 
             // Values start at offset 512, after the space reserved for the header.
             fs.Position = 512;

@@ -9,7 +9,7 @@ namespace telvenia.io
         {
             get { return 0; }
         }
-        public static int OPTIONSTRESM
+        public static int OPTIONSTREAM
         {
             get { return 0x0000F932; }
         }
