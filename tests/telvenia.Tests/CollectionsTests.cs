@@ -22,7 +22,7 @@ namespace telvenia.Tests
             return string.Join(",", items.Cast<Item>().Select(i => i == null ? "-" : i.Text));
         }
 
-        // ---- job 19: Item / ItemCollection ----
+        // ---- Item / ItemCollection ----
 
         [Fact]
         public void ItemCollectionFindsByKeyAndSubstring()
@@ -114,7 +114,7 @@ namespace telvenia.Tests
             Assert.Equal("cherry", Texts(items));
         }
 
-        // ---- job 20: Group / GroupCollection ----
+        // ---- Group / GroupCollection ----
 
         [Fact]
         public void GroupCollectionHoldsItemsPerGroup()
@@ -161,7 +161,7 @@ namespace telvenia.Tests
             Assert.True(groups.ContainsID(1));
         }
 
-        // ---- job 21: KeyValues ----
+        // ---- KeyValues ----
 
         [Fact]
         public void KeyValuesConvertsWithDefaults()
@@ -191,7 +191,7 @@ namespace telvenia.Tests
             Assert.Null(kv[null]);
         }
 
-        // ---- job 22: Data / NodeDataRow ----
+        // ---- Data / NodeDataRow ----
 
         [Fact]
         public void DataGettersUnboxStrictly()
@@ -238,7 +238,7 @@ namespace telvenia.Tests
             Assert.Equal("b", d.Rows[0].Key);
         }
 
-        // ---- job 23: Node / NodeData ----
+        // ---- Node / NodeData ----
 
         private static NodeData Tree()
         {

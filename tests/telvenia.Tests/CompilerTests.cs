@@ -20,7 +20,7 @@ namespace telvenia.Tests
             return Enumerable.Range(0, times).Select(_ => e.GetHexString()).ToArray();
         }
 
-        // ---- job 27: BitCompiler ----
+        // ---- BitCompiler ----
 
         [Fact]
         public void BitCompilerCompilesHexWithChecksum()
@@ -114,7 +114,7 @@ namespace telvenia.Tests
             }
         }
 
-        // ---- job 28: HexExpression ----
+        // ---- HexExpression ----
 
         [Fact]
         public void HexExpressionStepsCounterOnEachBuild()

@@ -9,7 +9,7 @@ namespace telvenia.Tests
 {
     public class ConcurrentTests
     {
-        // ---- job 24: AsyncValue<T> / AsyncState ----
+        // ---- AsyncValue<T> / AsyncState ----
 
         [Fact]
         public void AsyncStateCompareAndSet()
@@ -70,7 +70,7 @@ namespace telvenia.Tests
             Assert.Throws<NullReferenceException>(() => s.Check("x"));
         }
 
-        // ---- job 25: AsyncKeyValue / AsyncHashset / AsyncStack ----
+        // ---- AsyncKeyValue / AsyncHashset / AsyncStack ----
 
         [Fact]
         public void LockedStackSetAndDictionary()
@@ -149,7 +149,7 @@ namespace telvenia.Tests
             Assert.Equal(10, firstAdds);
         }
 
-        // ---- job 26: AsyncStream ----
+        // ---- AsyncStream ----
 
         [Fact]
         public void AsyncStreamFifoWithSearch()

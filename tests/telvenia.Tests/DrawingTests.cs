@@ -39,7 +39,7 @@ namespace telvenia.Tests
             return Image.FromStream(new MemoryStream(b.ToArray()));
         }
 
-        // ---- gdiEffect (job 55) and CopyForm (job 56) ----
+        // ---- gdiEffect and CopyForm ----
 
         [Fact]
         public void EffectsChangeThePixels()
@@ -144,7 +144,7 @@ namespace telvenia.Tests
             At(Blue, c, 1, 0);
         }
 
-        // ---- gdiRendererApi (job 57) ----
+        // ---- gdiRendererApi ----
 
         [Fact]
         public void RendererFillsTheDestination()
@@ -190,7 +190,7 @@ namespace telvenia.Tests
             Assert.True(g.Transform.IsIdentity);
         }
 
-        // ---- glBoard (job 58) ----
+        // ---- glBoard ----
 
         [Fact]
         public void BoardFillsARectangle()
@@ -322,7 +322,7 @@ namespace telvenia.Tests
             board.Dispose();
         }
 
-        // ---- pools and glImage (job 59), glTile (job 60) ----
+        // ---- pools, glImage and glTile ----
 
         [Fact]
         public void PoolsFindByKeyAndDisposeOnClear()
@@ -413,7 +413,7 @@ namespace telvenia.Tests
             Assert.Equal(drawn ? new Rectangle(32, 0, 32, 32) : new Rectangle(0, 0, 32, 32), tiles["s"].Rectangle);
         }
 
-        // ---- gdiImage8 (job 61), gdiImage9 (job 62) ----
+        // ---- gdiImage8 and gdiImage9 ----
 
         [Theory]
         [InlineData(false, 2, true)]
@@ -533,7 +533,7 @@ namespace telvenia.Tests
             Assert.Equal(angle, s.RotateAngle);
         }
 
-        // ---- GdiStream (job 63), glEnumConverter (job 64) ----
+        // ---- GdiStream and glEnumConverter ----
 
         [Fact]
         public void GdiStreamReadsBackWhatItWrote()

@@ -24,7 +24,7 @@ namespace telvenia.Tests
             return file;
         }
 
-        // ---- LanguageKits (job 51) ----
+        // ---- LanguageKits ----
 
         [Fact]
         public void ButtonCaptionIsTranslated()
@@ -69,7 +69,7 @@ namespace telvenia.Tests
                 new[] { key.Text, nested.Text, top.Text, sub.Text });
         }
 
-        // ---- ResData (job 52) ----
+        // ---- ResData ----
 
         [Fact]
         public void ResDataHandsOutIdsAndKeepsWorkingAfterClear()

@@ -65,7 +65,7 @@ namespace telvenia.Tests
             });
         }
 
-        // ---- HttpAssists (job 53) ----
+        // ---- HttpAssists ----
 
         [Fact]
         public void PostAndGetBodiesComeBack()
@@ -108,7 +108,7 @@ namespace telvenia.Tests
             Assert.Equal(HttpAssists.LastErrorMessage, msg);
         }
 
-        // ---- Ant (job 54) ----
+        // ---- Ant ----
 
         static string TempDir()
         {
