@@ -30,79 +30,79 @@ namespace telvenia.Tests
         [Fact]
         public void IXmlData_SavesPathsAsElementsAndLoadsThemBack()
         {
-            var x = new IXmlData("Cfg");
-            x.Write("db/host", "localhost");
-            x.Write("db/port", 5432);
-            x.Write("ui/color", Color.Red);
-            x.SaveToFile(F("c.xml"));
+            var saved = new IXmlData("Cfg");
+            saved.Write("db/host", "localhost");
+            saved.Write("db/port", 5432);
+            saved.Write("ui/color", Color.Red);
+            saved.SaveToFile(F("c.xml"));
             Assert.Equal("<Cfg><db><host>localhost</host><port>5432</port></db><ui><color>FFFF0000</color></ui></Cfg>", Flat(F("c.xml")));
-            var y = new IXmlData("Cfg");
-            Assert.True(y.Load(F("c.xml")));
-            Assert.Equal("localhost", y.ReadString("db\\host"));
-            Assert.Equal(5432, y.ReadInt32("db/port"));
-            Assert.Equal(Color.Red.ToArgb(), y.ReadColor("ui/color").ToArgb());
+            var loaded = new IXmlData("Cfg");
+            Assert.True(loaded.Load(F("c.xml")));
+            Assert.Equal("localhost", loaded.ReadString("db\\host"));
+            Assert.Equal(5432, loaded.ReadInt32("db/port"));
+            Assert.Equal(Color.Red.ToArgb(), loaded.ReadColor("ui/color").ToArgb());
         }
 
         [Fact]
         public void IXmlData_RoundTripsTypedValuesAndFallsBackOnMissingOrBadText()
         {
-            var x = new IXmlData();
-            x.Write("a/t", new DateTime(2024, 1, 2, 3, 4, 5));
-            x.Write("a/b", new byte[] { 1, 2 });
-            x.Write("a/r", new RectangleF(1.5f, 2, 3, 4));
-            x.Write("a/p", Point.Empty);
-            x.WriteIPv4("a/ip", "10.0.0.1", 80);
-            x.Write("a/bad", "1,x,3");
-            x.SaveToFile(F("d.xml"));
-            var y = new IXmlData();
-            Assert.True(y.Load(F("d.xml")));
-            Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), y.ReadDateTime("a/t"));
-            Assert.Equal(new byte[] { 1, 2 }, y.ReadBytes("a/b"));
-            Assert.Equal(new RectangleF(1.5f, 2, 3, 4), y.ReadRectangleF("a/r"));
-            Assert.Equal(Point.Empty, y.ReadPoint("a/p"));
-            Assert.Equal(new IPEndPoint(IPAddress.Parse("10.0.0.1"), 80), y.ReadIPv4("a/ip"));
-            Assert.Equal(new[] { 1, 3 }, y.ReadIntArray("a/bad"));
-            Assert.Equal(7, y.ReadInt32("a/bad", 7));
-            Assert.Equal(9, y.ReadInt32("a/none", 9));
-            Assert.False(y.Load(F("none.xml")));
+            var saved = new IXmlData();
+            saved.Write("a/t", new DateTime(2024, 1, 2, 3, 4, 5));
+            saved.Write("a/b", new byte[] { 1, 2 });
+            saved.Write("a/r", new RectangleF(1.5f, 2, 3, 4));
+            saved.Write("a/p", Point.Empty);
+            saved.WriteIPv4("a/ip", "10.0.0.1", 80);
+            saved.Write("a/bad", "1,x,3");
+            saved.SaveToFile(F("d.xml"));
+            var loaded = new IXmlData();
+            Assert.True(loaded.Load(F("d.xml")));
+            Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), loaded.ReadDateTime("a/t"));
+            Assert.Equal(new byte[] { 1, 2 }, loaded.ReadBytes("a/b"));
+            Assert.Equal(new RectangleF(1.5f, 2, 3, 4), loaded.ReadRectangleF("a/r"));
+            Assert.Equal(Point.Empty, loaded.ReadPoint("a/p"));
+            Assert.Equal(new IPEndPoint(IPAddress.Parse("10.0.0.1"), 80), loaded.ReadIPv4("a/ip"));
+            Assert.Equal(new[] { 1, 3 }, loaded.ReadIntArray("a/bad"));
+            Assert.Equal(7, loaded.ReadInt32("a/bad", 7));
+            Assert.Equal(9, loaded.ReadInt32("a/none", 9));
+            Assert.False(loaded.Load(F("none.xml")));
             File.WriteAllText(F("bad.xml"), "not xml");
-            Assert.False(y.Load(F("bad.xml")));
+            Assert.False(loaded.Load(F("bad.xml")));
         }
 
         [Fact]
         public void IXmlData_KeepsAttributesSkipsCommentsKeepsTheFileOnAFailedSaveAndFractionsUnderCommaCulture()
         {
-            var x = new IXmlData("Cfg");
-            x.Write("a/b", "1");
-            ((IXmlNode)x.Read("a")).AddAttrib("id", "7");
-            x.SaveToFile(F("e.xml"));
+            var saved = new IXmlData("Cfg");
+            saved.Write("a/b", "1");
+            ((IXmlNode)saved.Read("a")).AddAttrib("id", "7");
+            saved.SaveToFile(F("e.xml"));
             Assert.Equal("<Cfg><a id=\"7\"><b>1</b></a></Cfg>", Flat(F("e.xml")));
-            x.Write("bad key", "2");
-            Assert.Throws<XmlException>(() => x.SaveToFile());
-            var y = new IXmlData("Cfg");
-            Assert.True(y.Load(F("e.xml")));
-            Assert.Equal("7", ((IXmlNode)y.Read("a")).Attributes["id"].Text);
+            saved.Write("bad key", "2");
+            Assert.Throws<XmlException>(() => saved.SaveToFile());
+            var loaded = new IXmlData("Cfg");
+            Assert.True(loaded.Load(F("e.xml")));
+            Assert.Equal("7", ((IXmlNode)loaded.Read("a")).Attributes["id"].Text);
 
             File.WriteAllText(F("n.xml"), "<Cfg><!-- note --><a>1</a></Cfg>");
-            var z = new IXmlData("Cfg");
-            Assert.True(z.Load(F("n.xml")));
-            z.SaveToFile(F("n2.xml"));
+            var commented = new IXmlData("Cfg");
+            Assert.True(commented.Load(F("n.xml")));
+            commented.SaveToFile(F("n2.xml"));
             Assert.Equal("<Cfg><a>1</a></Cfg>", Flat(F("n2.xml")));
 
             UnderCommaCulture(() =>
             {
-                var w = new IXmlData();
-                w.Write("p", new PointF(1.5f, 2.25f));
-                w.Write("s", new SizeF(3.5f, 4));
-                w.Write("r", new RectangleF(1.5f, 2, 3.5f, 4));
-                w.Write("f", new[] { 0.5f, 2 });
-                w.SaveToFile(F("g.xml"));
-                var v = new IXmlData();
-                Assert.True(v.Load(F("g.xml")));
-                Assert.Equal(new PointF(1.5f, 2.25f), v.ReadPointF("p"));
-                Assert.Equal(new SizeF(3.5f, 4), v.ReadSizeF("s"));
-                Assert.Equal(new RectangleF(1.5f, 2, 3.5f, 4), v.ReadRectangleF("r"));
-                Assert.Equal(new[] { 0.5f, 2 }, v.ReadFloatArray("f"));
+                var savedFractions = new IXmlData();
+                savedFractions.Write("p", new PointF(1.5f, 2.25f));
+                savedFractions.Write("s", new SizeF(3.5f, 4));
+                savedFractions.Write("r", new RectangleF(1.5f, 2, 3.5f, 4));
+                savedFractions.Write("f", new[] { 0.5f, 2 });
+                savedFractions.SaveToFile(F("g.xml"));
+                var loadedFractions = new IXmlData();
+                Assert.True(loadedFractions.Load(F("g.xml")));
+                Assert.Equal(new PointF(1.5f, 2.25f), loadedFractions.ReadPointF("p"));
+                Assert.Equal(new SizeF(3.5f, 4), loadedFractions.ReadSizeF("s"));
+                Assert.Equal(new RectangleF(1.5f, 2, 3.5f, 4), loadedFractions.ReadRectangleF("r"));
+                Assert.Equal(new[] { 0.5f, 2 }, loadedFractions.ReadFloatArray("f"));
             });
         }
 
@@ -120,11 +120,11 @@ namespace telvenia.Tests
         {
             new Opt { Port = 80, Host = "h" }.SaveXml(F("o.xml"));
             Assert.Equal("<Option><Port>80</Port><Host>h</Host></Option>", Flat(F("o.xml")));
-            var o = new Opt(F("o.xml"));
-            Assert.Equal(80, o.Port);
-            Assert.Equal("h", o.Host);
-            o.Port = 81;
-            o.Save();
+            var option = new Opt(F("o.xml"));
+            Assert.Equal(80, option.Port);
+            Assert.Equal("h", option.Host);
+            option.Port = 81;
+            option.Save();
             Assert.Equal(81, new Opt(F("o.xml")).Port);
         }
 
@@ -148,25 +148,25 @@ namespace telvenia.Tests
         [Fact]
         public void IXmlOption_RoundTripsEachTypeAndHonoursEncryptChildAndIgnore()
         {
-            var m = new Many
+            var saved = new Many
             {
                 L = DataTests.Level.High, At = new DateTime(2024, 1, 2, 3, 4, 5), R = new Rectangle(1, 2, 3, 4),
                 C = Color.FromArgb(1, 2, 3, 4), P = new Pen(Color.Blue, 2.5f), E = new IPEndPoint(IPAddress.Loopback, 8080),
                 Bytes = new byte[] { 1, 0xFF }, Secret = "hi", NotSaved = 1, NotLoaded = 2,
             };
-            m.Child.X = 5;
-            IXmlOption.SaveXmlObj(F("m.xml"), m);
+            saved.Child.X = 5;
+            IXmlOption.SaveXmlObj(F("m.xml"), saved);
             string xml = Flat(F("m.xml"));
             Assert.Contains("<Bytes>01FF</Bytes>", xml);
             Assert.Contains("<Secret>" + Base64.EncryptString("hi", CodePage.UNICODE) + "</Secret>", xml);
             Assert.Contains("<Child><X>5</X></Child>", xml);
             Assert.DoesNotContain("NotSaved", xml);
-            var n = new Many();
-            IXmlOption.LoadXmlObj(F("m.xml"), n);
-            Assert.Equal(new object[] { m.L, m.At, m.R, m.C.ToArgb(), m.E, "hi", 5, 0, 0 },
-                new object[] { n.L, n.At, n.R, n.C.ToArgb(), n.E, n.Secret, n.Child.X, n.NotSaved, n.NotLoaded });
-            Assert.Equal(m.Bytes, n.Bytes);
-            Assert.Equal(new object[] { Color.Blue.ToArgb(), 2.5f }, new object[] { n.P.Color.ToArgb(), n.P.Width });
+            var loaded = new Many();
+            IXmlOption.LoadXmlObj(F("m.xml"), loaded);
+            Assert.Equal(new object[] { saved.L, saved.At, saved.R, saved.C.ToArgb(), saved.E, "hi", 5, 0, 0 },
+                new object[] { loaded.L, loaded.At, loaded.R, loaded.C.ToArgb(), loaded.E, loaded.Secret, loaded.Child.X, loaded.NotSaved, loaded.NotLoaded });
+            Assert.Equal(saved.Bytes, loaded.Bytes);
+            Assert.Equal(new object[] { Color.Blue.ToArgb(), 2.5f }, new object[] { loaded.P.Color.ToArgb(), loaded.P.Width });
         }
 
         public class Shapes
@@ -185,21 +185,21 @@ namespace telvenia.Tests
         {
             UnderCommaCulture(() =>
             {
-                var m = new Shapes
+                var saved = new Shapes
                 {
                     P = new PointF(1.5f, 2.25f), S = new SizeF(3.5f, 4), R = new RectangleF(1.5f, 2, 3.5f, 4),
                     F = new Font(FontFamily.GenericSansSerif, 10.5f, FontStyle.Bold), Pen = new Pen(Color.Blue, 1.5f),
                 };
-                IXmlOption.SaveXmlObj(F("s.xml"), m);
-                var n = new Shapes();
-                IXmlOption.LoadXmlObj(F("s.xml"), n);
-                Assert.Equal(new object[] { m.P, m.S, m.R, 10.5f, FontStyle.Bold, 1.5f },
-                    new object[] { n.P, n.S, n.R, n.F?.Size, n.F?.Style, n.Pen?.Width });
-                m.Fail = true;
-                Assert.ThrowsAny<Exception>(() => IXmlOption.SaveXmlObj(F("s.xml"), m));
-                var k = new Shapes();
-                IXmlOption.LoadXmlObj(F("s.xml"), k);
-                Assert.Equal(m.P, k.P);
+                IXmlOption.SaveXmlObj(F("s.xml"), saved);
+                var loaded = new Shapes();
+                IXmlOption.LoadXmlObj(F("s.xml"), loaded);
+                Assert.Equal(new object[] { saved.P, saved.S, saved.R, 10.5f, FontStyle.Bold, 1.5f },
+                    new object[] { loaded.P, loaded.S, loaded.R, loaded.F?.Size, loaded.F?.Style, loaded.Pen?.Width });
+                saved.Fail = true;
+                Assert.ThrowsAny<Exception>(() => IXmlOption.SaveXmlObj(F("s.xml"), saved));
+                var reloaded = new Shapes();
+                IXmlOption.LoadXmlObj(F("s.xml"), reloaded);
+                Assert.Equal(saved.P, reloaded.P);
             });
         }
 
@@ -220,18 +220,18 @@ namespace telvenia.Tests
         [Fact]
         public void BinaryOptionFilesLoadBackAndForeignOrMissingFilesChangeNothing()
         {
-            var m = new Many
+            var saved = new Many
             {
                 L = DataTests.Level.High, At = new DateTime(2024, 1, 2, 3, 4, 5), C = Color.FromArgb(1, 2, 3, 4),
                 Bytes = new byte[] { 1, 0xFF }, Secret = "中文 hi", NotSaved = 1, NotLoaded = 2,
             };
-            m.Child.X = 5;
-            Reflection.SaveBinaryObj(F("m.bin"), m);
-            var n = new Many();
-            Reflection.LoadBinaryObj(F("m.bin"), n);
-            Assert.Equal(new object[] { m.L, m.At, m.C.ToArgb(), "中文 hi", 5, 0, 0 },
-                new object[] { n.L, n.At, n.C.ToArgb(), n.Secret, n.Child.X, n.NotSaved, n.NotLoaded });
-            Assert.Equal(m.Bytes, n.Bytes);
+            saved.Child.X = 5;
+            Reflection.SaveBinaryObj(F("m.bin"), saved);
+            var loaded = new Many();
+            Reflection.LoadBinaryObj(F("m.bin"), loaded);
+            Assert.Equal(new object[] { saved.L, saved.At, saved.C.ToArgb(), "中文 hi", 5, 0, 0 },
+                new object[] { loaded.L, loaded.At, loaded.C.ToArgb(), loaded.Secret, loaded.Child.X, loaded.NotSaved, loaded.NotLoaded });
+            Assert.Equal(saved.Bytes, loaded.Bytes);
             Func<string, string> foreign = file =>
             {
                 byte[] bytes = File.ReadAllBytes(F(file));
@@ -239,10 +239,10 @@ namespace telvenia.Tests
                 File.WriteAllBytes(F("x" + file), bytes);
                 return F("x" + file);
             };
-            var k = new Many { NotSaved = 3 };
-            IXmlOption.LoadBinaryObj(foreign("m.bin"), k);
-            IXmlOption.LoadBinaryObj(F("none.bin"), k);
-            Assert.Equal(new object[] { DataTests.Level.Low, null, 3 }, new object[] { k.L, k.Secret, k.NotSaved });
+            var unchanged = new Many { NotSaved = 3 };
+            IXmlOption.LoadBinaryObj(foreign("m.bin"), unchanged);
+            IXmlOption.LoadBinaryObj(F("none.bin"), unchanged);
+            Assert.Equal(new object[] { DataTests.Level.Low, null, 3 }, new object[] { unchanged.L, unchanged.Secret, unchanged.NotSaved });
 
             var c = new IXmlCustomData(F("c.bin"), false);
             c.Add("i", 5);
