@@ -15,18 +15,18 @@ namespace telvenia.Tests
         static readonly Color Red = Color.FromArgb(255, 0, 0), Green = Color.FromArgb(0, 255, 0), Blue = Color.FromArgb(0, 0, 255);
 
         // A 32bpp bitmap made of equal-width vertical bands, one per colour.
-        static Bitmap Bands(int w, int h, params Color[] cs)
+        static Bitmap Bands(int w, int h, params Color[] colours)
         {
             var b = new Bitmap(w, h, PixelFormat.Format32bppArgb);
             for (int x = 0; x < w; x++)
                 for (int y = 0; y < h; y++)
-                    b.SetPixel(x, y, cs[x * cs.Length / w]);
+                    b.SetPixel(x, y, colours[x * colours.Length / w]);
             return b;
         }
 
         static Bitmap White(int w, int h) { return Bands(w, h, Color.White); }
 
-        static void At(Color c, Image i, int x, int y) { Assert.Equal(c.ToArgb(), ((Bitmap)i).GetPixel(x, y).ToArgb()); }
+        static void At(Color c, Image image, int x, int y) { Assert.Equal(c.ToArgb(), ((Bitmap)image).GetPixel(x, y).ToArgb()); }
 
         // A 1x1 GIF89a with three frames: red, green, blue (LZW: clear, index, end).
         static Image Gif3()
@@ -47,9 +47,9 @@ namespace telvenia.Tests
             var b = Bands(2, 1, Color.FromArgb(10, 20, 30), Color.Magenta);
             Assert.Equal(127, gdiEffect.ConvertAlpha(b, 0.5).GetPixel(0, 0).A);
             At(Color.FromArgb(105, 110, 115), gdiEffect.Overlap(b, Color.FromArgb(128, 200, 200, 200)), 0, 0);
-            var t = gdiEffect.ConvertTransparent(b, Color.Magenta.ToArgb());
-            Assert.Equal(0, t.GetPixel(1, 0).A);
-            Assert.Equal(255, t.GetPixel(0, 0).A);
+            var transparent = gdiEffect.ConvertTransparent(b, Color.Magenta.ToArgb());
+            Assert.Equal(0, transparent.GetPixel(1, 0).A);
+            Assert.Equal(255, transparent.GetPixel(0, 0).A);
             Assert.Equal(0, gdiEffect.ConvertTransparent(b, 0, 0).GetPixel(0, 0).A);
         }
 
@@ -80,15 +80,15 @@ namespace telvenia.Tests
         [Theory]
         [InlineData(glOrientation.Horizontal)]
         [InlineData(glOrientation.Vertical)]
-        public void AlphaGradientRunsAlongTheOrientation(glOrientation o)
+        public void AlphaGradientRunsAlongTheOrientation(glOrientation orientation)
         {
             var b = White(4, 4);
-            var r = gdiEffect.ConvertAlpha(b, 0, 1, o);
+            var r = gdiEffect.ConvertAlpha(b, 0, 1, orientation);
             int[] want = { 0, 63, 127, 191 };
             for (int i = 0; i < 4; i++)
             {
-                Assert.Equal(want[i], o == glOrientation.Horizontal ? r.GetPixel(i, 3).A : r.GetPixel(3, i).A);
-                Assert.Equal(want[3], o == glOrientation.Horizontal ? r.GetPixel(3, i).A : r.GetPixel(i, 3).A);
+                Assert.Equal(want[i], orientation == glOrientation.Horizontal ? r.GetPixel(i, 3).A : r.GetPixel(3, i).A);
+                Assert.Equal(want[3], orientation == glOrientation.Horizontal ? r.GetPixel(3, i).A : r.GetPixel(i, 3).A);
             }
         }
 
@@ -116,11 +116,11 @@ namespace telvenia.Tests
         [InlineData(false)]
         public void RegionCoversAllButTheKeyColour(bool transparentKey)
         {
-            Color k = transparentKey ? Color.Transparent : Color.Magenta;
-            var b = Bands(3, 2, k, Red, k);
+            Color keyColour = transparentKey ? Color.Transparent : Color.Magenta;
+            var b = Bands(3, 2, keyColour, Red, keyColour);
             b.SetPixel(0, 1, Red);
-            b.SetPixel(1, 1, k);
-            var region = gdiEffect.CreateRegion(b, k);
+            b.SetPixel(1, 1, keyColour);
+            var region = gdiEffect.CreateRegion(b, keyColour);
             Func<int, int, bool> inside = (x, y) => region.IsVisible(new PointF(x + 0.5f, y + 0.5f));
             Assert.True(inside(1, 0) && inside(0, 1));
             Assert.False(inside(0, 0) || inside(2, 0) || inside(1, 1) || inside(2, 1));
@@ -157,8 +157,8 @@ namespace telvenia.Tests
             At(Blue, canvas, 35, 10);
             // A percentage destination with a zero source takes its share of the whole image.
             var half = White(40, 20);
-            using (var hg = Graphics.FromImage(half))
-                gdiRendererApi.DrawImage(hg, img, new glImageContent(0, 0, 0.5f, 0.5f) { DestinationUsePerent = true });
+            using (var halfGraphics = Graphics.FromImage(half))
+                gdiRendererApi.DrawImage(halfGraphics, img, new glImageContent(0, 0, 0.5f, 0.5f) { DestinationUsePerent = true });
             At(Red, half, 5, 2);
             At(Color.White, half, 15, 7);
         }
@@ -483,8 +483,8 @@ namespace telvenia.Tests
             for (int i = 0; i < 3; i++) a.SelectNextFrame();
             Assert.Equal(2, a.FramePosition);
             // The faded copy is released when the next one replaces it.
-            var used = typeof(gdiImage8).GetField("m_usingImage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            var faded = (Image)used.GetValue(a);
+            var imageInUseField = typeof(gdiImage8).GetField("m_usingImage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var faded = (Image)imageInUseField.GetValue(a);
             a.SelectFirstFrame();
             a.SelectNextFrame();
             Assert.ThrowsAny<Exception>(() => faded.Width);
