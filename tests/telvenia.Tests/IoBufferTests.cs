@@ -52,9 +52,9 @@ namespace telvenia.Tests
         [InlineData(Bits.BccMode.CRC16, 2)] [InlineData(Bits.BccMode.CRC16R, 2)]
         public void EachChecksumModeVerifiesWhatItWrites(Bits.BccMode mode, int width)
         {
-            foreach (Endian e in new[] { Endian.Little, Endian.Big })
+            foreach (Endian endian in new[] { Endian.Little, Endian.Big })
             {
-                var bs = new BufferStream { Endian = e };
+                var bs = new BufferStream { Endian = endian };
                 bs.Write(Hex("A5 13 F0 07"));
                 bs.WriteBCC(mode);
                 Assert.Equal(4 + width, bs.Count);
@@ -108,9 +108,9 @@ namespace telvenia.Tests
         [InlineData(Endian.Big, "01 02", 0x0102)]
         [InlineData(Endian.Little, "01 02", 0x0201)]
         [InlineData(Endian.Big, "01 02 03 04 05", 0x01020304)]
-        public void ReadInt32OfLengthFollowsByteOrder(Endian e, string hex, int expected)
+        public void ReadInt32OfLengthFollowsByteOrder(Endian endian, string hex, int expected)
         {
-            var bs = new BufferStream(Hex(hex)) { Endian = e };
+            var bs = new BufferStream(Hex(hex)) { Endian = endian };
             Assert.Equal(expected, bs.ReadInt32(bs.Count));
             Assert.Equal(bs.Count, bs.Position);
         }

@@ -141,8 +141,8 @@ namespace telvenia.Tests
         {
             using (var t = new IoTemp())
             {
-                foreach (var n in new[] { "a.tmp", "b.tmp", "c.tmp", "keep.txt" })
-                    File.WriteAllText(t[n], n);
+                foreach (var name in new[] { "a.tmp", "b.tmp", "c.tmp", "keep.txt" })
+                    File.WriteAllText(t[name], name);
                 Assert.True(FileHelper.DeleteFiles(t.Dir, "*.tmp", SearchOption.TopDirectoryOnly));
                 Assert.Equal(new[] { t["keep.txt"] }, Directory.GetFiles(t.Dir));
 
@@ -157,8 +157,8 @@ namespace telvenia.Tests
                 Assert.Empty(Directory.GetFiles(t["sub"], "*", SearchOption.AllDirectories));
                 Directory.Delete(t["sub"], true);
 
-                foreach (var n in new[] { "e1", "e2", "full/x" })
-                    Directory.CreateDirectory(t[n]);
+                foreach (var name in new[] { "e1", "e2", "full/x" })
+                    Directory.CreateDirectory(t[name]);
                 Assert.False(FileHelper.IsEmptyFolder(t.Dir));
                 Assert.True(FileHelper.IsEmptyFolder(t["e1"]));
                 Assert.False(FileHelper.IsEmptyFolder(t["full"]));
@@ -192,10 +192,10 @@ namespace telvenia.Tests
         {
             using (var t = new IoTemp())
             {
-                foreach (var n in new[] { "a", "a/b", "c" })
-                    Directory.CreateDirectory(t[n]);
-                foreach (var n in new[] { "1.txt", "2.LOG", "3.bin", "a/b/4.txt" })
-                    File.WriteAllText(t[n], "");
+                foreach (var name in new[] { "a", "a/b", "c" })
+                    Directory.CreateDirectory(t[name]);
+                foreach (var name in new[] { "1.txt", "2.LOG", "3.bin", "a/b/4.txt" })
+                    File.WriteAllText(t[name], "");
                 Assert.Equal(new[] { "1.txt", "2.LOG", "4.txt" },
                     FileHelper.GetFiles(t.Dir, "*.txt;*.log", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(s => s));
                 Assert.Equal(new[] { "a", "b", "c" },

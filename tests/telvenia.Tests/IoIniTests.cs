@@ -42,9 +42,9 @@ namespace telvenia.Tests
         {
             using (var t = new IoTemp())
             {
-                Encoding e = Encoding.GetEncoding(codePage);
-                byte[] body = e.GetBytes("[组]\nk=值\n[b]\nx=1\n");
-                File.WriteAllBytes(t["e.ini"], bom ? e.GetPreamble().Concat(body).ToArray() : body);
+                Encoding encoding = Encoding.GetEncoding(codePage);
+                byte[] body = encoding.GetBytes("[组]\nk=值\n[b]\nx=1\n");
+                File.WriteAllBytes(t["e.ini"], bom ? encoding.GetPreamble().Concat(body).ToArray() : body);
                 var ini = new IniStream();
                 ini.Open(t["e.ini"]);
                 Assert.Equal("值", ini.Read("组", "k"));
@@ -53,8 +53,8 @@ namespace telvenia.Tests
                 ini.Save();
 
                 byte[] raw = File.ReadAllBytes(t["e.ini"]);
-                Assert.Equal(bom ? e.GetPreamble() : new byte[0], raw.Take(e.GetPreamble().Length));
-                Assert.Contains("x = 2", e.GetString(raw));
+                Assert.Equal(bom ? encoding.GetPreamble() : new byte[0], raw.Take(encoding.GetPreamble().Length));
+                Assert.Contains("x = 2", encoding.GetString(raw));
                 ini.Open(t["e.ini"], codePage);
                 Assert.Equal("值", ini.Read("组", "k"));
             }
@@ -125,13 +125,13 @@ namespace telvenia.Tests
                 c.Set("COM7", 4800, System.IO.Ports.Parity.Even, 7, System.IO.Ports.StopBits.Two);
                 c.DataBits = 9;
                 c.Save(t["port.ini"]);
-                var d = new hwPortConfig();
-                d.Load(t["port.ini"]);
-                Assert.Equal("COM7, 4800, Even, 7, Two", d.ToString());
+                var loaded = new hwPortConfig();
+                loaded.Load(t["port.ini"]);
+                Assert.Equal("COM7, 4800, Even, 7, Two", loaded.ToString());
 
                 File.WriteAllText(t["bad.ini"], "[port]\nname=COM2\nparity=9\ndatabits=4\n", Encoding.Unicode);
-                d.Load(t["bad.ini"]);
-                Assert.Equal("COM2, 19200, Even, 7, One", d.ToString());
+                loaded.Load(t["bad.ini"]);
+                Assert.Equal("COM2, 19200, Even, 7, One", loaded.ToString());
             }
         }
     }

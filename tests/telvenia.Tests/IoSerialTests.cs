@@ -21,7 +21,7 @@ namespace telvenia.Tests
         public const string Port = "/dev/ttyUSB57";
         [DllImport("libc")] static extern int symlink(string target, string link);
         [DllImport("libc")] static extern int unlink(string path);
-        readonly string m_a = Path.Combine(Path.GetTempPath(), "tvio_" + Guid.NewGuid().ToString("N"));
+        readonly string m_linkPrefix = Path.Combine(Path.GetTempPath(), "tvio_" + Guid.NewGuid().ToString("N"));
         readonly Process m_socat;
         public SerialPort Peer;
 
@@ -29,16 +29,16 @@ namespace telvenia.Tests
         {
             if (!(Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("ptyshim"))
                 throw new InvalidOperationException("Serial tests need LD_PRELOAD=<root>/stubs/ptyshim.so (see tests/run.sh)");
-            m_socat = Process.Start(new ProcessStartInfo("socat", "-d -d pty,raw,echo=0,link=" + m_a + "a pty,raw,echo=0,link=" + m_a + "b")
+            m_socat = Process.Start(new ProcessStartInfo("socat", "-d -d pty,raw,echo=0,link=" + m_linkPrefix + "a pty,raw,echo=0,link=" + m_linkPrefix + "b")
             { UseShellExecute = false, RedirectStandardError = true });
             m_socat.BeginErrorReadLine();
             try
             {
-                if (!IoSerialTests.WaitFor(() => File.Exists(m_a + "a") && File.Exists(m_a + "b"), 5000))
+                if (!IoSerialTests.WaitFor(() => File.Exists(m_linkPrefix + "a") && File.Exists(m_linkPrefix + "b"), 5000))
                     throw new InvalidOperationException("socat did not make the pseudo-terminal pair");
                 unlink(Port);
-                symlink(m_a + "a", Port);
-                Peer = new SerialPort(m_a + "b", 9600) { ReadTimeout = 100 };
+                symlink(m_linkPrefix + "a", Port);
+                Peer = new SerialPort(m_linkPrefix + "b", 9600) { ReadTimeout = 100 };
                 Peer.Open();
             }
             catch (Exception e)
@@ -82,7 +82,7 @@ namespace telvenia.Tests
         public void Dispose()
         {
             try { if (!m_socat.HasExited) m_socat.Kill(); } catch (InvalidOperationException) { }
-            foreach (string link in new[] { Port, m_a + "a", m_a + "b" })
+            foreach (string link in new[] { Port, m_linkPrefix + "a", m_linkPrefix + "b" })
                 unlink(link);
             try { Peer?.Close(); } catch (IOException) { }
         }

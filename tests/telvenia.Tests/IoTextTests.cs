@@ -53,9 +53,9 @@ namespace telvenia.Tests
         {
             using (var t = new IoTemp())
             {
-                Encoding e = Encoding.GetEncoding(codePage);
-                byte[] body = e.GetBytes("中文\nxyz");
-                File.WriteAllBytes(t["r.txt"], bom ? e.GetPreamble().Concat(body).ToArray() : body);
+                Encoding encoding = Encoding.GetEncoding(codePage);
+                byte[] body = encoding.GetBytes("中文\nxyz");
+                File.WriteAllBytes(t["r.txt"], bom ? encoding.GetPreamble().Concat(body).ToArray() : body);
                 var r = new TTextReader();
                 Assert.True(r.Open(t["r.txt"]));
                 Assert.Equal("中文", r.ReadLine());
