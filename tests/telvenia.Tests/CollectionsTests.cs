@@ -269,10 +269,10 @@ namespace telvenia.Tests
                 var loaded = new NodeData();
                 Assert.True(loaded.LoadFile(file));
 
-                Node lb = loaded.GetNodeByPath("root\\a\\b");
+                Node loadedB = loaded.GetNodeByPath("root\\a\\b");
                 Assert.Equal("Root", loaded.Text);
                 Assert.Equal(new object[] { "b", "B", false, false, null },
-                    new object[] { lb.Name, lb.Text, lb.Enable, lb.Visible, lb.Value });
+                    new object[] { loadedB.Name, loadedB.Text, loadedB.Enable, loadedB.Visible, loadedB.Value });
                 Assert.Equal("C", loaded.Nodes[1].Text);
             }
             finally
@@ -347,11 +347,11 @@ namespace telvenia.Tests
             string file = Path.Combine(dir, "foreign.dat");
             try
             {
-                var n = new NodeData();
-                Assert.False(n.LoadFile(Path.Combine(dir, "missing.dat")));
+                var nodeData = new NodeData();
+                Assert.False(nodeData.LoadFile(Path.Combine(dir, "missing.dat")));
 
                 File.WriteAllBytes(file, new byte[600]);   // no version header
-                Assert.False(n.LoadFile(file));
+                Assert.False(nodeData.LoadFile(file));
                 Assert.False(File.Exists(file));           // moved aside as a backup
                 Assert.Single(Directory.GetFiles(dir));
             }

@@ -15,9 +15,9 @@ namespace telvenia.Tests
             return bytes == null ? null : BitConverter.ToString(bytes).Replace("-", " ");
         }
 
-        private static string[] Builds(HexExpression e, int times)
+        private static string[] Builds(HexExpression expression, int times)
         {
-            return Enumerable.Range(0, times).Select(_ => e.GetHexString()).ToArray();
+            return Enumerable.Range(0, times).Select(_ => expression.GetHexString()).ToArray();
         }
 
         // ---- BitCompiler ----
@@ -119,8 +119,8 @@ namespace telvenia.Tests
         [Fact]
         public void HexExpressionStepsCounterOnEachBuild()
         {
-            var e = new HexExpression("01 02 %incr(1,3,1,1)%");
-            Assert.Equal(new[] { "01 02 01", "01 02 02", "01 02 03", "01 02 01" }, Builds(e, 4));
+            var expression = new HexExpression("01 02 %incr(1,3,1,1)%");
+            Assert.Equal(new[] { "01 02 01", "01 02 02", "01 02 03", "01 02 01" }, Builds(expression, 4));
         }
 
         [Theory]
@@ -138,8 +138,8 @@ namespace telvenia.Tests
         [Fact]
         public void HexExpressionChecksumsCoverEachBuild()
         {
-            var e = new HexExpression("AA %incr(1,3,1,1)% %xor%");
-            Assert.Equal(new[] { "AA 01 AB", "AA 02 A8" }, Builds(e, 2));
+            var expression = new HexExpression("AA %incr(1,3,1,1)% %xor%");
+            Assert.Equal(new[] { "AA 01 AB", "AA 02 A8" }, Builds(expression, 2));
 
             byte yy = (byte)(DateTime.Now.Year % 100);
             Assert.Equal(new byte[] { yy, yy }, new HexExpression("%yy% %add%").GetBytes());
@@ -149,30 +149,30 @@ namespace telvenia.Tests
         [Fact]
         public void HexExpressionEndianReachesEveryBlock()
         {
-            var e = new HexExpression("1F(2) %incr(258,258,1,2)% %rnd(772,772,2)% 31 32 %crc16u%");
-            Assert.Equal("1F 00 02 01 04 03 31 32 10 58", e.GetHexString());
-            e.Endian = Endian.Big;
-            Assert.Equal("00 1F 01 02 03 04 31 32 03 1B", e.GetHexString());
-            e.Endian = Endian.Little;
-            Assert.Equal("1F 00 02 01 04 03 31 32 10 58", e.GetHexString());
+            var expression = new HexExpression("1F(2) %incr(258,258,1,2)% %rnd(772,772,2)% 31 32 %crc16u%");
+            Assert.Equal("1F 00 02 01 04 03 31 32 10 58", expression.GetHexString());
+            expression.Endian = Endian.Big;
+            Assert.Equal("00 1F 01 02 03 04 31 32 03 1B", expression.GetHexString());
+            expression.Endian = Endian.Little;
+            Assert.Equal("1F 00 02 01 04 03 31 32 10 58", expression.GetHexString());
         }
 
         [Fact]
         public void HexExpressionParsingAndRecompile()
         {
-            var e = new HexExpression("01 // 02\n%rnd(7,7,1)% ; 04\n%rnd(10,0,1)%");
+            var expression = new HexExpression("01 // 02\n%rnd(7,7,1)% ; 04\n%rnd(10,0,1)%");
             for (int i = 0; i < 20; i++)
             {
-                byte[] bs = e.GetBytes();
+                byte[] bs = expression.GetBytes();
                 Assert.Equal(3, bs.Length);
                 Assert.Equal(new byte[] { 1, 7 }, bs.Take(2).ToArray());
                 Assert.InRange(bs[2], 0, 10);               // reversed bounds are swapped
             }
 
-            e.Compile("%incr(1,3,1,1)%");                   // counters restart
-            Assert.Equal(new[] { "01", "02" }, Builds(e, 2));
-            e.Compile("");
-            Assert.Empty(e.GetBytes());
+            expression.Compile("%incr(1,3,1,1)%");          // counters restart
+            Assert.Equal(new[] { "01", "02" }, Builds(expression, 2));
+            expression.Compile("");
+            Assert.Empty(expression.GetBytes());
 
             Assert.Equal("01", new HexExpression("01 %rnd(0,10,)").GetHexString());   // empty type: empty block
             Assert.Equal("01", new HexExpression("01 \\ ; 02").GetHexString());     // escaped space, then a comment

@@ -201,10 +201,10 @@ namespace telvenia.Tests
         static ProcessFileEventArgs Run(GZip2 z, Action start)
         {
             ProcessFileEventArgs last = null;
-            Action<ProcessFileEventArgs> fin = e => { if (e.State == State.Completed || e.State == State.Aborted) last = e; };
-            z.ReportingAddFileProgress += (s, e) => fin(e);
-            z.ReportingCompressFileProgress += (s, e) => fin(e);
-            z.ReportingExtractFileProgress += (s, e) => fin(e);
+            Action<ProcessFileEventArgs> keepFinal = e => { if (e.State == State.Completed || e.State == State.Aborted) last = e; };
+            z.ReportingAddFileProgress += (s, e) => keepFinal(e);
+            z.ReportingCompressFileProgress += (s, e) => keepFinal(e);
+            z.ReportingExtractFileProgress += (s, e) => keepFinal(e);
             var old = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new Inline());
             try { start(); } finally { SynchronizationContext.SetSynchronizationContext(old); }

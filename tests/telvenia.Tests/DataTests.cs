@@ -58,11 +58,11 @@ namespace telvenia.Tests
             Assert.True(r.Read(0));
             Assert.Equal(1, r.GetInt32(0));
             Assert.Equal(new object[] { 1, 2 }, r.ReadValues("id"));
-            var q = new DataReader(Table("t", new object[] { 1, "a" }, new object[] { 2, "b" }));
-            Assert.Equal(1, q.Read<Rec>().Id);
-            Assert.Equal(2, q.Read<Rec>().Id);
-            Assert.Null(q.Read<Rec>());
-            Assert.Null(q.Read<Rec>());
+            var typedReader = new DataReader(Table("t", new object[] { 1, "a" }, new object[] { 2, "b" }));
+            Assert.Equal(1, typedReader.Read<Rec>().Id);
+            Assert.Equal(2, typedReader.Read<Rec>().Id);
+            Assert.Null(typedReader.Read<Rec>());
+            Assert.Null(typedReader.Read<Rec>());
         }
 
         [Fact]
@@ -90,9 +90,9 @@ namespace telvenia.Tests
             Assert.Equal(0, r.RecordCount);
             r.AddTable(ds);
             Assert.Equal(1, r.RecordCount);
-            var e = new DataReader(new DataSet());
-            Assert.False(e.Read());
-            Assert.Equal(0, e.GetInt32("id"));
+            var emptyReader = new DataReader(new DataSet());
+            Assert.False(emptyReader.Read());
+            Assert.Equal(0, emptyReader.GetInt32("id"));
         }
 
         public class Item2
@@ -153,8 +153,8 @@ namespace telvenia.Tests
             public readonly List<string> Log = new List<string>();
             public DataTable Result;
             public DataTable QueryDataTable(string sql) { Log.Add(sql); return Result; }
-            public bool InsertOrUpdateObj(string table, object e) { Log.Add("save " + table + " " + ((Person)e).Name); return true; }
-            public bool DeleteObj(string table, object e) { Log.Add("delete " + table + " " + ((Person)e).Id); return true; }
+            public bool InsertOrUpdateObj(string table, object entity) { Log.Add("save " + table + " " + ((Person)entity).Name); return true; }
+            public bool DeleteObj(string table, object entity) { Log.Add("delete " + table + " " + ((Person)entity).Id); return true; }
         }
 
         [Fact]

@@ -90,12 +90,12 @@ namespace telvenia.Tests
         {
             string[] encs = Enumerable.Range(0, 20).Select(i => Base64F.EncryptStr("abc", false)).ToArray();
             Assert.True(encs.Distinct().Count() > 1);
-            foreach (string e in encs)
+            foreach (string enc in encs)
             {
-                Assert.False(e.EndsWith("="));
-                Assert.Equal("abc", Base64F.DecryptStr(e));
-                char c = e[1] == 'A' ? 'B' : 'A';   // alters the first byte only: checksum fails
-                Assert.Equal("", Base64F.DecryptStr(e[0] + c.ToString() + e.Substring(2)));
+                Assert.False(enc.EndsWith("="));
+                Assert.Equal("abc", Base64F.DecryptStr(enc));
+                char c = enc[1] == 'A' ? 'B' : 'A';   // alters the first byte only: checksum fails
+                Assert.Equal("", Base64F.DecryptStr(enc[0] + c.ToString() + enc.Substring(2)));
             }
             Assert.Equal("==", Base64F.EncryptStr(""));
             Assert.Equal("", Base64F.DecryptStr("=="));
@@ -170,9 +170,9 @@ namespace telvenia.Tests
             string enc = Aes.EncryptString("hello");
             Assert.Equal(32, enc.Length);
             Assert.Equal("hello", Aes.DecryptString(enc));
-            string u = Aes.EncryptString("你好", CodePage.UNICODE);
-            Assert.Equal("你好", Aes.DecryptString(u, CodePage.UNICODE));
-            Assert.NotEqual(u, Aes.EncryptString("你好"));
+            string encUnicode = Aes.EncryptString("你好", CodePage.UNICODE);
+            Assert.Equal("你好", Aes.DecryptString(encUnicode, CodePage.UNICODE));
+            Assert.NotEqual(encUnicode, Aes.EncryptString("你好"));
             Assert.Null(Aes.EncryptData(new byte[0]));
         }
 

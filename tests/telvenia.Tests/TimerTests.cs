@@ -24,7 +24,7 @@ namespace telvenia.Tests
             return list;
         }
 
-        static TimerEventArgs[] Snap(List<TimerEventArgs> l) { lock (l) return l.ToArray(); }
+        static TimerEventArgs[] Snap(List<TimerEventArgs> list) { lock (list) return list.ToArray(); }
 
         [Fact]
         public void TickTimerCountsDown()
@@ -34,13 +34,13 @@ namespace telvenia.Tests
             t.StartCountingDown(550);
             Assert.Equal(TimerRunState.Running, t.RunState);
             WaitFor(() => t.RunState == TimerRunState.None);
-            TimerEventArgs[] e = Snap(ev);
-            TimerEventArgs last = e.Last();
+            TimerEventArgs[] snapshot = Snap(ev);
+            TimerEventArgs last = snapshot.Last();
             Assert.Equal(TimerRunState.Stopped, last.RunState);
             Assert.Equal(0, last.RestTicks);
             Assert.Equal(550, last.TotalTicks);
             Assert.True(last.ElapsedTicks >= 550);
-            TimerEventArgs[] ticks = e.Take(e.Length - 1).ToArray();
+            TimerEventArgs[] ticks = snapshot.Take(snapshot.Length - 1).ToArray();
             Assert.InRange(ticks.Length, 3, 6);
             Assert.All(ticks, a => Assert.Equal(TimerRunState.Running, a.RunState));
             for (int i = 1; i < ticks.Length; i++) Assert.True(ticks[i].RestTicks < ticks[i - 1].RestTicks);

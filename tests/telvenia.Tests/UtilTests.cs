@@ -91,15 +91,15 @@ namespace telvenia.Tests
         public void BcdDateTimeKnownAnswers()
         {
             var t = new DateTime(2024, 3, 15, 10, 45, 30);
-            byte[] l = BCD.GetBCD(t, true, false);
-            Assert.Equal(B(0x20, 0x24, 0x03, 0x15, 0x10, 0x45, 0x30), l);
-            Assert.Equal(t, BCD.ToDateTime(l, 0, true, false));
-            byte[] s = BCD.GetBCD(t, false, true);
-            Assert.Equal(B(0x24, 0x03, 0x15, 0x05, 0x10, 0x45, 0x30), s);
-            Assert.Equal(t, BCD.ToDateTime(s, 0, false, true));
+            byte[] longForm = BCD.GetBCD(t, true, false);
+            Assert.Equal(B(0x20, 0x24, 0x03, 0x15, 0x10, 0x45, 0x30), longForm);
+            Assert.Equal(t, BCD.ToDateTime(longForm, 0, true, false));
+            byte[] shortForm = BCD.GetBCD(t, false, true);
+            Assert.Equal(B(0x24, 0x03, 0x15, 0x05, 0x10, 0x45, 0x30), shortForm);
+            Assert.Equal(t, BCD.ToDateTime(shortForm, 0, false, true));
             Assert.Equal(B(0x01, 0x23), BCD.GetBCD("123", 2));
-            Assert.Equal(t.Date, BCD.ToDate(l, 0, true));
-            Assert.Equal(new DateTime(2000, 1, 1, 10, 45, 30), BCD.ToTime(l, 4));
+            Assert.Equal(t.Date, BCD.ToDate(longForm, 0, true));
+            Assert.Equal(new DateTime(2000, 1, 1, 10, 45, 30), BCD.ToTime(longForm, 4));
         }
 
         [Fact]
@@ -271,8 +271,8 @@ namespace telvenia.Tests
             Assert.Equal(DateTime.Now.Year + "123", new telvenia.util.Guid(122).GetYearGuid(2));
             Assert.Equal(int.MinValue, new telvenia.util.Guid(int.MaxValue).GetInt32());
 
-            long a = telvenia.collections.Guid.GetInt64();
-            Assert.True(telvenia.collections.Guid.GetInt32() > a);
+            long first = telvenia.collections.Guid.GetInt64();
+            Assert.True(telvenia.collections.Guid.GetInt32() > first);
             Assert.Equal(1L, telvenia.collections.Guid.GetInt64(70001));
             Assert.Equal(2L, telvenia.collections.Guid.GetInt64(70001));
             long low = telvenia.collections.Guid.GetInt64(5);   // keys below 65536 share 65536

@@ -15,10 +15,10 @@ namespace telvenia.Tests
     {
         static int FreePort()
         {
-            var t = new TcpListener(IPAddress.Loopback, 0);
-            t.Start();
-            int port = ((IPEndPoint)t.LocalEndpoint).Port;
-            t.Stop();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
             return port;
         }
 
