@@ -22,7 +22,7 @@ namespace telvenia.Tests
             return string.Join(",", items.Cast<Item>().Select(i => i == null ? "-" : i.Text));
         }
 
-        // ---- job 19: Item / ItemCollection ----
+        // ---- Item / ItemCollection ----
 
         [Fact]
         public void ItemCollectionFindsByKeyAndSubstring()
@@ -114,7 +114,7 @@ namespace telvenia.Tests
             Assert.Equal("cherry", Texts(items));
         }
 
-        // ---- job 20: Group / GroupCollection ----
+        // ---- Group / GroupCollection ----
 
         [Fact]
         public void GroupCollectionHoldsItemsPerGroup()
@@ -161,7 +161,7 @@ namespace telvenia.Tests
             Assert.True(groups.ContainsID(1));
         }
 
-        // ---- job 21: KeyValues ----
+        // ---- KeyValues ----
 
         [Fact]
         public void KeyValuesConvertsWithDefaults()
@@ -191,7 +191,7 @@ namespace telvenia.Tests
             Assert.Null(kv[null]);
         }
 
-        // ---- job 22: Data / NodeDataRow ----
+        // ---- Data / NodeDataRow ----
 
         [Fact]
         public void DataGettersUnboxStrictly()
@@ -238,7 +238,7 @@ namespace telvenia.Tests
             Assert.Equal("b", d.Rows[0].Key);
         }
 
-        // ---- job 23: Node / NodeData ----
+        // ---- Node / NodeData ----
 
         private static NodeData Tree()
         {
@@ -269,10 +269,10 @@ namespace telvenia.Tests
                 var loaded = new NodeData();
                 Assert.True(loaded.LoadFile(file));
 
-                Node lb = loaded.GetNodeByPath("root\\a\\b");
+                Node loadedB = loaded.GetNodeByPath("root\\a\\b");
                 Assert.Equal("Root", loaded.Text);
                 Assert.Equal(new object[] { "b", "B", false, false, null },
-                    new object[] { lb.Name, lb.Text, lb.Enable, lb.Visible, lb.Value });
+                    new object[] { loadedB.Name, loadedB.Text, loadedB.Enable, loadedB.Visible, loadedB.Value });
                 Assert.Equal("C", loaded.Nodes[1].Text);
             }
             finally
@@ -347,11 +347,11 @@ namespace telvenia.Tests
             string file = Path.Combine(dir, "foreign.dat");
             try
             {
-                var n = new NodeData();
-                Assert.False(n.LoadFile(Path.Combine(dir, "missing.dat")));
+                var nodeData = new NodeData();
+                Assert.False(nodeData.LoadFile(Path.Combine(dir, "missing.dat")));
 
                 File.WriteAllBytes(file, new byte[600]);   // no version header
-                Assert.False(n.LoadFile(file));
+                Assert.False(nodeData.LoadFile(file));
                 Assert.False(File.Exists(file));           // moved aside as a backup
                 Assert.Single(Directory.GetFiles(dir));
             }

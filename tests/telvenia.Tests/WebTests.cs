@@ -15,10 +15,10 @@ namespace telvenia.Tests
     {
         static int FreePort()
         {
-            var t = new TcpListener(IPAddress.Loopback, 0);
-            t.Start();
-            int port = ((IPEndPoint)t.LocalEndpoint).Port;
-            t.Stop();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
             return port;
         }
 
@@ -65,7 +65,7 @@ namespace telvenia.Tests
             });
         }
 
-        // ---- HttpAssists (job 53) ----
+        // ---- HttpAssists ----
 
         [Fact]
         public void PostAndGetBodiesComeBack()
@@ -108,7 +108,7 @@ namespace telvenia.Tests
             Assert.Equal(HttpAssists.LastErrorMessage, msg);
         }
 
-        // ---- Ant (job 54) ----
+        // ---- Ant ----
 
         static string TempDir()
         {
