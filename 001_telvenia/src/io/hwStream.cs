@@ -29,14 +29,8 @@ namespace telvenia.io
         public void ReceiveFrom(System.IO.Ports.SerialPort _adapter)
         {
             // Everything pending on the port is read straight into the buffer after its current
-            // Count. The buffer grows for it; past its largest size the rest stays on the port.
-            Int32 readCount = _adapter.BytesToRead;
-            this.Capacity = this.Count + readCount;
-            if (readCount > this.FreeLength)
-                readCount = this.FreeLength;
-            // Count grows by the value returned from SerialPort.Read, which can be smaller than
-            // the number requested.
-            this.AddVirtualBytes(_adapter.Read(this.BaseBuffer, this.Count, readCount));
+            // Count, as the overload with a count reads that many.
+            this.ReceiveFrom(_adapter, _adapter.BytesToRead);
         }
         /// <summary>
         /// 从端口读取并将其写入内存中；
@@ -45,9 +39,12 @@ namespace telvenia.io
         /// <param name="_count">要读取的字节数；</param>
         public void ReceiveFrom(System.IO.Ports.SerialPort _adapter, int _count)
         {
+            // The buffer grows for the bytes; past its largest size the rest stays on the port.
             this.Capacity = this.Count + _count;
             if (_count > this.FreeLength)
                 _count = this.FreeLength;
+            // Count grows by the value returned from SerialPort.Read, which can be smaller than
+            // the number requested.
             this.AddVirtualBytes(_adapter.Read(this.BaseBuffer, this.Count, _count));
         }
 
