@@ -1253,21 +1253,17 @@ namespace telvenia.io
             {
                 return;
             }
-            try
+            // Append mode adds to the end of an existing file or creates it; FileShare.Read
+            // lets others read while it is open. A failure reaches the caller.
+            using (System.IO.FileStream fileStream = new System.IO.FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read, KBYTE))
             {
-                // Append mode adds to the end of an existing file or creates it; FileShare.Read
-                // lets others read while it is open.
-                using (System.IO.FileStream fileStream = new System.IO.FileStream(_file, FileMode.Append, FileAccess.Write, FileShare.Read, KBYTE))
+                // 移动数据的访问索引，目的是保证添加的数据是追加到最后面的
+                if (fileStream.Length > 0)
                 {
-                    // 移动数据的访问索引，目的是保证添加的数据是追加到最后面的
-                    if (fileStream.Length > 0)
-                    {
-                        fileStream.Position = fileStream.Length;
-                    }
-                    fileStream.Write(m_buffer, 0, m_bufferCount);
+                    fileStream.Position = fileStream.Length;
                 }
+                fileStream.Write(m_buffer, 0, m_bufferCount);
             }
-            catch { throw; }
         }
 
         /// <summary>

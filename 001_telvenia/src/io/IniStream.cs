@@ -299,14 +299,7 @@ namespace telvenia.io
             // would otherwise add to the old content.
             if (File.Exists(_file))
             {
-                try
-                {
-                    File.Delete(_file);
-                }
-                catch
-                {
-                    throw;
-                }
+                File.Delete(_file);
             }
             // Padding width is the widest key measured in GB2312 bytes, so a Chinese character
             // counts as two columns. For example, keys "id" and "端口" give a width of 4.
@@ -322,15 +315,7 @@ namespace telvenia.io
                     }
                 }
             }
-            StreamWriter fsw;
-            try
-            {
-                fsw = new StreamWriter(_file, true, m_encoding);
-            }
-            catch
-            {
-                throw;
-            }
+            StreamWriter fsw = new StreamWriter(_file, true, m_encoding);
             for (int i = 0; i < m_groups.Count; i++)
             {
                 if (i > 0)
